@@ -1,0 +1,13 @@
+namespace FendaDex.Ads
+{
+    /// <summary>
+    /// Ad formats handled by mediation; also selects which format's counters are read.
+    /// </summary>
+    public enum GarmeRix
+    {
+        Interstitial,
+        Rewarded,
+        Banner,
+        Native
+    }
+}

@@ -1,0 +1,124 @@
+using FendaDex;
+using FendaDex.Persistence;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace FendaDex.Rating
+{
+    /// <summary>
+    /// The rating prompt is shown as an additive scene, and a persisted flag stops it once the user
+    /// rates or declines.
+    /// </summary>
+    class TPRating : IRatingProvider, ITPAppComponent
+    {
+        const string DISABLE_RATING_KEY = "tp_rating_disable";
+        readonly string storeUrl;
+
+        string className;
+
+        public TPRating(string storeUrl)
+        {
+            this.storeUrl = storeUrl;
+            className = GetType().Name;
+        }
+
+        public bool ShowNativePopUp()
+        {
+            // Always false, so callers always fall back to the scene-based prompt.
+            return false;
+        }
+
+        public void ShowRatingPopUp(string screen)
+        {
+            if (!IsRatingDisable())
+            {
+                // Loaded additively so the current scene stays under the prompt.
+                SceneManager.LoadScene(screen, LoadSceneMode.Additive);
+            }
+            else
+            {
+                Debug.Log(string.Format("[{0}] User already rated the app or doesn't want to review the app.", className));
+            }
+        }
+
+        public void RateButton()
+        {
+            SubmitRatingAnalytics("rate");
+            // The flag is set before the store page opens, so the prompt stays off even if the
+            // user leaves without rating.
+            DisableRating();
+
+            Application.OpenURL(storeUrl);
+        }
+
+        public void LaterButton()
+        {
+            // Later leaves the flag unset, so the prompt can appear again.
+            SubmitRatingAnalytics("later");
+        }
+
+        public void NeverButton()
+        {
+            SubmitRatingAnalytics("never");
+            DisableRating();
+        }
+
+        /// <summary>
+        /// Resets the flag so the prompt can show again.
+        /// </summary>
+        public void ClearUserRatingHistory()
+        {
+            TPPlayerPrefs.Instance.Set<bool>(DISABLE_RATING_KEY, false);
+        }
+
+        public void Initialize()
+        {
+        }
+
+        public void Shutdown()
+        {
+        }
+
+        public void NotifyAppPause()
+        {
+        }
+
+        public void NotifyAppResume()
+        {
+        }
+
+        public void NotifyGotFocus()
+        {
+        }
+
+        public void NotifyLostFocus()
+        {
+        }
+
+        public void ForcePersist()
+        {
+        }
+
+        void SubmitRatingAnalytics(string ratingOption)
+        {
+            TPRatingAnalytics ratingEvent = new TPRatingAnalytics(ratingOption);
+            ratingEvent.Submit();
+        }
+
+        bool IsRatingDisable()
+        {
+            return TPPlayerPrefs.Instance.Get<bool>(DISABLE_RATING_KEY, false);
+        }
+
+
+        void DisableRating()
+        {
+            TPPlayerPrefs.Instance.Set<bool>(DISABLE_RATING_KEY, true);
+        }
+
+        bool ITPAppComponent.Initialized()
+        {
+            return true;
+        }
+    }
+}

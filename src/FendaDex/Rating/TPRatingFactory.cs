@@ -1,0 +1,46 @@
+using System;
+using FendaDex;
+
+namespace FendaDex.Rating
+{
+    class TPRatingFactory
+    {
+        const string APP_STORE_URL = "itms-apps://itunes.apple.com/app/id{0}";
+        const string PLAY_STORE_URL = "https://play.google.com/store/apps/details?id={0}";
+        public TPRatingFactory()
+        {
+        }
+
+        /// <summary>
+        /// Creates a new instance of TPRating based on the app store.
+        /// </summary>
+        /// <returns>a new TPRating.</returns>
+        public static TPRating Create()
+        {
+            // Every platform other than Android uses the App Store URL form.
+            string url = (UnityEngine.Application.platform != UnityEngine.RuntimePlatform.Android)
+                                 ? APP_STORE_URL
+                                 : PLAY_STORE_URL;
+
+            string storeID = string.Empty;
+
+            // On iOS the store id is the numeric app id from the TalriDorTracker in the scene, which
+            // must exist or this throws; other platforms use the bundle identifier.
+            if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
+            {
+                TalriDorTracker appTracker = UnityEngine.Object.FindObjectOfType<TalriDorTracker>();
+                storeID = appTracker.IOSAppID;
+            }
+            else
+            {
+                storeID = UnityEngine.Application.identifier;
+            }
+
+            // For example, bundle id com.example.game on Android gives the Play Store details URL
+            // with id=com.example.game.
+            string storeUrl = string.Format(url, storeID);
+
+            return new TPRating(storeUrl);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FendaDex.Shop.Internal
+{
+    class IAPState
+    {
+        public bool valid;
+        public string error;
+    }
+}

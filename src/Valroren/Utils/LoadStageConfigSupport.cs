@@ -1,0 +1,11 @@
+using JsonFx.Json;
+
+namespace Valroren.Utils {
+
+   /// <summary>
+   /// Declares no members, so it carries no state or behaviour.
+   /// </summary>
+   public class LoadStageConfigSupport
+   {
+   }
+}
