@@ -1,0 +1,136 @@
+// Stand-in for Unity's engine: Component, Behaviour and MonoBehaviour (coroutines, Invoke), the parts of a GameObject.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject owner;
+
+        public GameObject gameObject => owner;
+        public Transform transform => owner == null ? null : owner.transform;
+        public string tag
+        {
+            get { return owner.tag; }
+            set { owner.tag = value; }
+        }
+
+        public T GetComponent<T>()
+        {
+            return owner.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return owner.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return owner.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return owner.GetComponentInChildren<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return owner.GetComponentsInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return owner.GetComponentInParent<T>();
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return owner.CompareTag(tag);
+        }
+
+        public void SendMessage(string methodName)
+        {
+            owner.SendMessage(methodName);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabledFlag = true;
+
+        public bool enabled
+        {
+            get { return enabledFlag; }
+            set { Engine.SetEnabled(this, value); }
+        }
+
+        internal bool EnabledFlag
+        {
+            get { return enabledFlag; }
+            set { enabledFlag = value; }
+        }
+
+        public bool isActiveAndEnabled => enabledFlag && owner != null && owner.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            return Engine.StartCoroutine(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutine(routine);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            Engine.StopCoroutine(this, routine);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Engine.StopAllCoroutines(this);
+        }
+
+        public void Invoke(string methodName, float time)
+        {
+            Engine.Invoke(this, methodName, time, -1f);
+        }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            Engine.Invoke(this, methodName, time, repeatRate);
+        }
+
+        public void CancelInvoke()
+        {
+            Engine.CancelInvoke(this, null);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Engine.CancelInvoke(this, methodName);
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+}

@@ -1,0 +1,164 @@
+// Stand-in for Unity's engine (UnityEngine.Object): the base of every engine object, with Unity's null
+// semantics (a destroyed object compares equal to null), Destroy, Instantiate, DontDestroyOnLoad and finds.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextInstanceId = 1;
+        readonly int instanceId = nextInstanceId++;
+        internal bool destroyed;
+
+        public string name { get; set; }
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID()
+        {
+            return instanceId;
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Object o ? this == o : other == null && destroyed;
+        }
+
+        public override int GetHashCode()
+        {
+            return instanceId;
+        }
+
+        static bool IsNull(Object o)
+        {
+            return ReferenceEquals(o, null) || o.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            if (aNull || bNull)
+            {
+                return aNull && bNull;
+            }
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !IsNull(o);
+        }
+
+        public static void Destroy(Object obj)
+        {
+            Destroy(obj, 0f);
+        }
+
+        public static void Destroy(Object obj, float t)
+        {
+            Engine.Destroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            Engine.DontDestroyOnLoad(target);
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Engine.Instantiate(original, null, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Engine.Instantiate(original, parent, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)Engine.Instantiate(original, parent, worldPositionStays);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return Instantiate(original, position, rotation, null);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            var clone = (T)Engine.Instantiate(original, parent, true);
+            var t = Engine.TransformOf(clone);
+            if (t != null)
+            {
+                t.position = position;
+                t.rotation = rotation;
+            }
+            return clone;
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return Engine.Instantiate(original, null, false);
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            return Engine.Instantiate(original, parent, false);
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            return Engine.FindObjectsOfType(type).FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            return Engine.FindObjectsOfType(type).ToArray();
+        }
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = 52,
+        HideAndDontSave = 61
+    }
+}
