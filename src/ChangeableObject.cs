@@ -147,7 +147,7 @@ public class ChangeableObject : MonoBehaviour
 
     private void PlayStateInFx(GameObject fx)
     {
-        TPAudio.PlaySound("sfx_task_done_map_transform");
+        TalriDor.Audio.PlaySound("sfx_task_done_map_transform");
         var go = TPInstanceManager.Instantiate(fx);
         go.transform.position = transform.position;
     }

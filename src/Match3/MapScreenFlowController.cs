@@ -259,7 +259,7 @@ namespace Match3
             {
                 if (playSFX)
                 {
-                    TPAudio.PlaySound("sfx_interface_popup_bundle_open");   
+                    TalriDor.Audio.PlaySound("sfx_interface_popup_bundle_open");   
                 }
 
                 ShowCurrentModularBundleOffered();
@@ -401,7 +401,7 @@ namespace Match3
 
         void Start()
         {
-            _mapBGMLoop = TPAudio.PlaySound("mus_tropicalmatch3_map_loop", true);
+            _mapBGMLoop = TalriDor.Audio.PlaySound("mus_tropicalmatch3_map_loop", true);
             DOTween.Validate();
 
             SchedulePopups();

@@ -1,16 +1,16 @@
 using FendaDex.GarroNor.Time;
 
-namespace FendaDex.Session
+namespace FendaDex.App
 {
-    internal static class TPSessionFactory
+    internal static class SessionFactory
     {
-        public static TPSession Create(int inactiveIntervalSession, ITimeService timeService = null)
+        public static Session Create(int inactiveIntervalSession, IAppAnalytics appAnalytics, ITimeService timeService = null)
         {
             // Falls back to the device clock when no time service is given.
             ITimeService time = timeService ?? NativeTimeService.Instance;
             // The analytics instance also serves as the user property manager for the cumulative
             // session count.
-            return new TPSession(inactiveIntervalSession, time, SyriVik.Instance);
+            return new Session(inactiveIntervalSession, time, SyriVik.Instance, appAnalytics);
         }
     }
 }

@@ -1,24 +1,26 @@
-using FendaDex;
 using FendaDex.Persistence;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-namespace FendaDex.Rating
+namespace FendaDex.App
 {
     /// <summary>
     /// The rating prompt is shown as an additive scene, and a persisted flag stops it once the user
     /// rates or declines.
     /// </summary>
-    class TPRating : IRatingProvider, ITPAppComponent
+    class Rating : IRatingProvider, ITPAppComponent
     {
         const string DISABLE_RATING_KEY = "tp_rating_disable";
         readonly string storeUrl;
+        readonly IAppAnalytics appAnalytics;
 
         string className;
 
-        public TPRating(string storeUrl)
+        public Rating(string storeUrl, IAppAnalytics appAnalytics)
         {
+            appAnalytics.ThrowIfNull("appAnalytics");
             this.storeUrl = storeUrl;
+            this.appAnalytics = appAnalytics;
             className = GetType().Name;
         }
 
@@ -43,7 +45,7 @@ namespace FendaDex.Rating
 
         public void RateButton()
         {
-            SubmitRatingAnalytics("rate");
+            SubmitRatingAnalytics(RatingValue.Rate);
             // The flag is set before the store page opens, so the prompt stays off even if the
             // user leaves without rating.
             DisableRating();
@@ -54,12 +56,12 @@ namespace FendaDex.Rating
         public void LaterButton()
         {
             // Later leaves the flag unset, so the prompt can appear again.
-            SubmitRatingAnalytics("later");
+            SubmitRatingAnalytics(RatingValue.Later);
         }
 
         public void NeverButton()
         {
-            SubmitRatingAnalytics("never");
+            SubmitRatingAnalytics(RatingValue.Never);
             DisableRating();
         }
 
@@ -99,10 +101,9 @@ namespace FendaDex.Rating
         {
         }
 
-        void SubmitRatingAnalytics(string ratingOption)
+        void SubmitRatingAnalytics(RatingValue ratingOption)
         {
-            TPRatingAnalytics ratingEvent = new TPRatingAnalytics(ratingOption);
-            ratingEvent.Submit();
+            appAnalytics.LogRating(ratingOption);
         }
 
         bool IsRatingDisable()

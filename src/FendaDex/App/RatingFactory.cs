@@ -1,21 +1,16 @@
 using System;
-using FendaDex;
 
-namespace FendaDex.Rating
+namespace FendaDex.App
 {
-    class TPRatingFactory
+    static class RatingFactory
     {
         const string APP_STORE_URL = "itms-apps://itunes.apple.com/app/id{0}";
         const string PLAY_STORE_URL = "https://play.google.com/store/apps/details?id={0}";
-        public TPRatingFactory()
-        {
-        }
-
         /// <summary>
-        /// Creates a new instance of TPRating based on the app store.
+        /// Creates a new instance of Rating based on the app store.
         /// </summary>
-        /// <returns>a new TPRating.</returns>
-        public static TPRating Create()
+        /// <returns>a new Rating.</returns>
+        public static Rating Create(IAppAnalytics appAnalytics)
         {
             // Every platform other than Android uses the App Store URL form.
             string url = (UnityEngine.Application.platform != UnityEngine.RuntimePlatform.Android)
@@ -40,7 +35,7 @@ namespace FendaDex.Rating
             // with id=com.example.game.
             string storeUrl = string.Format(url, storeID);
 
-            return new TPRating(storeUrl);
+            return new Rating(storeUrl, appAnalytics);
         }
     }
 }

@@ -2,14 +2,14 @@ using System;
 using JetBrains.Annotations;
 using FendaDex.GarroNor.Time;
 
-namespace FendaDex.Session
+namespace FendaDex.App
 {
     /// <summary>
     /// Tracks player sessions and submits reports upon session start.
     /// A session is started everytime a player enters the game after being inactive 
     /// for some configurable amount of time.
     /// </summary>
-    public class TPSession : ITPAppComponent, ITPSession
+    public class Session : ISession, ITPSession, ITPAppComponent
     {
         // Session Interval start after this amount of seconds with the app inactive.
         DateTime? lastMarkedSessionTime;
@@ -24,15 +24,18 @@ namespace FendaDex.Session
 
         readonly ITimeService timeService;
         readonly IUserPropertyManager userPropertyManager;
+        readonly IAppAnalytics appAnalytics;
 
-        public TPSession(int sessionIntervalInSeconds, [NotNull] ITimeService timeService, IUserPropertyManager userPropertyManager)
+        public Session(int sessionIntervalInSeconds, [NotNull] ITimeService timeService, IUserPropertyManager userPropertyManager, IAppAnalytics appAnalytics)
         {
             Extensions.ThrowIfNull(timeService, "timeService");
             Extensions.ThrowIfNull(userPropertyManager, "userPropertyManager");
+            Extensions.ThrowIfNull(appAnalytics, "appAnalytics");
             
             this.sessionIntervalInSeconds = sessionIntervalInSeconds;
             this.timeService = timeService;
             this.userPropertyManager = userPropertyManager;
+            this.appAnalytics = appAnalytics;
         }
 
         #region Events v2.0
@@ -81,8 +84,7 @@ namespace FendaDex.Session
         {
             // Reported only after the session is recognised; the cumulative counter below is
             // incremented once per started session.
-            var sessionAnalytics = new TPSessionStartAnalytics(WebUtils.GetInternetStatus(), true, 0);
-            sessionAnalytics.Submit();
+            this.appAnalytics.LogSessionStart(WebUtils.GetInternetStatus(), true, TimeSpan.Zero);
             this.userPropertyManager.IncrementUserProperty(CUMULATIVE_SESSION_USER_PROPERTY, 1);
         } 
 

@@ -1,4 +1,4 @@
-namespace FendaDex.Session
+namespace FendaDex.App
 {
     public class TPSessionStartAnalytics : SyriVikEvent
     {

@@ -1,115 +1,23 @@
 namespace FendaDex
 {
-    using System.Reflection;
-    using System;
-    using FendaDex.Install;
-    using FendaDex.Persistence;
-    using FendaDex.GarroNor;
-    using UnityEngine;
-
-    /// <summary>
-    /// Boots the shared library: shows the wait screen, waits for Firebase dependencies,
-    /// initializes TalriDor, then loads the first scene.
-    /// </summary>
-    public static class TPInitialization
-    {
-        private const float RESET_TIME = 1F;
-        private static TimeSpan startLoadingTime;
-        private static WaitAndDoCallback OnSpriteManagerInitialized;
-        private static ConditionCheckCallback HaveCoppaCanvasAppeared;
-        private static ConditionCheckCallback IsCanvasActive;
-
-        /// <summary>
-        /// Each wait runs through FenviZo polling, so this returns before any of the steps after
-        /// the wait screen have run.
-        /// </summary>
-        public static void InitTPLibrary(TPArguments arguments, LoadingScreenBase splashLoadingScreen = null)
-        {
-            // Count the time it takes to start the game
-            startLoadingTime = DateTime.Now.TimeOfDay;
-            TPLoadingScreenManager.WaitScreen(0f, splashLoadingScreen);
-
-            TPFirebase.CheckFirebaseDependencies();
-
-            ConditionCheckCallback firebaseResolved = () =>
-            {
-                return TPFirebase.FirebaseDependenciesResolved;
-            };
-            WaitAndDoCallback setupTalriDor = () =>
-            {
-                TalriDor.Initialize(arguments);
-            };
-            
-            // TalriDor.Initialize only runs once Firebase reports its dependencies resolved, so the
-            // app never starts against unresolved Firebase.
-            FenviZo.RunWhenCondition(firebaseResolved, setupTalriDor);
-
-            ConditionCheckCallback IsTalriDorInitialized = () =>
-            {
-                return TalriDor.IsInitialized;
-            };
-
-            // The delegate is created once and reused if this method is called again.
-            OnSpriteManagerInitialized = OnSpriteManagerInitialized ?? new WaitAndDoCallback(FinishInitialization);
-
-            FenviZo.RunWhenCondition(IsTalriDorInitialized, OnSpriteManagerInitialized);
-        }
-
-        private static void FinishInitialization()
-        {
-            if (TPBuildInfo.GetBuildInfo().debugTools)
-            {
-                FenleLixTools.InstantiateTPCanvas();
-            }
-            UpdateLoadingProgress();
-        }
-
-        private static void UpdateLoadingProgress()
-        {
-            OnFinishInitialization();
-        }
-
-        private static void OnFinishInitialization()
-        {
-            // Milliseconds since InitTPLibrary started, e.g. start 10:00:00.000 and now
-            // 10:00:02.350 gives 2350.
-            double initializationTime = (DateTime.Now.TimeOfDay - startLoadingTime).TotalMilliseconds;
-            FenleLix.Log ("[TPInitialization] initialization time = " + initializationTime);
-
-            // Only a first install sets the session flag and reports load time, with the
-            // milliseconds rounded to a whole number.
-            if (TPInstall.IsInstall())
-            {
-                TPPlayerPrefs.Instance.Set("notFirstSession", true);
-                TPInstallAnalytics analytics = new TPInstallAnalytics(WebUtils.GetInternetStatus(), false, Mathf.RoundToInt((float)initializationTime));
-                analytics.Submit();
-            }
-                
-            // The scene loads after the install report is submitted, on installs and on later
-            // sessions alike.
-            TPLoadingScreenManager.LoadScene(EditorStartUp.GetSceneToLoad());
-        }
-    }
-}
-
-namespace FendaDex
-{
     using System;
     using System.Collections.Generic;
+    using FendaDex.InteractionAndInterface;
     using UnityEngine;
     using UnityEngine.Audio;
 
     /// <summary>
     /// Pooled sound playback: per-name handle lists, one player per active handle, simultaneous and
-    /// cooldown limits, and mixer snapshots.
+    /// cooldown limits, and mixer snapshots. TalriDor creates it and reaches it as TalriDor.Audio;
+    /// the players live under one host object that survives scene loads.
     /// </summary>
-    public class TPAudio : MonoBehaviour
+    public class TPAudio : IAudioManager, ITPAppComponent
     {
-        private static TPAudio instance;
-
         public bool mute = false;
         private bool currentMuteState;
 
+        private bool initialized;
+        private GameObject host;
         private TPObjectPool audioSources;
         private Dictionary<string, AudioMixerSnapshot> snapshots;
         private Dictionary<string, TPAudioConfigEntry> config;
@@ -120,7 +28,7 @@ namespace FendaDex
 
         private const string MASTER_VOLUME_KEY = "Volume";
 
-        private static string className;
+        private string className;
         private const string COULD_NOT_FIND_AUDIO_MIXER_ERROR = "TPAudio: Could not find the specified audio mixer group";
         private const string CONFIG_IS_NULL_ERROR = "TPAudio: config to be added is null";
         private const string NO_AUDIO_ENTRY_TO_BE_ADDED_ERROR = "TPAudio: there is no audio entry to be added.";
@@ -131,32 +39,18 @@ namespace FendaDex
         #region Public Methods
 
         /// <summary>
-        /// Lazily builds a persistent host object on first access, so any static call can create
-        /// the whole audio system.
+        /// The registries exist from the start, so calls made before Initialize find no sound
+        /// rather than failing.
         /// </summary>
-        public static TPAudio Instance
+        public TPAudio()
         {
-            get
-            {
-                if (instance == null)
-                {
-                    GameObject go = new GameObject("TPAudio");
-                    TPInstanceManager.DontDestroyOnLoad(go);
-                    instance = go.AddComponent<TPAudio>();
-                    instance.Init();
-                }
-                return instance;
-            }
-            // A second assignment is logged and ignored, so the first instance stays in place.
-            private set
-            {
-                if (instance != null)
-                {
-                    Debug.LogError("TPAudio: Should not create another instance!");
-                    return;
-                }
-                instance = value;
-            }
+            audioSources = new TPObjectPool("TPAudio", INITIAL_HANDLES_LIST_SIZE);
+            config = new Dictionary<string, TPAudioConfigEntry>();
+            snapshots = new Dictionary<string, AudioMixerSnapshot>();
+            activeHandles = new Dictionary<string, List<TPAudioHandle>>();
+            activePlayers = new Dictionary<TPAudioHandle, TPAudioPlayer>();
+            activeCooldowns = new Dictionary<string, float>();
+            className = GetType().Name;
         }
 
         /// <summary>
@@ -164,7 +58,7 @@ namespace FendaDex
         /// is replaced by the match, which may be null. Sound names already present keep their old
         /// entry.
         /// </summary>
-        public static void AddCustomConfig(TPAudioConfig config)
+        public void AddCustomConfig(TPAudioConfig config)
         {
             FenleLix.Assert(config != null, CONFIG_IS_NULL_ERROR);
             FenleLix.Assert(config.audioEntries != null, NO_AUDIO_ENTRY_TO_BE_ADDED_ERROR);
@@ -173,11 +67,11 @@ namespace FendaDex
             {
                 foreach (TPAudioConfigEntry entry in config.audioEntries)
                 {
-                    if (!Instance.config.ContainsKey(entry.soundName))
+                    if (!this.config.ContainsKey(entry.soundName))
                     {
                         string audioGroupName = entry.audioGroup.name;
                         entry.audioGroup = FindAudioMixerGroup(audioGroupName);
-                        Instance.config.Add(entry.soundName, entry);
+                        this.config.Add(entry.soundName, entry);
                     }
                     else
                     {
@@ -187,7 +81,7 @@ namespace FendaDex
             }
         }
 
-        public static void RemoveCustomConfig(TPAudioConfig config)
+        public void RemoveCustomConfig(TPAudioConfig config)
         {
             FenleLix.Assert(config != null, CONFIG_IS_NULL_ERROR);
 
@@ -204,25 +98,25 @@ namespace FendaDex
         /// Sounds playing under this name are stopped before the entry goes, so no player outlives
         /// its config.
         /// </summary>
-        public static void RemoveAudioConfigEntry(string soundName)
+        public void RemoveAudioConfigEntry(string soundName)
         {
-            if (Instance.config.ContainsKey(soundName))
+            if (config.ContainsKey(soundName))
             {
-                TPAudio.StopAllSounds(soundName);
-                Instance.config.Remove(soundName);
+                StopAllSounds(soundName);
+                config.Remove(soundName);
             }
         }
 
-        public static void RemoveAllConfigs()
+        public void RemoveAllConfigs()
         {
-            Dictionary<string, TPAudioConfigEntry>.KeyCollection activeConfigurations = Instance.config.Keys;
+            Dictionary<string, TPAudioConfigEntry>.KeyCollection activeConfigurations = config.Keys;
 
             foreach (string soundName in activeConfigurations)
             {
                 StopAllSounds(soundName);
             }
 
-            Instance.config.Clear();
+            config.Clear();
         }
 
         /// <summary>
@@ -232,7 +126,7 @@ namespace FendaDex
         /// <param name="additively">If this sound can be played additively meaning there could be multiple instance of this at the same time</param>
         /// <param name="variation">Variation of the sound</param>
         /// <returns>TPAudioHandle</returns>
-        public static TPAudioHandle PlaySound(TPAudioConfigEntry audioConfig, bool additively = true, int variation = -1)
+        public TPAudioHandle PlaySound(TPAudioConfigEntry audioConfig, bool additively = true, int variation = -1)
         {
             // A refused play returns a handle with no config rather than null, so callers can
             // always hold a handle.
@@ -241,17 +135,17 @@ namespace FendaDex
                 return new TPAudioHandle(null);
             }
 
-            return Instance.CreateAndPlaySound(audioConfig, variation);
+            return CreateAndPlaySound(audioConfig, variation);
         }
 
         /// Creates a non Positional sound controller and plays it immediately
         /// <param name="name">Name of the Sounds</param>
         /// <param name="additively">If this sound can be played additively meaning there could be multiple instance of this at the same time</param>
         /// <param name="variation">Variation of the sound</param>
-        public static TPAudioHandle PlaySound(string name, bool additively = true, int variation = -1)
+        public TPAudioHandle PlaySound(string name, bool additively = true, int variation = -1)
         {
             TPAudioConfigEntry config = null;
-            bool configFound = Instance.config.TryGetValue(name, out config);
+            bool configFound = this.config.TryGetValue(name, out config);
 
             if (!configFound)
             {
@@ -266,10 +160,10 @@ namespace FendaDex
         /// <param name="handle">The handle of the original sound. You can pass the same Sound class that you kept when you created it</param>
         /// <param name="additively">If this sound can be played additively meaning there could be multiple instance of this at the same time</param>
         /// <param name="variation">Variation of the sound</param>
-        public static TPAudioHandle PlaySound(TPAudioHandle handle, bool additively = true, int variation = -1)
+        public TPAudioHandle PlaySound(TPAudioHandle handle, bool additively = true, int variation = -1)
         {
             // Plays a new sound with the same name; the handle passed in is not resumed.
-            return PlaySound(handle.name, additively, variation);
+            return PlaySound(handle.Name, additively, variation);
         }
 
         /// <summary>
@@ -280,14 +174,14 @@ namespace FendaDex
         /// <param name="additively">If this sound can be played additively meaning there could be multiple instance of this at the same time</param>
         /// <param name="variation">Variation of the sound</param>
         /// <returns>TPAudioHandle</returns>
-        public static TPAudioHandle Play3DSound(TPAudioConfigEntry audioConfig, Vector3 position, bool additively = true, int variation = -1)
+        public TPAudioHandle Play3DSound(TPAudioConfigEntry audioConfig, Vector3 position, bool additively = true, int variation = -1)
         {
             if (!CanPlaySound(audioConfig, additively))
             {
                 return new TPAudioHandle(null);
             }
 
-            return Instance.CreateAndPlaySound(audioConfig, variation, true, position);
+            return CreateAndPlaySound(audioConfig, variation, true, position);
         }
 
         /// <summary>
@@ -298,10 +192,10 @@ namespace FendaDex
         /// <param name="additively">If this sound can be played additively meaning there could be multiple instance of this at the same time</param>
         /// <param name="variation">Variation of the sound</param>
         /// <returns>TPAudioHandle</returns>
-        public static TPAudioHandle Play3DSound(string name, Vector3 position, bool additively = true, int variation = -1)
+        public TPAudioHandle Play3DSound(string name, Vector3 position, bool additively = true, int variation = -1)
         {
             TPAudioConfigEntry config = null;
-            bool configFound = Instance.config.TryGetValue(name, out config);
+            bool configFound = this.config.TryGetValue(name, out config);
 
             if (!configFound)
             {
@@ -312,9 +206,9 @@ namespace FendaDex
             return Play3DSound(config, position, additively, variation);
         }
 
-        public static void ResumeSound(TPAudioHandle handle)
+        public void ResumeSound(TPAudioHandle handle)
         {
-            TPAudioPlayer audioPlayer = Instance.GetActiveAudioPlayer(handle);
+            TPAudioPlayer audioPlayer = GetActiveAudioPlayer(handle);
 
             if (audioPlayer == null)
             {
@@ -324,9 +218,9 @@ namespace FendaDex
             audioPlayer.Resume();
         }
 
-        public static void PauseSound(TPAudioHandle handle)
+        public void PauseSound(TPAudioHandle handle)
         {
-            TPAudioPlayer audioPlayer = Instance.GetActiveAudioPlayer(handle);
+            TPAudioPlayer audioPlayer = GetActiveAudioPlayer(handle);
 
             if (audioPlayer == null)
             {
@@ -336,9 +230,9 @@ namespace FendaDex
             audioPlayer.Pause();
         }
 
-        public static void StopSound(TPAudioHandle handle)
+        public void StopSound(TPAudioHandle handle)
         {
-            TPAudioPlayer audioPlayer = Instance.GetActiveAudioPlayer(handle);
+            TPAudioPlayer audioPlayer = GetActiveAudioPlayer(handle);
 
             if (audioPlayer == null)
             {
@@ -351,31 +245,31 @@ namespace FendaDex
 
             // Warning, the audio will not be stored in the time, it will be stored async when
             // the clip ends so do not expect to the existence of the sound in this time
-            Instance.DeactivateHandle(handle);
+            DeactivateHandle(handle);
         }
 
-        public static void ResumeAllSounds(string name)
+        public void ResumeAllSounds(string name)
         {
-            if (!Instance.activeHandles.ContainsKey(name))
+            if (!activeHandles.ContainsKey(name))
             {
                 return;
             }
 
-            List<TPAudioHandle> handlesList = Instance.activeHandles[name];
+            List<TPAudioHandle> handlesList = activeHandles[name];
             foreach (TPAudioHandle handle in handlesList)
             {
                 ResumeSound(handle);
             }
         }
 
-        public static void PauseAllSounds(string name)
+        public void PauseAllSounds(string name)
         {
-            if (!Instance.activeHandles.ContainsKey(name))
+            if (!activeHandles.ContainsKey(name))
             {
                 return;
             }
 
-            List<TPAudioHandle> handlesList = Instance.activeHandles[name];
+            List<TPAudioHandle> handlesList = activeHandles[name];
             foreach (TPAudioHandle handle in handlesList)
             {
                 PauseSound(handle);
@@ -385,18 +279,18 @@ namespace FendaDex
         /// <summary>
         /// Runs backwards because stopping can remove handles from this same list through OnStop.
         /// </summary>
-        public static void StopAllSounds(string name)
+        public void StopAllSounds(string name)
         {
-            if (!Instance.activeHandles.ContainsKey(name))
+            if (!activeHandles.ContainsKey(name))
             {
                 return;
             }
 
-            List<TPAudioHandle> handlesList = Instance.activeHandles[name];
+            List<TPAudioHandle> handlesList = activeHandles[name];
             for (int i = handlesList.Count - 1; i >= 0; i--)
             {
                 TPAudioHandle handle = handlesList[i];
-                TPAudioPlayer audioPlayer = Instance.GetActiveAudioPlayer(handle);
+                TPAudioPlayer audioPlayer = GetActiveAudioPlayer(handle);
                 FenleLix.Assert(audioPlayer != null, "TPAudio: Active handle has not an associated player!");
                 audioPlayer.Stop();
             }
@@ -405,14 +299,10 @@ namespace FendaDex
             handlesList.Clear();
         }
 
-        /// <summary>
-        /// Reads the field directly, so unlike the other calls this one does not create the
-        /// instance.
-        /// </summary>
-        public static bool IsSoundPlaying(string key)
+        public bool IsSoundPlaying(string key)
         {
             List<TPAudioHandle> handlesList;
-            if (!instance.activeHandles.TryGetValue(key, out handlesList))
+            if (!activeHandles.TryGetValue(key, out handlesList))
             {
                 return false;
             }
@@ -420,22 +310,25 @@ namespace FendaDex
             return handlesList.Count > 0;
         }
 
-        public static void SetMixerFloat(string key, float value)
+        public void SetMixerFloat(string key, float value)
         {
-            Instance.mixer.SetFloat(key, value);
+            if (mixer != null)
+            {
+                mixer.SetFloat(key, value);
+            }
         }
 
-        public static void TransitionToSnapshot(string snapshotName, float time)
+        public void TransitionToSnapshot(string snapshotName, float time)
         {
-            Instance.FindAndTransitionToSnapshot(snapshotName, time);
+            FindAndTransitionToSnapshot(snapshotName, time);
         }
 
         /// <summary>
         /// Grows the pool until it holds the given count; the pool is never shrunk.
         /// </summary>
-        public static void Prewarm(int amount)
+        public void Prewarm(int amount)
         {
-            TPObjectPool players = Instance.audioSources;
+            TPObjectPool players = audioSources;
 
             if (players.Count() >= amount)
             {
@@ -444,7 +337,7 @@ namespace FendaDex
 
             while (players.Count() < amount)
             {
-                Instance.CreatePoolablePlayer(true);
+                CreatePoolablePlayer(true);
             }
         }
 
@@ -463,18 +356,18 @@ namespace FendaDex
         /// <summary>
         /// Makes sure a handle list exists for the name before checking the limits.
         /// </summary>
-        private static bool CanPlaySound(TPAudioConfigEntry audioConfig, bool additively)
+        private bool CanPlaySound(TPAudioConfigEntry audioConfig, bool additively)
         {
-            if (!Instance.activeHandles.ContainsKey(audioConfig.soundName))
+            if (!activeHandles.ContainsKey(audioConfig.soundName))
             {
-                Instance.activeHandles[audioConfig.soundName] = new List<TPAudioHandle>(INITIAL_HANDLES_LIST_SIZE);
+                activeHandles[audioConfig.soundName] = new List<TPAudioHandle>(INITIAL_HANDLES_LIST_SIZE);
             }
 
             // A non-additive sound is refused while any copy is active. Simultaneous and cooldown
             // limits apply only to additive plays.
             if (!additively)
             {
-                if (Instance.activeHandles[audioConfig.soundName].Count > 0)
+                if (activeHandles[audioConfig.soundName].Count > 0)
                 {
                     return false;
                 }
@@ -483,16 +376,16 @@ namespace FendaDex
             {
                 // Strictly greater than, so with simultaneous 2 a third copy is still allowed and
                 // a fourth is refused.
-                if (Instance.activeHandles[audioConfig.soundName].Count > audioConfig.simultaneous)
+                if (activeHandles[audioConfig.soundName].Count > audioConfig.simultaneous)
                 {
                     return false;
                 }
 
-                if (audioConfig.cooldown > 0 && Instance.activeCooldowns.ContainsKey(audioConfig.soundName))
+                if (audioConfig.cooldown > 0 && activeCooldowns.ContainsKey(audioConfig.soundName))
                 {
                     // Time.time is in seconds and the cooldown in milliseconds, e.g. 0.15 s since
                     // the last play is 150 and is refused by a cooldown of 200.
-                    float timeSinceLastPlay = (Time.time - Instance.activeCooldowns[audioConfig.soundName]) * 1000;
+                    float timeSinceLastPlay = (Time.time - activeCooldowns[audioConfig.soundName]) * 1000;
                     if (timeSinceLastPlay < audioConfig.cooldown)
                     {
                         return false;
@@ -512,7 +405,7 @@ namespace FendaDex
             }
 
             TPAudioHandle handle = new TPAudioHandle(audioConfig);
-            handle.state = AudioState.Playing;
+            handle.State = AudioState.Playing;
             // The handle removes itself from the registries when it stops.
             handle.OnStop += () => 
             {
@@ -525,10 +418,10 @@ namespace FendaDex
 
             FenleLix.Assert(variation >= -1, string.Format("[{0}]: Invalid variation range", className));
             FenleLix.Assert(variation < audioConfig.audioClips.Count, string.Format("[{0}]: Variation out of range", className));
-            // -1 picks a random clip variation. The asserts only log, so an out-of-range index
-            // still reaches the clip list.
+            // -1 picks a random clip variation. The asserts only log; an entry without clips
+            // plays no clip.
             variation = (variation != -1) ? variation : UnityEngine.Random.Range(0, audioConfig.audioClips.Count);
-            source.clip = audioConfig.audioClips[variation];
+            source.clip = audioConfig.audioClips.Count > 0 ? audioConfig.audioClips[variation] : null;
 
             source.loop = audioConfig.isLoop;
             source.outputAudioMixerGroup = audioConfig.audioGroup;
@@ -550,17 +443,17 @@ namespace FendaDex
 
             // The cooldown timestamp is recorded only for names in the config, so entries passed
             // in directly without registration have no cooldown.
-            if (this.config.ContainsKey(handle.name))
+            if (this.config.ContainsKey(handle.Name))
             {
-                if (this.config[handle.name].cooldown > 0)
+                if (this.config[handle.Name].cooldown > 0)
                 {
-                    if (activeCooldowns.ContainsKey(handle.name))
+                    if (activeCooldowns.ContainsKey(handle.Name))
                     {
-                        activeCooldowns[handle.name] = Time.time;
+                        activeCooldowns[handle.Name] = Time.time;
                     }
                     else
                     {
-                        activeCooldowns.Add(handle.name, Time.time);
+                        activeCooldowns.Add(handle.Name, Time.time);
                     }
                 }
             }
@@ -608,15 +501,14 @@ namespace FendaDex
         private TPAudioPlayer CreatePoolablePlayer(bool createAndStore = false)
         {
             GameObject go = new GameObject("TPAudioPlayer");
-            TPInstanceManager.DontDestroyOnLoad(go);
-            go.transform.SetParent(TPAudio.Instance.transform);
+            go.transform.SetParent(host.transform);
             PoolableObject po = go.AddComponent<PoolableObject>();
-            // Tags the poolable with this component's hash code.
+            // Tags the poolable with this manager's hash code.
             po.hash = GetHashCode();
             TPAudioPlayer player = go.AddComponent<TPAudioPlayer>();
             player.Init();
             // When the sound stops, the player returns itself to the pool.
-            player.OnSoundStop += () => { TPAudio.Instance.StoreAudioPlayer(player); };
+            player.OnSoundStop += () => { StoreAudioPlayer(player); };
             this.audioSources.AddInstance(po, createAndStore);
 
             // Prewarmed players go straight into the pool, so the caller gets null.
@@ -639,40 +531,45 @@ namespace FendaDex
                 return null;
             }
 
-            return TPAudio.Instance.activePlayers[handle];
+            return activePlayers[handle];
         }
 
         private void RegisterHandle(TPAudioHandle handle, TPAudioPlayer player)
         {
             // Check if its already registered and add it if not
-            if (!TPAudio.Instance.activeHandles.ContainsKey(handle.name))
+            if (!activeHandles.ContainsKey(handle.Name))
             {
-                TPAudio.Instance.activeHandles[handle.name] = new List<TPAudioHandle>();
+                activeHandles[handle.Name] = new List<TPAudioHandle>();
             }
-            TPAudio.Instance.activeHandles[handle.name].Add(handle);
+            activeHandles[handle.Name].Add(handle);
 
             // Store this handle to an active player
-            TPAudio.Instance.activePlayers.Add(handle, player);
+            activePlayers.Add(handle, player);
         }
 
         private void DeactivateHandle(TPAudioHandle handle)
         {
-            if (TPAudio.Instance.activeHandles.ContainsKey(handle.name))
+            if (activeHandles.ContainsKey(handle.Name))
             {
-                List<TPAudioHandle> list = TPAudio.Instance.activeHandles[handle.name];
+                List<TPAudioHandle> list = activeHandles[handle.Name];
                 list.Remove(handle);
             }
 
-            if (TPAudio.Instance.activePlayers.ContainsKey(handle))
+            if (activePlayers.ContainsKey(handle))
             {
-                TPAudio.Instance.activePlayers.Remove(handle);
+                activePlayers.Remove(handle);
             }
         }
 
-        private static AudioMixerGroup FindAudioMixerGroup(string audioGroupName)
+        private AudioMixerGroup FindAudioMixerGroup(string audioGroupName)
         {
+            if (mixer == null)
+            {
+                return null;
+            }
+
             // FindMatchingGroups matches by path, so only an exact name match is accepted here.
-            AudioMixerGroup[] groups = TPAudio.Instance.mixer.FindMatchingGroups(audioGroupName);
+            AudioMixerGroup[] groups = mixer.FindMatchingGroups(audioGroupName);
 
             foreach(var group in groups)
             {
@@ -701,7 +598,10 @@ namespace FendaDex
                 foreach (TPAudioConfigEntry uConfig in uConfigFile.audioEntries)
                 {
                     config[uConfig.soundName] = uConfig;
-                    groupsNames.Add(uConfig.audioGroup.name);
+                    if (uConfig.audioGroup != null)
+                    {
+                        groupsNames.Add(uConfig.audioGroup.name);
+                    }
                 }
             }
 
@@ -726,19 +626,17 @@ namespace FendaDex
             AudioMixer[] mixers = Resources.LoadAll<AudioMixer>("TPAudio");
             FenleLix.Assert(mixers.Length > 0, string.Format("[{0}]: Could not find a mixer on Resources/TPAudio/Mixer", className));
             FenleLix.Assert(mixers.Length == 1, string.Format("[{0}]: More than one mixer on TPAudio folder", className));
-            // Takes the first mixer even when the asserts fail.
-            mixer = mixers[0];
+            // Takes the first mixer even when the asserts fail; without one, sounds play unrouted.
+            mixer = mixers.Length > 0 ? mixers[0] : null;
         }
 
+        /// <summary>
+        /// The host object keeps the players across scene loads.
+        /// </summary>
         private void Init()
         {
-            audioSources = new TPObjectPool("TPAudio", INITIAL_HANDLES_LIST_SIZE);
-            activeHandles = new Dictionary<string, List<TPAudioHandle>>();
-            activePlayers = new Dictionary<TPAudioHandle, TPAudioPlayer>();
-            activeCooldowns = new Dictionary<string, float>();
-
-            // className is static and used by the log messages.
-            className = MethodBase.GetCurrentMethod().DeclaringType.Name;
+            host = new GameObject("TPAudio");
+            UnityEngine.Object.DontDestroyOnLoad(host);
 
             // The mixer must load before the config, because the players and group names depend on
             // it.
@@ -753,21 +651,62 @@ namespace FendaDex
 
             // Mixer transitions run in unscaled time, so snapshots still change when the game is
             // paused or timeScale is 0.
-            mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
+            if (mixer != null)
+            {
+                mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
+            }
         }
 
         #endregion
 
-        #region Unity Delegates
+        #region ITPAppComponent
 
-        private void Awake()
+        /// <summary>
+        /// Loads the configs once; a relaunch after Shutdown keeps them.
+        /// </summary>
+        void ITPAppComponent.Initialize()
         {
-            // Components added later are left uninitialized once an instance exists.
-            if (instance == null)
+            if (!initialized)
             {
-                Instance = this;
                 Init();
+                initialized = true;
             }
+        }
+
+        /// <summary>
+        /// Stops every sound; the configs stay loaded.
+        /// </summary>
+        void ITPAppComponent.Shutdown()
+        {
+            foreach (string soundName in new List<string>(activeHandles.Keys))
+            {
+                StopAllSounds(soundName);
+            }
+        }
+
+        void ITPAppComponent.NotifyAppPause()
+        {
+        }
+
+        void ITPAppComponent.NotifyAppResume()
+        {
+        }
+
+        void ITPAppComponent.NotifyGotFocus()
+        {
+        }
+
+        void ITPAppComponent.NotifyLostFocus()
+        {
+        }
+
+        void ITPAppComponent.ForcePersist()
+        {
+        }
+
+        bool ITPAppComponent.Initialized()
+        {
+            return initialized;
         }
 
         #endregion
