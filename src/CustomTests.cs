@@ -22,7 +22,7 @@ public class CustomTests : MonoBehaviour
 
     public void FirebaseRemoteConfig(string remoteKey)
     {
-        outputText.text = TPRemoteConfig.instance.GetValue(remoteKey);
+        outputText.text = TalriDor.RemoteConfig.GetValue(remoteKey);
     }
 
     public void AnalyticsTest(string analyticEvent)

@@ -160,7 +160,7 @@ namespace FendaDex
 
 		private static void ShowSplashScreen(LoadingScreenBase splashLoadingScreen)
 		{
-			TPLoadingScreenManager.WaitScreen(splashLoadingScreen: splashLoadingScreen);
+			TPLoadingScreenManager.WaitScreen(loadingPrefab: splashLoadingScreen);
 		}
 
 		/// <summary>
@@ -586,7 +586,7 @@ namespace FendaDex
 		{
 			if (TPBuildInfo.GetBuildInfo().debugTools)
 			{
-				TPUtils.FenleLixTools.InstantiateTPCanvas(InstanceManager);
+				FenleLixTools.InstantiateTPCanvas(InstanceManager);
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace FendaDex.PrivacyPolicy
         void IPrivacyPolicy.SetConsent(bool agree)
         {
             UserConsentState previousConsent = consentState;
-            consentState = agree ? UserConsentState.Accepted : UserConsentState.Denied;
+            consentState = agree ? UserConsentState.Accepted : UserConsentState.Declined;
 
             // The choice is saved before analytics runs, so it persists even if the analytics call
             // throws.

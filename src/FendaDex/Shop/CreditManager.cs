@@ -4,7 +4,6 @@ namespace FendaDex.Shop
     using System.Collections.Generic;
     using ConfigsAndSetup;
     using Shop.Internal;
-    using FendaDex.Security;
     using UnityEngine;
 
     /// <summary>

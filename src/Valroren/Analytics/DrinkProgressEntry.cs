@@ -1,4 +1,3 @@
-using Valroren.Drinks;
 using Match3;
 
 namespace Valroren.Analytics

@@ -1,4 +1,3 @@
-using Valroren.ReverseBossBand;
 using FendaDex;
 using ModularBundle;
 using UnityEngine;
