@@ -2,6 +2,7 @@
 // played, start and finish as a completed view over the next frames (onAdFinishedEvent).
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Vungle
 {
