@@ -1,5 +1,4 @@
-// Stand-in for Facebook Audience Network (AudienceNetwork): NativeAd, which loads on the next frame with
-// placeholder texts and blank images (the SDK's NativeAdType enum is the vendored file in src/AudienceNetwork).
+// Stand-in for Facebook Audience Network (AudienceNetwork): NativeAd, loading on the next frame with placeholder texts and blank images.
 using System;
 using System.Collections;
 using UnityEngine;

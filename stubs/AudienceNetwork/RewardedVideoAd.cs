@@ -1,5 +1,4 @@
-// Stand-in for Facebook Audience Network (AudienceNetwork): RewardedVideoAd, which loads on the next frame
-// and, shown, logs its impression, completes (the reward) and closes over the next frames.
+// Stand-in for Facebook Audience Network (AudienceNetwork): RewardedVideoAd, which loads, then shows, completes and closes on later frames.
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): MobileAds, ad requests and banners that
-// load on the next frame and then show until hidden or destroyed.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): MobileAds, AdRequest and banners that load on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the IronSource SDK (global namespace): IronSource.Agent with interstitials and auto-loading
-// rewarded videos that load, show and close; callbacks arrive through IronSourceEvents on the next frame.
+// Stand-in for the IronSource SDK (global namespace): IronSource.Agent, whose ads load, show and close via IronSourceEvents on later frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the IronSource SDK (global namespace): IronSourceEvents, the component whose static events
-// carry the SDK's interstitial and rewarded-video callbacks (raised by the IronSource stand-in).
+// Stand-in for the IronSource SDK (global namespace): IronSourceEvents, the static interstitial and rewarded-video callback events.
 using System;
 using UnityEngine;
 

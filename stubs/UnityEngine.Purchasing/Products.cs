@@ -1,5 +1,4 @@
-// Stand-in for Unity Purchasing (UnityEngine.Purchasing): products as the store lists them (definition,
-// localized price metadata, receipt) and the controller's product collection.
+// Stand-in for Unity Purchasing (UnityEngine.Purchasing): products (definition, price metadata, receipt) and the product collection.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing

@@ -1,5 +1,4 @@
-// Stand-in for Unity Purchasing (UnityEngine.Purchasing): the store interfaces, purchase arguments and the
-// answer codes passed between the game's store listener and the (stand-in) store.
+// Stand-in for Unity Purchasing (UnityEngine.Purchasing): store listener/controller interfaces, purchase arguments and answer codes.
 using System;
 
 namespace UnityEngine.Purchasing

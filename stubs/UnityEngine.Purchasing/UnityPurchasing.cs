@@ -1,6 +1,4 @@
-// Stand-in for Unity Purchasing (UnityEngine.Purchasing): UnityPurchasing.Initialize, the configuration
-// builder and the standard module. The store lists the configured products ("$0.99") and answers every
-// purchase UNPAID (PaymentDeclined); only a test's StandardPurchasingModule.TestApprovePurchase lets one through.
+// Stand-in for Unity Purchasing (UnityEngine.Purchasing): an UNPAID store (every purchase declined) with a test-only approval hook.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Stand-in for Unity's engine: the few engine pieces the ad and billing stand-ins need that are not in
-// stubs/UnityEngine yet (Sprite, UI.Button, and a next-frame queue for SDK callbacks); the lead reconciles them.
+// Stand-in for Unity's engine: pieces the ad/billing stand-ins need before stubs/UnityEngine has them (Sprite, UI.Button, SDK callback queue).
 using System;
 using System.Collections.Generic;
 

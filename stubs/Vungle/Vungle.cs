@@ -1,5 +1,4 @@
-// Stand-in for the Vungle SDK (global namespace): placements load on the next frame (adPlayableEvent) and,
-// played, start and finish as a completed view over the next frames (onAdFinishedEvent).
+// Stand-in for the Vungle SDK (global namespace): placements load on the next frame, then play, start and finish as completed views.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
