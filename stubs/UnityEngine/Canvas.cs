@@ -1,0 +1,70 @@
+// Stand-in for Unity's engine: Canvas, CanvasGroup, RectOffset and RectTransformUtility for the UI; no layout or drawing.
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2
+    }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+
+        public static void ForceUpdateCanvases()
+        {
+        }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public class RectOffset
+    {
+        public RectOffset()
+        {
+        }
+
+        public RectOffset(int left, int right, int top, int bottom)
+        {
+            this.left = left;
+            this.right = right;
+            this.top = top;
+            this.bottom = bottom;
+        }
+
+        public int left { get; set; }
+        public int right { get; set; }
+        public int top { get; set; }
+        public int bottom { get; set; }
+        public int horizontal => left + right;
+        public int vertical => top + bottom;
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>
+        /// The screen point in the rect's local space: through the camera when one is given (else the screen
+        /// point is the world point, as for an overlay canvas), less the rect's position, divided by its scale.
+        /// </summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 world = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
+            var offset = Quaternion.Inverse(rect.rotation) * (world - rect.position);
+            var scale = rect.lossyScale;
+            localPoint = new Vector2(scale.x == 0f ? 0f : offset.x / scale.x, scale.y == 0f ? 0f : offset.y / scale.y);
+            return true;
+        }
+    }
+}
