@@ -110,19 +110,4 @@ namespace UnityEngine.EventSystems
     {
         void OnPointerClick(PointerEventData eventData);
     }
-
-    public interface IPointerDownHandler : IEventSystemHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler : IEventSystemHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
 }

@@ -51,11 +51,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
-    }
-
     public class Text : MaskableGraphic
     {
         string content = string.Empty;
@@ -156,8 +151,6 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public ToggleGroup group { get; set; }
-
         /// <summary>Setting a new value raises onValueChanged; setting the same value does not.</summary>
         public bool isOn
         {
@@ -184,11 +177,6 @@ namespace UnityEngine.UI
                 isOn = !isOn;
             }
         }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        public bool allowSwitchOff { get; set; }
     }
 
     public class Slider : Selectable
@@ -300,10 +288,6 @@ namespace UnityEngine.UI
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 

@@ -54,10 +54,4 @@ namespace UnityEngine
             playing = false;
         }
     }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 }

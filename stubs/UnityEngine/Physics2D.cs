@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
 
         /// <summary>The world box of the shape (scaled, not rotated).</summary>
         public Bounds bounds

@@ -36,17 +36,6 @@ namespace UnityEngine
             var local = new Vector3((position.x - pixelWidth / 2f) / PixelsPerUnit, (position.y - pixelHeight / 2f) / PixelsPerUnit, position.z);
             return transform.position + transform.rotation * local;
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            var screen = WorldToScreenPoint(position);
-            return new Vector3(screen.x / pixelWidth, screen.y / pixelHeight, screen.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-        }
     }
 
     public class Shader : Object
