@@ -104,6 +104,12 @@ namespace UnityEngine
             {
                 controller = value;
                 behaviourInstances = null;
+                stateName = null;
+                stateClip = null;
+                if (gameObject != null && isActiveAndEnabled)
+                {
+                    EnterDefaultState();
+                }
             }
         }
 
@@ -223,6 +229,11 @@ namespace UnityEngine
         }
 
         void OnEnable()
+        {
+            EnterDefaultState();
+        }
+
+        void EnterDefaultState()
         {
             if (controller != null && !string.IsNullOrEmpty(controller.defaultState))
             {
