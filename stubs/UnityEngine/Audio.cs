@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: AudioClip, AudioSource and AudioListener; a source records what it plays and for how long, no sound is made.
+// Stand-in for Unity's engine: AudioClip and AudioSource; a source records what it plays and for how long, no sound is made.
 using UnityEngine.Audio;
 
 namespace UnityEngine
