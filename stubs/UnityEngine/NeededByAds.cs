@@ -1,13 +1,9 @@
-// Stand-in for Unity's engine: pieces the ad/billing stand-ins need before stubs/UnityEngine has them (Sprite, UI.Button, SDK callback queue).
+// Stand-in for Unity's engine: the SDK callback queue of the ad/billing stand-ins.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Sprite : Object
-    {
-    }
-
     /// <summary>
     /// Runs SDK callbacks on the main thread on the next frame, as the real SDKs deliver them through the
     /// player. Until the engine offers Engine.Post(Action), a hidden object's Update drains the queue;
@@ -41,12 +37,5 @@ namespace UnityEngine
                 }
             }
         }
-    }
-}
-
-namespace UnityEngine.UI
-{
-    public class Button : MonoBehaviour
-    {
     }
 }
