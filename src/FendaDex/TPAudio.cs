@@ -501,7 +501,7 @@ namespace FendaDex
         private TPAudioPlayer CreatePoolablePlayer(bool createAndStore = false)
         {
             GameObject go = new GameObject("TPAudioPlayer");
-            go.transform.SetParent(host.transform);
+            go.transform.SetParent(GetHost().transform);
             PoolableObject po = go.AddComponent<PoolableObject>();
             // Tags the poolable with this manager's hash code.
             po.hash = GetHashCode();
@@ -633,11 +633,19 @@ namespace FendaDex
         /// <summary>
         /// The host object keeps the players across scene loads.
         /// </summary>
+        private GameObject GetHost()
+        {
+            if (host == null)
+            {
+                host = new GameObject("TPAudio");
+                UnityEngine.Object.DontDestroyOnLoad(host);
+            }
+
+            return host;
+        }
+
         private void Init()
         {
-            host = new GameObject("TPAudio");
-            UnityEngine.Object.DontDestroyOnLoad(host);
-
             // The mixer must load before the config, because the players and group names depend on
             // it.
             this.LoadMixer();
