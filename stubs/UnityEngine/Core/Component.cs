@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine: Component, Behaviour and MonoBehaviour (coroutines, Invoke), the parts of a GameObject.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -10,20 +9,26 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner == null ? null : owner.transform;
-        public string tag
+
+        public override string name
         {
-            get { return owner.tag; }
-            set { owner.tag = value; }
+            get { return owner == null ? base.name : owner.name; }
+            set
+            {
+                if (owner == null)
+                {
+                    base.name = value;
+                }
+                else
+                {
+                    owner.name = value;
+                }
+            }
         }
 
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -51,36 +56,24 @@ namespace UnityEngine
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return owner.GetComponentInParent<T>();
-        }
-
         public bool CompareTag(string tag)
         {
             return owner.CompareTag(tag);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
         }
     }
 
     public class Behaviour : Component
     {
-        bool enabledFlag = true;
+        internal bool enabledFlag = true;
+        // Lifecycle state kept by Engine: Awake sent, OnEnable sent (OnDisable owed), Start sent.
+        internal bool awoken;
+        internal bool enableSent;
+        internal bool started;
 
         public bool enabled
         {
             get { return enabledFlag; }
             set { Engine.SetEnabled(this, value); }
-        }
-
-        internal bool EnabledFlag
-        {
-            get { return enabledFlag; }
-            set { enabledFlag = value; }
         }
 
         public bool isActiveAndEnabled => enabledFlag && owner != null && owner.activeInHierarchy;
@@ -126,11 +119,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvoke(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -13,6 +13,14 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal bool done;
+        // What the routine waits for: the yielded object, plus the frame and time it was yielded at.
+        internal object waitingFor;
+        internal int yieldFrame;
+        internal float resumeTime;
+        internal bool endOfFrame;
+        internal bool yieldedAtEndOfFrame;
+        // A nested IEnumerator runs as a child; stopping the parent stops it too.
+        internal Coroutine child;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -87,17 +95,46 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
+        Action<AsyncOperation> completedHandlers;
+
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
+
+        /// <summary>Raised on the main thread when the operation is done; at once if it is done already.</summary>
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone)
+                {
+                    Engine.Guard(() => value(this));
+                }
+                else
+                {
+                    completedHandlers += value;
+                }
+            }
+            remove { completedHandlers -= value; }
+        }
 
         internal void Complete()
         {
+            if (isDone)
+            {
+                return;
+            }
             isDone = true;
             progress = 1f;
-            completed?.Invoke(this);
+            var handlers = completedHandlers;
+            completedHandlers = null;
+            if (handlers != null)
+            {
+                foreach (Action<AsyncOperation> handler in handlers.GetInvocationList())
+                {
+                    Engine.Guard(() => handler(this));
+                }
+            }
         }
     }
 }

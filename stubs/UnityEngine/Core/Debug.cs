@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: Debug, writing the log to standard output.
+// Stand-in for Unity's engine: Debug, writing the log to standard output and to Engine.LogWritten.
 using System;
 
 namespace UnityEngine
@@ -9,22 +9,31 @@ namespace UnityEngine
 
         public static void Log(object message)
         {
-            Console.WriteLine(message);
+            Engine.WriteLog(LogType.Log, Convert.ToString(message));
         }
 
         public static void LogWarning(object message)
         {
-            Console.WriteLine("Warning: " + message);
+            Engine.WriteLog(LogType.Warning, "Warning: " + message);
         }
 
         public static void LogError(object message)
         {
-            Console.WriteLine("Error: " + message);
+            Engine.WriteLog(LogType.Error, "Error: " + message);
         }
 
         public static void LogException(Exception exception)
         {
-            Console.WriteLine("Exception: " + exception);
+            Engine.WriteLog(LogType.Exception, "Exception: " + exception);
         }
+    }
+
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for Unity's engine (UnityEngine.GameObject): a named holder of components, active or not.
+// A template (a prefab loaded through Resources) is not a live scene object: it gets no messages and no finds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool dontDestroyOnLoad;
+        internal bool isTemplate;
+        internal int sceneHandle;
 
         public GameObject() : this("New Game Object")
         {
@@ -23,11 +26,22 @@ namespace UnityEngine
         {
             this.name = name;
             Engine.Register(this);
-            AddComponent(typeof(Transform));
+            Engine.AddComponent(this, typeof(Transform));
             foreach (var type in components)
             {
                 AddComponent(type);
             }
+        }
+
+        internal GameObject(string name, bool template)
+        {
+            this.name = name;
+            isTemplate = template;
+            if (!template)
+            {
+                Engine.Register(this);
+            }
+            Engine.AddComponent(this, typeof(Transform));
         }
 
         public GameObject gameObject => this;
@@ -35,7 +49,15 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                var parent = transform.parent;
+                return activeSelfFlag && (parent == null || parent.gameObject.activeInHierarchy);
+            }
+        }
 
         public T AddComponent<T>() where T : Component
         {
@@ -49,7 +71,8 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return (T)(object)GetComponent(typeof(T));
+            var c = GetComponent(typeof(T));
+            return c == null ? default(T) : (T)(object)c;
         }
 
         public Component GetComponent(Type type)
@@ -80,28 +103,21 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = new List<T>();
-            if (includeInactive || activeInHierarchy)
-            {
-                found.AddRange(GetComponents<T>());
-                foreach (Transform child in transform)
-                {
-                    found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
-                }
-            }
+            CollectInChildren(found, includeInactive);
             return found.ToArray();
         }
 
-        public T GetComponentInParent<T>()
+        void CollectInChildren<T>(List<T> found, bool includeInactive)
         {
-            for (var t = transform; t != null; t = t.parent)
+            if (!includeInactive && !activeInHierarchy)
             {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                {
-                    return c;
-                }
+                return;
             }
-            return default(T);
+            found.AddRange(GetComponents<T>());
+            foreach (var child in transform.children.ToArray())
+            {
+                child.gameObject.CollectInChildren(found, includeInactive);
+            }
         }
 
         public void SetActive(bool value)
@@ -114,17 +130,28 @@ namespace UnityEngine
             return this.tag == tag;
         }
 
-        public void SendMessage(string methodName)
+        public void SendMessage(string methodName, SendMessageOptions options)
         {
+            var received = false;
             foreach (var c in components.ToArray())
             {
-                Engine.SendMessage(c, methodName);
+                received |= Engine.SendMessage(c, methodName);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
 
         public static GameObject Find(string name)
         {
-            return Engine.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            return Engine.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().FirstOrDefault(g => g.name == name);
         }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine.Object): the base of every engine object, with Unity's null
 // semantics (a destroyed object compares equal to null), Destroy, Instantiate, DontDestroyOnLoad and finds.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -9,11 +8,29 @@ namespace UnityEngine
     public class Object
     {
         static int nextInstanceId = 1;
-        readonly int instanceId = nextInstanceId++;
+        int instanceId = NextId();
+        string objectName;
         internal bool destroyed;
 
-        public string name { get; set; }
+        public virtual string name
+        {
+            get { return objectName; }
+            set { objectName = value; }
+        }
+
         public HideFlags hideFlags { get; set; }
+
+        internal static int NextId()
+        {
+            return System.Threading.Interlocked.Increment(ref nextInstanceId);
+        }
+
+        internal Object CloneMemberwise()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.instanceId = NextId();
+            return copy;
+        }
 
         public int GetInstanceID()
         {
@@ -62,7 +79,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
+            Engine.Destroy(obj, 0f);
         }
 
         public static void Destroy(Object obj, float t)
@@ -100,31 +117,9 @@ namespace UnityEngine
             return (T)Engine.Instantiate(original, parent, worldPositionStays);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            var clone = (T)Engine.Instantiate(original, parent, true);
-            var t = Engine.TransformOf(clone);
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Instantiate(original, null, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Engine.Instantiate(original, parent, false);
+            return (T)Engine.Instantiate(original, parent, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -144,7 +139,12 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Engine.FindObjectsOfType(type).ToArray();
+            // A typed array, so that `as Foo[]` works on the result as callers expect.
+            var found = Engine.FindObjectsOfType(type).ToArray();
+            var elementType = typeof(Object).IsAssignableFrom(type) ? type : typeof(Object);
+            var result = (Object[])Array.CreateInstance(elementType, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
         }
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine: Time, advanced by Engine.Frame().
+// Stand-in for Unity's engine: Time, advanced by Engine.Frame() by Engine.FrameDeltaTime per frame
+// (realtimeSinceStartup too: the clock is simulated).
 namespace UnityEngine
 {
     public static class Time
@@ -10,5 +11,16 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
+
+        internal static void ResetClock()
+        {
+            time = 0f;
+            deltaTime = 0f;
+            unscaledTime = 0f;
+            unscaledDeltaTime = 0f;
+            realtimeSinceStartup = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
     }
 }

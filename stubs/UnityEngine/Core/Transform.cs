@@ -1,4 +1,5 @@
 // Stand-in for Unity's engine: Transform and RectTransform, the place of a GameObject in the hierarchy.
+// Positions add up along the parents (parent rotation and scale are not applied to positions).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -25,18 +26,6 @@ namespace UnityEngine
             set { localRotation = value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
         public Transform parent
@@ -48,21 +37,46 @@ namespace UnityEngine
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
 
-        public void SetParent(Transform newParent)
+        public void SetParent(Transform parent)
         {
-            SetParent(newParent, true);
+            SetParent(parent, true);
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
+            if (parent == this || parentTransform == parent)
+            {
+                return;
+            }
             var world = position;
+            var wasActive = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
-            parentTransform = newParent;
-            newParent?.children.Add(this);
+            parentTransform = parent;
+            parent?.children.Add(this);
             if (worldPositionStays)
             {
                 position = world;
             }
+            Engine.ActiveInHierarchyChanged(gameObject, wasActive);
+        }
+
+        internal void SetParentField(Transform parent)
+        {
+            parentTransform = parent;
+        }
+
+        // Detaches without messages; used when the object is destroyed.
+        internal void Detach()
+        {
+            parentTransform?.children.Remove(this);
+            parentTransform = null;
+        }
+
+        internal void CopyFrom(Transform other)
+        {
+            localPosition = other.localPosition;
+            localRotation = other.localRotation;
+            localScale = other.localScale;
         }
 
         public Transform GetChild(int index)
@@ -80,35 +94,37 @@ namespace UnityEngine
             return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (parentTransform != null)
             {
                 parentTransform.children.Remove(this);
-                parentTransform.children.Insert(System.Math.Min(index, parentTransform.children.Count), this);
+                parentTransform.children.Add(this);
             }
         }
 
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
+        /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
         public Transform Find(string n)
         {
-            foreach (var child in children)
+            var current = this;
+            foreach (var part in n.Split('/'))
             {
-                if (child.gameObject.name == n)
+                Transform next = null;
+                foreach (var child in current.children)
                 {
-                    return child;
+                    if (child.gameObject.name == part)
+                    {
+                        next = child;
+                        break;
+                    }
                 }
+                if (next == null)
+                {
+                    return null;
+                }
+                current = next;
             }
-            return null;
+            return current;
         }
 
         public IEnumerator GetEnumerator()
@@ -121,11 +137,11 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition { get; set; }
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+
+        internal void CopyRectFrom(RectTransform other)
+        {
+            anchoredPosition = other.anchoredPosition;
+            sizeDelta = other.sizeDelta;
+        }
     }
 }
