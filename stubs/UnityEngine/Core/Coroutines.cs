@@ -21,6 +21,8 @@ namespace UnityEngine
         internal bool yieldedAtEndOfFrame;
         // A nested IEnumerator runs as a child; stopping the parent stops it too.
         internal Coroutine child;
+        // Routines waiting for this one; they resume as soon as it ends, in the same frame.
+        internal System.Collections.Generic.List<Coroutine> waiters;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator

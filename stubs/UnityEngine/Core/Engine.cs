@@ -222,11 +222,15 @@ namespace UnityEngine
         public static void Reset()
         {
             generation++;
-            foreach (var go in gameObjects.ToArray())
+            // OnDestroy handlers may create objects again (lazy singletons): a few rounds.
+            for (var round = 0; round < 5 && gameObjects.Count > 0; round++)
             {
-                if (!go.destroyed && go.transform.parent == null)
+                foreach (var go in gameObjects.ToArray())
                 {
-                    Guard(() => DestroyNow(go));
+                    if (!go.destroyed && go.transform.parent == null)
+                    {
+                        Guard(() => DestroyNow(go));
+                    }
                 }
             }
             gameObjects.Clear();
@@ -487,7 +491,7 @@ namespace UnityEngine
 
         internal static void Destroy(Object obj, float delay)
         {
-            if (ReferenceEquals(obj, null) || obj.destroyed)
+            if (ReferenceEquals(obj, null) || obj.destroyed || RefuseAsset(obj))
             {
                 return;
             }
@@ -523,6 +527,18 @@ namespace UnityEngine
                     DestroyNow(obj);
                 }
             }
+        }
+
+        // Assets (what Resources loaded, prefab templates) are not destroyed by Destroy, as in Unity.
+        internal static bool RefuseAsset(Object obj)
+        {
+            var go = obj as GameObject ?? (obj as Component)?.owner;
+            if (obj.isAsset || (go != null && go.isTemplate))
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss: " + obj.name);
+                return true;
+            }
+            return false;
         }
 
         internal static void DestroyNow(Object obj)
@@ -798,7 +814,7 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     Debug.LogException(e);
-                    co.done = true;
+                    Finish(co);
                     return;
                 }
                 if (co.done)
@@ -807,7 +823,7 @@ namespace UnityEngine
                 }
                 if (!more)
                 {
-                    co.done = true;
+                    Finish(co);
                     return;
                 }
                 var yielded = co.routine.Current;
@@ -841,6 +857,7 @@ namespace UnityEngine
                     case Coroutine other:
                         if (!other.done)
                         {
+                            WaitFor(other, co);
                             return;
                         }
                         continue;
@@ -858,11 +875,40 @@ namespace UnityEngine
                         Step(child);
                         if (!child.done)
                         {
+                            WaitFor(child, co);
                             return;
                         }
                         continue;
                     default:
                         return;
+                }
+            }
+        }
+
+        static void WaitFor(Coroutine awaited, Coroutine waiter)
+        {
+            if (awaited.waiters == null)
+            {
+                awaited.waiters = new List<Coroutine>();
+            }
+            awaited.waiters.Add(waiter);
+        }
+
+        // A routine ran to its end: the routines waiting for it go on at once.
+        static void Finish(Coroutine co)
+        {
+            co.done = true;
+            var waiters = co.waiters;
+            co.waiters = null;
+            if (waiters == null)
+            {
+                return;
+            }
+            foreach (var waiter in waiters)
+            {
+                if (!waiter.done && waiter.waitingFor == (object)co)
+                {
+                    Step(waiter);
                 }
             }
         }

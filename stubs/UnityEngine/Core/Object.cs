@@ -11,6 +11,8 @@ namespace UnityEngine
         int instanceId = NextId();
         string objectName;
         internal bool destroyed;
+        // Loaded through Resources: Destroy and DestroyImmediate(obj) leave it alone.
+        internal bool isAsset;
 
         public virtual string name
         {
@@ -29,6 +31,7 @@ namespace UnityEngine
         {
             var copy = (Object)MemberwiseClone();
             copy.instanceId = NextId();
+            copy.isAsset = false;
             return copy;
         }
 
@@ -89,7 +92,10 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj)
         {
-            Engine.DestroyNow(obj);
+            if (!ReferenceEquals(obj, null) && !Engine.RefuseAsset(obj))
+            {
+                Engine.DestroyNow(obj);
+            }
         }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
