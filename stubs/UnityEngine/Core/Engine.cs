@@ -21,7 +21,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> delayedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly AutoResetEvent postedSignal = new AutoResetEvent(false);
-        static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
         static int backgroundWork;
         static bool inEndOfFrame;
         static readonly object logLock = new object();
@@ -660,7 +660,7 @@ namespace UnityEngine
 
         static MethodInfo FindMessage(Type type, string method, int argCount)
         {
-            var key = type.AssemblyQualifiedName + "|" + method + "|" + argCount;
+            var key = (type, method, argCount);
             lock (messageCache)
             {
                 if (messageCache.TryGetValue(key, out var cached))
