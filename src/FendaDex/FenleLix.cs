@@ -163,7 +163,7 @@ namespace FendaDex
 			
 			// Holds at most LOG_HISTORY_CAPACITY entries. Entries are wrapped in a color tag with
 			// an HH:mm:ss local timestamp.
-			logHistory.Add(FormatInvariant(LOG_TEMPLATE_STRING, hexColor, log, System.DateTime.Now.ToString("HH:mm:ss")));
+			logHistory.Add(LOG_TEMPLATE_STRING.FormatInvariant(hexColor, log, System.DateTime.Now.ToString("HH:mm:ss")));
 			
 			FenleLixUI.RefreshLogs();
 		}

@@ -118,7 +118,7 @@ namespace Match3
                         StoryDlcManager.LoadStoryDLC(assetBundle);
                         // Records the chapter after the current one as the last downloaded, e.g.
                         // current chapter 2 stores 3.
-                        TPPlayerPrefs.Set("LAST_DOWNLOADED_CHAPTER", PlayerStatus.GetCurrentChapter()+1);
+                        TPPlayerPrefs.Instance.Set("LAST_DOWNLOADED_CHAPTER", PlayerStatus.GetCurrentChapter()+1);
                     } 
                 });
                 // These handlers are added on every call. A second call without removing them
