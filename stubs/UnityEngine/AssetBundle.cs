@@ -67,6 +67,11 @@ namespace UnityEngine
         }
     }
 
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
     public struct Hash128 : IEquatable<Hash128>
     {
         readonly ulong u64_0;
