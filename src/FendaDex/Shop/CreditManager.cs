@@ -4,6 +4,7 @@ namespace FendaDex.Shop
     using System.Collections.Generic;
     using ConfigsAndSetup;
     using Shop.Internal;
+    using FendaDex.Security;
     using UnityEngine;
 
     /// <summary>
