@@ -1,0 +1,13 @@
+namespace FendaDex.Auth
+{
+    /// <summary>
+    /// Builds the game auth module.
+    /// </summary>
+    internal static class TPAuthFactory
+    {
+        public static TPAuth Create()
+        {
+            return new TPAuth();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace FendaDex.Auth
+{
+    /// <summary>
+    /// Outcome of an ID token request: on success Token holds the token, otherwise Message tells
+    /// why there is none.
+    /// </summary>
+    public class TPAuthResult
+    {
+        public bool Success { get; private set; }
+
+        public string Token { get; private set; }
+
+        public string Message { get; private set; }
+
+        public TPAuthResult(bool success, string token, string message)
+        {
+            Success = success;
+            Token = token;
+            Message = message;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("[TPAuthResult: Success={0}, Message={1}]", Success, Message);
+        }
+    }
+}
