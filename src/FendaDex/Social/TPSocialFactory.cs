@@ -1,5 +1,3 @@
-using FendaDex.Social.Internal;
-
 namespace FendaDex.Social
 {
     internal class TPSocialFactory
