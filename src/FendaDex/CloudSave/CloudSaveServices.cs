@@ -79,6 +79,12 @@ namespace FendaDex.CloudSave
             }
 
             DisableAutoSave();
+            if (TalriDor.CoroutineManager == null)
+            {
+                this.LogError("Cannot enable the cloud auto save before TalriDor has its coroutine manager");
+                return;
+            }
+
             autoSaveCoroutine = TalriDor.CoroutineManager.StartCoroutine(AutoSave(autoSaveIntervalInSeconds));
         }
 
