@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
+using UnityEngine.Networking;
 
 namespace GameServerStandIn
 {
@@ -132,7 +133,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Starts the server on a free port of 127.0.0.1 (once; later calls return the same URL) and
-        /// points the game server's hosts at it. Returns the base URL.
+        /// points the game server's placeholder hosts and the receipt verifier at it (the
+        /// UnityWebRequest stand-in's host overrides, and GAME_SERVER_URL). Returns the base URL.
         /// </summary>
         public static string Start()
         {
@@ -154,6 +156,7 @@ namespace GameServerStandIn
 
                 BaseUrl = baseUrl;
                 Environment.SetEnvironmentVariable(URL_ENVIRONMENT_VARIABLE, baseUrl);
+                UnityWebRequest.RedirectGameServer(baseUrl);
                 return baseUrl;
             }
         }
@@ -172,6 +175,10 @@ namespace GameServerStandIn
                 thread = null;
                 BaseUrl = null;
                 Environment.SetEnvironmentVariable(URL_ENVIRONMENT_VARIABLE, null);
+                foreach (string host in UnityWebRequest.GameServerHosts)
+                {
+                    UnityWebRequest.HostOverrides.Remove(host);
+                }
             }
         }
 

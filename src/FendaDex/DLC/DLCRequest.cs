@@ -15,6 +15,7 @@ namespace FendaDex.DLC
         private readonly IDLCAnalytics dlcAnalytics;
 
         private UnityWebRequest webRequest;
+        private UnityWebRequestAsyncOperation downloadOperation;
         private DateTime downloadStartUtc;
 
         public string DLCName { get; private set; }
@@ -41,7 +42,7 @@ namespace FendaDex.DLC
                     return 1f;
                 }
 
-                return webRequest != null ? webRequest.downloadProgress : 0f;
+                return downloadOperation != null ? downloadOperation.progress : 0f;
             }
         }
 
@@ -74,7 +75,8 @@ namespace FendaDex.DLC
 
             downloadStartUtc = DateTime.UtcNow;
             webRequest = UnityWebRequest.GetAssetBundle(metadata.Url, Hash128.Parse(metadata.ContentId), 0);
-            webRequest.SendWebRequest().completed += operation => OnBundleDownloaded();
+            downloadOperation = webRequest.SendWebRequest();
+            downloadOperation.completed += operation => OnBundleDownloaded();
         }
 
         private void OnBundleDownloaded()
@@ -92,8 +94,8 @@ namespace FendaDex.DLC
                 return;
             }
 
-            float lastProgress = webRequest.downloadProgress;
-            dlcAnalytics.LogContentDownload(DLCName + Variant, webRequest.downloadedBytes, DateTime.UtcNow - downloadStartUtc,
+            float lastProgress = downloadOperation.progress;
+            dlcAnalytics.LogContentDownload(DLCName + Variant, webRequest.downloadHandler.data.Length, DateTime.UtcNow - downloadStartUtc,
                 webRequest.responseCode.ToString(), lastProgress);
 
             Finish(assetBundle, null);
