@@ -1,5 +1,5 @@
 using System.IO;
-using System.Text.Json;
+using FendaDex.Persistence;
 using UnityEngine;
 
 namespace FendaDex.DLC
@@ -23,7 +23,8 @@ namespace FendaDex.DLC
         }
 
         /// <summary>
-        /// Writes this metadata where DLCManager.FetchFromCache looks for it.
+        /// Writes this metadata where DLCManager.FetchFromCache looks for it, in the JSON of the
+        /// serializer that reads it back.
         /// </summary>
         public void SaveToDataPath()
         {
@@ -34,7 +35,7 @@ namespace FendaDex.DLC
             }
 
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, JsonSerializer.Serialize(this));
+            File.WriteAllText(path, TPObjectSerializer.Instance.SerializeToJson(this));
         }
 
         public void DeleteFromDataPath()
