@@ -41,6 +41,7 @@ namespace GameServerStandIn
     ///        An account answer: {game_user_id, server_user_id, id_token, cross_app_id_token, anonymous}.
     ///   POST /push/v2/user/me/register-token        header X-Fenbetor-Game-User-Id-Token, {firebase_token}
     ///   GET  /dlc/v1/dlcs/{name}/download?store=S   DlcFolder/S/{name}.json or DlcFolder/{name}.json, else 404
+    ///        (the game reads {"Url": bundle URL, "ContentId": hex Hash128} from it)
     ///   GET  /dlc/v1/bundles/{file}                 DlcFolder/bundles/{file}, else 404
     ///   GET  /ads-config/v1/configs?store=S         the text of AdsConfigPath (ads-config.json beside the server)
     ///   *    /iapverifier/...                       503 {valid:false, error}: receipts are never verified here
