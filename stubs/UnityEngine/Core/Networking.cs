@@ -215,6 +215,16 @@ namespace UnityEngine.Networking
         public string text => Encoding.UTF8.GetString(received);
     }
 
+    /// <summary>A downloaded asset bundle: no bundle format is read here, the bundle is named after the file it came from.</summary>
+    public class DownloadHandlerAssetBundle : DownloadHandler
+    {
+        public static AssetBundle GetContent(UnityWebRequest www)
+        {
+            var data = www.downloadHandler.data;
+            return data.Length == 0 ? null : new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(new Uri(www.url).AbsolutePath) };
+        }
+    }
+
     public class DownloadHandlerBuffer : DownloadHandler
     {
         internal void SetData(byte[] data)
