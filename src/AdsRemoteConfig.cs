@@ -13,6 +13,9 @@ public class AdsRemoteConfig
 	public string EnableMapAds;
 	public string EnableMatch3Ads;
 	public string EnableEngGameDoubleRewardAds;
+	public string RewardBonusPercentage;
+	public string EnableHardLevelIncreaseReward;
+	public string HardLevelRewardBonusPercentage;
 
 	public static AdsRemoteConfig GetConfig()
 	{

@@ -1,7 +1,7 @@
 using Valroren;
 using Valroren.HUD;
-using Valroren.Popups;
 using Valroren.RemoteConfig;
+using FendaDex;
 using FendaDex.Ads;
 using Valroren.Ads;
 using System;

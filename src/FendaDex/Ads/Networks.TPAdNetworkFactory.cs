@@ -9,7 +9,6 @@ using FendaDex.Ads.AdRewarded;
 using FendaDex.Ads.Config;
 using FendaDex.Ads.Networks;
 using FendaDex.Ads.Networks.Vungle;
-using FendaDex.Logging;
 using FendaDex.PrivacyPolicy;
 using UnityEngine;
 

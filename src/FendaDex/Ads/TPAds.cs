@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using FendaDex.Analytics;
 using FendaDex.Ads.AdBanner;
 using FendaDex.Ads.AdInterstitial;
 using FendaDex.Ads.AdNative;
@@ -14,7 +13,6 @@ using FendaDex.Ads.Config.OldConfigs;
 using FendaDex.Ads.Config.OldConfigs.Json;
 using FendaDex.Ads.Mediation;
 using FendaDex.App;
-using FendaDex.Arguments;
 using FendaDex.PrivacyPolicy;
 
 namespace FendaDex.Ads

@@ -1,11 +1,9 @@
-using FendaDex.Analytics;
 using FendaDex.Ads.Config.Json;
 using FendaDex.Ads.Config.Json.Parse;
 using FendaDex.Ads.Config.Json.Validation;
 using FendaDex.Ads.Config.OldConfigs.Json;
 using FendaDex.Ads.Mediation;
 using FendaDex.App;
-using FendaDex.Arguments;
 using FendaDex.PrivacyPolicy;
 
 namespace FendaDex.Ads

@@ -4,7 +4,6 @@ using FendaDex.Ads;
 using FendaDex.Ads.Mediation;
 using FendaDex.Ads.Mediation.Criteria;
 using FendaDex.Ads.Mediation.Info;
-using FendaDex.Debug;
 
 namespace Valroren.Ads
 {

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using SyriVik = FendaDex.GarroNor.SyriVik;
 
 namespace FendaDex.Ads.Mediation
 {

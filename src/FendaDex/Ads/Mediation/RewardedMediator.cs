@@ -226,7 +226,7 @@ namespace FendaDex.Ads.Mediation
                 // Denials are logged only while the request is at or before Ready; once it has
                 // moved past Ready, the invalidation attempt happens without a duplicate denied
                 // event.
-                if (request.CurrentState <= AdRequestState.Ready)
+                if (request.CurrentState <= RequestState.Ready)
                 {
                     analytics.LogAdImpressionDenied
                         (gameLocation, actualLocation, AD_TYPE, hasAvailableAd, criterionListResult, impressionId);
@@ -242,7 +242,7 @@ namespace FendaDex.Ads.Mediation
         /// </summary>
         private void StartRequestCriterionTimer(RewardedAdRequest request, TimeSpan? time)
         {
-            if (!time.HasValue || request.CurrentState > AdRequestState.Ready)
+            if (!time.HasValue || request.CurrentState > RequestState.Ready)
             {
                 return;
             }
@@ -440,7 +440,7 @@ namespace FendaDex.Ads.Mediation
 
             // Requests already showing or finished are left alone; availability changes only
             // matter while the request is waiting.
-            if (request.CurrentState > AdRequestState.Ready)
+            if (request.CurrentState > RequestState.Ready)
             {
                 return;
             }

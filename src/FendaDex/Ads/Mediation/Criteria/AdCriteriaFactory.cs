@@ -163,9 +163,9 @@ namespace FendaDex.Ads.Mediation.Criteria
 
         private static bool AreArgumentsValid(TPArguments arguments)
         {
-            return (arguments.InterstitialLoadAdCriterion == null || arguments.InterstitialLoadAdCriterion.Type == ShowCriterionType.GameCriteria)
+            return (arguments.InterstitialLoadAdCriterion == null || arguments.InterstitialLoadAdCriterion.Type == LoadCriterionType.GameCriteria)
                    && (arguments.InterstitialShowAdCriterion == null || arguments.InterstitialShowAdCriterion.Type == ShowCriterionType.GameCriteria)
-                   && (arguments.RewardedLoadAdCriterion == null || arguments.RewardedLoadAdCriterion.Type == ShowCriterionType.GameCriteria)
+                   && (arguments.RewardedLoadAdCriterion == null || arguments.RewardedLoadAdCriterion.Type == LoadCriterionType.GameCriteria)
                    && (arguments.RewardedShowAdCriterion == null || arguments.RewardedShowAdCriterion.Type == ShowCriterionType.GameCriteria);
         }
 

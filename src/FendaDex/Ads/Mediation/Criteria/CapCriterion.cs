@@ -7,7 +7,7 @@ namespace FendaDex.Ads.Mediation.Criteria
     using Config;
     using Info;
     using JetBrains.Annotations;
-    using TPUtils.Time;
+    using GarroNor.Time;
 
     /// <summary>
     /// Only allows an ad to be shown if less than Cap ads were seen already on the last Period.

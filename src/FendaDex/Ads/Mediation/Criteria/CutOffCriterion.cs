@@ -72,11 +72,10 @@ namespace FendaDex.Ads.Mediation.Criteria
             mediatorInfoState.ThrowIfNull("mediatorInfoState");
 
             int cutOffInMilliseconds;
-            // Every location that is checked must have a cut-off entry; a missing one throws
-            // instead of allowing the ad.
+            // A location without a cut-off entry (no cut-off or ignoreCutOff) has no gap to keep.
             if (!this.cutOffInMilliseconds.TryGetValue(actualLocation, out cutOffInMilliseconds))
             {
-                throw new ArgumentException("Invalid location " + actualLocation.Name);
+                return true;
             }
 
             TimeSpan? minTimeSinceLastAd = this.GetMinTimeSinceLastAd(mediatorInfoState);

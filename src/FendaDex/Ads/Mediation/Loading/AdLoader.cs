@@ -5,7 +5,6 @@ namespace FendaDex.Ads.Mediation.Loading
     using System.Linq;
     using RSG;
     using FendaDex.Ads.Config;
-    using FendaDex.Ads.Mediation.Utils;
     using FendaDex.Ads.Networks;
     using FendaDex.GarroNor.Time;
 

@@ -61,7 +61,7 @@ namespace FendaDex.Ads.Networks.IS
             networkWrappers.Add(rw);
             networkWrappers.Add(iw);
 
-            if (ZenviLin.GetBuildInfo().debug)
+            if (TPBuildInfo.GetBuildInfo().debug)
             {
                 IronSource.Agent.validateIntegration();
                 string adId = IronSource.Agent.getAdvertiserId();

@@ -4,7 +4,6 @@ using System.Text;
 using FendaDex.Ads.Config.Json;
 using FendaDex.Ads.Config.Json.Parse;
 using FendaDex.App;
-using FendaDex.App.Json;
 using FendaDex.Persistence;
 using FendaDex.GarroNor.Time;
 
