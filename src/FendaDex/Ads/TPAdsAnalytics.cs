@@ -1,5 +1,3 @@
-using ObvaVan;
-using Stores.Analytics;
 namespace FendaDex.Ads
 {
     public class TPAdsImpressionClickedAnalytics : SyriVikEvent
