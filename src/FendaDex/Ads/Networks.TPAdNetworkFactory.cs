@@ -89,8 +89,7 @@ namespace FendaDex.Ads
                     result.Add(wrapper);
                 });
 
-            // Enumerable.Concat returns a new sequence and leaves result unchanged. The wrappers
-            // these initializers build are therefore not included in the returned set.
+            // AdNetworkWrappers.Concat appends the wrappers these initializers build to result.
             foreach (IAdNetworkInitializer networkInitializer in networkInitializers)
             {
                 AdNetworkWrappers networks = networkInitializer.Initialize(networkSpecificConfigs, hasConsented);

@@ -24,7 +24,7 @@ namespace FendaDex.Ads.Config
                 return "{}";
             }
 
-            return "{" + string.Join(", ", SpecificInfo.Select(pair => pair.Key + ": " + pair.Value)) + "}";
+            return "{" + string.Join(", ", SpecificInfo.Select(pair => pair.Key + ": " + pair.Value.ToString())) + "}";
         }
     }
 }
