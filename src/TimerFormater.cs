@@ -11,7 +11,7 @@ public class TimerFormater
 	private const string TIME_UNIT_FORMAT = "{0}{1}{2}";
 	private const string WHITE_SPACE      = " ";
 
-	public static string FormatTimer(System.TimeSpan span, string formatType, int numberOfFields)
+	public static string FormatTimer(System.TimeSpan span, string formatType = "", int numberOfFields = 0)
 	{
 		// Negative spans throw here, since DateTime rejects negative ticks; Minute and Second
 		// match the span's own fields.

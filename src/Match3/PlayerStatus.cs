@@ -1,11 +1,8 @@
 using System;
-using Match3.LocalNotifications.NotificationManager;
 using Valroren;
 using Valroren.Analytics;
-using Valroren.Facebook;
 using Valroren.RemoteConfig;
 using Valroren.Utils;
-using TPEngine;
 using FendaDex;
 using UnityEngine;
 using I2.Loc;
@@ -102,8 +99,6 @@ namespace Match3
 		private bool _lostAllLives;
 
 		private bool _lostMatch3Stage;
-
-		private StoryConfig _storyConfig;
 
 		private int _lastStage = -1;
 
@@ -323,7 +318,7 @@ namespace Match3
 
 		public static int GetCurrentSC()
 		{
-			return 100100;
+			return (int)TalriDor.Credits.GetCreditValue(PlayerStatus.PLAYER_SC_KEY);
 		}
 
 		public static event Action currentShellsChanged;
@@ -339,7 +334,7 @@ namespace Match3
 
 		public static int GetCurrentShells()
 		{
-			return 100;
+			return (int)TalriDor.Credits.GetCreditValue(PLAYER_SHELLS_KEY);
 		}
 
 		private void OnCreditsChanged(string name, float quantity)
@@ -729,7 +724,7 @@ namespace Match3
 			LocalizationManager.CurrentLanguage = originalLanguageCode;
 
 			// Analytics
-			var userSetupEvent = new UserSetupEvent(pronounLocale, name);
+			var userSetupEvent = new UserSetupEvent { title = pronounLocale, name = name };
 			userSetupEvent.Submit();
 
 			// Saved after the analytics event, so a name is stored even if submission is slow or

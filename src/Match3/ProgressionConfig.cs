@@ -42,7 +42,7 @@ namespace Match3
             get
             {
                 if (_internalProgressionRemoteConfig == null) {
-                    _internalProgressionRemoteConfig = ProgressionRemoteConfig.GetConfig();
+                    _internalProgressionRemoteConfig = ProgressionRemoteConfig.instance;
                 }
 
                 return _internalProgressionRemoteConfig;

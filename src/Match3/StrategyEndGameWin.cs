@@ -1,17 +1,8 @@
-using ECS;
-using Game.Scripts.Util.Enums;
 using I2.Loc;
-using Match3.CollectablePiecesForLevels;
 using Valroren.Analytics;
-using Valroren.Audio;
-using Valroren.HoroscopeSequence;
-using Valroren.LevelIntroduction;
-using Valroren.UI.Helpers;
-using Valroren.UI.Popup;
 using FendaDex;
 using UnityEngine;
 using Valroren.RemoteConfig;
-using Match3.Clouds;
 
 namespace Match3
 {
