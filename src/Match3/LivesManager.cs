@@ -154,7 +154,8 @@ namespace Match3 {
             // Time carried over moves the clock's target earlier. For example, a 1800 second
             // interval with 200 carried over makes the next life come 1600 seconds after this
             // point.
-            _livesClock = (extraRemainingTime > 0f) ? TalriDor.Clocks.SetClock(LIVES_CLOCK_KEY, _lifeRefillTime - extraRemainingTime) :
+            var now = DateTime.UtcNow;
+            _livesClock = (extraRemainingTime > 0f) ? TalriDor.Clocks.SetClock(LIVES_CLOCK_KEY, now.AddSeconds(-extraRemainingTime), now.AddSeconds(_lifeRefillTime - extraRemainingTime)) :
                                                   TalriDor.Clocks.SetClock(LIVES_CLOCK_KEY, _lifeRefillTime);
             _stopTimer = false;
             StartCoroutine(LifeTimeUp());
