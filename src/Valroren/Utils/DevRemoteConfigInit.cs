@@ -9,7 +9,7 @@ namespace Valroren.Utils
         void Start()
         {
             // Removes its own object on its first frame, so nothing else runs.
-            TPInstanceManager.Destroy(gameObject);
+            TalriDor.InstanceManager.Destroy(gameObject);
         }
     }
 }
