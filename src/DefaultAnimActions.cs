@@ -18,8 +18,7 @@ public class DefaultAnimActions : MonoBehaviour
     public bool animationClipEnded { get; protected set; }
 
     /// <summary>
-    /// Reset when an animation ends, but nothing shown increases it, so the flag only clears in
-    /// Update when this threshold is 0 or less.
+    /// Seconds since the last AnimationEnded; Update clears the flag once it reaches the threshold.
     /// </summary>
     private float timeCounter;
 
@@ -86,6 +85,7 @@ public class DefaultAnimActions : MonoBehaviour
 
     private void Update()
     {
+        timeCounter += Time.deltaTime;
         if (animationClipEnded && timeCounter >= timeToResetClipEndedFlag)
         {
             animationClipEnded = false;

@@ -8,7 +8,7 @@ public class DotweenInit : MonoBehaviour {
    public DotweenSettings releaseSettings;
 
    void Awake() {
-      DotweenSettings settings = releaseSettings;
+      DotweenSettings settings = Debug.isDebugBuild ? developmentSettings : releaseSettings;
       // With recycling off, a tween reference is never reused for another tween after it dies.
       IDOTweenInit initializer = DOTween.Init(recycleAllByDefault: false, useSafeMode: settings.useSafeMode, logBehaviour: settings.logBehaviour);
       initializer.SetCapacity(settings.tweensCapacity, settings.sequencesCapacity);

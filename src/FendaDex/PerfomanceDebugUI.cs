@@ -43,7 +43,7 @@ namespace FendaDex
 
         private void UpdateFpsText()
         {
-            FpsText.text = Extensions.FormatInvariant(FPS_FORMAT, new object[] { fps, msec });
+            FpsText.text = Extensions.FormatInvariant(FPS_FORMAT, new object[] { msec, fps });
         }
 
         void Start()

@@ -99,9 +99,8 @@ public class TPScreenTracker : MonoBehaviour {
 	private static void Initialize(){
 		currentScene = SceneManager.GetActiveScene ().name;
 		SetCurrentScreen (currentScene);
-		// The handler is attached once per Initialize call, and initialized guards the static
-		// entry points, while Awake calls Initialize every time the component wakes, so each extra
-		// call adds another handler and duplicate screen events.
+		// The handler is attached once per Initialize call; initialized guards the static entry
+		// points and Awake alike, so it is attached once.
 		SceneManager.sceneLoaded += (scene, mode) => {
 			//we clear the popup list, since unity changes content on load screen.
 			popups.Clear();
@@ -113,7 +112,9 @@ public class TPScreenTracker : MonoBehaviour {
 	}
 
 	void Awake(){
-		Initialize ();
+		if (!initialized) {
+			Initialize ();
+		}
 	}
 
 }

@@ -31,12 +31,9 @@ namespace Fungus
 
         public void ChangeMapObject(bool useFX = true)
         {
-            MapScreenFlowController flowController = Map.ScreenFlowController;
-            CustomizationFlow customization = flowController.CustomizationFlow;
-            ChangeElementsParameters args = new ChangeElementsParameters(UniqueId, StateId, useFX, null);
             // Continue is handed over as the callback, so the story waits until the map change
             // reports back.
-            customization.ChangeMapElementState(args, CustomizationFlowContext.NARRATIVE, Continue);
+            MapManager.Instance.ChangeObjectState(UniqueId, StateId, true, useFX, Continue);
         }
 
         public override void OnEnter()

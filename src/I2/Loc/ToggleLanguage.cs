@@ -21,6 +21,7 @@ namespace I2.Loc
 				currIndex = 0;
 			}
 			else currIndex = (currIndex + 1) % languages.Count;
+			LocalizationManager.CurrentLanguage = languages[currIndex];
 
 			Invoke("test", 3);
 
