@@ -52,6 +52,29 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
+            pausedAt = -1f;
         }
+
+        /// <summary>Holds the clip where it is; UnPause plays on from there.</summary>
+        public void Pause()
+        {
+            if (isPlaying)
+            {
+                pausedAt = Time.unscaledTime - startTime;
+                playing = false;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (pausedAt >= 0f)
+            {
+                startTime = Time.unscaledTime - pausedAt;
+                playing = true;
+                pausedAt = -1f;
+            }
+        }
+
+        float pausedAt = -1f;
     }
 }
