@@ -1,6 +1,7 @@
 // Stand-in for I2 Localization (I2.Loc.LocalizationManager): the current language and term lookups over the
 // language sources. The first source is a built-in in-memory table (GlobalSource, languages: English) that a test
-// or the game's data fills with LanguageSource.AddTerm; a term without a translation reads as the term itself.
+// or the game's data fills with LanguageSource.AddTerm; the second is the game's own table, the LanguageSource of
+// the Resources prefab "I2Languages", when there is one. A term without a translation reads as the term itself.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -101,6 +102,11 @@ namespace I2.Loc
                 globalSource = go.AddComponent<LanguageSource>();
                 globalSource.Languages.Add("English");
                 sources.Insert(0, globalSource);
+                var gameSource = Resources.Load<LanguageSource>("I2Languages");
+                if (gameSource != null && !sources.Contains(gameSource))
+                {
+                    sources.Insert(1, gameSource);
+                }
             }
         }
 
