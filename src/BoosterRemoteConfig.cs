@@ -21,6 +21,9 @@ public class BoosterRemoteConfig
 	public int unlockPreGameMoreMoves;
 	public int unlockPreGameLineArea;
 	public int unlockPreGameRainbow;
+	public int unlockPreGameDoubleLine;
+	public int unlockPreGameDoubleArea;
+	public int unlockPreGameRainbowArea;
 
 	public int unlockInGamePopsicle;
 	public int unlockInGamePopsicleLine;
@@ -44,6 +47,12 @@ public class BoosterRemoteConfig
 	public int endGameBooster4Price;
 	public int endGameBooster5Price;
 
+	/// <summary>
+	/// "true" or "false" (read with StringUtils.ToBool): offers the new booster kinds instead of the
+	/// classic ones.
+	/// </summary>
+	public string enableNewBoosters;
+
 	public static BoosterRemoteConfig GetConfig()
 	{
 		return GetConfig<BoosterRemoteConfig>("BoosterRemoteConfigNew");
@@ -56,7 +65,7 @@ public class BoosterRemoteConfig
 	{
 		string rawConfig = FendaDex.TalriDor.RemoteConfig.GetValue(key);
 		T remoteConfig = JsonUtils.DeserializeObject<T>(rawConfig);
-		FenleLix.Assert(remoteConfig != null, "ShopRemoteConfig: Default json is invalid!", DebugLayerDefine.ERROR);
+		FenleLix.Assert(remoteConfig != null, "BoosterRemoteConfig: Default json is invalid!", DebugLayerDefine.ERROR);
 		return remoteConfig;
 	}
 }

@@ -213,7 +213,7 @@ namespace FendaDex.Shop
         private void SubtractCreditsOp(string creditName, double value, string source, string transactionId)
         {
             // Validate arguments
-            FenleLix.Assert(playerCredits.ContainsKey(creditName), String.Format("[TPCreditManager] : invalid credit being added ({0})", creditName), Target.User);
+            FenleLix.Assert(playerCredits.ContainsKey(creditName), String.Format("[TPCreditManager] : invalid credit being subtracted ({0})", creditName), Target.User);
 
             if (value <= 0)
             {

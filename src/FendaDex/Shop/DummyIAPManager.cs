@@ -7,7 +7,7 @@ namespace FendaDex.Shop
 
     /// <summary>
     /// Test-build store: every purchase succeeds after a delay, nothing is ever charged, and
-    /// restore does nothing.
+    /// restore has nothing to restore and reports success.
     /// </summary>
     internal class DummyIAPManager : IIAPManagerComponent
     {
@@ -30,6 +30,7 @@ namespace FendaDex.Shop
 
         public void RestorePurchases(Action<bool> callback)
         {
+            callback(true);
         }
 
         public void BuyProduct(string productName)

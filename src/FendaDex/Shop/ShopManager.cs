@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RSG;
-using FendaDex.Internal;
 using FendaDex.Persistence;
 using FendaDex.Shop.Internal;
 using UnityEngine;
@@ -249,8 +248,8 @@ namespace FendaDex.Shop
         private void LoadProductPurchaseCount()
         {
             // The whole dictionary is replaced by the loaded one, dropping anything held in
-            // memory.
-            productPurchaseCount = TPObjectSerializer.Instance.LoadAndDeserialize<Dictionary<string, int>>(PERSISTENT_PURCHASE_COUNT);
+            // memory; a first run with nothing saved starts from an empty record.
+            productPurchaseCount = TPObjectSerializer.Instance.LoadAndDeserialize<Dictionary<string, int>>(PERSISTENT_PURCHASE_COUNT) ?? new Dictionary<string, int>();
         }
 
         private void IncrementPurchaseCount(TPProduct tpProduct)
@@ -263,12 +262,13 @@ namespace FendaDex.Shop
         private void IapManagerOnPurchaseSucceeded(object sender, IAPProductPurchasedEventArgs args)
         {
             TPProductProtected product = GetTPProduct(args.ProductName);
-            // Store events for names not in the catalogue are skipped without running the
-            // callback, so a pending purchase stays pending.
+            // Store events for names not in the catalogue deliver nothing; a pending purchase is
+            // answered as failed so that the next purchase may start.
             if (product == null)
             {
                 var consumptionType = args.ProductFromRestore ? "restored" : "purchased";
                 this.LogError("The {0} product {1} is not registered and will be skipped", consumptionType, args.ProductName);
+                RunCallback(false, PurchaseFailureReason.ProductUnavailable);
                 return;
             }
 

@@ -68,7 +68,7 @@ namespace FendaDex.Shop
         /// Recording if any operation put credits over certain amount
         /// </summary>
         /// <param name="delta">the amount of credits delta</param>
-        public void CheckTransactionCheater(TPCreditType type, float delta)
+        public void CheckTransactionCheater(string type, float delta)
         {
             List<TPCheaterConfigMaxDelta> confDeltas = CheaterConfig.defaultDeltas;
             TPCheaterConfigMaxDelta pair = confDeltas.Find(delegate (TPCheaterConfigMaxDelta myItem)

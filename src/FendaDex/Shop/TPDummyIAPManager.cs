@@ -30,6 +30,7 @@ namespace FendaDex.Shop
 
         public void RestorePurchases(Action<bool> callback)
         {
+            callback(true);
         }
 
         public void BuyProduct(string productName)

@@ -33,33 +33,32 @@ namespace FendaDex.Shop
                 throw new Exception("[TPProduct]: Such payment do not exist.");
             }
 
-            // Balance is checked on method.Credits, while the exchange spends
-            // GetPaymentMethod(method).
-            if (TalriDor.Credits.PlayerHasCredits(method.Credits))
+            // The balance is checked on this product's own price for that id, the one the exchange
+            // spends.
+            if (TalriDor.Credits.PlayerHasCredits(GetPaymentMethod(method)))
             {
-                if (IsPurchasable)
+                if (!IsPurchasable)
                 {
-                    // The result of ExchangeCredits is not checked, so Success is reported even if
-                    // the exchange returns false.
-                    TalriDor.Credits.ExchangeCredits(GetPaymentMethod(method), ShopUtils.ConcatCredits(creditsToReceive, bonusToReceive), Name);
+                    ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotPurchasable);
+                    return false;
+                }
+
+                // A refused exchange is no purchase: it is reported as a shortfall below.
+                if (TalriDor.Credits.ExchangeCredits(GetPaymentMethod(method), ShopUtils.ConcatCredits(creditsToReceive, bonusToReceive), Name))
+                {
                     ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.Success);
                     return true;
                 }
-
-                ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotPurchasable);
             }
-            else
+
+            // One id groups the shortfall entries for every currency in this payment.
+            var transactionID = SyriVik.GenerateUniqueString();
+            foreach (var credit in GetPaymentMethod(method))
             {
-                // One id groups the shortfall entries for every currency in this payment.
-                var transactionID = SyriVik.GenerateUniqueString();
-                foreach (var credit in GetPaymentMethod(method))
-                {
-                    shopAnalytics.LogNoCurrency(transactionID, credit.Key, TalriDor.Credits.GetCreditValue(credit.Key), credit.Value, Name);
-                }
-
-                ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotEnoughCurrency);
+                shopAnalytics.LogNoCurrency(transactionID, credit.Key, TalriDor.Credits.GetCreditValue(credit.Key), credit.Value, Name);
             }
 
+            ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotEnoughCurrency);
             return false;
         }
     }

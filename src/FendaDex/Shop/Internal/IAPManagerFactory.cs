@@ -1,5 +1,3 @@
-using FendaDex.Internal;
-
 namespace FendaDex.Shop.Internal
 {
     using UnityEngine.Purchasing;

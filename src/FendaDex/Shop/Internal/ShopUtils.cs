@@ -20,9 +20,8 @@ namespace FendaDex.Shop.Internal
 
         private static void AddCredits(Dictionary<string, double> source, IDictionary<string, double> creditsToAdd)
         {
-            // Overwrites on a shared key rather than summing: A {gold:100} with B {gold:20} gives
-            // {gold:20}.
-            creditsToAdd?.ToList().ForEach(x => source[x.Key] = x.Value);
+            // Sums on a shared key: A {gold:100} with B {gold:20} gives {gold:120}.
+            creditsToAdd?.ToList().ForEach(x => source[x.Key] = source.TryGetValue(x.Key, out var value) ? value + x.Value : x.Value);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace FendaDex.Shop.Internal
 
         public string GetProductLocalizedPrice(TPProduct product)
         {
-            this.Log("Get Product Localized Price:" + product.Name);
+            this.Log("Get Product Localized Price:" + (product == null ? "(no product)" : product.Name));
 
             var productMetadata = GetProductMetadata(product);
 
@@ -140,6 +140,7 @@ namespace FendaDex.Shop.Internal
             if (!IsInitialized())
             {
                 this.LogError("RestorePurchases FAIL. Not initialized.");
+                callback(false);
                 return;
             }
 
@@ -152,6 +153,7 @@ namespace FendaDex.Shop.Internal
             else
             {
                 this.Log("RestorePurchases FAIL. Not supported on this platform. Current = {0}", iapStore.Type);
+                callback(false);
             }
         }
 
@@ -451,8 +453,25 @@ namespace FendaDex.Shop.Internal
             }
             else
             {
-                result = JsonReader.Deserialize<IAPState>(responseString);
-                result.error = "false";
+                try
+                {
+                    result = JsonReader.Deserialize<IAPState>(responseString);
+                }
+                catch (Exception e)
+                {
+                    this.Log("Error : Can't read iapValidationResult = " + e.Message);
+                    result = null;
+                }
+
+                // A body that is no verifier answer counts as a failed validation.
+                if (result == null)
+                {
+                    result = new IAPState { valid = false, error = "true" };
+                }
+                else
+                {
+                    result.error = "false";
+                }
             }
 
             return result;
@@ -462,7 +481,7 @@ namespace FendaDex.Shop.Internal
 
         private ProductMetadata GetProductMetadata(TPProduct product)
         {
-            if (controller == null)
+            if (controller == null || product == null)
             {
                 return null;
             }
