@@ -404,7 +404,26 @@ namespace FendaDex.Shop.Internal
             }
             else
             {
-                var form = GetIAPValidationForm(storeIdentifier, receipt);
+                WWWForm form;
+                try
+                {
+                    form = GetIAPValidationForm(storeIdentifier, receipt);
+                }
+                catch (Exception e)
+                {
+                    // A receipt that is no store receipt is not valid either.
+                    IAPState iapState = new IAPState { valid = false, error = "Receipt is unreadable" };
+                    this.LogError("Receipt is unreadable: " + e.Message);
+                    SendPurchaseAnalytics(iapState, purchasedProduct, tpTransactionId, productFromRestore);
+
+                    if (callback != null)
+                    {
+                        callback(false);
+                    }
+
+                    return;
+                }
+
                 var www = UnityWebRequest.Post(iapStore.IAPVerificationServerUrl, form);
                 www.Send();
 
