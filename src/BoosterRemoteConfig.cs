@@ -47,10 +47,6 @@ public class BoosterRemoteConfig
 	public int endGameBooster4Price;
 	public int endGameBooster5Price;
 
-	/// <summary>
-	/// "true" or "false" (read with StringUtils.ToBool): offers the new booster kinds instead of the
-	/// classic ones.
-	/// </summary>
 	public string enableNewBoosters;
 
 	public static BoosterRemoteConfig GetConfig()
