@@ -37,6 +37,7 @@ namespace FendaDex
                     {
                         var obj = new GameObject();
                         obj.name = "TPLoadingScreenManager";
+                        DontDestroyOnLoad(obj);
 
                         _instance = obj.AddComponent<TPLoadingScreenManager>();
                     }

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => false;
+        /// <summary>A development build (the player's build setting); the host may turn it on to get the game's debug log.</summary>
+        public static bool isDebugBuild { get; set; }
 
         public static void Log(object message)
         {
