@@ -22,10 +22,13 @@ namespace Valroren
             }
             else if (newStageIndex > _progressionController.progressionConfig.stages.Count)
             {
-                // Winning and claiming run on every call that goes past the end. This call does
-                // not guard against repeats.
-                ParallelProgressionPersistence.SetPlayerWon(true);
-                TPSingleton<SpecialEventsManager>.Instance.CurrentParallelEventManager.ClaimReward();
+                // The event is won once: its rewards are claimed the first time the last stage
+                // is passed.
+                if (!ParallelProgressionPersistence.GetPlayerWon())
+                {
+                    ParallelProgressionPersistence.SetPlayerWon(true);
+                    TPSingleton<SpecialEventsManager>.Instance.CurrentParallelEventManager.ClaimReward();
+                }
                 newStageIndex = _progressionController.progressionConfig.stages.Count;
             }
 

@@ -6,13 +6,10 @@ using FendaDex;
 
 using Valroren;
 using Valroren.HUD;
-using Valroren.Audio;
 using Valroren.ScreenFlow;
-using Valroren.ScreenFlow.Screens;
-using Valroren.Popups;
 using Valroren.Skins;
-using ScreenFlow.ScreenFlowRunners;
 using Valroren.Analytics;
+using Valroren.SpecialEvents.Analytics;
 
 using I2.Loc;
 
@@ -46,11 +43,10 @@ namespace Valroren.SpecialEvents {
 
             ParallelProgressionPersistence.Init();
 
+			FenleLix.Assert(_parallelProgressionConfig != null);
 			// A session that restarts mid-event resumes the timeout polling here, so
 			// OnEventTimeout can still fire without StartEvent being called again.
 			if(ParallelProgressionPersistence.GetEventStarted(_parallelProgressionConfig.id)) {
-			    
-				FenleLix.Assert(_parallelProgressionConfig != null);
                 StartTimer();
 			}
         }
@@ -140,7 +136,10 @@ namespace Valroren.SpecialEvents {
 		public void ExitEvent() {
 			
 			SkinConfig skinConfig = dlc.GetSkinConfig();
-            SkinManager.instance.DeactivateSkinGroup(skinConfig.skinGroup);
+			// After EndEvent the bundle is unloaded and its skin is already off.
+			if(skinConfig != null) {
+				SkinManager.instance.DeactivateSkinGroup(skinConfig.skinGroup);
+			}
 		}
 
 		public void LostEvent() {

@@ -14,6 +14,14 @@ namespace Valroren.SpecialEvents
         public List<float>         rewardAmount;
         public List<bool>          rewardUnlocked;
 
+        public SpecialEventRewardEvent(string eventId, List<string> rewardType, List<float> rewardAmount, List<bool> rewardUnlocked)
+        {
+            this.eventId = eventId;
+            this.rewardType = rewardType;
+            this.rewardAmount = rewardAmount;
+            this.rewardUnlocked = rewardUnlocked;
+        }
+
         public override string ToString()
         {
             return

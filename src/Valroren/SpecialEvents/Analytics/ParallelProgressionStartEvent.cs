@@ -12,6 +12,12 @@ namespace Valroren.SpecialEvents.Analytics
         public string eventId;
         public double eventDurationInHours;
 
+        public ParallelProgressionStartEvent(string eventId, double eventDurationInHours)
+        {
+            this.eventId = eventId;
+            this.eventDurationInHours = eventDurationInHours;
+        }
+
         public override void Submit()
         {
             base.Submit();

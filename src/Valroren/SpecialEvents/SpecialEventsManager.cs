@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using FendaDex;
+using UnityEngine;
+
+namespace Valroren.SpecialEvents
+{
+    /// <summary>
+    /// Owns the special events of the run. On wake it looks through the parallel progression events
+    /// it knows (parallelProgressionEvents: names of event content bundles) and takes the first whose
+    /// time window is open, or that was started and not ended yet: it loads that event's bundle,
+    /// makes its ParallelProgressionEventManager the current one, and starts the event when it has
+    /// not been started. The event ends when its time is over (the manager's timeout check) or
+    /// through EndParallelProgressionEvent. Entering the event switches the game to the event's
+    /// context and loads its skins, texts, audio and HUD; exiting switches back to the default
+    /// context.
+    /// An event's content ships with the game: the bundle is made of every asset under
+    /// Resources/SpecialEvents/&lt;event name&gt;/, named as in the downloaded bundle
+    /// (EventConfig, ParallelProgressionConfig1, EventSkin...).
+    /// </summary>
+    public class SpecialEventsManager : TPSingleton<SpecialEventsManager>
+    {
+        public const string EVENTS_RESOURCES_PATH = "SpecialEvents";
+        private const string EVENT_CONFIG_ASSET = "EventConfig.asset";
+
+        public List<string> parallelProgressionEvents = new List<string> { "ParallelProgressionEvent" };
+
+        public event Action<ParallelProgressionEvent> OnParallelEventStarted;
+        public event Action<ParallelProgressionEvent> OnParallelEventEnded;
+
+        private ParallelProgressionEventManager _currentParallelEventManager;
+
+        /// <summary>
+        /// The manager of the event found at wake (or last checked). It stays after the event ended,
+        /// until another event is found, so its state can still be read.
+        /// </summary>
+        public ParallelProgressionEventManager CurrentParallelEventManager
+        {
+            get
+            {
+                return _currentParallelEventManager;
+            }
+        }
+
+        /// <summary>
+        /// The current event's config when it is of type T and running (started, not ended), else null.
+        /// </summary>
+        public T GetActiveEvent<T>() where T : SpecialEventConfigBase
+        {
+            if (_currentParallelEventManager == null)
+            {
+                return null;
+            }
+
+            T config = _currentParallelEventManager.eventConfig as T;
+            if (config == null || !ParallelProgressionPersistence.GetEventStarted(config.id))
+            {
+                return null;
+            }
+            return config;
+        }
+
+        public bool IsParallelProgressionEventRunning()
+        {
+            return GetActiveEvent<ParallelProgressionEvent>() != null;
+        }
+
+        /// <summary>
+        /// Looks for an event to run when none is running: the first one whose window is open or that
+        /// was left started. A new one is started.
+        /// </summary>
+        public void CheckEvents()
+        {
+            if (IsParallelProgressionEventRunning())
+            {
+                return;
+            }
+
+            foreach (string eventName in parallelProgressionEvents)
+            {
+                AssetBundle bundle = LoadEventBundle(eventName);
+                ParallelProgressionEvent config = bundle == null ? null : bundle.LoadAsset<ParallelProgressionEvent>(EVENT_CONFIG_ASSET);
+                if (config == null)
+                {
+                    FenleLix.LogError(string.Format("SpecialEventsManager: event {0} has no {1}!", eventName, EVENT_CONFIG_ASSET));
+                    continue;
+                }
+
+                bool started = ParallelProgressionPersistence.GetEventStarted(config.id);
+                if (!started && !config.IsActive())
+                {
+                    continue;
+                }
+
+                // The manager resumes the timeout check of an event left started.
+                _currentParallelEventManager = new ParallelProgressionEventManager(bundle);
+                _currentParallelEventManager.OnEventTimeout = OnParallelEventTimeout;
+
+                if (!started)
+                {
+                    _currentParallelEventManager.StartEvent();
+                    FenleLix.Log(string.Format("SpecialEventsManager: event {0} started, {1} left", config.id, config.GetRemainingTime()));
+                    if (OnParallelEventStarted != null)
+                    {
+                        OnParallelEventStarted(config);
+                    }
+                }
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Into the running event: its configs are loaded (once) and the game plays the event's
+        /// progression with the event's skins.
+        /// </summary>
+        public bool EnterParallelProgressionEvent()
+        {
+            if (!IsParallelProgressionEventRunning())
+            {
+                FenleLix.LogError("SpecialEventsManager: no running event to enter!");
+                return false;
+            }
+
+            _currentParallelEventManager.LoadConfigs();
+            _currentParallelEventManager.EnterEvent();
+            ParallelProgressionPersistence.SetPlayerAccessed(true);
+            return true;
+        }
+
+        /// <summary>
+        /// Back to the default progression; the event's configs stay loaded for the next visit.
+        /// </summary>
+        public void ExitParallelProgressionEvent()
+        {
+            if (_currentParallelEventManager != null)
+            {
+                _currentParallelEventManager.ExitEvent();
+            }
+            GameContextController.instance.SetProgressionContext(GameContext.DEFAULT);
+        }
+
+        /// <summary>
+        /// Ends the running event: its configs are unloaded and the game is back in the default
+        /// context.
+        /// </summary>
+        public void EndParallelProgressionEvent()
+        {
+            ParallelProgressionEvent config = GetActiveEvent<ParallelProgressionEvent>();
+            if (config == null)
+            {
+                return;
+            }
+
+            if (GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION))
+            {
+                GameContextController.instance.SetProgressionContext(GameContext.DEFAULT);
+            }
+
+            _currentParallelEventManager.EndEvent();
+
+            if (OnParallelEventEnded != null)
+            {
+                OnParallelEventEnded(config);
+            }
+        }
+
+        protected override void Awake()
+        {
+            base.Awake();
+            DontDestroyOnLoad(gameObject);
+            CheckEvents();
+        }
+
+        private void OnParallelEventTimeout()
+        {
+            FenleLix.Log("SpecialEventsManager: the event's time is over");
+            EndParallelProgressionEvent();
+        }
+
+        /// <summary>
+        /// The event's content bundle: every asset under Resources/SpecialEvents/eventName. Null when
+        /// there is none.
+        /// </summary>
+        private static AssetBundle LoadEventBundle(string eventName)
+        {
+            UnityEngine.Object[] assets = Resources.LoadAll(FendaDex.Utils.MergePath(EVENTS_RESOURCES_PATH, eventName), typeof(UnityEngine.Object));
+            if (assets.Length == 0)
+            {
+                return null;
+            }
+
+            AssetBundle bundle = new AssetBundle();
+            bundle.name = eventName;
+            bundle.assets.AddRange(assets);
+            return bundle;
+        }
+    }
+}
