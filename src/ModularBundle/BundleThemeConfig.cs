@@ -35,10 +35,39 @@ namespace ModularBundle
         }
     }
 
+    /// <summary>
+    /// The look of one bundle: the HUD button's icon and the popup's sprites and colors. A sprite
+    /// left unassigned keeps the popup's own.
+    /// </summary>
     [CreateAssetMenu]
     public class BundleThemeConfig : ScriptableObject
     {
         public Sprite buttonIcon;
+
+        [Header("Header")]
+        public Color titleColor = Color.white;
+        public Sprite headerSprite;
+        public Sprite closeButtonSprite;
+
+        [Header("Main content")]
+        public Color descriptionColor = Color.white;
+        public Sprite backgroundSprite;
+        public Sprite mainHolderSprite;
+        public Sprite mainHolderHighlight;
+        public Sprite discountTagSprite;
+        public Color discountTagColor = Color.white;
+        public Sprite character;
+
+        [Header("Footer")]
+        public Sprite footerOrnamentSprite;
+        public Sprite footerSprite;
+        public Sprite timerHolderSprite;
+        public Color timerTitleColor = Color.white;
+        public Color remainingTimeColor = Color.white;
+        /// <summary>
+        /// Resizes the footer ornament to its sprite's size.
+        /// </summary>
+        public bool SetNativeSize;
 
         /// <summary>
         /// Ids not set in the asset fall back to this default, so several such configs collide on

@@ -12,7 +12,7 @@ namespace ModularBundle
     /// Shows the active time-limited bundle offer, themed by bundle id, and forwards purchases to
     /// ModularBundleManager.
     /// </summary>
-    public class ModularBundlePopup : PopupBase
+    public class ModularBundlePopup : ModularBundlePopupBase
     {
         #region FIELDS
 
@@ -195,7 +195,7 @@ namespace ModularBundle
                 int rewardAmount = bundleReward.Value;
 
                 // if it's a soft currency, display on specific slot
-                if (ModularBundleConstants.rewardTypes[rewardType] == ModularBundleRewardTypes.BUNDLE_REWARDS_SOFT_CURRENCY)
+                if (ModularBundleConstants.rewardTypes[rewardType] == ModularBundleConstants.TYPE.SC)
                 {
                     // Only one soft-currency slot exists, so a second soft-currency reward
                     // overwrites the first.
@@ -274,7 +274,11 @@ namespace ModularBundle
         /// </summary>
         private void OnTransactionFinished(TPProduct senderProduct, bool succeeded)
         {
-            MapScreenFlowController.Instance.ShowModularBundleFeedback(succeeded, _modularBundleConfig);
+            if (succeeded)
+            {
+                ReportBought();
+            }
+            Match3.MapScreenFlowController.instance.ShowModularBundleFeedback(succeeded, _modularBundleConfig);
         }
 
         /// <summary>
@@ -285,6 +289,7 @@ namespace ModularBundle
         {
             if (!transactionSucceeded)
             {
+                ReportCancelled();
                 HidePopUp();
             }
         }
