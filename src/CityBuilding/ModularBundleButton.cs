@@ -1,4 +1,3 @@
-using ScreenFlow.ScreenFlowRunners;
 using ModularBundle;
 using Valroren;
 using Valroren.CityBuilding.ScreenFlow;
@@ -134,7 +133,7 @@ namespace CityBuilding {
         private void Start() {
             Button bundleButton = GetComponent<Button>();
             bundleButton.onClick.AddListener(() => {
-                MapScreenFlowController.Instance.ShowModularBundle(true);
+                Match3.MapScreenFlowController.instance.ShowModularBundle(true);
             });
         }
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CityBuilding
+{
+    /// <summary>
+    /// An entry of the mission tablet.
+    /// </summary>
+    public class TabletItem : MonoBehaviour
+    {
+    }
+}

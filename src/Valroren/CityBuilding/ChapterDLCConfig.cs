@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Valroren.CityBuilding
+{
+    /// <summary>
+    /// The chapter a story pack holds.
+    /// </summary>
+    [CreateAssetMenu(menuName = "Citybuilding/ChapterDLCConfig", fileName = "ChapterDLCConfig")]
+    public class ChapterDLCConfig : ScriptableObject
+    {
+        public int chapter;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Valroren.Skins
+{
+    [Serializable]
+    public class TextSkin : BaseSkin
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using FendaDex;
+using Match3;
+
+namespace Valroren.Social
+{
+    /// <summary>
+    /// Facebook login for the game's screens over TalriDor.Social: Login tells every listener
+    /// the result; the first successful login date is kept.
+    /// </summary>
+    public class FacebookManager : TPSingleton<FacebookManager>
+    {
+        private readonly List<Action<FacebookLogInOutResult>> _logInListeners = new List<Action<FacebookLogInOutResult>>();
+
+        public void AddLogInListener(Action<FacebookLogInOutResult> listener)
+        {
+            _logInListeners.Add(listener);
+        }
+
+        public void RemoveLogInListener(Action<FacebookLogInOutResult> listener)
+        {
+            _logInListeners.Remove(listener);
+        }
+
+        public bool IsLoggedIn()
+        {
+            return TalriDor.Social.IsLoggedIn();
+        }
+
+        public void Login()
+        {
+            TalriDor.Social.Login((success, loggedUser, message) =>
+            {
+                if (success && PlayerStatus.GetFirstFacebookLogin() == default(DateTime))
+                {
+                    PlayerStatus.SetFirstFacebookLogin();
+                }
+
+                var result = new FacebookLogInOutResult(success, message);
+                // A copy, as listeners remove themselves when called.
+                foreach (var listener in _logInListeners.ToArray())
+                {
+                    listener(result);
+                }
+            });
+        }
+    }
+}
