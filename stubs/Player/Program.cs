@@ -1,13 +1,36 @@
-// The host's part: a console program playing Unity's player for the game.
-// It is filled in as the start path comes into the build.
+// The host's part: a console program playing Unity's player for the game. It sets the persistent data
+// folder, starts the game-server stand-in, loads scene 0 (ValrorenInitialization) and runs the frame loop
+// until the first game scene is active, printing the log; it exits non-zero when start-up did not finish.
+using System;
+using System.IO;
+using FendaDex;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
 namespace Player
 {
     public static class Program
     {
+        const int MaxFrames = 3000;
+
         public static int Main(string[] args)
         {
-            UnityEngine.Debug.LogError("The start path is not built yet");
-            return 1;
+            Application.persistentDataPath = args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(Environment.CurrentDirectory, "PlayerData");
+            // A development build, so that the game's own log (FenleLix) is printed.
+            Debug.isDebugBuild = true;
+            GameServer.Start();
+            Scenes.Register();
+
+            SceneManager.LoadScene(0);
+            bool started = Engine.RunUntil(Scenes.FirstGameSceneIsActive, MaxFrames);
+            Engine.RunFrames(30);
+            Application.Quit();
+            Engine.Frame();
+            GameServer.Stop();
+
+            Debug.Log(started ? "Start-up reached the first game scene" : "Start-up did not finish within " + MaxFrames + " frames");
+            return started ? 0 : 1;
         }
     }
 }
