@@ -20,7 +20,8 @@ namespace Player
 
         public static bool FirstGameSceneIsActive()
         {
-            return TalriDor.IsInitialized && SceneManager.GetActiveScene().buildIndex == FirstGameScene;
+            // The scene is asked first: TalriDor is first touched by scene 0, as in the game.
+            return SceneManager.GetActiveScene().buildIndex == FirstGameScene && TalriDor.IsInitialized;
         }
 
         // Scene 0: one GameObject with ValrorenInitialization, its splash screen the default loading screen.
