@@ -157,7 +157,7 @@ namespace Match3
             StatusHandler.ResetWithoutTimer(2.5f);
             StatusHandler.InitProgressBar.InitializationBarVisibility = false;
             HideFakeHome();
-            ScreenManager.instance.LoadScene("mapScene", 3f);
+            ScreenManager.instance.LoadScene("MapScene", 3f);
         }
 
         private void HideFakeHome(System.Action onHide = null)

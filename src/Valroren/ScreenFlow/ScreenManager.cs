@@ -27,9 +27,7 @@ namespace Valroren.ScreenFlow
         protected override void Awake()
         {
             base.Awake();
-            defaultCanvas = defaultCanvas ?? CreateCanvas("DefaultCanvas", 0);
-            popupCanvas = popupCanvas ?? CreateCanvas("PopupCanvas", 10);
-            overlayCanvas = overlayCanvas ?? CreateCanvas("OverlayCanvas", 20);
+            EnsureCanvases();
         }
 
         public TPScreenBase ShowPopup(string screenId)
@@ -130,6 +128,7 @@ namespace Valroren.ScreenFlow
 
         public Canvas GetCanvas(CanvasLayer layer)
         {
+            EnsureCanvases();
             switch (layer)
             {
                 case CanvasLayer.POPUP:
@@ -170,6 +169,28 @@ namespace Valroren.ScreenFlow
             }
 
             return Resources.Load<ScreenConfig>(SCREEN_CONFIGS_PATH + "/" + screenId);
+        }
+
+        /// <summary>
+        /// Canvases not set in the scene are made as children, so a component that wakes before
+        /// this one still finds them.
+        /// </summary>
+        private void EnsureCanvases()
+        {
+            if (defaultCanvas == null)
+            {
+                defaultCanvas = CreateCanvas("DefaultCanvas", 0);
+            }
+
+            if (popupCanvas == null)
+            {
+                popupCanvas = CreateCanvas("PopupCanvas", 10);
+            }
+
+            if (overlayCanvas == null)
+            {
+                overlayCanvas = CreateCanvas("OverlayCanvas", 20);
+            }
         }
 
         private Canvas CreateCanvas(string canvasName, int sortingOrder)
