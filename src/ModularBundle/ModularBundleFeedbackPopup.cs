@@ -1,32 +1,27 @@
 using FendaDex;
-using I2.Loc;
-using UnityEngine.UI;
+using Match3;
+using UnityEngine;
 
 namespace ModularBundle
 {
     /// <summary>
-    /// Result of a bundle purchase: success shows the bundle's soft currency granted, failure the
-    /// failure texts.
+    /// The purchase result popup of a bundle offer: the shop's feedback popup showing the bundle's
+    /// icon (its theme's button icon).
     /// </summary>
-    public class ModularBundleFeedbackPopup : PopupBase
+    public class ModularBundleFeedbackPopup : ShopFeedbackPopup
     {
-        private const string UNSUCCESS_TITLE_LOCALE_KEY = "purchase_failure_title";
-        private const string UNSUCCESS_TEXT_LOCALE_KEY = "purchase_failure_text";
-        private const string SUCCESS_TITLE_LOCALE_KEY = "purchase_success_title";
-        private const string SUCCESS_TEXT_LOCALE_KEY = "purchase_success_text";
-
-        public Localize titleLocalize;
-        public Localize textLocalize;
-        public Text amountText;
-
-        public bool IsPurchaseSuccessful { get; private set; }
-
-        public void SetFeedbackType(bool isPurchaseSuccessful, ModularBundleConfig bundleConfig)
+        public void SetFeedbackType(bool successfulTransaction, ModularBundleConfig bundleConfig)
         {
-            IsPurchaseSuccessful = isPurchaseSuccessful;
-            titleLocalize.SetTerm(isPurchaseSuccessful ? SUCCESS_TITLE_LOCALE_KEY : UNSUCCESS_TITLE_LOCALE_KEY);
-            textLocalize.SetTerm(isPurchaseSuccessful ? SUCCESS_TEXT_LOCALE_KEY : UNSUCCESS_TEXT_LOCALE_KEY);
-            amountText.text = isPurchaseSuccessful && bundleConfig != null ? bundleConfig.GetTotalSCAmount().ToString() : string.Empty;
+            Sprite bundleIcon = null;
+            BundleThemesList themesList = Resources.Load<BundleThemesList>(Utils.MergePath("Bundles", "bundleThemesList"));
+            BundleThemeConfig theme;
+            if (themesList != null && bundleConfig != null && !string.IsNullOrEmpty(bundleConfig.bundleID) &&
+                themesList.themes.TryGetValue(bundleConfig.bundleID, out theme))
+            {
+                bundleIcon = theme.buttonIcon;
+            }
+
+            SetFeedbackType(successfulTransaction, bundleIcon);
         }
     }
 }
