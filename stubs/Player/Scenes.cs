@@ -1,5 +1,6 @@
-// The host's part: the scenes of the game's build. Scene content is engine data, not code: each builder makes
-// only the objects that the game's code expects to find in that scene.
+// The host's part: the scenes of the game's build. Scene content is engine data, not code: scene 0 is built here
+// (the object holding ValrorenInitialization); every other scene is the prefab src/Resources/Scenes/<name>.json,
+// which holds the objects that the game's code expects to find in it.
 using FendaDex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,7 +16,12 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene(Initialization, "Initialization", BuildInitialization);
-            Engine.RegisterScene(FirstGameScene, "MapScene", null);
+            string[] names = { "MapScene", "Match3", "EventMapScene" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                string name = names[i];
+                Engine.RegisterScene(FirstGameScene + i, name, () => BuildFromPrefab(name));
+            }
         }
 
         public static bool FirstGameSceneIsActive()
@@ -29,6 +35,15 @@ namespace Player
         {
             var initialization = new GameObject("ValrorenInitialization").AddComponent<ValrorenInitialization>();
             initialization.SplashLoadingScreen = Resources.Load<LoadingScreenBase>("TPDefaultLoadingScreen");
+        }
+
+        static void BuildFromPrefab(string name)
+        {
+            var content = Resources.Load<GameObject>("Scenes/" + name);
+            if (content != null)
+            {
+                Object.Instantiate(content).name = name;
+            }
         }
     }
 }
