@@ -52,7 +52,7 @@ public class ChangeableObject : MonoBehaviour
             bool hasOutAnimation = stateAnim != null && stateAnim.hasOutAnimations;
             if (hasOutAnimation)
             {
-                WaitAndDoCallback stopAnimCalback = new WaitAndDoCallback(() => changeStateCallback());
+                Action stopAnimCalback = () => changeStateCallback();
                 ConditionCheckCallback animCheckCallback = new ConditionCheckCallback(() => stateAnim.AllAnimationsEnded());
                 stateAnim.StateTransitionOut();
                 // Returns here so the swap is not also run immediately; the timer runs it once the
@@ -148,7 +148,7 @@ public class ChangeableObject : MonoBehaviour
     private void PlayStateInFx(GameObject fx)
     {
         TalriDor.Audio.PlaySound("sfx_task_done_map_transform");
-        var go = TPInstanceManager.Instantiate(fx);
+        var go = TalriDor.InstanceManager.Instantiate(fx);
         go.transform.position = transform.position;
     }
 

@@ -37,12 +37,12 @@ namespace CityBuilding
 			ChangeableObjs = new Dictionary<string, ChangeableObjectConfig>();
 		}
 
-		public static void AddChangeableObjects(ChangeableObjectList changeableObjectList)
+		public static void AddChangeableObjects(MapElementConfigsList changeableObjectList)
 		{
 			if (changeableObjectList == null)
 				return;
 			
-			var changeableObjectConfigs = changeableObjectList.ChangeableObjectsConfig;
+			var changeableObjectConfigs = changeableObjectList.Configs;
 
 			if (changeableObjectConfigs == null)
 			{

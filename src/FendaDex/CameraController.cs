@@ -95,6 +95,7 @@ namespace FendaDex
             if (camSize > this.maxCamSize || camSize < this.minCamSize || camSize * this._aspectRatio > this._movementBoundBox.extents.x || camSize > this._movementBoundBox.extents.y)
             {
                 this.targetCamera.orthographicSize = this._lastCameraSize;
+                this.SetCameraBoundBox();
                 return;
             }
 
@@ -122,7 +123,7 @@ namespace FendaDex
 
         /// <summary>
         /// The fitted size is only recorded as the last accepted size. The first
-        /// ClampCameraToBounds then finds the camera out of limits and restores it.
+        /// ClampCameraToBounds then finds the camera out of limits, restores it and its extents.
         /// </summary>
         private void InitializeCamSize()
         {
@@ -149,12 +150,12 @@ namespace FendaDex
             this._transformGesture = this.gameObject.GetComponent<ScreenTransformGesture>() ?? this.gameObject.AddComponent<ScreenTransformGesture>();
             this._longPressGesture = this.gameObject.GetComponent<LongPressGesture>() ?? this.gameObject.AddComponent<LongPressGesture>();
             this._pressGesture = this.gameObject.GetComponent<PressGesture>() ?? this.gameObject.AddComponent<PressGesture>();
-            if (this._transformGesture.IsFriendly(this._longPressGesture))
+            if (!this._transformGesture.IsFriendly(this._longPressGesture))
             {
                 this._transformGesture.AddFriendlyGesture(this._longPressGesture);
             }
 
-            if (this._transformGesture.IsFriendly(this._pressGesture))
+            if (!this._transformGesture.IsFriendly(this._pressGesture))
             {
                 this._transformGesture.AddFriendlyGesture(this._pressGesture);
             }

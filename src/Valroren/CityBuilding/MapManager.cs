@@ -66,16 +66,16 @@ namespace Valroren.CityBuilding
                 return;
             }
 
-            // The database is written before the state id is validated, so an invalid id is still
-            // stored; persist is not checked here.
-            database.UpdateOrCreateMapElement(objectId, stateId);
-
             var targetState = config.States.Find(changeState => changeState.stateId.Equals(stateId));
             if (targetState == null)
             {
                 FenleLix.LogError($"MapManager: Invalid state id! obj: {objectId} state: {stateId}");
                 return;
             }
+
+            // Saved only once the state id is known valid; with persist false it waits for
+            // CommitMapElements.
+            database.UpdateOrCreateMapElement(objectId, stateId, null, persist);
 
             instance.ChangeState(targetState, showFx, onStateChangeCallback);
         }
@@ -115,16 +115,16 @@ namespace Valroren.CityBuilding
                 // Requests are awaited in the order DLCs were listed, so merges follow DLC order
                 // as in the synchronous path.
                 yield return request;
-                ChangeableObjectList config = null;
+                MapElementConfigsList config = null;
                 if (request is AssetBundleRequest bundleRequest)
                 {
-                    config = (ChangeableObjectList)bundleRequest.asset;
+                    config = (MapElementConfigsList)bundleRequest.asset;
                     ChangeableObjectPool.AddChangeableObjects(config);
 
                 }
                 else if (request is ResourceRequest resourceRequest)
                 {
-                    config = (ChangeableObjectList)resourceRequest.asset;
+                    config = (MapElementConfigsList)resourceRequest.asset;
                     ChangeableObjectPool.AddChangeableObjects(config);
 
                 }
@@ -182,10 +182,10 @@ namespace Valroren.CityBuilding
             Initialized = false;
 
             database = MapDB.GetDB();
+            // The BGManager places every loaded package's background pieces itself.
             bgManager = new BGManager(Bound);
-            AddBGPieces();
 
-            loadingScreen = TPInstanceManager.InstantiateAs<LoadingScreen>(loadingScreenPrefab);
+            loadingScreen = TalriDor.InstanceManager.InstantiateAs<LoadingScreen>(loadingScreenPrefab);
 
             var cg = loadingScreen.GetComponentInChildren<CanvasGroup>();
             // The loading screen starts fully opaque to hide the map while objects are created.

@@ -49,6 +49,8 @@ namespace Valroren.MapAnimations
                     // the first bouncing object starts at 1.2 s.
                     delay = animationController.categoryDelay;
                 }
+                // An end reported by an earlier (in) animation must not count for this one.
+                animationController.animationEnded = false;
                 // Delays count from this call, not from the end of the previous stage, so a long
                 // stage can overlap the next.
                 FenviZo.RunWithDelay(delay, animationController.StartTransitionOutAnimation);
