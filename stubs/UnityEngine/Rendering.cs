@@ -63,6 +63,12 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
+        // For a placeholder or a Resources asset (no shader yet).
+        Material()
+            : this((Shader)null)
+        {
+        }
+
         public Material(Shader shader)
         {
             this.shader = shader;
