@@ -8,6 +8,8 @@ namespace UnityEngine
         WorldSpace = 2
     }
 
+    // A canvas lives on a RectTransform, as in Unity.
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
