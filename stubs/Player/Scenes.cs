@@ -1,6 +1,6 @@
 // The host's part: the scenes of the game's build. Scene content is engine data, not code: scene 0 is built here
-// (the object holding ValrorenInitialization); every other scene is the prefab src/Resources/Scenes/<name>.json,
-// which holds the objects that the game's code expects to find in it.
+// (the object holding ValrorenInitialization); every other scene is the prefab src/Resources/Scenes/<name>.json and
+// the prefabs in src/Resources/Scenes/<name>/, which hold the objects that the game's code expects to find in it.
 using FendaDex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -43,6 +43,10 @@ namespace Player
             if (content != null)
             {
                 Object.Instantiate(content).name = name;
+            }
+            foreach (var part in Resources.LoadAll<GameObject>("Scenes/" + name))
+            {
+                Object.Instantiate(part).name = part.name;
             }
         }
     }
