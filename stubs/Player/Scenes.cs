@@ -1,5 +1,6 @@
-// The host's part: the scenes of the game's build. Scene content is engine data, not code: each builder makes
-// only the objects that the game's code expects to find in that scene.
+// The host's part: the scenes of the game's build. Scene content is engine data, not code: scene 0 is built here
+// (the object holding ValrorenInitialization); every other scene is the prefab src/Resources/Scenes/<name>.json and
+// the prefabs in src/Resources/Scenes/<name>/, which hold the objects that the game's code expects to find in it.
 using FendaDex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,12 +16,18 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene(Initialization, "Initialization", BuildInitialization);
-            Engine.RegisterScene(FirstGameScene, "MapScene", null);
+            string[] names = { "MapScene", "Match3", "EventMapScene" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                string name = names[i];
+                Engine.RegisterScene(FirstGameScene + i, name, () => BuildFromPrefab(name));
+            }
         }
 
         public static bool FirstGameSceneIsActive()
         {
-            return TalriDor.IsInitialized && SceneManager.GetActiveScene().buildIndex == FirstGameScene;
+            // The scene is asked first: TalriDor is first touched by scene 0, as in the game.
+            return SceneManager.GetActiveScene().buildIndex == FirstGameScene && TalriDor.IsInitialized;
         }
 
         // Scene 0: one GameObject with ValrorenInitialization, its splash screen the default loading screen.
@@ -28,6 +35,19 @@ namespace Player
         {
             var initialization = new GameObject("ValrorenInitialization").AddComponent<ValrorenInitialization>();
             initialization.SplashLoadingScreen = Resources.Load<LoadingScreenBase>("TPDefaultLoadingScreen");
+        }
+
+        static void BuildFromPrefab(string name)
+        {
+            var content = Resources.Load<GameObject>("Scenes/" + name);
+            if (content != null)
+            {
+                Object.Instantiate(content).name = name;
+            }
+            foreach (var part in Resources.LoadAll<GameObject>("Scenes/" + name))
+            {
+                Object.Instantiate(part).name = part.name;
+            }
         }
     }
 }
