@@ -1,20 +1,41 @@
 using System;
+using FendaDex;
 using UnityEngine;
+using Valroren.RemoteConfig;
 
 namespace Match3
 {
     /// <summary>
     /// State of the match-3 level being played: the stage, moves left, coins won, whether the
-    /// board is paused, over or taking touches. The board itself is not part of this code, so the
-    /// level's outcome is reported to this controller (Win, RunOutOfMoves, ShuffleGameOver,
-    /// EscapeBubble) and raised to the screen flow through its end-of-level events.
-    /// One instance per Match3 scene, published through instance in Awake.
+    /// board is paused, over or taking touches. The board itself is not part of this code: it
+    /// reports each move (PlayMove) and each collected piece (CollectPiece), or ends the level
+    /// itself (RunOutOfMoves, ShuffleGameOver, EscapeBubble). The outcome is raised to the screen
+    /// flow through the end-of-level events. One instance per Match3 scene, published through
+    /// instance in Awake.
     /// </summary>
     public class Match3Controller : MonoBehaviour
     {
         public static Match3Controller instance { get; private set; }
 
         public StageConfig stageConfig;
+
+        /// <summary>
+        /// The level's music, played from Start and paused while SetBGMLoop(false) holds.
+        /// </summary>
+        public string bgmKey = "mus_tropicalmatch3_match3_loop";
+
+        /// <summary>
+        /// What a win commits (statistics, the life at stake, the next stage). Set by the level's
+        /// setup for the game context; a win without one commits nothing.
+        /// </summary>
+        public IMatch3EndGameWin endGameWinStrategy;
+
+        /// <summary>
+        /// Raised after a win is committed; each handler gets the continuation that finishes the
+        /// win (bonus, reward, OnEndGameWin) and must call it once, e.g. when the goals-completed
+        /// banner hides. Without a handler the win finishes at once.
+        /// </summary>
+        public event Action<Action> OnGoalsCompleted;
 
         public event Action OnEndGameWin;
 
@@ -28,7 +49,11 @@ namespace Match3
 
         public int MovesLeft { get; private set; }
 
+        public int MovesPlayed { get; private set; }
+
         public bool IsGameOver { get; private set; }
+
+        public bool IsWon { get; private set; }
 
         public bool IsPaused { get; private set; }
 
@@ -38,15 +63,37 @@ namespace Match3
 
         public bool IsBonusLoopPlaying { get; private set; }
 
+        private TPAudioHandle _bgmHandle;
+
+        private bool _winFinished;
+
         void Awake()
         {
             instance = this;
             IsTouchEnabled = true;
             IsBGMLooping = true;
+            if (stageConfig != null)
+            {
+                SetStage(stageConfig);
+            }
+        }
+
+        void Start()
+        {
+            if (!string.IsNullOrEmpty(bgmKey))
+            {
+                _bgmHandle = TalriDor.Audio.PlaySound(bgmKey);
+                SetBGMLoop(IsBGMLooping);
+            }
         }
 
         void OnDestroy()
         {
+            if (_bgmHandle != null)
+            {
+                _bgmHandle.Stop();
+            }
+
             if (instance == this)
             {
                 instance = null;
@@ -54,15 +101,20 @@ namespace Match3
         }
 
         /// <summary>
-        /// Starts the level on the given stage: moves come from the stage, coins start at 0.
+        /// Starts the level on the given stage: moves come from the stage, its goals go to the
+        /// GoalsManager, coins start at 0.
         /// </summary>
         public void SetStage(StageConfig stage)
         {
             stageConfig = stage;
             MovesLeft = stage != null ? stage.numberOfMoves : 0;
+            MovesPlayed = 0;
             CoinsCounter = 0;
             IsGameOver = false;
+            IsWon = false;
             IsBonusLoopPlaying = false;
+            _winFinished = false;
+            GoalsManager.instance.SetGoals(stage);
         }
 
         public void SetGameOver(bool gameOver)
@@ -85,39 +137,87 @@ namespace Match3
             IsPaused = false;
         }
 
+        /// <summary>
+        /// False pauses the level's music (a rewarded ad is playing), true resumes it.
+        /// </summary>
         public void SetBGMLoop(bool loop)
         {
             IsBGMLooping = loop;
-        }
-
-        /// <summary>
-        /// The bonus runs after a win while moves are left: each remaining move becomes coins.
-        /// </summary>
-        public bool ShouldExecuteBonus()
-        {
-            return MovesLeft > 0;
-        }
-
-        public void PlayBonusLoop()
-        {
-            IsBonusLoopPlaying = true;
-            CoinsCounter += MovesLeft;
-            MovesLeft = 0;
-        }
-
-        /// <summary>
-        /// One move played by the board. The last one ends the level with OnOutOfMoves unless
-        /// the goals were met on it.
-        /// </summary>
-        public void UseMove(bool goalsCompleted = false)
-        {
-            if (IsGameOver || MovesLeft <= 0)
+            if (_bgmHandle == null)
             {
                 return;
             }
 
+            if (loop && _bgmHandle.IsPaused())
+            {
+                _bgmHandle.Resume();
+            }
+            else if (!loop && _bgmHandle.IsPlaying())
+            {
+                _bgmHandle.Pause();
+            }
+        }
+
+        /// <summary>
+        /// The bonus runs after a win while moves are left.
+        /// </summary>
+        public bool ShouldExecuteBonus()
+        {
+            return IsWon && MovesLeft > 0;
+        }
+
+        /// <summary>
+        /// Each move left becomes a special piece worth the remote bonusCoinAmountBySpecialPiece.
+        /// </summary>
+        public void PlayBonusLoop()
+        {
+            if (!ShouldExecuteBonus())
+            {
+                return;
+            }
+
+            IsBonusLoopPlaying = true;
+            global::Match3RemoteConfig config = ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig();
+            int coinsByPiece = config != null ? config.bonusCoinAmountBySpecialPiece : 0;
+            CoinsCounter += MovesLeft * coinsByPiece;
+            MovesLeft = 0;
+            IsBonusLoopPlaying = false;
+        }
+
+        /// <summary>
+        /// The board can take a move: the level runs, is not paused and takes touches.
+        /// </summary>
+        public bool CanPlay()
+        {
+            return !IsGameOver && !IsPaused && IsTouchEnabled && MovesLeft > 0;
+        }
+
+        /// <summary>
+        /// The board collected pieces during the current move.
+        /// </summary>
+        public void CollectPiece(int pieceId, int amount = 1)
+        {
+            if (!IsGameOver)
+            {
+                GoalsManager.instance.CollectPiece(pieceId, amount);
+            }
+        }
+
+        /// <summary>
+        /// One move played by the board, once its pieces are collected. Completed goals win the
+        /// level; otherwise the last move ends it with OnOutOfMoves. False when no move can be
+        /// played now.
+        /// </summary>
+        public bool PlayMove()
+        {
+            if (!CanPlay())
+            {
+                return false;
+            }
+
             MovesLeft--;
-            if (goalsCompleted)
+            MovesPlayed++;
+            if (GoalsManager.instance.AreGoalsCompleted())
             {
                 Win();
             }
@@ -125,26 +225,45 @@ namespace Match3
             {
                 RunOutOfMoves();
             }
+
+            return true;
         }
 
         /// <summary>
-        /// Extra moves granted by an end-game booster; play goes on.
+        /// Extra moves granted by an end-game booster.
         /// </summary>
         public void AddMoves(int moves)
         {
             MovesLeft += moves;
         }
 
+        /// <summary>
+        /// The goals are met: the win is committed, then presented (OnGoalsCompleted), then
+        /// finished with the bonus, the coins credited and OnEndGameWin.
+        /// </summary>
         public void Win()
         {
-            if (IsGameOver)
+            if (IsWon)
             {
                 return;
             }
 
+            IsWon = true;
             IsGameOver = true;
             IsTouchEnabled = false;
-            OnEndGameWin?.Invoke();
+            if (endGameWinStrategy != null)
+            {
+                endGameWinStrategy.CommitStageClear();
+            }
+
+            if (OnGoalsCompleted != null)
+            {
+                OnGoalsCompleted(FinishWin);
+            }
+            else
+            {
+                FinishWin();
+            }
         }
 
         public void RunOutOfMoves()
@@ -162,6 +281,40 @@ namespace Match3
             EndLevel(OnBubbleEscaped);
         }
 
+        /// <summary>
+        /// Runs once: the bonus still owed, the remote end-game coins, the coins credited to the
+        /// player, then OnEndGameWin.
+        /// </summary>
+        private void FinishWin()
+        {
+            if (_winFinished)
+            {
+                return;
+            }
+
+            _winFinished = true;
+            PlayBonusLoop();
+            global::Match3RemoteConfig config = ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig();
+            if (config != null)
+            {
+                CoinsCounter += config.bonusEndGameCoin;
+            }
+
+            if (CoinsCounter > 0)
+            {
+                PlayerStatus.IncrementSC(CoinsCounter, "kMatch3Reward");
+            }
+
+            if (OnEndGameWin != null)
+            {
+                OnEndGameWin();
+            }
+        }
+
+        /// <summary>
+        /// A lost ending: the level is over and takes no touch until the flow hands it back
+        /// (SetGameOver(false) after an end-game booster).
+        /// </summary>
         private void EndLevel(Action outcome)
         {
             if (IsGameOver)
@@ -169,10 +322,12 @@ namespace Match3
                 return;
             }
 
-            MovesLeft = 0;
             IsGameOver = true;
             IsTouchEnabled = false;
-            outcome?.Invoke();
+            if (outcome != null)
+            {
+                outcome();
+            }
         }
     }
 }

@@ -1,0 +1,28 @@
+using FendaDex;
+
+namespace Valroren.Analytics
+{
+    /// <summary>
+    /// Logged for each goal of a level when the level ends, as game_level_goal: the goal's piece,
+    /// the amount asked and the amount collected.
+    /// </summary>
+    public class GoalProgressEvent : SyriVikEvent
+    {
+        public GoalProgressEvent(int gameLevelId, string gameLevelConfigId, int pieceId, int amount, int collected) : base(5)
+        {
+            AddParameter("game_level_id", (double)gameLevelId);
+            AddParameter("game_level_config_id", gameLevelConfigId ?? string.Empty);
+            AddParameter("piece_id", (double)pieceId);
+            AddParameter("amount", (double)amount);
+            AddParameter("collected", (double)collected);
+        }
+
+        protected override string EventName
+        {
+            get
+            {
+                return "game_level_goal";
+            }
+        }
+    }
+}
