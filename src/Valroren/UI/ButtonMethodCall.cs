@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Valroren.UI
+{
+    /// <summary>
+    /// A button's click handler set up in the prefab rather than in code (Unity's persistent
+    /// onClick call): a click sends methodName to the target GameObject, whose component with
+    /// that public method runs it (e.g. SuggestionBoosterPopup.UseButtonAction).
+    /// </summary>
+    [RequireComponent(typeof(Button))]
+    public class ButtonMethodCall : MonoBehaviour
+    {
+        public Button button;
+        public GameObject target;
+        public string methodName;
+
+        void Awake()
+        {
+            if (button == null)
+            {
+                button = GetComponent<Button>();
+            }
+
+            if (button != null)
+            {
+                button.onClick.AddListener(Call);
+            }
+        }
+
+        private void Call()
+        {
+            if (target != null && !string.IsNullOrEmpty(methodName))
+            {
+                target.SendMessage(methodName, SendMessageOptions.RequireReceiver);
+            }
+        }
+    }
+}
