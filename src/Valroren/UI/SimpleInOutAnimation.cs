@@ -6,8 +6,9 @@ namespace Valroren.UI
 {
     /// <summary>
     /// Moves a UI element in (Show) and out (Hide) over a short time, then raises OnFinishedShow
-    /// or OnFinishedHide. The entrance plays by itself when the element starts (playOnStart).
-    /// Either end is reported on a later frame, never inside the call that started it.
+    /// or OnFinishedHide. The entrance plays by itself when the element starts (playOnStart),
+    /// unless a Show or Hide was asked for before. Either end is reported on a later frame, never
+    /// inside the call that started it.
     /// </summary>
     public class SimpleInOutAnimation : MonoBehaviour
     {
@@ -22,9 +23,11 @@ namespace Valroren.UI
 
         private Coroutine _running;
 
+        private bool _played;
+
         void Start()
         {
-            if (playOnStart)
+            if (playOnStart && !_played)
             {
                 Show(0f, false);
             }
@@ -42,6 +45,7 @@ namespace Valroren.UI
 
         private void Play(float delay, float duration, bool show)
         {
+            _played = true;
             if (_running != null)
             {
                 StopCoroutine(_running);
