@@ -4,6 +4,7 @@ using FendaDex;
 using FendaDex.Persistence;
 using Match3;
 using UnityEngine;
+using Valroren.HUD;
 using Valroren.ScreenFlow;
 
 namespace ModularBundle
@@ -15,12 +16,14 @@ namespace ModularBundle
     /// runs for its duration (hours), saved in TPPlayerPrefs so that it survives a restart, and the
     /// tick listeners hear the time left once a second. It stops when the time is over (OnBundleStop
     /// with false) or when it is bought (OnBundleStop with true). Buying goes through the shop
-    /// (TalriDor.Shop.BuyWithIAP), which grants the product's credits.
+    /// (TalriDor.Shop.BuyWithIAP), which grants the product's credits. While an offer runs, the
+    /// scene's HUD shows the bundle button (HUD element "ModularBundleButton"), set up with it.
     /// </summary>
     public class ModularBundleManager : TPSingleton<ModularBundleManager>
     {
         private const string ACTIVE_OFFER_KEY = "ModularBundle/ActiveOffer";
         private const float TICK_SECONDS = 1f;
+        public const string HUD_BUTTON_ELEMENT_ID = "ModularBundleButton";
 
         public event Action<bool> OnBundleStop;
 
@@ -113,6 +116,7 @@ namespace ModularBundle
                 _activeOffer.StartOffer();
                 TPPlayerPrefs.Instance.Set(ACTIVE_OFFER_KEY, _activeOffer);
                 FenleLix.Log("ModularBundleManager: offer started: " + _activeOffer.bundle.bundleID);
+                UpdateHUDButton();
             }
         }
 
@@ -246,6 +250,7 @@ namespace ModularBundle
             }
             _secondsToTick = TICK_SECONDS;
 
+            UpdateHUDButton();
             if (!AlreadyShowedActiveOffer())
             {
                 return;
@@ -301,6 +306,36 @@ namespace ModularBundle
             if (OnBundleStop != null)
             {
                 OnBundleStop(transactionSucceeded);
+            }
+            UpdateHUDButton();
+        }
+
+        /// <summary>
+        /// Shows the HUD's bundle button while an offer runs (setting it up when it appears) and
+        /// hides it otherwise. Nothing to do in a scene without HUD.
+        /// </summary>
+        private void UpdateHUDButton()
+        {
+            HUDController hud = FindObjectOfType<HUDController>();
+            if (hud == null)
+            {
+                return;
+            }
+
+            bool offerRunning = HasExistentOffer();
+            HUDElement element = hud.GetInstantiatedElement(HUD_BUTTON_ELEMENT_ID);
+            bool wasShown = element != null && element.gameObject.activeSelf;
+
+            hud.SetElementUnlock(HUD_BUTTON_ELEMENT_ID, offerRunning);
+            hud.ForceUpdateHUD(HUD_BUTTON_ELEMENT_ID);
+
+            if (offerRunning && !wasShown && element != null && element.gameObject.activeSelf)
+            {
+                CityBuilding.ModularBundleButton button = element.GetComponent<CityBuilding.ModularBundleButton>();
+                if (button != null)
+                {
+                    button.SetupBundle(_activeOffer.bundle);
+                }
             }
         }
 

@@ -270,7 +270,7 @@ namespace ModularBundle
 
         /// <summary>
         /// Purchase result feedback is shown by the map screen flow, whether or not the purchase
-        /// succeeded.
+        /// succeeded. This popup closes first: after a failure the feedback reopens the bundle.
         /// </summary>
         private void OnTransactionFinished(TPProduct senderProduct, bool succeeded)
         {
@@ -278,6 +278,7 @@ namespace ModularBundle
             {
                 ReportBought();
             }
+            HidePopUp();
             Match3.MapScreenFlowController.instance.ShowModularBundleFeedback(succeeded, _modularBundleConfig);
         }
 

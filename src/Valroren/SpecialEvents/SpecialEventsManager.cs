@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using FendaDex;
 using UnityEngine;
+using Valroren.ScreenFlow;
 
 namespace Valroren.SpecialEvents
 {
@@ -12,8 +13,8 @@ namespace Valroren.SpecialEvents
     /// makes its ParallelProgressionEventManager the current one, and starts the event when it has
     /// not been started. The event ends when its time is over (the manager's timeout check) or
     /// through EndParallelProgressionEvent. Entering the event switches the game to the event's
-    /// context and loads its skins, texts, audio and HUD; exiting switches back to the default
-    /// context.
+    /// context and loads its skins, texts, audio, HUD and popups; exiting switches back to the
+    /// default context.
     /// An event's content ships with the game: the bundle is made of every asset under
     /// Resources/SpecialEvents/&lt;event name&gt;/, named as in the downloaded bundle
     /// (EventConfig, ParallelProgressionConfig1, EventSkin...).
@@ -122,6 +123,12 @@ namespace Valroren.SpecialEvents
             }
 
             _currentParallelEventManager.LoadConfigs();
+            // The event's popups; EndEvent removes them again.
+            ParallelProgressionDLC dlc = _currentParallelEventManager.dlc;
+            ScreenManager.instance.AddConfig(dlc.GetEventStartPopupConfig());
+            ScreenManager.instance.AddConfig(dlc.GetInfoPopupConfig());
+            ScreenManager.instance.AddConfig(dlc.GetRewardPopupConfig());
+            ScreenManager.instance.AddConfig(dlc.GetEndOfEventPopupConfig());
             _currentParallelEventManager.EnterEvent();
             ParallelProgressionPersistence.SetPlayerAccessed(true);
             return true;
