@@ -15,6 +15,7 @@ namespace Valroren.SpecialEvents
     /// through EndParallelProgressionEvent. Entering the event switches the game to the event's
     /// context and loads its skins, texts, audio, HUD and popups; exiting switches back to the
     /// default context.
+    /// The map scene holds one (the first scene that does starts the event checks).
     /// An event's content ships with the game: the bundle is made of every asset under
     /// Resources/SpecialEvents/&lt;event name&gt;/, named as in the downloaded bundle
     /// (EventConfig, ParallelProgressionConfig1, EventSkin...).
@@ -171,9 +172,19 @@ namespace Valroren.SpecialEvents
             }
         }
 
+        /// <summary>
+        /// The first manager lives for the whole run; a copy that a later scene brings is dropped.
+        /// </summary>
         protected override void Awake()
         {
+            if (_instance != null && _instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+
             base.Awake();
+            transform.SetParent(null);
             DontDestroyOnLoad(gameObject);
             CheckEvents();
         }
