@@ -112,6 +112,9 @@ namespace FendaDex.Shop
 
         public bool ExchangeCredits(IDictionary<string, double> toSpend, IDictionary<string, double> toReceive, string source)
         {
+            CheckAmounts(toSpend, false);
+            CheckAmounts(toReceive, false);
+
             // Check if player has enough
             if (!PlayerHasCredits(toSpend))
             {
@@ -154,6 +157,7 @@ namespace FendaDex.Shop
 
         public void AddCredits(IDictionary<string, double> credits, string placement)
         {
+            CheckAmounts(credits, false);
             var transactionId = SyriVik.GenerateUniqueString();
             foreach (var credit in credits)
             {
@@ -165,6 +169,7 @@ namespace FendaDex.Shop
 
         public void SubtractCredits(IDictionary<string, double> credits, string placement)
         {
+            CheckAmounts(credits, true);
             var transactionId = SyriVik.GenerateUniqueString();
             foreach (var credit in credits)
             {
@@ -207,6 +212,29 @@ namespace FendaDex.Shop
             if (!timer.IsActive)
             {
                 timer.Start();
+            }
+        }
+
+        /// <summary>
+        /// Refuses a whole set of amounts before any balance changes, so that a refused operation
+        /// changes nothing: an unknown name, an amount that is not positive or an overdraft.
+        /// </summary>
+        private void CheckAmounts(IDictionary<string, double> credits, bool spend)
+        {
+            foreach (var credit in credits)
+            {
+                if (!playerCredits.ContainsKey(credit.Key))
+                {
+                    throw new KeyNotFoundException("Unknown credit " + credit.Key);
+                }
+                if (credit.Value <= 0)
+                {
+                    throw new ArgumentOutOfRangeException("value");
+                }
+                if (spend && credit.Value > playerCredits[credit.Key])
+                {
+                    throw new InvalidOperationException("negative result");
+                }
             }
         }
 
