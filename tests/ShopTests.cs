@@ -59,9 +59,9 @@ namespace Tests
             return credits;
         }
 
-        static IShop StartShop()
+        static IShop StartShop(out IIAPManagerComponent iap)
         {
-            var iap = IAPManagerFactory.Create(new ShopAnalytics(SyriVik.Instance));
+            iap = IAPManagerFactory.Create(new ShopAnalytics(SyriVik.Instance));
             iap.Initialize();
             var shop = ShopManager.Create(iap, TalriDor.Credits);
             ((ITPAppComponent)shop).Initialize();
@@ -178,6 +178,143 @@ namespace Tests
                 PlayerPrefs.SetString(SavedCredits, saved);
                 FetchRemote("DefaultCredits", null);
             }
+        }
+
+        [Fact]
+        public void CatalogueHoldsEveryOfferedBundleAndPurchaseCountsSurviveARestart()
+        {
+            var offered = BundleOffersRemoteConfig.GetConfig().bundleOffers.SelectMany(o => new[] { o.bundle.productID, o.bundle.productIDRaw });
+            Assert.All(offered, id => Assert.True(TalriDor.Shop.GetProduct(id)?.IsIAP, id));
+
+            var product = TalriDor.Shop.GetProduct("booster_more_moves");
+            Credits.AddCredits(SC, 80, "test");
+            Assert.True(TalriDor.Shop.BuyWithCredits(product, product.CreditPaymentMethods.First()));
+            Assert.Equal(product.PurchaseCount, StartShop(out _).GetProduct(product.Name).PurchaseCount);
+
+            string saved = PlayerPrefs.GetString(SavedCounts);
+            PlayerPrefs.DeleteKey(SavedCounts);
+            var firstRun = StartShop(out _);
+            Assert.Equal(TalriDor.Shop.Products.Select(p => p.Name), firstRun.Products.Select(p => p.Name));
+            Assert.All(firstRun.Products, p => Assert.Equal(0, p.PurchaseCount));
+            PlayerPrefs.SetString(SavedCounts, saved);
+            Credits.SubtractCredits(MoreMoves, 1, "test");
+        }
+
+        [Fact]
+        public void BuyingWithCreditsSpendsThePriceAndGrantsTheProduct()
+        {
+            var product = TalriDor.Shop.GetProduct("booster_rainbow");
+            Credits.AddCredits(SC, 120, "test");
+            double sc = Credits.GetCreditValue(SC), rainbow = Credits.GetCreditValue(Rainbow), count = product.PurchaseCount;
+
+            Assert.True(TalriDor.Shop.BuyWithCredits(product, product.CreditPaymentMethods.First()));
+
+            Assert.Equal(new[] { sc - 120, rainbow + 1, count + 1 }, new[] { Credits.GetCreditValue(SC), Credits.GetCreditValue(Rainbow), product.PurchaseCount });
+            Credits.SubtractCredits(Rainbow, 1, "test");
+        }
+
+        [Fact]
+        public void ACreditPurchaseThePlayerCannotPayIsRefusedLoggedAndNotCounted()
+        {
+            var product = TalriDor.Shop.GetProduct("booster_rainbow");
+            var cheaperPrice = TalriDor.Shop.GetProduct("booster_more_moves").CreditPaymentMethods.First();
+            double sc = Credits.GetCreditValue(SC), rainbow = Credits.GetCreditValue(Rainbow), count = product.PurchaseCount;
+            int since = EventCount;
+            Credits.SetCredits(SC, 100, "test");
+
+            Assert.False(TalriDor.Shop.BuyWithCredits(product, product.CreditPaymentMethods.First()));
+            Assert.False(TalriDor.Shop.BuyWithCredits(product, cheaperPrice));
+
+            Assert.Equal(new[] { 100, rainbow, count }, new[] { Credits.GetCreditValue(SC), Credits.GetCreditValue(Rainbow), product.PurchaseCount });
+            Assert.Equal(new[] { "playerSC 100 120 booster_rainbow", "playerSC 100 120 booster_rainbow" }, Events("tp_no_currency", since).Select(e =>
+                e["fail_transaction_credit"] + " " + e["fail_credit_current"] + " " + e["fail_credit_delta"] + " " + e["fail_transaction_source"]));
+            Credits.SetCredits(SC, sc, "test");
+        }
+
+        [Fact]
+        public void RealMoneyPurchaseFailsUnpaidAndOnlyAnApprovedOneCreditsAndIsVerified()
+        {
+            var product = TalriDor.Shop.GetProduct("sc_pack_2");
+            double sc = Credits.GetCreditValue(SC), count = product.PurchaseCount;
+            int since = EventCount, requests = GameServer.Requests.Count;
+            FirebaseAnalytics.UserProperties.TryGetValue("cumulative_purchases", out string purchases);
+            var results = new List<string>();
+
+            TalriDor.Shop.BuyWithIAP(product, (succeeded, reason) => results.Add(succeeded + " " + reason));
+            GameWorld.RunUntil(() => results.Count == 1);
+            Assert.Equal(new[] { sc, count }, new[] { Credits.GetCreditValue(SC), product.PurchaseCount });
+
+            StandardPurchasingModule.TestApprovePurchase("sc_pack_2", GoogleReceipt);
+            TalriDor.Shop.BuyWithIAP(product, (succeeded, reason) => results.Add(succeeded + " " + reason));
+            GameWorld.RunUntil(() => results.Count == 2);
+            Assert.Equal(new[] { "False PaymentDeclined", "True Unknown" }, results);
+            Assert.Equal(new[] { sc + 550, count + 1 }, new[] { Credits.GetCreditValue(SC), product.PurchaseCount });
+            Assert.Equal(sc + 550, Saved()[SC]);
+
+            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 1);
+            var verify = GameServer.Requests.Skip(requests).Single(r => r.Path == "/iapverifier/google");
+            Assert.Contains("productId=sc_pack_2", verify.Body);
+            Assert.Contains("purchaseToken=token-1", verify.Body);
+            var purchase = Events("tp_iap_purchase", since)[0];
+            Assert.Equal(new object[] { "sc_pack_2", "false" }, new[] { purchase["product_id"], purchase["tpurchase_valid"] });
+            Assert.Equal(2, Events("tp_iap_request", since).Count);
+            FirebaseAnalytics.UserProperties.TryGetValue("cumulative_purchases", out string purchasesAfter);
+            Assert.Equal(purchases, purchasesAfter);
+            Credits.SetCredits(SC, sc, "test");
+        }
+
+        [Fact]
+        public void RealMoneyPurchasesGoOneAtATimeForStoreProductsOnceTheStoreIsReady()
+        {
+            var pack = TalriDor.Shop.GetProduct("sc_pack_1");
+            double sc = Credits.GetCreditValue(SC);
+            var results = new List<string>();
+            IAPPurchaseCompleted record = (succeeded, reason) => results.Add(succeeded + " " + reason);
+
+            TalriDor.Shop.BuyWithIAP(pack, record);
+            Assert.Throws<InvalidOperationException>(() => TalriDor.Shop.BuyWithIAP(pack, record));
+            GameWorld.RunUntil(() => results.Count == 1);
+            TalriDor.Shop.BuyWithIAP(TalriDor.Shop.GetProduct("booster_more_moves"), record);
+            var shop = StartShop(out var iap);
+            shop.BuyWithIAP(shop.GetProduct("sc_pack_1"), record);
+
+            Assert.Equal(new[] { "False PaymentDeclined", "False ProductUnavailable", "False PurchasingUnavailable" }, results);
+            Assert.Equal(sc, Credits.GetCreditValue(SC));
+            Assert.Equal("Unavailable", iap.GetProductLocalizedPrice(shop.GetProduct("sc_pack_1")));
+        }
+
+        [Fact]
+        public void ShopShowsTheStorePriceForRealMoneyAndTheCreditPriceOtherwise()
+        {
+            GameObject.Find("ShopButton").GetComponent<Button>().onClick.Invoke();
+            var popup = ScreenManager.instance.GetShownPopup<ShopPopup>(ShopScreenFlow.SHOP_POPUP_ID);
+            var prices = popup.itemsParent.Cast<Transform>().ToDictionary(item => item.name, item => item.GetComponent<Text>().text);
+            GameWorld.RunUntil(() => popup.IsShown);
+            popup.closeButton.onClick.Invoke();
+
+            Assert.Equal("$0.99", prices["sc_pack_1"]);
+            Assert.Equal("80 playerSC", prices["booster_more_moves"]);
+            Assert.Equal("$0.99", prices["bundle_starter_offer"]);
+            Assert.DoesNotContain("bundle_starter", prices.Keys);
+            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(ShopScreenFlow.SHOP_POPUP_ID) == null);
+        }
+
+        [Fact]
+        public void RestoringPurchasesIsRejectedWhereTheStoreCannotRestore()
+        {
+            var rejected = new List<string>();
+            TalriDor.Shop.RestorePurchases().Catch(e => rejected.Add("google"));
+
+            var buildInfo = TPBuildInfo.GetBuildInfo();
+            buildInfo.store = "apple";
+            var apple = StartShop(out _);
+            apple.RestorePurchases().Catch(e => rejected.Add("apple before the store is ready"));
+            Engine.Frame();
+            apple.RestorePurchases().Catch(e => rejected.Add("apple, nothing to restore"));
+            buildInfo.store = "google";
+
+            GameWorld.RunUntil(() => rejected.Count == 3);
+            Assert.Equal(new[] { "google", "apple before the store is ready", "apple, nothing to restore" }, rejected);
         }
     }
 }
