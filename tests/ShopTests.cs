@@ -28,9 +28,9 @@ namespace Tests
         const string SavedCredits = "TPObjectSerializer/_TPCreditManager";
         const string SavedCounts = "TPObjectSerializer/_TPProductCount";
 
-        // A Google Play receipt as Unity IAP hands it over (unified receipt around the store's payload).
-        const string GoogleReceipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"GPA.1\",\"Payload\":"
-            + "\"{\\\"json\\\":\\\"{\\\\\\\"purchaseToken\\\\\\\":\\\\\\\"token-1\\\\\\\"}\\\",\\\"signature\\\":\\\"sig\\\"}\"}";
+        // A Google Play receipt as Unity IAP hands it over: the unified receipt around the store's payload.
+        static readonly string GoogleReceipt = Json(new { Store = "GooglePlay", TransactionID = "GPA.1",
+            Payload = Json(new { json = Json(new { purchaseToken = "token-1" }), signature = "sig" }) });
 
         public ShopTests()
         {
@@ -38,6 +38,11 @@ namespace Tests
         }
 
         static ICredits Credits => TalriDor.Credits;
+
+        static string Json(object value)
+        {
+            return System.Text.Json.JsonSerializer.Serialize(value);
+        }
 
         static int EventCount => FirebaseAnalytics.LoggedEvents.Count;
 
@@ -308,10 +313,10 @@ namespace Tests
             var buildInfo = TPBuildInfo.GetBuildInfo();
             buildInfo.store = "apple";
             var apple = StartShop(out _);
+            buildInfo.store = "google";
             apple.RestorePurchases().Catch(e => rejected.Add("apple before the store is ready"));
             Engine.Frame();
             apple.RestorePurchases().Catch(e => rejected.Add("apple, nothing to restore"));
-            buildInfo.store = "google";
 
             GameWorld.RunUntil(() => rejected.Count == 3);
             Assert.Equal(new[] { "google", "apple before the store is ready", "apple, nothing to restore" }, rejected);
