@@ -30,9 +30,10 @@ namespace Player
             return SceneManager.GetActiveScene().buildIndex == FirstGameScene && TalriDor.IsInitialized;
         }
 
-        // Scene 0: one GameObject with ValrorenInitialization, its splash screen the default loading screen.
+        // Scene 0: DotweenInit and one GameObject with ValrorenInitialization, its splash screen the default loading screen.
         static void BuildInitialization()
         {
+            Object.Instantiate(Resources.Load<GameObject>("DotweenInit"));
             var initialization = new GameObject("ValrorenInitialization").AddComponent<ValrorenInitialization>();
             initialization.SplashLoadingScreen = Resources.Load<LoadingScreenBase>("TPDefaultLoadingScreen");
         }

@@ -20,6 +20,7 @@ namespace FendaDex.Social
         /// Requests grouped by type; FetchSocialRequests delivers a dictionary of the same shape.
         /// </summary>
         Dictionary<TPSocialRequest.RequestType, List<TPSocialRequest>> CachedRequests { get; }
+        List<TPSocialUser> CachedFriends { get; }
         bool IsAvailable { get; }
         
         bool IsLoggedIn();
