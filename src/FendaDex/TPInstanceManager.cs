@@ -231,6 +231,8 @@ namespace FendaDex
 			while (pool.Count() < numberOfInstances)
 			{
 				PoolableObject instance = NewInstance(prefab);
+				// Stored instances outlive scene loads, like the ones Destroy stores.
+				DontDestroyOnLoad(instance.gameObject);
 				pool.AddInstance(instance, true);
 			}
 		}
@@ -303,6 +305,7 @@ namespace FendaDex
 				for( int i=0; i<entry.init; i++ )
 				{
 					PoolableObject instance = NewInstance(entry.prefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
+					DontDestroyOnLoad(instance.gameObject);
 					pool.AddInstance(instance, true);
 				}
 

@@ -301,13 +301,16 @@ namespace FendaDex
         }
 
         /// <summary>
-        /// The game user is logged out before the installation login starts, and the cloud save id
-        /// is updated last.
+        /// The game user is logged out before the installation login starts; the cloud save id is
+        /// cleared at once and takes the new user when that login is done.
         /// </summary>
         private void ChangeLoggedGameUser()
         {
             authProvider.LogoutGameUser();
-            authProvider.LoginWithInstallation();
+            authProvider.LoginWithInstallation()
+                .Then(() => UpdateCloudSaveGameUserId())
+                .Catch(exception => this.LogWarning("Installation login after logout failed: {0}", exception.Message))
+                .Done();
             UpdateCloudSaveGameUserId();
         }
 

@@ -67,6 +67,7 @@ namespace FendaDex
 		#region Modules
 
 	    private static bool modulesCreated;
+	    private static bool installLogged;
 	    public static ITPAds Ads { get; private set; }
 		public static IRemoteConfig RemoteConfig { get { return remoteConfigHandler; } }
 		public static IDLCManager DLC { get { return dlc; } }
@@ -573,9 +574,11 @@ namespace FendaDex
 			var initializationTime = GetInitializationTime();
 			FenleLix.LogColor("[TalriDor] initialization time = " + initializationTime, "#31ce3e");
 
-			// The install event is sent only on an install, with the time taken to start up.
-			if (App.Install.IsInstall())
+			// The install event is sent only on an install, with the time taken to start up, and
+			// once: a relaunch after a save restore is no new install.
+			if (App.Install.IsInstall() && !installLogged)
 			{
+				installLogged = true;
 				appAnalytics.LogInstall(WebUtils.GetInternetStatus(), false, GetInitializationTime());
 			}
 

@@ -107,8 +107,18 @@ namespace FendaDex.Ads.Mediation.Loading
                 UnregisterNetworksCallbacks(adNetworksById.Values);
             }
 
-            // Timers are not stopped here; a timer firing after Shutdown reaches analytics and
-            // adNetworksById through null-forgiving access.
+            // The load timers stop too, so none fires into the cleared fields below.
+            foreach (var timers in new[] { firstLoadTimers, loadCutOffTimers })
+            {
+                foreach (var timer in timers?.Values ?? Enumerable.Empty<ITimer>())
+                {
+                    if (timer.IsActive)
+                    {
+                        timer.Stop();
+                    }
+                }
+            }
+
             analytics = null;
             adNetworksById = null;
         }
