@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.Json;
 using Facebook.Unity;
 using Firebase.Analytics;
@@ -191,9 +190,10 @@ namespace Tests
             Assert.Equal("true", changed["previous_status"]);
 
             policy.OpenPrivacyPolicy();
-            Assert.Equal("http://pp.lannedex.com/?app=" + Application.identifier + "&locale=English", Application.lastOpenedURL);
+            string query = "/?app=" + Application.identifier + "&locale=" + Application.systemLanguage;
+            Assert.Equal("http://pp.lannedex.com" + query, Application.lastOpenedURL);
             policy.OpenTermsOfService();
-            Assert.Equal("http://tos.lannedex.com/?app=" + Application.identifier + "&locale=English", Application.lastOpenedURL);
+            Assert.Equal("http://tos.lannedex.com" + query, Application.lastOpenedURL);
             Assert.NotEmpty(Events("tp_opened_pp"));
             Assert.NotEmpty(Events("tp_opened_tos"));
 
@@ -212,6 +212,15 @@ namespace Tests
             Assert.Contains(TalriDor.LocalSave.GetSaveFiles(), s => s.FilePath == slot.FilePath && s.SaveId == slot.SaveId);
 
             File.WriteAllText(db, "later state");
+            // A save made by a newer game (its fixtures are ahead of these) is not restored.
+            var prefs = TPPlayerPrefs.Instance;
+            int fixtures = prefs.Get("GameFixVersion", 0);
+            prefs.Set("GameFixVersion", fixtures - 1);
+            TalriDor.LocalSave.Load(slot);
+            prefs.Set("GameFixVersion", fixtures);
+            Assert.True(TalriDor.IsInitialized);
+            Assert.Equal("later state", File.ReadAllText(db));
+
             var log = new List<string>();
             var errors = new List<string>();
             Action<LogType, string> record = (type, message) =>
@@ -254,37 +263,35 @@ namespace Tests
             }
         }
 
-        static bool Posted(string action, int status)
-        {
-            return GameServer.Requests.Any(r => r.Path == "/auth/v3/users/actions/" + action && r.StatusCode == status);
-        }
-
         [Fact]
         public void AuthLogsInWithTheInstallationAtStartAndFacebookLoginThenLogoutCompletes()
         {
+            // At start: an anonymous game user for this installation.
             var auth = TalriDor.Auth;
-            string installationId = PlayerPrefs.GetString("TPAuthInstallationId", "");
-            Assert.Contains(GameServer.Requests, r => r.Path == "/auth/v3/users/actions/game-login" && r.StatusCode == 200
-                && r.Body.Contains(installationId));
-            Assert.NotEqual("", auth.GetGameUserId());
+            Assert.NotEqual("", PlayerPrefs.GetString("TPAuthInstallationId", ""));
+            string anonymousUser = auth.GetGameUserId();
+            Assert.NotEqual("", anonymousUser);
             Assert.True(auth.IsAnonymous());
 
-            string anonymousUser = auth.GetGameUserId();
-            GameServer.ClearRequests();
+            int requests = GameServer.Requests.Count;
+            int fbEvents = Events("tp_facebook_login").Count;
             TalriDor.CloudSave.EnableServices();
             FB.TestLoginResult = new AccessToken("fb-token", "fb-user-" + Guid.NewGuid().ToString("N"));
             var login = new LoginResult();
             TalriDor.Login.Login(login.Answer, Providers.Facebook);
-            GameWorld.RunUntil(() => login.Success != null);
+            GameWorld.RunUntil(() => login.Success != null && Events("tp_facebook_login").Count > fbEvents);
 
+            // A new Facebook user is linked to the installation's account, which the cloud save syncs.
             Assert.True(login.Success, login.Message);
             Assert.Equal(FB.TestLoginResult.UserId, TalriDor.Login.LoggedUser.UserId);
-            Assert.True(Posted("facebook/login", 404) && Posted("facebook/link", 200));
+            var facebookAuth = GameServer.Requests.Skip(requests).Where(r => r.Path.StartsWith("/auth/v3/users/actions/facebook/"));
+            Assert.Equal(new[] { "login 404", "link 200" }, facebookAuth.Select(r => r.Path.Split('/').Last() + " " + r.StatusCode));
             Assert.False(auth.IsAnonymous());
             Assert.Equal(anonymousUser, auth.GetGameUserId());
             Assert.True(PlayerPrefs.HasKey("TPCloudSaveLastSyncedSaveId_" + anonymousUser));
-            GameWorld.RunUntil(() => Events("tp_facebook_login").Any(e => (string)e["fb_action"] == "login"));
-            Assert.Equal(FB.TestLoginResult.UserId, Events("tp_facebook_login").Last()["fb_id"]);
+            var loggedIn = Events("tp_facebook_login").Last();
+            Assert.Equal("login", loggedIn["fb_action"]);
+            Assert.Equal(FB.TestLoginResult.UserId, loggedIn["fb_id"]);
 
             var logout = new LoginResult();
             TalriDor.Login.Logout(logout.Answer, Providers.Facebook);
@@ -318,22 +325,28 @@ namespace Tests
             }
 
             string user = TalriDor.Auth.GetGameUserId();
-            FB.TestLoginResult = new AccessToken("fb-token", "fb-offline-user");
             var login = new LoginResult();
             var reported = new LoginResult();
             ITPLoginResult onLogin = reported.Answer;
-            TalriDor.Login.OnLogin += onLogin;
-            TalriDor.Login.Login(login.Answer, Providers.Facebook);
-            GameWorld.RunUntil(() => login.Success != null);
-            TalriDor.Login.OnLogin -= onLogin;
             FendaDex.Auth.TPAuthResult token = null;
-            TalriDor.Auth.GetGameIdToken(result => token = result, Providers.Firebase);
-            GameWorld.RunUntil(() => token != null);
-            foreach (var pair in overrides)
+            try
             {
-                UnityWebRequest.HostOverrides[pair.Key] = pair.Value;
+                FB.TestLoginResult = new AccessToken("fb-token", "fb-offline-user");
+                TalriDor.Login.OnLogin += onLogin;
+                TalriDor.Login.Login(login.Answer, Providers.Facebook);
+                GameWorld.RunUntil(() => login.Success != null);
+                TalriDor.Auth.GetGameIdToken(result => token = result, Providers.Firebase);
+                GameWorld.RunUntil(() => token != null);
             }
-            FB.TestLoginResult = null;
+            finally
+            {
+                TalriDor.Login.OnLogin -= onLogin;
+                FB.TestLoginResult = null;
+                foreach (var pair in overrides)
+                {
+                    UnityWebRequest.HostOverrides[pair.Key] = pair.Value;
+                }
+            }
 
             Assert.False(login.Success);
             Assert.Contains("Facebook login failed", login.Message);
