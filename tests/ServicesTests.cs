@@ -233,6 +233,7 @@ namespace Tests
             };
             Engine.LogWritten += record;
             int installs = Events("tp_install").Count;
+            var interstitials = TalriDor.Ads.Interstitial;
             TalriDor.LocalSave.Load(slot);
 
             Assert.Equal("saved state", File.ReadAllText(db));
@@ -246,6 +247,13 @@ namespace Tests
             Assert.Empty(errors);
             Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
             Assert.Equal(installs, Events("tp_install").Count);
+            // The relaunch made new ads; the ones from before are shut down and load or show no more.
+            Assert.NotSame(interstitials, TalriDor.Ads.Interstitial);
+            int events = FirebaseAnalytics.LoggedEvents.Count;
+            bool closed = false;
+            interstitials.ShowAd(new FendaDex.Ads.AdLocation("EndGameScreen"), () => closed = true);
+            Assert.True(closed);
+            Assert.Equal(events, FirebaseAnalytics.LoggedEvents.Count);
 
             File.WriteAllBytes(db, original);
             File.Delete(slot.FilePath);

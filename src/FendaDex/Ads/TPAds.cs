@@ -81,6 +81,7 @@ namespace FendaDex.Ads
         {
             // Throws if Shutdown runs before the config callback has created the mediators.
             rewardedMediator.Shutdown();
+            interstitialMediator.Shutdown();
         }
 
         void ITPAppComponent.NotifyAppPause()
