@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using FendaDex;
+using Firebase.Analytics;
+using Match3;
+using ModularBundle;
+using UnityEngine;
+using UnityEngine.UI;
+using Valroren;
+using Valroren.HUD;
+using Valroren.ScreenFlow;
+using Valroren.SpecialEvents;
+using Xunit;
+
+namespace Tests
+{
+    // The parallel progression special event and the modular bundle offers, from the map scene.
+    public class SpecialEventTests
+    {
+        public SpecialEventTests()
+        {
+            GameWorld.Start();
+        }
+
+        static bool HasHUDConfig(string elementId)
+        {
+            return HUDController.instance.GetInstantiatedElement(elementId) != null;
+        }
+
+        static int CountEvents(string name)
+        {
+            lock (FirebaseAnalytics.LoggedEvents)
+            {
+                return FirebaseAnalytics.LoggedEvents.Count(e => e.Key == name);
+            }
+        }
+
+        [Fact]
+        public void EventStartsAtMapLoadEntersExitsAndEndsWhenItsTimeIsOver()
+        {
+            SpecialEventsManager events = SpecialEventsManager.Instance;
+            var evt = events.GetActiveEvent<ParallelProgressionEvent>();
+            Assert.NotNull(evt);
+            Assert.True(ParallelProgressionPersistence.GetEventStarted(evt.id));
+            string id = evt.id;
+
+            Assert.True(events.EnterParallelProgressionEvent());
+            Assert.True(GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION));
+            Assert.True(HasHUDConfig("EventBottomTimer") && HasHUDConfig("EventExitButton"));
+            events.ExitParallelProgressionEvent();
+            Assert.Equal(GameContext.DEFAULT, GameContextController.instance.progressionContext);
+
+            events.EnterParallelProgressionEvent();
+            DateTime start = evt.GetStartTime(), end = evt.GetEndTime();
+            evt.SetTimeWindow(DateTime.UtcNow.AddHours(-2), DateTime.UtcNow.AddHours(-1));
+            GameWorld.RunUntil(() => !events.IsParallelProgressionEventRunning(), 120);
+            Assert.Equal(GameContext.DEFAULT, GameContextController.instance.progressionContext);
+            Assert.True(ParallelProgressionPersistence.GetEventData(id).IsEventOver);
+
+            // back to a running event, as at start-up
+            evt.SetTimeWindow(start, end);
+            events.CheckEvents();
+            Assert.True(events.IsParallelProgressionEventRunning());
+        }
+
+        [Fact]
+        public void PassingTheLastEventStageWinsOnceAndClaimsTheRewards()
+        {
+            SpecialEventsManager events = SpecialEventsManager.Instance;
+            Assert.True(events.EnterParallelProgressionEvent());
+            int sc = PlayerStatus.GetCurrentSC(), lives = LivesManager.instance.CurrentLives;
+            int rainbows = PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW);
+            LivesManager.instance.IncreaseLives(1 - lives, "test");
+            ProgressionController.SetCurrentStageIndex(1);
+            int rewardEvents = CountEvents("event_reward_collected");
+            int stages = ProgressionController.Instance.GetTotalNumberOfStages();
+
+            for (int i = 0; i < stages; i++)
+            {
+                ProgressionController.UpdateCurrentStageIndex(1);
+            }
+            ProgressionController.UpdateCurrentStageIndex(1);
+
+            Assert.True(ParallelProgressionPersistence.GetPlayerWon());
+            Assert.Equal(stages, PlayerStatus.GetCurrentStageIndex());
+            Assert.Equal(sc + 500, PlayerStatus.GetCurrentSC());
+            Assert.Equal(3, LivesManager.instance.CurrentLives);
+            Assert.Equal(rainbows + 1, PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW));
+            Assert.Equal(rewardEvents + 1, CountEvents("event_reward_collected"));
+
+            ParallelProgressionPersistence.SetPlayerWon(false);
+            ProgressionController.SetCurrentStageIndex(1);
+            events.ExitParallelProgressionEvent();
+            PlayerStatus.SetCurrentSC(sc, "test");
+            LivesManager.instance.IncreaseLives(lives - 3, "test");
+            PlayerStatus.SetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW, rainbows, "test");
+        }
+
+        [Fact]
+        public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensAndExpiry()
+        {
+            ModularBundleManager bundles = ModularBundleManager.instance;
+            string pauseDate = PlayerPrefs.GetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, string.Empty);
+            PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, DateTime.Now.AddDays(-4).ToString());
+            int sc = PlayerStatus.GetCurrentSC();
+            ScreenManager screens = ScreenManager.instance;
+
+            Assert.NotNull(bundles.CheckAvailableOffer());
+            ModularBundlePopup popup = null;
+            bundles.ShowAndStartActiveOffer(p => popup = p);
+            Assert.NotNull(popup);
+            Engine.RunFrames(90);
+            Assert.NotNull(popup.bundleTheme);
+            Assert.False(string.IsNullOrEmpty(popup.originalPriceText.text));
+            Assert.False(string.IsNullOrEmpty(popup.newPriceText.text));
+            Assert.False(string.IsNullOrEmpty(popup.timerValue.text));
+            HUDElement hudButton = HUDController.instance.GetInstantiatedElement(ModularBundleManager.HUD_BUTTON_ELEMENT_ID);
+            Assert.True(hudButton != null && hudButton.gameObject.activeSelf);
+
+            popup.buyButton.onClick.Invoke();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID) != null);
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) == null);
+            Assert.Equal(sc, PlayerStatus.GetCurrentSC());
+            screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID).Hide();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) != null);
+
+            screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID).Hide();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) == null);
+            hudButton.GetComponent<Button>().onClick.Invoke();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) != null);
+            screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID).Hide();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) == null);
+
+            bundles.GetActiveOffer().StartOffer(DateTime.Now.AddHours(-bundles.GetActiveOffer().duration - 1));
+            GameWorld.RunUntil(() => bundles.GetActiveOffer() == null, 120);
+            Engine.RunFrames(70);
+            Assert.False(hudButton.gameObject.activeSelf);
+            PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, pauseDate);
+        }
+
+        [Fact]
+        public void DebugCanvasBundleTriggersPrintValidOrInvalidPerRule()
+        {
+            GameObject canvas = UnityEngine.Object.Instantiate(Resources.Load("FenleLixCanvas") as GameObject);
+            ModularBundleTriggersTest screen = canvas.GetComponentInChildren<ModularBundleTriggersTest>(true);
+            string pauseDate = PlayerPrefs.GetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, string.Empty);
+            int sc = PlayerStatus.GetCurrentSC();
+            int rainbows = PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW);
+
+            Func<Action, string> run = test =>
+            {
+                test();
+                return screen.triggerText.text;
+            };
+
+            PlayerStatus.SetCurrentSC(999, "test");
+            Assert.Equal("sclessthan trigger\nvalid", run(screen.TestSC));
+            PlayerStatus.SetCurrentSC(1000, "test");
+            Assert.Equal("sclessthan trigger\ninvalid", run(screen.TestSC));
+
+            PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, DateTime.Now.AddDays(-2).ToString());
+            Assert.Equal("daysout trigger\nvalid", run(screen.TestDaysOut));
+            PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, DateTime.Now.AddDays(-1).ToString());
+            Assert.Equal("daysout trigger\ninvalid", run(screen.TestDaysOut));
+
+            int times = PlayerStatus.GetNumberOfTimesOnActualLevel();
+            PlayerStatus.IncrementNumberOfTimesOnActualLevel();
+            PlayerStatus.IncrementNumberOfTimesOnActualLevel();
+            Assert.Equal("consecutiveloses trigger\nvalid", run(screen.TestLoses));
+
+            PlayerStatus.SetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW, 100, "test");
+            Assert.Equal("boosterslessthan trigger\ninvalid", run(screen.TestBoosters));
+
+            PlayerStatus.ResetNumberOfTimesOnActualLevel();
+            for (int i = 0; i < times; i++)
+            {
+                PlayerStatus.IncrementNumberOfTimesOnActualLevel();
+            }
+            PlayerStatus.SetCurrentSC(sc, "test");
+            PlayerStatus.SetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW, rainbows, "test");
+            PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, pauseDate);
+            UnityEngine.Object.Destroy(canvas);
+        }
+    }
+}
