@@ -45,6 +45,7 @@ namespace UnityEngine
         static readonly List<KeyCode> pendingDown = new List<KeyCode>();
         static readonly HashSet<KeyCode> downNow = new HashSet<KeyCode>();
         static int downFrame = -1;
+        static int pendingFrame = -1;
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
@@ -53,10 +54,12 @@ namespace UnityEngine
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
 
-        /// <summary>Test hook: the key reads as pressed down (GetKeyDown) during the next frame that asks for keys.</summary>
+        /// <summary>Test hook: the key reads as pressed down (GetKeyDown) during the next frame only, as in Unity: a press that
+        /// no one reads in that frame is gone.</summary>
         public static void SimulateKeyDown(KeyCode key)
         {
             pendingDown.Add(key);
+            pendingFrame = Time.frameCount;
         }
 
         /// <summary>Test hook: the key (or mouse button Mouse0..Mouse2) stays held for GetKey until released here.</summary>
@@ -78,15 +81,18 @@ namespace UnityEngine
             touchList = touches == null ? new Touch[0] : (Touch[])touches.Clone();
         }
 
-        /// <summary>Keys simulated since the last frame that asked become the pressed-down keys of the current frame.</summary>
+        /// <summary>Keys simulated during the previous frame become the pressed-down keys of the current frame.</summary>
         static void Refresh()
         {
             if (downFrame != Time.frameCount)
             {
                 downNow.Clear();
-                if (pendingDown.Count > 0)
+                if (pendingDown.Count > 0 && pendingFrame < Time.frameCount)
                 {
-                    downNow.UnionWith(pendingDown);
+                    if (pendingFrame == Time.frameCount - 1)
+                    {
+                        downNow.UnionWith(pendingDown);
+                    }
                     pendingDown.Clear();
                 }
                 downFrame = Time.frameCount;
