@@ -226,6 +226,94 @@ namespace Tests
             }
         }
 
+        static void LoadScene(string name)
+        {
+            var screen = TPLoadingScreenManager.LoadScene(name, 0f);
+            GameWorld.RunUntil(() => screen == null);
+            Assert.Equal(name, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Plays the current stage in the Match3 scene and wins it; returns whether a life was at stake while playing.</summary>
+        static bool PlayAndWin()
+        {
+            LoadScene("Match3");
+            bool atStake = PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0) == 1;
+            Match3Controller.instance.Win();
+            return atStake;
+        }
+
+        [Fact]
+        public void WinningALevelMarksItWonFreesTheLifeAndAdvancesWithAShellOutsideTheEvent()
+        {
+            int stage = PlayerStatus.GetCurrentStageIndex(), shells = PlayerStatus.GetCurrentShells(), sc = PlayerStatus.GetCurrentSC();
+            bool won = PlayerStatus.instance.wonMatch3Stage;
+            var events = SpecialEventsManager.Instance;
+            int eventStage = ParallelProgressionPersistence.GetCurrentStage();
+            int eventFurthest = ParallelProgressionPersistence.GetCurrentParallelProgressionData()?.FurthestStage ?? 0;
+            try
+            {
+                ProgressionController.SetCurrentStageIndex(1);
+                PlayerStatus.instance.wonMatch3Stage = false;
+                PlayerStatus.IncrementNumberOfTimesOnActualLevel();
+                Assert.True(PlayAndWin());
+                Assert.True(PlayerStatus.instance.wonMatch3Stage);
+                Assert.Equal(0, PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0));
+                Assert.Equal(0, PlayerStatus.GetNumberOfTimesOnActualLevel());
+                Assert.Equal(new[] { 2, shells + 1 }, new[] { PlayerStatus.GetCurrentStageIndex(), PlayerStatus.GetCurrentShells() });
+
+                // In the event the event's stage advances, and no shell is given.
+                Assert.True(events.EnterParallelProgressionEvent());
+                ParallelProgressionPersistence.UpdateCurrentStage(1);
+                PlayerStatus.instance.wonMatch3Stage = false;
+                Assert.True(PlayAndWin());
+                Assert.True(PlayerStatus.instance.wonMatch3Stage);
+                Assert.Equal(0, PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0));
+                Assert.Equal(2, ParallelProgressionPersistence.GetCurrentStage());
+                Assert.Equal(new[] { 2, shells + 1 }, new[] { PlayerStatus.GetDefaultContextStageIndex(), PlayerStatus.GetCurrentShells() });
+            }
+            finally
+            {
+                if (GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION))
+                {
+                    ParallelProgressionPersistence.UpdateCurrentStage(eventStage);
+                    ParallelProgressionPersistence.SetFurthestStage(eventFurthest);
+                    events.ExitParallelProgressionEvent();
+                }
+                LoadScene("MapScene");
+                ProgressionController.SetCurrentStageIndex(stage);
+                PlayerStatus.instance.wonMatch3Stage = won;
+                PlayerStatus.SetCurrentShells(shells, "test");
+                PlayerStatus.SetCurrentSC(sc, "test");
+            }
+        }
+
+        [Fact]
+        public void WinningTheLastStageEndsTheMatch3ContentAndTheMapShowsTheEndPopup()
+        {
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            int total = ProgressionController.Instance.GetTotalNumberOfStages();
+            try
+            {
+                ProgressionController.SetCurrentStageIndex(total - 1);
+                ProgressionController.UpdateCurrentStageIndex(1);
+                Assert.False(PlayerStatus.GetPlayerFinishedMatch3());
+
+                ProgressionController.UpdateCurrentStageIndex(1);
+                Assert.Equal(total + 1, PlayerStatus.GetCurrentStageIndex());
+                Assert.Null(ProgressionController.GetCurrentStage(out _));
+                Assert.True(PlayerStatus.GetPlayerFinishedMatch3());
+                MapScreenFlowController.instance.ShowPreGame();
+                Assert.NotNull(ScreenManager.instance.GetShownPopup("endOfMVPPopup"));
+                Assert.Null(ScreenManager.instance.GetShownPopup("preGamePopup"));
+            }
+            finally
+            {
+                ScreenManager.instance.GetShownPopup("endOfMVPPopup")?.Hide(0f, true);
+                ProgressionController.SetCurrentStageIndex(stage);
+                PlayerStatus.SetPlayerFinishedMatch3(false);
+            }
+        }
+
         [Fact]
         public void LivesAtStakeAreLostOnALossAndRefillByTheClockAcrossARestart()
         {
@@ -311,7 +399,7 @@ namespace Tests
         public void RemoteConfigReadersGiveTheShippedDefaultOrTheRemoteValue()
         {
             Assert.Equal(new[] { 90f, 30f }, new[] { ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().refillPrice, ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().lifeRefillTime });
-            Assert.Equal(563, ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig().lastStageOfMatch3);
+            Assert.Equal(5, ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig().lastStageOfMatch3);
             Assert.Empty(ProgressionRemoteConfig.instance.progression);
             Assert.Empty(MissionRemoteConfig.instance.missionValues);
             Assert.Equal(new[] { 3d, 50d }, new[] { MoreMovesSpecialOfferRemoteConfig.instance.numberOfTries, MoreMovesSpecialOfferRemoteConfig.instance.discountPercentage });
