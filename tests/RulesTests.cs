@@ -118,24 +118,26 @@ namespace Tests
         }
 
         [Fact]
-        public void BoostersUnlockOnceAtTheirRemoteStagesWithThreeFree()
+        public void BoostersUnlockOnceWhenTheStageReachesTheirRemoteStageWithThreeFree()
         {
             int stage = PlayerStatus.GetCurrentStageIndex();
             var pre = BoosterInfo.PreGameBoosters.LINE_AREA;
             var inGame = BoosterInfo.InGameBoosters.RAINBOW;
             bool preLocked = PlayerStatus.IsBoosterLocked(pre), inLocked = PlayerStatus.IsBoosterLocked(inGame);
             int preAmount = PlayerStatus.GetPreGameBoosterAmount(pre), inAmount = PlayerStatus.GetInGameBoosterAmount(inGame);
-            string config = "{\"unlockPreGameMoreMoves\": 999, \"unlockPreGameLineArea\": " + stage + ", \"unlockPreGameRainbow\": 999, " +
-                "\"unlockPreGameDoubleLine\": 999, \"unlockPreGameDoubleArea\": 999, \"unlockPreGameRainbowArea\": 999, " +
-                "\"unlockInGamePopsicle\": 999, \"unlockInGamePopsicleLine\": 999, \"unlockInGameRainbow\": " + (stage + 1) + "}";
-            PlayerStatus.LockBooster(pre);
-            PlayerStatus.LockBooster(inGame);
-            Remote(("BoosterRemoteConfigNew", config));
+            Remote(("BoosterRemoteConfigNew", "{\"unlockPreGameMoreMoves\": 99, \"unlockPreGameLineArea\": 3, \"unlockPreGameRainbow\": 99, " +
+                "\"unlockPreGameDoubleLine\": 99, \"unlockPreGameDoubleArea\": 99, \"unlockPreGameRainbowArea\": 99, " +
+                "\"unlockInGamePopsicle\": 99, \"unlockInGamePopsicleLine\": 99, \"unlockInGameRainbow\": 4}"));
             try
             {
+                ProgressionController.SetCurrentStageIndex(2);
+                PlayerStatus.LockBooster(pre);
+                PlayerStatus.LockBooster(inGame);
                 PlayerStatus.UnlockBoosters();
-                PlayerStatus.UnlockBoosters();
+                Assert.True(PlayerStatus.IsBoosterLocked(pre));
 
+                ProgressionController.UpdateCurrentStageIndex(1);
+                PlayerStatus.UnlockBoosters();
                 Assert.False(PlayerStatus.IsBoosterLocked(pre));
                 Assert.Equal(preAmount + 3, PlayerStatus.GetPreGameBoosterAmount(pre));
                 Assert.True(PlayerStatus.IsBoosterLocked(inGame));
@@ -143,6 +145,7 @@ namespace Tests
             finally
             {
                 Remote(("BoosterRemoteConfigNew", null));
+                ProgressionController.SetCurrentStageIndex(stage);
                 if (preLocked) PlayerStatus.LockBooster(pre); else PlayerStatus.UnlockBooster(pre);
                 if (inLocked) PlayerStatus.LockBooster(inGame); else PlayerStatus.UnlockBooster(inGame);
                 PlayerStatus.SetPreGameBoosterAmount(pre, preAmount, "test");
@@ -223,6 +226,36 @@ namespace Tests
                 PlayerStatus.currentStageChanged -= onChange;
                 Remote(("ProgressionRemoteConfig", null));
                 ProgressionController.SetCurrentStageIndex(stored);
+            }
+        }
+
+        [Fact]
+        public void ProgressionOverridesThatDoNotFitTheirStageAreReportedAndTheShippedStagePlayed()
+        {
+            var shipped = ProgressionController.Instance.progressionConfig.stages;
+            string first = shipped[0].GetGameLevelConfigId();
+            int pieceId = shipped[1].collectGoals[0].pieceId;
+            Remote(("ProgressionRemoteConfig", "{\"progression\": {\"1\": {\"gameLevelConfigId\": \"00000000\"}, \"2\": {\"gameLevelConfigId\": \"" +
+                shipped[1].GetGameLevelConfigId() + "\", \"stageConfig\": {\"numberOfMoves\": 3, \"collectGoals\": [{\"pieceId\": " + (pieceId + 100) +
+                ", \"amount\": 5}]}}, \"3\": {\"gameLevelConfigId\": \"" + first + "\"}}}"));
+            int logged = FirebaseAnalytics.LoggedEvents.Count;
+            try
+            {
+                Assert.Same(shipped[0], ProgressionController.GetCurrentStageAt(0));
+                Assert.Same(shipped[1], ProgressionController.GetCurrentStageAt(1));
+                var issues = FirebaseAnalytics.LoggedEvents.Skip(logged).Where(e => e.Key == "remote_config_issue").Select(e => (string)e.Value["issue"]).ToList();
+                Assert.Equal(2, issues.Count);
+                Assert.Contains("00000000", issues[0]);
+                Assert.Contains("not an objective", issues[1]);
+
+                // An override may put another shipped stage at a position.
+                var moved = ProgressionController.GetCurrentStageAt(2);
+                Assert.Equal(first, moved.GetGameLevelConfigId());
+                Assert.Equal(shipped[0].numberOfMoves, moved.numberOfMoves);
+            }
+            finally
+            {
+                Remote(("ProgressionRemoteConfig", null));
             }
         }
 
