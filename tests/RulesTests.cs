@@ -279,6 +279,7 @@ namespace Tests
         public void WinningALevelMarksItWonFreesTheLifeAndAdvancesWithAShellOutsideTheEvent()
         {
             int stage = PlayerStatus.GetCurrentStageIndex(), shells = PlayerStatus.GetCurrentShells(), sc = PlayerStatus.GetCurrentSC();
+            int tries = PlayerStatus.GetNumberOfTimesOnActualLevel();
             bool won = PlayerStatus.instance.wonMatch3Stage;
             var events = SpecialEventsManager.Instance;
             int eventStage = ParallelProgressionPersistence.GetCurrentStage();
@@ -315,6 +316,7 @@ namespace Tests
                 LoadScene("MapScene");
                 ProgressionController.SetCurrentStageIndex(stage);
                 PlayerStatus.instance.wonMatch3Stage = won;
+                PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, tries);
                 PlayerStatus.SetCurrentShells(shells, "test");
                 PlayerStatus.SetCurrentSC(sc, "test");
             }
