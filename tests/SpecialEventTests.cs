@@ -97,6 +97,34 @@ namespace Tests
         }
 
         [Fact]
+        public void EventStagesRunBesideTheMapAndALostEventLevelGoesBackToStageOne()
+        {
+            SpecialEventsManager events = SpecialEventsManager.Instance;
+            int mapStage = PlayerStatus.GetCurrentStageIndex(GameContext.DEFAULT);
+            Assert.True(events.EnterParallelProgressionEvent());
+            ProgressionController.SetCurrentStageIndex(1);
+            var before = ParallelProgressionPersistence.GetCurrentParallelProgressionData();
+
+            // a level started then won: the reset it registered no longer applies
+            ParallelProgressionPersistence.RegisterParallelProgressionReset();
+            ProgressionController.UpdateCurrentStageIndex(1);
+            ParallelProgressionPersistence.CheckResetParallelProgression();
+            Assert.Equal(2, PlayerStatus.GetCurrentStageIndex());
+            Assert.Equal(mapStage, PlayerStatus.GetCurrentStageIndex(GameContext.DEFAULT));
+
+            // a level started then lost: back to stage 1, the furthest stage kept, one more repetition
+            ParallelProgressionPersistence.RegisterParallelProgressionReset();
+            ParallelProgressionPersistence.CheckResetParallelProgression();
+            var after = ParallelProgressionPersistence.GetCurrentParallelProgressionData();
+            Assert.Equal(1, PlayerStatus.GetCurrentStageIndex());
+            Assert.Equal(Math.Max(2, before.FurthestStage), after.FurthestStage);
+            Assert.Equal(before.RepeatedTimes + 1, after.RepeatedTimes);
+
+            events.ExitParallelProgressionEvent();
+            Assert.Equal(mapStage, PlayerStatus.GetCurrentStageIndex());
+        }
+
+        [Fact]
         public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensAndExpiry()
         {
             ModularBundleManager bundles = ModularBundleManager.instance;
