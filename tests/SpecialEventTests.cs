@@ -58,9 +58,11 @@ namespace Tests
             Assert.True(ParallelProgressionPersistence.GetEventData(id).IsEventOver);
 
             // back to a running event, as at start-up
+            int started = CountEvents("event_started");
             evt.SetTimeWindow(start, end);
             events.CheckEvents();
             Assert.True(events.IsParallelProgressionEventRunning());
+            Assert.Equal(started + 1, CountEvents("event_started"));
         }
 
         [Fact]
