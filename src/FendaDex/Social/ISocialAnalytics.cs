@@ -9,6 +9,6 @@ namespace FendaDex.Social
     {
         void LogFacebookLogin(TPSocial.FacebookLoginAction facebookAction, TPLoginUser loggedUser, List<TPSocialUser> userFriends);
 
-		void LogFacebookTransaction(TPSocial.FacebookTransaction transactionType, string fbFromID, string fbToID, string productName);
+		void LogFacebookTransaction(TPSocial.FacebookTransaction transactionType, string productName, string fbFromID, string fbToID);
 	}
 }

@@ -71,7 +71,7 @@ namespace FendaDex.Social
 			analytics.SendEvent(FACEBOOK_LOGIN, parameters);
 		}
 					
-		public void LogFacebookTransaction(TPSocial.FacebookTransaction transactionType, string fbFromID, string fbToID, string productName)
+		public void LogFacebookTransaction(TPSocial.FacebookTransaction transactionType, string productName, string fbFromID, string fbToID)
 		{
 			var parameters = new List<AnalyticsParameter>()
 			{
