@@ -1,10 +1,20 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Facebook.Unity;
 using FendaDex;
+using FendaDex.Persistence;
+using FendaDex.SaveArchive;
 using FendaDex.Social;
 using Firebase.Analytics;
+using Firebase.Messaging;
+using FendaDex.PushNotifications;
+using GameServerStandIn;
+using Firebase.Storage;
 using Match3;
+using Player;
+using RSG;
 using UnityEngine;
 using Valroren.ScreenFlow;
 using Valroren.Social;
@@ -26,6 +36,16 @@ namespace Tests
             {
                 return FirebaseAnalytics.LoggedEvents.Skip(count).Where(e => e.Key == name).Select(e => e.Value).ToList();
             }
+        }
+
+        /// <summary>Runs frames until the promise settles; returns its error, or null when it resolved.</summary>
+        static Exception Settle(IPromise promise)
+        {
+            bool done = false;
+            Exception error = null;
+            promise.Then(() => done = true).Catch(e => { error = e; done = true; });
+            GameWorld.RunUntil(() => done);
+            return error;
         }
 
         static string Request(string id, string actionType, string from, string to)
@@ -92,6 +112,98 @@ namespace Tests
                 TalriDor.Social.Logout(null);
                 Engine.RunFrames(2);
                 LivesManager.instance.IncreaseLives(lives - PlayerStatus.GetCurrentLives(), "test");
+            }
+        }
+
+        [Fact]
+        public void CloudSaveUploadsSyncsAndLetsTheGameResolveConflicts()
+        {
+            string bucket = FirebaseStorage.RootFolder;
+            FirebaseStorage.RootFolder = Path.Combine(Application.persistentDataPath, "cloud-" + Path.GetRandomFileName());
+            byte[] db = File.ReadAllBytes(TPDB.Instance.DBPath);
+            var cloud = TalriDor.CloudSave;
+            var encoder = new SaveFileEncoder();
+            try
+            {
+                Assert.NotNull(Settle(cloud.Upload()));
+                cloud.EnableServices();
+                Assert.Null(Settle(cloud.Upload()));
+                string file = Directory.GetFiles(FirebaseStorage.RootFolder, "*.tpsave", SearchOption.AllDirectories).Single();
+                SaveFile uploaded = encoder.Decode(File.ReadAllBytes(file));
+                Assert.Contains(uploaded.Files, f => f.Path == "TPDB.db");
+
+                // The cloud holds this device's save: the local game goes up again.
+                Assert.Null(Settle(cloud.Sync()));
+                Assert.NotEqual(uploaded.Header.SaveId, encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
+
+                Func<string, double, int, byte[]> otherDevice = (id, minutes, fixtures) => encoder.Encode(new SaveFile(
+                    new SaveFileHeader { SaveId = id, UtcTimestamp = DateTime.UtcNow.AddMinutes(minutes), GameFixtureVersion = fixtures,
+                        TPFixtureVersion = uploaded.Header.TPFixtureVersion },
+                    new[] { new SaveFile.Entry("TPDB.db", true, new byte[] { 42 }) }));
+
+                // A save from a newer game is neither restored nor overwritten.
+                File.WriteAllBytes(file, otherDevice("newer-game", 5, uploaded.Header.GameFixtureVersion + 1));
+                Assert.NotNull(Settle(cloud.Sync()));
+                Assert.Equal("newer-game", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
+
+                // Another device's older save: the game keeps the local one, which goes up.
+                File.WriteAllBytes(file, otherDevice("older", -60, uploaded.Header.GameFixtureVersion));
+                Assert.Null(Settle(cloud.Sync()));
+                Assert.NotEqual("older", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
+                Assert.Equal(db, File.ReadAllBytes(TPDB.Instance.DBPath));
+            }
+            finally
+            {
+                cloud.DisableServices();
+                File.WriteAllBytes(TPDB.Instance.DBPath, db);
+                FirebaseStorage.RootFolder = bucket;
+            }
+        }
+
+        static int PushRegistrations()
+        {
+            return GameServer.Requests.Count(r => r.Path == "/push/v2/user/me/register-token");
+        }
+
+        [Fact]
+        public void PushRegistersTheTokenOncePerTokenAndGameUser()
+        {
+            var auth = TalriDor.Auth;
+            string user = auth.GetGameUserId();
+            string token = FirebaseMessaging.TestToken;
+            string installation = PlayerPrefs.GetString("TPAuthInstallationId", string.Empty);
+            Assert.Equal(token, GameServer.GetRegisteredPushToken(user));
+            GameWorld.RunUntil(() => PlayerPrefs.GetString("TPPushNotificationLastSentToken", string.Empty) == token);
+            int registrations = PushRegistrations();
+            try
+            {
+                // A restart over the same prefs, the same token again and the same user again send nothing.
+                ITPAppComponent restarted = TPPushNotificationsFactory.Create(auth);
+                restarted.Initialize();
+                Engine.RunFrames(2);
+                restarted.Shutdown();
+                FirebaseMessaging.SendTestToken(token);
+                Assert.Null(Settle(auth.LoginWithInstallation()));
+                Engine.RunFrames(10);
+                Assert.Equal(registrations, PushRegistrations());
+
+                FirebaseMessaging.SendTestToken("refreshed-token");
+                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == "refreshed-token");
+
+                PlayerPrefs.SetString("TPAuthInstallationId", "push-test-installation");
+                Assert.Null(Settle(auth.LoginWithInstallation()));
+                string otherUser = auth.GetGameUserId();
+                Assert.NotEqual(user, otherUser);
+                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(otherUser) == "refreshed-token");
+                Engine.RunFrames(10);
+                Assert.Equal(registrations + 2, PushRegistrations());
+            }
+            finally
+            {
+                PlayerPrefs.SetString("TPAuthInstallationId", installation);
+                Settle(auth.LoginWithInstallation());
+                FirebaseMessaging.SendTestToken(token);
+                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == token);
             }
         }
     }

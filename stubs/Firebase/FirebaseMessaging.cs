@@ -1,5 +1,6 @@
 // Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the token is raised on the frame after a handler
-// subscribes, from a hidden runner. Test hooks: TestToken (the token handed out), SendTestMessage (a push arrives).
+// subscribes, from a hidden runner. Test hooks: TestToken (the token handed out), SendTestToken (the token is
+// refreshed), SendTestMessage (a push arrives).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +37,13 @@ namespace Firebase.Messaging
         }
 
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+
+        /// <summary>Test hook: Firebase refreshes the registration token and hands the new one to the game at once.</summary>
+        public static void SendTestToken(string token)
+        {
+            TestToken = token;
+            tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
+        }
 
         /// <summary>Test hook: delivers a push message to the game's handlers at once.</summary>
         public static void SendTestMessage(string from, IDictionary<string, string> data)

@@ -163,6 +163,8 @@ namespace FendaDex.PushNotifications
         void ITPAppComponent.Shutdown()
         {
             notificationProvider.TokenReceived -= OnTokenReceived;
+            authProvider.LoggedIntoGameAuth -= OnGameUserIdChanged;
+            authProvider.LoggedOffFromGameAuth -= OnGameUserIdChanged;
         }
 
         void ITPAppComponent.NotifyAppPause()
