@@ -18,6 +18,7 @@ using RSG;
 using UnityEngine;
 using Valroren.ScreenFlow;
 using Valroren.Social;
+using Valroren.Utils;
 using Xunit;
 
 namespace Tests
@@ -204,6 +205,94 @@ namespace Tests
                 Settle(auth.LoginWithInstallation());
                 FirebaseMessaging.SendTestToken(token);
                 GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == token);
+            }
+        }
+
+        /// <summary>Downloads one DLC through the game's downloader; returns its bundle (null when it failed).</summary>
+        static AssetBundle Download(string dlcName)
+        {
+            var downloader = new DLCDownloader();
+            AssetBundle bundle = null;
+            bool done = false;
+            downloader.EnqueueRequest(dlcName, string.Empty, true, (b, status, request) => bundle = b);
+            downloader.OnCompleteDownload += () => done = true;
+            downloader.OnFailedDownload += () => done = true;
+            downloader.StartRequests();
+            GameWorld.RunUntil(() => done);
+            return bundle;
+        }
+
+        [Fact]
+        public void DlcComesFromTheServerIsCachedAndAMissingOneIsReported()
+        {
+            string serverFolder = GameServer.DlcFolder;
+            GameServer.DlcFolder = Path.Combine(Application.persistentDataPath, "dlc-" + Path.GetRandomFileName());
+            string metadata = Path.Combine(GameServer.DlcFolder, "testpack.json");
+            Directory.CreateDirectory(Path.Combine(GameServer.DlcFolder, "bundles"));
+            File.WriteAllText(metadata, "{\"Url\":\"https://server.example/dlc/v1/bundles/testpack.bundle\",\"ContentId\":\"0123456789abcdef0123456789abcdef\"}");
+            File.WriteAllBytes(Path.Combine(GameServer.DlcFolder, "bundles", "testpack.bundle"), new byte[] { 1, 2, 3 });
+            int events = FirebaseAnalytics.LoggedEvents.Count;
+            try
+            {
+                Assert.Equal("testpack", Download("testpack").name);
+                var cached = ((FendaDex.DLC.DLCManager)TalriDor.DLC).FetchFromCache("testpack", string.Empty);
+                Assert.Equal("https://server.example/dlc/v1/bundles/testpack.bundle", cached.Url);
+
+                // The server no longer has the metadata: the cached copy leads to the bundle.
+                File.Delete(metadata);
+                Assert.Equal("testpack", Download("testpack").name);
+
+                Assert.Null(Download("nosuchpack"));
+                var error = EventsSince(events, "tp_dlc_content_error").Single();
+                Assert.Equal("nosuchpack", error["dlc_name"]);
+                Assert.Contains(EventsSince(events, "tp_dlc_metadata_download"), e => (string)e["dlc_name"] == "nosuchpack" && (string)e["error_code"] == "404");
+                Assert.Equal(2, EventsSince(events, "tp_dlc_content_download").Count(e => (string)e["dlc_name"] == "testpack"));
+            }
+            finally
+            {
+                bool deleted = false;
+                TalriDor.DLC.DeleteFromCache("testpack", () => deleted = true);
+                GameWorld.RunUntil(() => deleted);
+                GameServer.DlcFolder = serverFolder;
+            }
+        }
+
+        static AudioSource SourceOf(TPAudioHandle handle)
+        {
+            return UnityEngine.Object.FindObjectsOfType<TPAudioPlayer>().Select(p => p.AudioSource)
+                .Single(s => s.isPlaying && s.clip != null && s.clip.name == handle.Name);
+        }
+
+        [Fact]
+        public void AudioPlaysStopsAndMutesByThePlayersMuteSettings()
+        {
+            var audio = TalriDor.Audio;
+            var muteSettings = PlayerStatus.GetMuteStatus();
+            try
+            {
+                PlayerStatus.SetMuteStatus(0);
+                var sfx = audio.PlaySound("sfx_lives_refill");
+                var source = SourceOf(sfx);
+                Assert.True(sfx.IsPlaying() && audio.IsSoundPlaying("sfx_lives_refill"));
+                audio.StopSound(sfx);
+                Assert.False(audio.IsSoundPlaying("sfx_lives_refill") || source.isPlaying);
+
+                // The map's music plays on; muting it leaves the sound effects on, and the other way round.
+                var music = UnityEngine.Object.FindObjectsOfType<TPAudioPlayer>().Select(p => p.AudioSource)
+                    .Single(s => s.isPlaying && s.clip.name == "mus_tropicalmatch3_map_loop");
+                PlayerStatus.SetMuteStatus(MuteSettings.MuteBGM);
+                Engine.Frame();
+                Assert.Equal((true, false), (music.mute, SourceOf(audio.PlaySound("sfx_lives_refill")).mute));
+                PlayerStatus.SetMuteStatus(MuteSettings.MuteSFX);
+                Engine.Frame();
+                Assert.Equal((false, true), (music.mute, SourceOf(audio.PlaySound("sfx_task_done_map_transform")).mute));
+                Assert.False(new Valroren.ValrorenPlayerAudioConfigProvider().IsSoundFXEnabled);
+            }
+            finally
+            {
+                PlayerStatus.SetMuteStatus(muteSettings);
+                audio.StopAllSounds("sfx_lives_refill");
+                audio.StopAllSounds("sfx_task_done_map_transform");
             }
         }
     }

@@ -27,6 +27,9 @@ namespace FendaDex
         private AudioMixer mixer;
 
         private const string MASTER_VOLUME_KEY = "Volume";
+        private const string MUSIC_GROUP = "Music";
+
+        private readonly IPlayerAudioConfigProvider playerAudioConfig;
 
         private string className;
         private const string COULD_NOT_FIND_AUDIO_MIXER_ERROR = "TPAudio: Could not find the specified audio mixer group";
@@ -40,10 +43,12 @@ namespace FendaDex
 
         /// <summary>
         /// The registries exist from the start, so calls made before Initialize find no sound
-        /// rather than failing.
+        /// rather than failing. The player's sound choices, when given, mute the music (the entries
+        /// of the "Music" mixer group) and the sound effects (every other entry).
         /// </summary>
-        public TPAudio()
+        public TPAudio(IPlayerAudioConfigProvider playerAudioConfig = null)
         {
+            this.playerAudioConfig = playerAudioConfig;
             audioSources = new TPObjectPool("TPAudio", INITIAL_HANDLES_LIST_SIZE);
             config = new Dictionary<string, TPAudioConfigEntry>();
             snapshots = new Dictionary<string, AudioMixerSnapshot>();
@@ -414,7 +419,7 @@ namespace FendaDex
 
             TPAudioPlayer player = GetAudioPlayer();
             AudioSource source = player.AudioSource;
-            player.SetAudioHandle(handle);
+            player.SetAudioHandle(handle, () => IsMuted(audioConfig));
 
             FenleLix.Assert(variation >= -1, string.Format("[{0}]: Invalid variation range", className));
             FenleLix.Assert(variation < audioConfig.audioClips.Count, string.Format("[{0}]: Variation out of range", className));
@@ -462,6 +467,17 @@ namespace FendaDex
             RegisterHandle(handle, player);
 
             return handle;
+        }
+
+        private bool IsMuted(TPAudioConfigEntry audioConfig)
+        {
+            if (mute || playerAudioConfig == null)
+            {
+                return mute;
+            }
+
+            bool isMusic = audioConfig.audioGroup != null && audioConfig.audioGroup.name == MUSIC_GROUP;
+            return isMusic ? !playerAudioConfig.IsMusicEnabled : !playerAudioConfig.IsSoundFXEnabled;
         }
 
         // Used to store poolable player once we reach the end of the clip

@@ -6,7 +6,8 @@ namespace FendaDex
     /// <summary>
     /// One pooled AudioSource bound to the handle it plays. It keeps the handle's State in step
     /// and raises OnSoundStop when the sound is stopped or a non-looping clip ends, so TPAudio can
-    /// take the player back into its pool.
+    /// take the player back into its pool. While it plays, its source is muted whenever the
+    /// handle's mute check says so.
     /// </summary>
     public class TPAudioPlayer : MonoBehaviour
     {
@@ -15,15 +16,18 @@ namespace FendaDex
         public event Action OnSoundStop;
 
         private TPAudioHandle handle;
+        private Func<bool> isMuted;
 
         public void Init()
         {
             AudioSource = gameObject.AddComponent<AudioSource>();
         }
 
-        public void SetAudioHandle(TPAudioHandle audioHandle)
+        public void SetAudioHandle(TPAudioHandle audioHandle, Func<bool> isMuted = null)
         {
             handle = audioHandle;
+            this.isMuted = isMuted;
+            AudioSource.mute = isMuted != null && isMuted();
         }
 
         public void Pause()
@@ -71,6 +75,11 @@ namespace FendaDex
 
         private void Update()
         {
+            if (handle != null && isMuted != null)
+            {
+                AudioSource.mute = isMuted();
+            }
+
             // A paused source is not playing either, so only a playing handle can end here.
             if (handle != null && handle.State == AudioState.Playing && !AudioSource.loop && !AudioSource.isPlaying)
             {

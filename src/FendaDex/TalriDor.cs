@@ -310,7 +310,7 @@ namespace FendaDex
 
 			CloudSaveServices cloudSaveServices = CreateCloudSave(arguments, cloudStorage, saveArchive, saveFileEncoder);
 
-			CreateAudio();
+			CreateAudio(arguments);
 
 			CreateRealWorldClocks();
 
@@ -465,9 +465,9 @@ namespace FendaDex
 			LocalSave = tpLocalSave;
 		}
 
-		private static void CreateAudio()
+		private static void CreateAudio(TPArguments arguments)
 		{
-			TPAudio tpAudio = new TPAudio();
+			TPAudio tpAudio = new TPAudio(arguments.PlayerAudioConfigProvider);
 			lifecycleManager.RegisterModule(tpAudio);
 			Audio = tpAudio;
 		}
