@@ -295,5 +295,40 @@ namespace Tests
                 audio.StopAllSounds("sfx_task_done_map_transform");
             }
         }
+
+        [Fact]
+        public void RatingPromptShowsAfterARatingStageUntilThePlayerSaysNever()
+        {
+            int events = FirebaseAnalytics.LoggedEvents.Count;
+            int stage = PlayerPrefs.GetInt(PlayerStatus.STAGE_INDEX_KEY, 1);
+            bool won = PlayerStatus.instance.wonMatch3Stage;
+            // Back on the map after winning the first rating stage.
+            PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, Match3Constants.ratingStages[0] + 1);
+            PlayerStatus.instance.wonMatch3Stage = true;
+            System.Func<RatingPopup> ask = () =>
+            {
+                MapScreenFlowController.instance.ShowRating();
+                Engine.RunFrames(30);
+                return ScreenManager.instance.GetShownPopup<RatingPopup>("ratingPopup");
+            };
+            try
+            {
+                var prompt = ask();
+                prompt.laterButton.onClick.Invoke();
+                GameWorld.RunUntil(() => prompt == null);
+                prompt = ask();
+                prompt.neverButton.onClick.Invoke();
+                GameWorld.RunUntil(() => prompt == null);
+                Assert.Null(ask());
+                Assert.True(FendaDex.App.RatingFactory.Create(new FendaDex.App.AppAnalytics(SyriVik.Instance)).IsRatingDisable());
+                Assert.Equal(new[] { "later", "never" }, EventsSince(events, "tp_rating").Select(e => e["rating"]));
+            }
+            finally
+            {
+                TalriDor.Rating.ClearUserRatingHistory();
+                PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
+                PlayerStatus.instance.wonMatch3Stage = won;
+            }
+        }
     }
 }

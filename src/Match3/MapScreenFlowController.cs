@@ -340,7 +340,8 @@ namespace Match3
         public void ShowRating()
         {
             //ShowRateGame
-            if (PlayerStatus.instance.wonMatch3Stage)
+            // Not asked again once the player rated or chose never.
+            if (PlayerStatus.instance.wonMatch3Stage && !TalriDor.Rating.IsRatingDisable())
             {
                 // Stage index has already moved past the won stage, so the previous index is
                 // checked. For example, current index 5 checks stage 4 against the rating stages.

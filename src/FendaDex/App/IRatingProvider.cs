@@ -14,5 +14,10 @@ namespace FendaDex.App
         void NeverButton();
 
         void ClearUserRatingHistory();
+
+        /// <summary>
+        /// True once the user rated or chose never, so the game does not ask again.
+        /// </summary>
+        bool IsRatingDisable();
     }
 }

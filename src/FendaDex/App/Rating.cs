@@ -106,7 +106,7 @@ namespace FendaDex.App
             appAnalytics.LogRating(ratingOption);
         }
 
-        bool IsRatingDisable()
+        public bool IsRatingDisable()
         {
             return TPPlayerPrefs.Instance.Get<bool>(DISABLE_RATING_KEY, false);
         }
