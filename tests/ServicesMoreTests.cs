@@ -5,17 +5,18 @@ using System.Linq;
 using Facebook.Unity;
 using FendaDex;
 using FendaDex.Persistence;
+using FendaDex.PushNotifications;
 using FendaDex.SaveArchive;
 using FendaDex.Social;
 using Firebase.Analytics;
 using Firebase.Messaging;
-using FendaDex.PushNotifications;
-using GameServerStandIn;
 using Firebase.Storage;
+using GameServerStandIn;
 using Match3;
 using Player;
 using RSG;
 using UnityEngine;
+using Valroren.CityBuilding;
 using Valroren.ScreenFlow;
 using Valroren.Social;
 using Valroren.Utils;
@@ -66,10 +67,12 @@ namespace Tests
             FB.TestFriends.Add(new FacebookTestUser("fb-ann", "Ann", null));
             FB.TestAppRequests.Add(Request("req-gift", "send", "fb-ann", "fb-me"));
             FB.TestAppRequests.Add(Request("req-ask", "askfor", "fb-ann", "fb-me"));
+            bool? loggedIn = null;
+            System.Action<FacebookLogInOutResult> onLogin = result => loggedIn = result.success;
+            FacebookLivesInboxPopup inbox = null;
             try
             {
-                bool? loggedIn = null;
-                FacebookManager.instance.AddLogInListener(result => loggedIn = result.success);
+                FacebookManager.instance.AddLogInListener(onLogin);
                 FacebookManager.instance.Login();
                 Assert.True(loggedIn);
 
@@ -78,39 +81,45 @@ namespace Tests
                 Assert.Equal(new[] { "fb-ann" }, friends.Select(f => f.Id));
                 Assert.Equal("1", FirebaseAnalytics.UserProperties["fb_friends_in_app"]);
 
-                var ask = FacebookScreenFlow.instance.ShowFacebookAskLivesPopup();
-                ask.askButton.onClick.Invoke();
+                FacebookScreenFlow.instance.ShowFacebookAskLivesPopup().askButton.onClick.Invoke();
                 var asked = FB.SentAppRequests[sent];
                 Assert.Equal((OGActionType.ASKFOR, "lives"), (asked.ActionType, asked.Data));
                 Assert.Equal(new[] { "fb-ann" }, asked.To);
 
                 LivesManager.instance.IncreaseLives(-2, "test");
-                var inbox = FacebookScreenFlow.instance.ShowFacebookLivesInboxPopup();
-                Engine.RunFrames(2);
+                int beforeClaim = PlayerStatus.GetCurrentLives();
+                inbox = FacebookScreenFlow.instance.ShowFacebookLivesInboxPopup();
                 Assert.Equal(("1", "1"), (inbox.giftsCountText.text, inbox.requestsCountText.text));
                 inbox.claimButton.onClick.Invoke();
                 inbox.sendButton.onClick.Invoke();
-                Assert.Equal(lives - 1, PlayerStatus.GetCurrentLives());
+                Assert.Equal(beforeClaim + 1, PlayerStatus.GetCurrentLives());
                 Assert.Empty(FB.TestAppRequests);
                 var gift = FB.SentAppRequests.Last();
                 Assert.Equal((OGActionType.SEND, "lives"), (gift.ActionType, gift.Data));
                 Assert.Equal(new[] { "fb-ann" }, gift.To);
 
+                // Each transaction carries the product, the sender and the recipient in their own fields.
                 var transactions = EventsSince(events, "tp_facebook_transaction")
                     .Select(e => string.Join(" ", e["fb_transaction_type"], e["product_name"], e["fb_from_id"], e["fb_to_id"]));
-                string lifeId = FacebookConstants.LIVES_OBJECT_ID;
+                string life = FacebookConstants.LIVES_OBJECT_ID;
                 Assert.Equal(new[]
                 {
-                    "ask " + lifeId + " fb-me fb-ann", "claim " + lifeId + " fb-ann fb-me",
-                    "send " + lifeId + " fb-me fb-ann", "accept " + lifeId + " fb-ann fb-me"
+                    "ask " + life + " fb-me fb-ann", "claim " + life + " fb-ann fb-me",
+                    "send " + life + " fb-me fb-ann", "accept " + life + " fb-ann fb-me"
                 }, transactions);
             }
             finally
             {
+                FacebookManager.instance.RemoveLogInListener(onLogin);
+                if (inbox != null)
+                {
+                    inbox.HidePopUp();
+                }
                 FB.TestLoginResult = null;
                 FB.TestFriends.Clear();
                 FB.TestAppRequests.Clear();
                 TalriDor.Social.Logout(null);
+                GameWorld.RunUntil(() => inbox == null && !TalriDor.Social.IsLoggedIn());
                 Engine.RunFrames(2);
                 LivesManager.instance.IncreaseLives(lives - PlayerStatus.GetCurrentLives(), "test");
             }
@@ -123,13 +132,16 @@ namespace Tests
             FirebaseStorage.RootFolder = Path.Combine(Application.persistentDataPath, "cloud-" + Path.GetRandomFileName());
             byte[] db = File.ReadAllBytes(TPDB.Instance.DBPath);
             var cloud = TalriDor.CloudSave;
+            bool enabled = cloud.ServicesAreEnabled;
             var encoder = new SaveFileEncoder();
             try
             {
+                cloud.DisableServices();
                 Assert.NotNull(Settle(cloud.Upload()));
                 cloud.EnableServices();
                 Assert.Null(Settle(cloud.Upload()));
                 string file = Directory.GetFiles(FirebaseStorage.RootFolder, "*.tpsave", SearchOption.AllDirectories).Single();
+                Assert.EndsWith(TalriDor.Auth.GetGameUserId() + ".tpsave", file);
                 SaveFile uploaded = encoder.Decode(File.ReadAllBytes(file));
                 Assert.Contains(uploaded.Files, f => f.Path == "TPDB.db");
 
@@ -152,10 +164,20 @@ namespace Tests
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual("older", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
                 Assert.Equal(db, File.ReadAllBytes(TPDB.Instance.DBPath));
+
+                // Another device's newer save: the game takes it, and the app relaunches with it.
+                File.WriteAllBytes(file, otherDevice("newer", 5, uploaded.Header.GameFixtureVersion));
+                Assert.Null(Settle(cloud.Sync()));
+                GameWorld.RunUntil(Scenes.FirstGameSceneIsActive, 3000);
+                Assert.Equal(new byte[] { 42 }, File.ReadAllBytes(TPDB.Instance.DBPath));
+                Assert.Equal("newer", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
             }
             finally
             {
-                cloud.DisableServices();
+                if (!enabled)
+                {
+                    cloud.DisableServices();
+                }
                 File.WriteAllBytes(TPDB.Instance.DBPath, db);
                 FirebaseStorage.RootFolder = bucket;
             }
