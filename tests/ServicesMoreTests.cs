@@ -195,7 +195,7 @@ namespace Tests
             string user = auth.GetGameUserId();
             string token = FirebaseMessaging.TestToken;
             string installation = PlayerPrefs.GetString("TPAuthInstallationId", string.Empty);
-            Assert.Equal(token, GameServer.GetRegisteredPushToken(user));
+            GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == token);
             GameWorld.RunUntil(() => PlayerPrefs.GetString("TPPushNotificationLastSentToken", string.Empty) == token);
             int registrations = PushRegistrations();
             try
