@@ -289,6 +289,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ARealMoneyPurchaseTheStoreNeverAnswersFailsAfterSixtySeconds()
+        {
+            var results = new List<string>();
+            StandardPurchasingModule.TestHoldPurchases = true;
+            try
+            {
+                TalriDor.Shop.BuyWithIAP(TalriDor.Shop.GetProduct("sc_pack_1"), (succeeded, reason) => results.Add(succeeded + " " + reason));
+                Engine.RunFrames((int)(59f / Engine.FrameDeltaTime));
+                Assert.Empty(results);
+                GameWorld.RunUntil(() => results.Count == 1, (int)(2f / Engine.FrameDeltaTime));
+            }
+            finally
+            {
+                StandardPurchasingModule.TestHoldPurchases = false;
+            }
+            Assert.Equal(new[] { "False PurchasingUnavailable" }, results);
+        }
+
+        [Fact]
         public void ShopShowsTheStorePriceForRealMoneyAndTheCreditPriceOtherwise()
         {
             GameObject.Find("ShopButton").GetComponent<Button>().onClick.Invoke();

@@ -137,6 +137,9 @@ namespace UnityEngine.Purchasing
         {
             StandInStore.approvals.Add(new KeyValuePair<string, string>(productId, receipt));
         }
+
+        /// <summary>TEST HOOK, for tests only: while set, the store leaves purchases unanswered (a store that hangs).</summary>
+        public static bool TestHoldPurchases { get; set; }
     }
 
     /// <summary>The store behind the controller: lists the products and declines payment.</summary>
@@ -157,6 +160,10 @@ namespace UnityEngine.Purchasing
         /// <summary>Answers on the next frame: OnPurchaseFailed(PaymentDeclined) unless a test approved it.</summary>
         public void InitiatePurchase(Product product)
         {
+            if (StandardPurchasingModule.TestHoldPurchases)
+            {
+                return;
+            }
             SdkMainThread.Post(() =>
             {
                 if (product == null || products.WithID(product.definition.id) != product)
