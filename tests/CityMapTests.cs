@@ -84,6 +84,29 @@ namespace Tests
         }
 
         [Fact]
+        public void UnknownIdsChangeNothingAndAnUnpersistedStateIsSavedOnlyOnCommit()
+        {
+            var garden = GameObject.Find("Garden").GetComponent<ChangeableObject>();
+            string saved = MapDB.GetDB().FindMapElementByObjectId("Garden")?.CurrentStateId;
+            bool called = false;
+            MapManager.Instance.ChangeObjectState("Garden", "NoSuchState", true, true, () => called = true);
+            MapManager.Instance.ChangeObjectState("NoSuchElement", "Flowers", true, true, () => called = true);
+            Engine.RunFrames(5);
+            Assert.False(called);
+            Assert.Equal("Weeds", garden.currentState);
+            Assert.Equal(saved, MapDB.GetDB().FindMapElementByObjectId("Garden")?.CurrentStateId);
+            Assert.Null(MapDB.GetDB().FindMapElementByObjectId("NoSuchElement"));
+
+            bool done = false;
+            MapManager.Instance.ChangeObjectState("Garden", "Flowers", false, false, () => done = true);
+            Assert.True(done && garden.currentState == "Flowers", "a change without fx is not immediate");
+            Assert.Equal(saved, MapDB.GetDB().FindMapElementByObjectId("Garden")?.CurrentStateId);
+            MapManager.Instance.CommitMapElements();
+            Assert.Equal("Flowers", MapDB.GetDB().FindMapElementByObjectId("Garden").CurrentStateId);
+            ChangeState("Garden", "Weeds");
+        }
+
+        [Fact]
         public void CustomizableElementReportsTapAndLongPress()
         {
             ChangeState("Gazebo", "Built");
@@ -133,6 +156,33 @@ namespace Tests
             controller.IncrementCameraSize(1000f);
             controller.IncrementCameraSize(-size);
             Assert.Equal(size, camera.orthographicSize);
+            camera.transform.position = start;
+            Engine.Frame();
+        }
+
+        [Fact]
+        public void APressStopsInertiaAndALongPressDuringTheDragPreventsIt()
+        {
+            var camera = GameObject.Find("MapCamera").GetComponent<Camera>();
+            var gesture = camera.GetComponent<ScreenTransformGesture>();
+            var start = camera.transform.position;
+
+            gesture.TestTransformStart(new Vector2(400, 300));
+            gesture.TestTransform(new Vector3(-20, 0, 0));
+            gesture.TestTransformEnd();
+            Engine.Frame();
+            camera.GetComponent<PressGesture>().TestPress(new Vector2(400, 300));
+            float pressedAt = camera.transform.position.x;
+            Engine.RunFrames(10);
+            Assert.Equal(pressedAt, camera.transform.position.x);
+
+            gesture.TestTransformStart(new Vector2(400, 300));
+            camera.GetComponent<TouchScript.Gestures.LongPressGesture>().TestLongPress(new Vector2(400, 300));
+            gesture.TestTransform(new Vector3(-20, 0, 0));
+            gesture.TestTransformEnd();
+            float releasedAt = camera.transform.position.x;
+            Engine.RunFrames(10);
+            Assert.Equal(releasedAt, camera.transform.position.x);
             camera.transform.position = start;
             Engine.Frame();
         }
