@@ -50,8 +50,10 @@ namespace Tests
             GameWorld.RunUntil(() => screen == null, 60);
 
             Assert.Equal(4, Object.FindObjectsOfType<Transform>().Count(t => t.name == "BGTile(Clone)"));
-            Assert.Equal(new[] { "Ruin", "Flowers", "Ruin" },
-                new[] { "House", "Garden", "Gazebo" }.Select(id => GameObject.Find(id).GetComponent<ChangeableObject>().currentState));
+            var ids = new[] { "House", "Garden", "Gazebo" };
+            Assert.Equal(ids.Select(id => MapDB.GetDB().FindMapElementByObjectId(id)?.CurrentStateId ?? ChangeableObjectPool.GetChangeableObject(id).InitialState),
+                ids.Select(id => GameObject.Find(id).GetComponent<ChangeableObject>().currentState));
+            Assert.Equal("Flowers", GameObject.Find("Garden").GetComponent<ChangeableObject>().currentState);
             Assert.Single(Object.FindObjectsOfType<ChangeableObject>(), o => o.name == "Garden");
             ChangeState("Garden", "Weeds");
         }
@@ -121,9 +123,18 @@ namespace Tests
             element.GetComponent<TouchScript.Gestures.LongPressGesture>().TestLongPress(new Vector2(100, 100));
             var canvas = Valroren.ScreenFlow.ScreenManager.instance.popupCanvas.transform;
             Assert.NotNull(canvas.Find("CustomizationLongPress(Clone)"));
+            element.GetComponent<PressGesture>().TestPress(new Vector2(100, 100));
             Assert.Equal(0, longPresses);
             GameWorld.RunUntil(() => longPresses == 1, 200);
             Assert.Equal(1, taps);
+            Assert.Null(canvas.Find("CustomizationLongPress(Clone)"));
+
+            element.IsLongPressEnabled = false;
+            element.GetComponent<TouchScript.Gestures.LongPressGesture>().TestLongPress(new Vector2(100, 100));
+            Assert.Null(canvas.Find("CustomizationLongPress(Clone)"));
+            element.GetComponent<PressGesture>().TestPress(new Vector2(100, 100));
+            Assert.Equal(2, taps);
+            element.IsLongPressEnabled = true;
             ChangeState("Gazebo", "Ruin");
         }
 

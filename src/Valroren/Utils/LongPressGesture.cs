@@ -87,7 +87,8 @@ namespace Valroren.Utils
         private void OnLongPressed(object sender, EventArgs e)
         {
             pressedPosition = longPressGesture.ScreenPosition;
-            isLongPressing = true;
+            // With long press off a hold is no long press, so it must not block the taps after it.
+            isLongPressing = IsLongPressEnabled;
             HandleOnPress();
         }
     }
