@@ -222,6 +222,8 @@ namespace Tests
             var sign = state.Find("Sign").GetComponent<ChangeableSprite>();
             var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
             int fxBefore = Object.FindObjectsOfType<Transform>().Count(t => t.name == "StateChangeFx(Clone)" && t.gameObject.activeInHierarchy);
+            sign.ChangeSpriteTo(sprite, false);
+            Assert.Equal(fxBefore, Object.FindObjectsOfType<Transform>().Count(t => t.name == "StateChangeFx(Clone)" && t.gameObject.activeInHierarchy));
             sign.ChangeSpriteTo(sprite, true);
             Assert.Same(sprite, sign.GetComponent<SpriteRenderer>().sprite);
             Assert.Equal(fxBefore + 1, Object.FindObjectsOfType<Transform>().Count(t => t.name == "StateChangeFx(Clone)" && t.gameObject.activeInHierarchy));
