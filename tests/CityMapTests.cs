@@ -164,9 +164,13 @@ namespace Tests
             Assert.Equal(bounds.max.y - camera.orthographicSize, camera.transform.position.y, 3);
 
             float size = camera.orthographicSize;
-            controller.IncrementCameraSize(1000f);
+            controller.IncrementCameraSize(controller.maxCamSize - size + 0.1f);
             controller.IncrementCameraSize(-size);
             Assert.Equal(size, camera.orthographicSize);
+            controller.IncrementCameraSize(-1f);
+            Engine.Frame();
+            Assert.Equal(size - 1f, camera.orthographicSize);
+            controller.IncrementCameraSize(1f);
             camera.transform.position = start;
             Engine.Frame();
         }
