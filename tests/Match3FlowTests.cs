@@ -1,0 +1,330 @@
+using System;
+using System.Linq;
+using FendaDex;
+using Match3;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Valroren.ScreenFlow;
+using Xunit;
+
+namespace Tests
+{
+    // The match-3 level flow (issue 10): scene "Match3" entered from the map, the level's outcomes
+    // raised through Match3Controller, and the popups' buttons.
+    public class Match3FlowTests
+    {
+        public Match3FlowTests()
+        {
+            GameWorld.Start();
+        }
+
+        // Lives, soft currency, stage and the life at stake, restored at the end of each test.
+        sealed class SavedState : IDisposable
+        {
+            readonly int lives = PlayerStatus.GetCurrentLives();
+            readonly int coins = PlayerStatus.GetCurrentSC();
+            readonly int stage = PlayerPrefs.GetInt(PlayerStatus.STAGE_INDEX_KEY, 1);
+            readonly int atStake = PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0);
+            readonly int tries = PlayerStatus.GetNumberOfTimesOnActualLevel();
+            readonly bool[] locked = SuggestionBoosters.Select(PlayerStatus.IsBoosterLocked).ToArray();
+
+            public void Dispose()
+            {
+                IronSource.SimulateNoReward = false;
+                BackToMap();
+                SetLives(lives);
+                PlayerStatus.SetCurrentSC(coins, "test");
+                PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
+                PlayerPrefs.SetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, atStake);
+                PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, tries);
+                for (int i = 0; i < locked.Length; i++)
+                {
+                    if (locked[i])
+                    {
+                        PlayerStatus.LockBooster(SuggestionBoosters[i]);
+                    }
+                    else
+                    {
+                        PlayerStatus.UnlockBooster(SuggestionBoosters[i]);
+                    }
+                }
+            }
+        }
+
+        // Lives go through the LivesManager, which keeps the count the game charges.
+        static void SetLives(int lives)
+        {
+            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
+        }
+
+        static bool SceneIs(string name)
+        {
+            return SceneManager.GetActiveScene().name == name;
+        }
+
+        static Match3Controller Level => Match3Controller.instance;
+
+        static void EnterLevel()
+        {
+            SceneManager.LoadScene("Match3");
+            GameWorld.RunUntil(() => SceneIs("Match3") && Match3ScreenFlowController.instance != null && Match3Controller.instance != null);
+            Engine.RunFrames(2);
+            CloseTutorial();
+        }
+
+        static void CloseTutorial()
+        {
+            var tutorial = ScreenManager.instance.GetShownPopup("match3Tutorial");
+            if (tutorial != null)
+            {
+                tutorial.Hide();
+                GameWorld.RunUntil(() => !Shown("match3Tutorial"));
+            }
+        }
+
+        static void BackToMap()
+        {
+            if (!SceneIs("MapScene"))
+            {
+                SceneManager.LoadScene("MapScene");
+                GameWorld.RunUntil(() => SceneIs("MapScene"));
+            }
+            Engine.RunFrames(2);
+        }
+
+        static bool Shown(string id)
+        {
+            return ScreenManager.instance != null && ScreenManager.instance.GetShownPopup(id) != null;
+        }
+
+        static T WaitFor<T>(string id) where T : TPScreenBase
+        {
+            GameWorld.RunUntil(() => Shown(id), 1200);
+            return ScreenManager.instance.GetShownPopup<T>(id);
+        }
+
+        static readonly BoosterInfo.PreGameBoosters[] SuggestionBoosters =
+        {
+            BoosterInfo.PreGameBoosters.MORE_MOVES, BoosterInfo.PreGameBoosters.LINE_AREA, BoosterInfo.PreGameBoosters.RAINBOW
+        };
+
+        static void UnlockSuggestionBoosters(bool unlocked)
+        {
+            foreach (var booster in SuggestionBoosters)
+            {
+                if (unlocked)
+                {
+                    PlayerStatus.UnlockBooster(booster);
+                }
+                else
+                {
+                    PlayerStatus.LockBooster(booster);
+                }
+            }
+        }
+
+        [Fact]
+        public void LevelStartRegistersTheLifeAtStakeAndShowsTheStageTutorialOnce()
+        {
+            using (new SavedState())
+            {
+                PlayerPrefs.SetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0);
+                PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, Valroren.RemoteConfig.Match3TutorialRemoteConfig.GetConfig().match3Basic);
+                SceneManager.LoadScene("Match3");
+                GameWorld.RunUntil(() => SceneIs("Match3") && Match3ScreenFlowController.instance != null);
+                GameWorld.RunUntil(() => Shown("match3Tutorial"));
+
+                Assert.Equal(1, PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0));
+                Assert.Equal(1, ScreenManager.instance.GetShownConfigs().Count(c => c.screenId == "match3Tutorial"));
+                CloseTutorial();
+                Engine.RunFrames(5);
+                Assert.False(Shown("match3Tutorial"));
+                Assert.True(Level.CanPlay());
+            }
+        }
+
+        [Fact]
+        public void OutOfMovesAcceptChargesTheSlotAndPlayGoesOn()
+        {
+            using (new SavedState())
+            {
+                EnterLevel();
+                PlayerStatus.SetCurrentSC(100000, "test");
+                int moves = Level.MovesLeft;
+                Level.RunOutOfMoves();
+                WaitFor<TPScreenBase>("gameOverBanner");
+                var popup = WaitFor<OutOfMovesPopUp>("outOfMoves");
+                int price = popup.price;
+                Assert.False(Level.CanPlay());
+
+                popup.acceptButton.onClick.Invoke();
+                GameWorld.RunUntil(() => !Shown("outOfMoves"));
+
+                Assert.Equal(100000 - price, PlayerStatus.GetCurrentSC());
+                Assert.Equal(moves + 5, Level.MovesLeft);
+                Assert.True(Level.CanPlay());
+            }
+        }
+
+        [Fact]
+        public void OutOfMovesDeclineRunsTheRetryFlowWithALifeConsumed()
+        {
+            using (new SavedState())
+            {
+                SetLives(3);
+                UnlockSuggestionBoosters(false);
+                EnterLevel();
+                Level.RunOutOfMoves();
+                var popup = WaitFor<OutOfMovesPopUp>("outOfMoves");
+                popup.declineButton.onClick.Invoke();
+                if (Engine.RunUntil(() => Shown("modularBundlePopup"), 120))
+                {
+                    ScreenManager.instance.GetShownPopup("modularBundlePopup").Hide();
+                }
+                WaitFor<GameOverPopup>("gameOver");
+                Assert.Equal(2, PlayerStatus.GetCurrentLives());
+            }
+        }
+
+        [Fact]
+        public void RetryFlowSuggestsABoosterOrGoesToTheMapWithoutLives()
+        {
+            using (new SavedState())
+            {
+                // The last life: the "EndGameScreen" interstitial, then the map.
+                SetLives(1);
+                EnterLevel();
+                Level.ShuffleGameOver();
+                GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+                Assert.Equal(0, PlayerStatus.GetCurrentLives());
+                Assert.True(TPSingleton<PlayerStatus>.Instance.LostAllLives);
+                TPSingleton<PlayerStatus>.Instance.LostAllLives = false;
+
+                // A try that is a multiple of four with the three boosters unlocked: the suggestion.
+                SetLives(3);
+                UnlockSuggestionBoosters(true);
+                EnterLevel();
+                PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, 4);
+                Level.ShuffleGameOver();
+                WaitFor<TPScreenBase>("suggestion");
+                Assert.False(Shown("gameOver"));
+            }
+        }
+
+        [Fact]
+        public void GameOverPopupRetryReloadsTheLevelAndRefuseGoesToTheMap()
+        {
+            using (new SavedState())
+            {
+                SetLives(4);
+                UnlockSuggestionBoosters(false);
+                EnterLevel();
+                var controller = Level;
+                Level.EscapeBubble();
+                WaitFor<TPScreenBase>("bubbleGameOverBanner").Hide();
+                var popup = WaitFor<GameOverPopup>("gameOver");
+                popup.playButton.onClick.Invoke();
+                GameWorld.RunUntil(() => SceneIs("Match3") && Level != null && Level != controller, 1500);
+
+                Engine.RunFrames(2);
+                CloseTutorial();
+                Level.ShuffleGameOver();
+                popup = WaitFor<GameOverPopup>("gameOver");
+                popup.refuseButton.onClick.Invoke();
+                GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+                Assert.Equal(2, PlayerStatus.GetCurrentLives());
+            }
+        }
+
+        [Fact]
+        public void BackKeyPausesWithTheGiveUpPopupAndGivingUpRunsTheRetryFlow()
+        {
+            using (new SavedState())
+            {
+                SetLives(4);
+                UnlockSuggestionBoosters(false);
+                EnterLevel();
+                Input.SimulateKeyDown(KeyCode.Escape);
+                var popup = WaitFor<GiveUpPopup>("giveUp");
+                Assert.True(Level.IsPaused);
+                popup.continueButton.onClick.Invoke();
+                GameWorld.RunUntil(() => !Shown("giveUp"));
+                Assert.False(Level.IsPaused);
+                Assert.True(Level.CanPlay());
+
+                Input.SimulateKeyDown(KeyCode.Escape);
+                popup = WaitFor<GiveUpPopup>("giveUp");
+                popup.giveUpButton.onClick.Invoke();
+                WaitFor<GameOverPopup>("gameOver");
+                Assert.Equal(3, PlayerStatus.GetCurrentLives());
+            }
+        }
+
+        // Enters the level, gives the "PostBonus" ad time to load, then completes every goal.
+        static PostBonusPopup WinLevel()
+        {
+            EnterLevel();
+            float start = Time.time;
+            GameWorld.RunUntil(() => Time.time - start > 10f, 3000);
+            foreach (var goal in GoalsManager.instance.Goals.ToList())
+            {
+                Level.CollectPiece(goal.pieceId, goal.amount);
+            }
+            Assert.True(Level.PlayMove());
+            WaitFor<TPScreenBase>("allGoalsCompletedBanner");
+            return WaitFor<PostBonusPopup>("postBonus");
+        }
+
+        [Fact]
+        public void WinAdvancesTheStageAndTheDoubleRewardPaysOnlyForACompletedAd()
+        {
+            using (new SavedState())
+            {
+                int stage = PlayerStatus.GetCurrentStageIndex();
+                int before = PlayerStatus.GetCurrentSC();
+                var popup = WinLevel();
+                int won = PlayerStatus.GetCurrentSC() - before;
+                Assert.Equal(stage + 1, PlayerStatus.GetCurrentStageIndex());
+                Assert.True(won > 0);
+                Assert.Equal(Level.CoinsCounter, won);
+                Assert.True(popup.DoubleRewardButton.activeSelf);
+
+                // Closed early: no coins, the watch-the-whole-video popup.
+                IronSource.SimulateNoReward = true;
+                popup.DoubleRewardButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                WaitFor<TPScreenBase>("watchWholeVideo");
+                Assert.Equal(before + won, PlayerStatus.GetCurrentSC());
+                popup.tapButton.onClick.Invoke();
+                GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+
+                IronSource.SimulateNoReward = false;
+                PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
+                before = PlayerStatus.GetCurrentSC();
+                popup = WinLevel();
+                won = PlayerStatus.GetCurrentSC() - before;
+                popup.DoubleRewardButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                GameWorld.RunUntil(() => PlayerStatus.GetCurrentSC() > before + won);
+                Assert.False(popup.DoubleRewardButton.activeSelf);
+                Input.SimulateKeyDown(KeyCode.Escape);
+                GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+            }
+        }
+
+        [Fact]
+        public void NotEnoughBoosterAcceptBuysThreeOfTheBooster()
+        {
+            using (new SavedState())
+            {
+                EnterLevel();
+                var booster = BoosterInfo.InGameBoosters.POPSICLE;
+                int had = PlayerStatus.GetInGameBoosterAmount(booster);
+                var popup = Match3ScreenFlowController.instance.ShowNotEnoughInGameBoosterPopup(booster);
+                Engine.RunFrames(2);
+                popup.acceptButton.onClick.Invoke();
+                Engine.RunFrames(2);
+                Assert.Equal(had + 3, PlayerStatus.GetInGameBoosterAmount(booster));
+                PlayerStatus.SetInGameBoosterAmount(booster, had, "test");
+            }
+        }
+    }
+}
