@@ -30,7 +30,7 @@ namespace Tests
 
             public void Dispose()
             {
-                IronSource.SimulateNoReward = false;
+                SetNoReward(false);
                 BackToMap();
                 SetLives(lives);
                 PlayerStatus.SetCurrentSC(coins, "test");
@@ -55,6 +55,14 @@ namespace Tests
         static void SetLives(int lives)
         {
             LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
+        }
+
+        // Every rewarded network that can serve the ad closes it before its end.
+        static void SetNoReward(bool noReward)
+        {
+            IronSource.SimulateNoReward = noReward;
+            AudienceNetwork.RewardedVideoAd.SimulateNoReward = noReward;
+            Vungle.SimulateNoReward = noReward;
         }
 
         static bool SceneIs(string name)
@@ -290,14 +298,14 @@ namespace Tests
                 Assert.True(popup.DoubleRewardButton.activeSelf);
 
                 // Closed early: no coins, the watch-the-whole-video popup.
-                IronSource.SimulateNoReward = true;
+                SetNoReward(true);
                 popup.DoubleRewardButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                 WaitFor<TPScreenBase>("watchWholeVideo");
                 Assert.Equal(before + won, PlayerStatus.GetCurrentSC());
                 popup.tapButton.onClick.Invoke();
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
 
-                IronSource.SimulateNoReward = false;
+                SetNoReward(false);
                 PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
                 before = PlayerStatus.GetCurrentSC();
                 popup = WinLevel();
