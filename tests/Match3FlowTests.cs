@@ -216,6 +216,14 @@ namespace Tests
                 Level.ShuffleGameOver();
                 WaitFor<TPScreenBase>("suggestion");
                 Assert.False(Shown("gameOver"));
+                Assert.Equal(2, PlayerStatus.GetCurrentLives());
+
+                // Any other try: the game-over popup.
+                EnterLevel();
+                PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, 5);
+                Level.ShuffleGameOver();
+                WaitFor<GameOverPopup>("gameOver");
+                Assert.False(Shown("suggestion"));
             }
         }
 
@@ -241,6 +249,13 @@ namespace Tests
                 popup.refuseButton.onClick.Invoke();
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
+
+                EnterLevel();
+                Level.ShuffleGameOver();
+                WaitFor<GameOverPopup>("gameOver");
+                Input.SimulateKeyDown(KeyCode.Escape);
+                GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+                Assert.Equal(1, PlayerStatus.GetCurrentLives());
             }
         }
 
