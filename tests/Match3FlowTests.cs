@@ -184,10 +184,16 @@ namespace Tests
                 EnterLevel();
                 Level.RunOutOfMoves();
                 var popup = WaitFor<OutOfMovesPopUp>("outOfMoves");
+                // Little soft currency triggers the starter bundle, offered unless an offer already runs.
+                PlayerStatus.SetCurrentSC(0, "test");
+                bool offerDue = !ModularBundle.ModularBundleManager.instance.HasExistentOffer();
                 popup.declineButton.onClick.Invoke();
-                if (Engine.RunUntil(() => Shown("modularBundlePopup"), 120))
+                if (offerDue)
                 {
-                    ScreenManager.instance.GetShownPopup("modularBundlePopup").Hide();
+                    var bundle = WaitFor<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
+                    Engine.RunFrames(5);
+                    Assert.False(Shown("gameOver"));
+                    bundle.Hide();
                 }
                 WaitFor<GameOverPopup>("gameOver");
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
