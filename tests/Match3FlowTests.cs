@@ -26,6 +26,8 @@ namespace Tests
             readonly int stage = PlayerPrefs.GetInt(PlayerStatus.STAGE_INDEX_KEY, 1);
             readonly int atStake = PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0);
             readonly int tries = PlayerStatus.GetNumberOfTimesOnActualLevel();
+            readonly int shells = PlayerStatus.GetCurrentShells();
+            readonly int popsicles = PlayerStatus.GetInGameBoosterAmount(BoosterInfo.InGameBoosters.POPSICLE);
             readonly bool[] locked = SuggestionBoosters.Select(PlayerStatus.IsBoosterLocked).ToArray();
 
             public void Dispose()
@@ -37,6 +39,8 @@ namespace Tests
                 PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
                 PlayerPrefs.SetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, atStake);
                 PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, tries);
+                PlayerStatus.SetCurrentShells(shells, "test");
+                PlayerStatus.SetInGameBoosterAmount(BoosterInfo.InGameBoosters.POPSICLE, popsicles, "test");
                 for (int i = 0; i < locked.Length; i++)
                 {
                     if (locked[i])
@@ -352,7 +356,6 @@ namespace Tests
                 popup.acceptButton.onClick.Invoke();
                 Engine.RunFrames(2);
                 Assert.Equal(had + 3, PlayerStatus.GetInGameBoosterAmount(booster));
-                PlayerStatus.SetInGameBoosterAmount(booster, had, "test");
             }
         }
     }
