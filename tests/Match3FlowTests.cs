@@ -27,6 +27,8 @@ namespace Tests
             readonly int atStake = PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0);
             readonly int tries = PlayerStatus.GetNumberOfTimesOnActualLevel();
             readonly int shells = PlayerStatus.GetCurrentShells();
+            readonly bool wonStage = TPSingleton<PlayerStatus>.Instance.wonMatch3Stage;
+            readonly bool lostAllLives = TPSingleton<PlayerStatus>.Instance.LostAllLives;
             readonly int popsicles = PlayerStatus.GetInGameBoosterAmount(BoosterInfo.InGameBoosters.POPSICLE);
             readonly bool[] locked = SuggestionBoosters.Select(PlayerStatus.IsBoosterLocked).ToArray();
 
@@ -40,6 +42,8 @@ namespace Tests
                 PlayerPrefs.SetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, atStake);
                 PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, tries);
                 PlayerStatus.SetCurrentShells(shells, "test");
+                TPSingleton<PlayerStatus>.Instance.wonMatch3Stage = wonStage;
+                TPSingleton<PlayerStatus>.Instance.LostAllLives = lostAllLives;
                 PlayerStatus.SetInGameBoosterAmount(BoosterInfo.InGameBoosters.POPSICLE, popsicles, "test");
                 for (int i = 0; i < locked.Length; i++)
                 {
@@ -216,7 +220,6 @@ namespace Tests
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
                 Assert.Equal(0, PlayerStatus.GetCurrentLives());
                 Assert.True(TPSingleton<PlayerStatus>.Instance.LostAllLives);
-                TPSingleton<PlayerStatus>.Instance.LostAllLives = false;
 
                 // A try that is a multiple of four with the three boosters unlocked: the suggestion.
                 SetLives(3);
