@@ -1,0 +1,257 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using CityBuilding;
+using FendaDex;
+using Match3;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Valroren;
+using Valroren.HUD;
+using Valroren.ScreenFlow;
+using Xunit;
+
+namespace Tests
+{
+    // The map screen (scene 1 "MapScene"): its HUD buttons, the popups they open and the counters the HUD shows.
+    public class MapScreenTests
+    {
+        public MapScreenTests()
+        {
+            GameWorld.Start();
+        }
+
+        static Transform Hud(string elementId, string child = null)
+        {
+            Transform element = HUDController.instance.GetInstantiatedElement(elementId).transform;
+            return child == null ? element : element.Find(child);
+        }
+
+        static void Press(string elementId, string child = null)
+        {
+            Hud(elementId, child).GetComponent<Button>().onClick.Invoke();
+            Engine.RunFrames(2);
+        }
+
+        static TPScreenBase Shown(string id)
+        {
+            return ScreenManager.instance.GetShownPopup(id);
+        }
+
+        static T WaitShown<T>(string id) where T : TPScreenBase
+        {
+            GameWorld.RunUntil(() => Shown(id) != null);
+            return (T)Shown(id);
+        }
+
+        static void Close(params string[] ids)
+        {
+            foreach (string id in ids)
+            {
+                var popup = Shown(id);
+                if (popup != null)
+                {
+                    popup.Hide();
+                    GameWorld.RunUntil(() => Shown(id) == null);
+                }
+            }
+        }
+
+        static void SetLives(int lives)
+        {
+            PlayerStatus.SetCurrentLives(lives, "test");
+        }
+
+        [Fact]
+        public void MapPlaysItsMusicAndTheBackKeyAsksToQuit()
+        {
+            var map = MapScreenFlowController.instance;
+            var music = (TPAudioHandle)typeof(MapScreenFlowController).GetField("_mapBGMLoop", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map);
+            Assert.Equal("mus_tropicalmatch3_map_loop", music.Name);
+            Assert.True(music.IsPlaying());
+
+            Input.SimulateKeyDown(KeyCode.Escape);
+            var quit = WaitShown<QuitGamePopup>(MapScreenFlowController.QUIT_GAME_POPUP_ID);
+            // Confirm quits through AppManager (Application.Quit would shut the shared game down, so it is not pressed).
+            var confirm = (Delegate)typeof(QuitGamePopup).GetField("OnConfirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(quit);
+            Assert.Contains(confirm.GetInvocationList(), d => d.Method.Name == "QuitApp" && d.Target == AppManager.instance);
+
+            quit.cancelButton.onClick.Invoke();
+            GameWorld.RunUntil(() => Shown(MapScreenFlowController.QUIT_GAME_POPUP_ID) == null);
+            Assert.False(Application.quitRequested);
+        }
+
+        [Fact]
+        public void PlayOpensPreGameWithLivesTheLivesPopupWithoutAndTheEndPopupAfterTheLastStage()
+        {
+            int lives = PlayerStatus.GetCurrentLives();
+            try
+            {
+                SetLives(3);
+                Press("MapBottomHUD", "PlayButton");
+                WaitShown<TPScreenBase>("preGamePopup");
+                Close("preGamePopup");
+
+                SetLives(0);
+                Press("MapBottomHUD", "PlayButton");
+                WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                Close(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+
+                PlayerStatus.SetPlayerFinishedMatch3(true);
+                Press("MapBottomHUD", "PlayButton");
+                WaitShown<TPScreenBase>(MapScreenFlowController.END_OF_MVP_POPUP_ID);
+            }
+            finally
+            {
+                PlayerStatus.SetPlayerFinishedMatch3(false);
+                Close(MapScreenFlowController.END_OF_MVP_POPUP_ID, "preGamePopup", LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                SetLives(lives);
+            }
+        }
+
+        [Fact]
+        public void RefillLivesSpendsThePriceOrSendsToTheShopAndAskingFriendsLogsIn()
+        {
+            int lives = PlayerStatus.GetCurrentLives();
+            int sc = PlayerStatus.GetCurrentSC();
+            int price = Valroren.RemoteConfig.ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().refillPrice;
+            try
+            {
+                SetLives(0);
+                PlayerStatus.SetCurrentSC(price + 7, "test");
+                Press("TopBar", "Lives");
+                var refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                refill.TryRefillLives();
+                Assert.Equal(7, PlayerStatus.GetCurrentSC());
+                Assert.Equal(5, PlayerStatus.GetCurrentLives());
+
+                SetLives(0);
+                int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
+                refill.TryRefillLives();
+                Assert.Equal(7, PlayerStatus.GetCurrentSC());
+                Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events), e => e.Key == "tp_no_currency");
+                WaitShown<ShopPopup>("shop");
+                Close("shop");
+                refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+
+                // No Facebook account answers the login: the popup closes and the not-connected popup follows.
+                refill.AskForLivesButtonPressed();
+                GameWorld.RunUntil(() => Shown(LivesScreenFlow.REFILL_LIVES_POPUP_ID) == null);
+                WaitShown<TPScreenBase>("fbNotConnectedPopup");
+                Assert.True(refill == null || refill.triedAskLives);
+            }
+            finally
+            {
+                Close("fbNotConnectedPopup", "shop", LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                PlayerStatus.SetCurrentSC(sc, "test");
+                SetLives(lives);
+            }
+        }
+
+        [Fact]
+        public void MapVideoRewardsAFinishedAdWithACooldownAndAsksToWatchAllOtherwise()
+        {
+            GameWorld.RunUntil(() => HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID) != null
+                && Hud(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject.activeInHierarchy);
+            try
+            {
+                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
+                var offer = WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID);
+                offer.Accept();
+                WaitShown<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Assert.True(TalriDor.Clocks.GetClock("MapVideoAdTimer") != null);
+                Close(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+
+                GameWorld.RunUntil(() => MapAdsManager.instance.CanShowVideoAd());
+                IronSource.SimulateNoReward = true;
+                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
+                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
+                WaitShown<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
+            }
+            finally
+            {
+                IronSource.SimulateNoReward = false;
+                Close(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID, MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID,
+                    MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
+            }
+        }
+
+        [Fact]
+        public void HudCountersFollowTheWallet()
+        {
+            int lives = PlayerStatus.GetCurrentLives();
+            int sc = PlayerStatus.GetCurrentSC();
+            int shells = PlayerStatus.GetCurrentShells();
+            try
+            {
+                PlayerStatus.SetCurrentSC(1234, "test");
+                PlayerStatus.SetCurrentShells(42, "test");
+                SetLives(5);
+                Engine.RunFrames(3);
+                Assert.Equal("1 234", Hud("TopBar", "SC/Count").GetComponent<Text>().text);
+                Assert.Equal("42", Hud("TopBar", "Shells/Count").GetComponent<Text>().text);
+                Assert.Equal("5", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
+
+                SetLives(4);
+                Engine.RunFrames(3);
+                Assert.Equal("4", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
+                Assert.Matches(@"^\d\d:\d\d$", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
+            }
+            finally
+            {
+                PlayerStatus.SetCurrentSC(sc, "test");
+                PlayerStatus.SetCurrentShells(shells, "test");
+                SetLives(lives);
+            }
+        }
+
+        [Fact]
+        public void MissionTabletDailyRewardFacebookRewardAndNamePopupsOpenAndClose()
+        {
+            var cases = new (Action open, string id)[]
+            {
+                (() => Press("MapBottomHUD", "MissionTabletButton"), MapScreenFlowController.MISSION_TABLET_POPUP_ID),
+                (() => Press("MapBottomHUD", "DailyRewardButton"), MapScreenFlowController.DAILY_REWARD_POPUP_ID),
+                (() => Press("MapBottomHUD", "FacebookConnectButton"), "fbConnectRewardPopup"),
+                (() => MapScreenFlowController.instance.ShowEnterYourNamePopUp(), MapScreenFlowController.ENTER_YOUR_NAME_POPUP_ID),
+            };
+            foreach (var c in cases)
+            {
+                try
+                {
+                    c.open();
+                    WaitShown<TPScreenBase>(c.id);
+                }
+                finally
+                {
+                    Close(c.id);
+                }
+                Assert.Null(Shown(c.id));
+            }
+        }
+
+        [Fact]
+        public void WinningARatingStageAsksForARatingOnTheMap()
+        {
+            var status = PlayerStatus.instance;
+            bool won = status.wonMatch3Stage;
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            try
+            {
+                status.wonMatch3Stage = true;
+                ProgressionController.SetCurrentStageIndex(Match3Constants.ratingStages[0] + 1);
+                SceneManager.LoadScene("MapScene");
+                WaitShown<TPScreenBase>("ratingPopup");
+            }
+            finally
+            {
+                Close("ratingPopup");
+                status.wonMatch3Stage = won;
+                ProgressionController.SetCurrentStageIndex(stage);
+                SceneManager.LoadScene("MapScene");
+                GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && HUDController.instance.GetInstantiatedElement("TopBar") != null);
+            }
+        }
+    }
+}
