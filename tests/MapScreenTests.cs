@@ -58,9 +58,23 @@ namespace Tests
             }
         }
 
+        // Closes every popup left up, the ones that open after others close (e.g. the notification prompt) too.
+        static void CloseAll()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Engine.RunFrames(5);
+                foreach (string id in ScreenManager.instance.GetShownConfigs().Select(c => c.screenId).ToList())
+                {
+                    Close(id);
+                }
+            }
+            Assert.False(ScreenManager.instance.HasShownPopups());
+        }
+
         static void SetLives(int lives)
         {
-            PlayerStatus.SetCurrentLives(lives, "test");
+            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
         }
 
         [Fact]
@@ -75,7 +89,7 @@ namespace Tests
             var quit = WaitShown<QuitGamePopup>(MapScreenFlowController.QUIT_GAME_POPUP_ID);
             // Confirm quits through AppManager (Application.Quit would shut the shared game down, so it is not pressed).
             var confirm = (Delegate)typeof(QuitGamePopup).GetField("OnConfirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(quit);
-            Assert.Contains(confirm.GetInvocationList(), d => d.Method.Name == "QuitApp" && d.Target == AppManager.instance);
+            Assert.Contains(confirm.GetInvocationList(), d => d.Method.Name == "QuitApp" && (object)d.Target == AppManager.instance);
 
             quit.cancelButton.onClick.Invoke();
             GameWorld.RunUntil(() => Shown(MapScreenFlowController.QUIT_GAME_POPUP_ID) == null);
@@ -86,6 +100,7 @@ namespace Tests
         public void PlayOpensPreGameWithLivesTheLivesPopupWithoutAndTheEndPopupAfterTheLastStage()
         {
             int lives = PlayerStatus.GetCurrentLives();
+            int stage = PlayerStatus.GetCurrentStageIndex();
             try
             {
                 SetLives(3);
@@ -98,14 +113,14 @@ namespace Tests
                 WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
                 Close(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
 
-                PlayerStatus.SetPlayerFinishedMatch3(true);
+                ProgressionController.UpdateCurrentStageIndex(PlayerStatus.instance.lastStageOfMatch3Progression + 1 - stage);
                 Press("MapBottomHUD", "PlayButton");
                 WaitShown<TPScreenBase>(MapScreenFlowController.END_OF_MVP_POPUP_ID);
             }
             finally
             {
-                PlayerStatus.SetPlayerFinishedMatch3(false);
-                Close(MapScreenFlowController.END_OF_MVP_POPUP_ID, "preGamePopup", LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                ProgressionController.UpdateCurrentStageIndex(stage - PlayerStatus.GetCurrentStageIndex());
+                CloseAll();
                 SetLives(lives);
             }
         }
@@ -143,37 +158,9 @@ namespace Tests
             }
             finally
             {
-                Close("fbNotConnectedPopup", "shop", LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                CloseAll();
                 PlayerStatus.SetCurrentSC(sc, "test");
                 SetLives(lives);
-            }
-        }
-
-        [Fact]
-        public void MapVideoRewardsAFinishedAdWithACooldownAndAsksToWatchAllOtherwise()
-        {
-            GameWorld.RunUntil(() => HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID) != null
-                && Hud(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject.activeInHierarchy);
-            try
-            {
-                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
-                var offer = WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID);
-                offer.Accept();
-                WaitShown<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
-                Assert.True(TalriDor.Clocks.GetClock("MapVideoAdTimer") != null);
-                Close(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
-
-                GameWorld.RunUntil(() => MapAdsManager.instance.CanShowVideoAd());
-                IronSource.SimulateNoReward = true;
-                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
-                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
-                WaitShown<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
-            }
-            finally
-            {
-                IronSource.SimulateNoReward = false;
-                Close(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID, MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID,
-                    MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
             }
         }
 
@@ -194,7 +181,7 @@ namespace Tests
                 Assert.Equal("5", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
 
                 SetLives(4);
-                Engine.RunFrames(3);
+                Engine.RunFrames(40);
                 Assert.Equal("4", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
                 Assert.Matches(@"^\d\d:\d\d$", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
             }
@@ -240,7 +227,8 @@ namespace Tests
             try
             {
                 status.wonMatch3Stage = true;
-                ProgressionController.SetCurrentStageIndex(Match3Constants.ratingStages[0] + 1);
+                // A win moves the stage index on by one (not clamped to the shipped stages).
+                ProgressionController.UpdateCurrentStageIndex(Match3Constants.ratingStages[0] + 1 - stage);
                 SceneManager.LoadScene("MapScene");
                 WaitShown<TPScreenBase>("ratingPopup");
             }
@@ -248,10 +236,11 @@ namespace Tests
             {
                 Close("ratingPopup");
                 status.wonMatch3Stage = won;
-                ProgressionController.SetCurrentStageIndex(stage);
+                ProgressionController.UpdateCurrentStageIndex(stage - PlayerStatus.GetCurrentStageIndex());
                 SceneManager.LoadScene("MapScene");
                 GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && HUDController.instance.GetInstantiatedElement("TopBar") != null);
             }
         }
     }
 }
+

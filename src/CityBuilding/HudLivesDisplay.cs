@@ -34,6 +34,11 @@ namespace CityBuilding
             _timeBuilder = new StringBuilder();
             _timeBuilder.Append("mm:ss");
             livesCountText.text = LivesManager.instance.CurrentLives.ToString();
+        }
+
+        // Started on every enable: hiding the HUD (popups do) stops the coroutine.
+        private void OnEnable()
+        {
             StartCoroutine(UpdateHUDTimer());
         }
 
