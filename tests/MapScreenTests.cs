@@ -164,6 +164,50 @@ namespace Tests
             }
         }
 
+        static void ReloadMap()
+        {
+            SceneManager.LoadScene("MapScene");
+            GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && HUDController.instance.GetInstantiatedElement("TopBar") != null);
+        }
+
+        [Fact]
+        public void MapVideoRewardsAFinishedAdWithACooldownAndAsksToWatchAllOtherwise()
+        {
+            int chapter = PlayerStatus.GetCurrentChapter();
+            Func<bool> buttonShown = () => Hud(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject.activeSelf;
+            try
+            {
+                // Map ads start after the first chapter.
+                PlayerStatus.SetCurrentChapter(Math.Max(chapter, 1));
+                ReloadMap();
+                GameWorld.RunUntil(buttonShown, 2000);
+
+                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
+                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
+                WaitShown<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Assert.NotNull(TalriDor.Clocks.GetClock("MapVideoAdTimer"));
+                Engine.RunFrames(30);
+                Assert.False(buttonShown());
+                CloseAll();
+
+                TalriDor.Clocks.RemoveClock("MapVideoAdTimer");
+                ReloadMap();
+                GameWorld.RunUntil(buttonShown, 2000);
+                IronSource.SimulateNoReward = true;
+                Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
+                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
+                WaitShown<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
+            }
+            finally
+            {
+                IronSource.SimulateNoReward = false;
+                CloseAll();
+                TalriDor.Clocks.RemoveClock("MapVideoAdTimer");
+                PlayerStatus.SetCurrentChapter(chapter);
+                ReloadMap();
+            }
+        }
+
         [Fact]
         public void HudCountersFollowTheWallet()
         {
@@ -237,8 +281,7 @@ namespace Tests
                 Close("ratingPopup");
                 status.wonMatch3Stage = won;
                 ProgressionController.UpdateCurrentStageIndex(stage - PlayerStatus.GetCurrentStageIndex());
-                SceneManager.LoadScene("MapScene");
-                GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && HUDController.instance.GetInstantiatedElement("TopBar") != null);
+                ReloadMap();
             }
         }
     }
