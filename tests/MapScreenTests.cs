@@ -284,6 +284,31 @@ namespace Tests
                 ReloadMap();
             }
         }
+
+        [Fact]
+        public void StoryDownloadShowsProgressThenTheConnectionErrorWhenTheChapterIsMissing()
+        {
+            const string error = "dlcTabletConnectionError";
+            int requests = GameServerStandIn.GameServer.Requests.Count;
+            int chapter = PlayerStatus.GetCurrentChapter();
+            try
+            {
+                // Chapter 1 is not shipped and the stand-in server holds no story chapter: the download fails.
+                PlayerStatus.SetCurrentChapter(1);
+                MapScreenFlowController.instance.FakeHomeScreenFlow.StartFakeHome();
+                WaitShown<TPScreenBase>("fakeHomeScreen");
+                Assert.True(InitializationProgressBar.instance.InitializationBarVisibility);
+                GameWorld.RunUntil(() => Shown(error) != null, 3000);
+                Assert.Null(Shown("fakeHomeScreen"));
+                Assert.Equal(1, GameServerStandIn.GameServer.Requests.Skip(requests).Count(r => r.Path.Contains("story_chapter_1")));
+            }
+            finally
+            {
+                CloseAll();
+                InitializationProgressBar.instance.InitializationBarVisibility = false;
+                PlayerStatus.SetCurrentChapter(chapter);
+            }
+        }
     }
 }
 
