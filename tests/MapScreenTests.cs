@@ -193,14 +193,15 @@ namespace Tests
                 TalriDor.Clocks.RemoveClock("MapVideoAdTimer");
                 ReloadMap();
                 GameWorld.RunUntil(buttonShown, 2000);
-                IronSource.SimulateNoReward = true;
+                // Whichever network serves the ad, it is closed early.
+                IronSource.SimulateNoReward = Vungle.SimulateNoReward = AudienceNetwork.RewardedVideoAd.SimulateNoReward = true;
                 Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
                 WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
                 WaitShown<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
             }
             finally
             {
-                IronSource.SimulateNoReward = false;
+                IronSource.SimulateNoReward = Vungle.SimulateNoReward = AudienceNetwork.RewardedVideoAd.SimulateNoReward = false;
                 CloseAll();
                 TalriDor.Clocks.RemoveClock("MapVideoAdTimer");
                 PlayerStatus.SetCurrentChapter(chapter);
