@@ -1,0 +1,211 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using FendaDex;
+using FendaDex.GarroNor;
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // The debug tools: the FenleLix debug canvas (log history, panels, performance overlay), the QA screen on it,
+    // the language scripts, the in-game integration tests and the DOTween set-up.
+    public class DebugToolsTests
+    {
+        public DebugToolsTests()
+        {
+            GameWorld.Start();
+        }
+
+        // The shared game starts with debugTools off; this is the call start-up makes when the flag is on.
+        static FenleLixUI DebugCanvas()
+        {
+            FenleLixTools.InstantiateTPCanvas(TalriDor.InstanceManager);
+            Engine.Frame();
+            return Object.FindObjectOfType<FenleLixUI>();
+        }
+
+        static string Slot(FenleLixUI ui, int index)
+        {
+            return ui.TextContainer.transform.Find("Log" + index).GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void DebugCanvasShowsTheNewestLogsItsPanelsAndTheFrameRate()
+        {
+            bool debugBuild = Debug.isDebugBuild;
+            Debug.isDebugBuild = true;
+            var ui = DebugCanvas();
+            Assert.NotNull(ui);
+
+            ui.OnPressShowLogs();
+            FenleLix.Log("dbgt first line");
+            FenleLix.Log("dbgt second line");
+            Engine.Frame();
+            Assert.Contains("dbgt second line", Slot(ui, 199));
+            Assert.Contains("dbgt first line", Slot(ui, 198));
+
+            ui.OnPressShowBuildInfo();
+            Assert.True(ui.BuildInfoScroll.gameObject.activeSelf);
+            Assert.False(ui.LogsScroll.gameObject.activeSelf);
+            Assert.Equal(TPBuildInfo.GetBuildInfo().ToString(), ui.BuildInfoText.text);
+            ui.OnPressShowLogs();
+
+            var fps = ui.DebugCanvas.transform.Find("Performance/Fps").GetComponent<Text>().text;
+            var match = Regex.Match(fps, @"^(\d+) fps \((\d+\.\d) ms\)$");
+            Assert.True(match.Success, fps);
+            Assert.InRange(double.Parse(match.Groups[1].Value) * double.Parse(match.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 900, 1100);
+            Debug.isDebugBuild = debugBuild;
+        }
+
+        [Fact]
+        public void LogFilterKeepsPlainLogsOnlyInDevelopmentBuildsErrorsAlwaysInRedAndClearEmptiesEverySlot()
+        {
+            bool debugBuild = Debug.isDebugBuild;
+            var ui = DebugCanvas();
+            ui.OnPressShowLogs();
+
+            Debug.isDebugBuild = false;
+            FenleLix.Log("dbgt release log");
+            FenleLix.LogWarning("dbgt release warning");
+            FenleLix.LogError("dbgt release error");
+            Engine.Frame();
+            Assert.Contains("dbgt release error", Slot(ui, 199));
+            Assert.Contains("#ff0000ff", Slot(ui, 199));
+            Assert.DoesNotContain("dbgt release", Slot(ui, 198));
+
+            Debug.isDebugBuild = true;
+            FenleLix.LogWarning("dbgt dev warning");
+            Engine.Frame();
+            Assert.Contains("dbgt dev warning", Slot(ui, 199));
+
+            ui.OnPressClearLogs();
+            Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(string.Empty, Slot(ui, i)));
+            FenleLix.Log("dbgt after clear");
+            Engine.Frame();
+            Assert.Contains("dbgt after clear", Slot(ui, 199));
+            Assert.Equal(string.Empty, Slot(ui, 198));
+            Debug.isDebugBuild = debugBuild;
+        }
+
+        [Fact]
+        public void QaScreenButtonsWriteTheirResults()
+        {
+            var qa = DebugCanvas().DebugCanvas.transform.Find("QA").GetComponent<CustomTests>();
+            var output = qa.outputText;
+
+            qa.FacebookTest();
+            Assert.Equal("FB: " + Facebook.Unity.FB.AppId, output.text);
+
+            qa.FirebaseRemoteConfig("AdsRemoteConfig");
+            Assert.Contains("EnableMapAds", output.text);
+
+            int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
+            qa.AnalyticsTest("dbgt_event");
+            Assert.Equal("Analytics: sent dbgt_event", output.text);
+            GameWorld.RunUntil(() => Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).Any(e => e.Key == "dbgt_event"));
+            var sent = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).First(e => e.Key == "dbgt_event");
+            Assert.Equal("dbgt_eventParamValue", sent.Value["dbgt_eventParam"]);
+
+            int reports = Fabric.Crashlytics.Crashlytics.RecordedExceptions.Count;
+            qa.CrashlyticsTest();
+            Assert.Equal(new[] { "WARNING: TEST_FABRIC", "ERROR: TEST_FABRIC" },
+                Fabric.Crashlytics.Crashlytics.RecordedExceptions.Skip(reports).Select(r => r.Name));
+            Assert.StartsWith("Crashlytics:", output.text);
+        }
+
+        [Fact]
+        public void LanguageScriptsChangeTheLanguageAndTextsFollow()
+        {
+            var go = new GameObject("dbgt language");
+            var label = go.AddComponent<Text>();
+            go.AddComponent<Localize>().SetTerm("time_label_day");
+            var buttons = go.AddComponent<tk2dChangeLanguage>();
+
+            buttons.SetLanguage_French();
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
+            Assert.Equal("j", label.text);
+            buttons.SetLanguage("Klingon");
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
+
+            var old = new GameObject("dbgt old i18n");
+            old.SetActive(false);
+            var oldText = old.AddComponent<Text>();
+            oldText.text = "time_label_day";
+            old.AddComponent<TPI18nTextTranslator>();
+            old.SetActive(true);
+            Assert.Equal("j", oldText.text);
+
+            go.AddComponent<ToggleLanguage>();
+            Engine.RunFrames((int)(3.2f / Engine.FrameDeltaTime));
+            Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
+            Assert.Equal("d", label.text);
+
+            Object.Destroy(go);
+            Object.Destroy(old);
+            Engine.Frame();
+            buttons.SetLanguage_English();
+            LocalizationManager.CurrentLanguage = "English";
+            Assert.Equal("English", LocalizationManager.CurrentLanguage);
+        }
+
+        static IntegrationTestResult RunIntegrationTest(string name, float seconds)
+        {
+            var test = Object.Instantiate(Resources.Load<GameObject>("IntegrationTests/" + name));
+            GameWorld.RunUntil(() => IntegrationTest.Results.Any(r => r.Test == test), (int)(seconds / Engine.FrameDeltaTime) + 30);
+            Engine.RunFrames(5);
+            var result = IntegrationTest.Results.First(r => r.Test == test);
+            Object.Destroy(test);
+            Engine.Frame();
+            return result;
+        }
+
+        [Fact]
+        public void InGameIntegrationTestsPassOnTheMapAndTheBoardSceneUnloads()
+        {
+            Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+            foreach (var name in new[] { "FlagHUDIntegrationTest", "ShowPopupHUDIntegrationTest", "ShowPopupHUDHiddenIntegrationTest" })
+            {
+                var result = RunIntegrationTest(name, 15f);
+                Assert.True(result.Passed, name + ": " + result.Message);
+            }
+
+            string stage = PlayerPrefs.GetString("currentStage", null);
+            var board = RunIntegrationTest("BoardLoadedIntegrationTest", 2f);
+            Assert.True(board.Passed, board.Message);
+            Assert.Null(Object.FindObjectOfType<Match3.VisualBoard>());
+            Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+            if (stage == null)
+            {
+                PlayerPrefs.DeleteKey("currentStage");
+            }
+            else
+            {
+                PlayerPrefs.SetString("currentStage", stage);
+            }
+        }
+
+        [Fact]
+        public void DotweenInitPicksItsSettingsByBuildType()
+        {
+            bool debugBuild = Debug.isDebugBuild;
+            bool report = DG.Tweening.DOTween.showUnityEditorReport;
+            var prefab = Resources.Load<GameObject>("DotweenInit");
+
+            Debug.isDebugBuild = true;
+            Object.Destroy(Object.Instantiate(prefab));
+            Assert.True(DG.Tweening.DOTween.showUnityEditorReport);
+
+            Debug.isDebugBuild = false;
+            Object.Destroy(Object.Instantiate(prefab));
+            Assert.False(DG.Tweening.DOTween.showUnityEditorReport);
+            Assert.Equal(DG.Tweening.AutoPlay.None, DG.Tweening.DOTween.defaultAutoPlay);
+
+            Debug.isDebugBuild = debugBuild;
+            DG.Tweening.DOTween.showUnityEditorReport = report;
+            Engine.Frame();
+        }
+    }
+}
