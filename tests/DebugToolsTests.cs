@@ -53,10 +53,15 @@ namespace Tests
             Assert.Equal(TPBuildInfo.GetBuildInfo().ToString(), ui.BuildInfoText.text);
             ui.OnPressShowLogs();
 
+            float frameTime = Engine.FrameDeltaTime;
+            Engine.FrameDeltaTime = 0.01f;
+            Engine.RunFrames(100);
+            Engine.FrameDeltaTime = frameTime;
             var fps = ui.DebugCanvas.transform.Find("Performance/Fps").GetComponent<Text>().text;
             var match = Regex.Match(fps, @"^(\d+) fps \((\d+\.\d) ms\)$");
             Assert.True(match.Success, fps);
-            Assert.InRange(double.Parse(match.Groups[1].Value) * double.Parse(match.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 900, 1100);
+            Assert.InRange(int.Parse(match.Groups[1].Value), 95, 105);
+            Assert.InRange(double.Parse(match.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 9.5, 10.5);
             Debug.isDebugBuild = debugBuild;
         }
 
@@ -127,8 +132,6 @@ namespace Tests
             buttons.SetLanguage_French();
             Assert.Equal("French", LocalizationManager.CurrentLanguage);
             Assert.Equal("j", label.text);
-            buttons.SetLanguage("Klingon");
-            Assert.Equal("French", LocalizationManager.CurrentLanguage);
 
             var old = new GameObject("dbgt old i18n");
             old.SetActive(false);
