@@ -119,6 +119,10 @@ namespace Tests
             Assert.Equal(new[] { "WARNING: TEST_FABRIC", "ERROR: TEST_FABRIC" },
                 Fabric.Crashlytics.Crashlytics.RecordedExceptions.Skip(reports).Select(r => r.Name));
             Assert.StartsWith("Crashlytics:", output.text);
+
+            var triggers = qa.transform.parent.Find("BundleTriggers").GetComponent<ModularBundleTriggersTest>();
+            triggers.TestSC();
+            Assert.Equal("sclessthan trigger\n" + (Match3.PlayerStatus.GetCurrentSC() < 1000 ? "valid" : "invalid"), triggers.triggerText.text);
         }
 
         [Fact]
