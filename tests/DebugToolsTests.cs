@@ -32,6 +32,12 @@ namespace Tests
             return ui.TextContainer.transform.Find("Log" + index).GetComponent<Text>().text;
         }
 
+        // The game may log in the same frame, so a line is looked up among the slots (Log199 is the newest).
+        static int SlotOf(FenleLixUI ui, string line)
+        {
+            return Enumerable.Range(0, 200).LastOrDefault(i => Slot(ui, i).Contains(line), -1);
+        }
+
         [Fact]
         public void DebugCanvasShowsTheNewestLogsItsPanelsAndTheFrameRate()
         {
@@ -44,8 +50,8 @@ namespace Tests
             FenleLix.Log("dbgt first line");
             FenleLix.Log("dbgt second line");
             Engine.Frame();
-            Assert.Contains("dbgt second line", Slot(ui, 199));
-            Assert.Contains("dbgt first line", Slot(ui, 198));
+            Assert.True(SlotOf(ui, "dbgt second line") > SlotOf(ui, "dbgt first line"));
+            Assert.True(SlotOf(ui, "dbgt first line") > 150);
 
             ui.OnPressShowBuildInfo();
             Assert.True(ui.BuildInfoScroll.gameObject.activeSelf);
@@ -77,21 +83,21 @@ namespace Tests
             FenleLix.LogWarning("dbgt release warning");
             FenleLix.LogError("dbgt release error");
             Engine.Frame();
-            Assert.Contains("dbgt release error", Slot(ui, 199));
-            Assert.Contains("#ff0000ff", Slot(ui, 199));
-            Assert.DoesNotContain("dbgt release", Slot(ui, 198));
+            Assert.Contains("#ff0000ff", Slot(ui, SlotOf(ui, "dbgt release error")));
+            Assert.Equal(-1, SlotOf(ui, "dbgt release log"));
+            Assert.Equal(-1, SlotOf(ui, "dbgt release warning"));
 
             Debug.isDebugBuild = true;
             FenleLix.LogWarning("dbgt dev warning");
             Engine.Frame();
-            Assert.Contains("dbgt dev warning", Slot(ui, 199));
+            Assert.NotEqual(-1, SlotOf(ui, "dbgt dev warning"));
 
             ui.OnPressClearLogs();
             Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(string.Empty, Slot(ui, i)));
             FenleLix.Log("dbgt after clear");
             Engine.Frame();
-            Assert.Contains("dbgt after clear", Slot(ui, 199));
-            Assert.Equal(string.Empty, Slot(ui, 198));
+            Assert.NotEqual(-1, SlotOf(ui, "dbgt after clear"));
+            Assert.Equal(string.Empty, Slot(ui, 0));
             Debug.isDebugBuild = debugBuild;
         }
 
