@@ -190,6 +190,8 @@ namespace Tests
             Assert.True(board.Passed, board.Message);
             Assert.Null(Object.FindObjectOfType<Match3.VisualBoard>());
             Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+            // The board scene's flow registered its back-key handler at start; unloading the scene does not drop it.
+            TPBackKeyManager.DeRegisterBackKeyEvent();
             if (stage == null)
             {
                 PlayerPrefs.DeleteKey("currentStage");
