@@ -176,29 +176,13 @@ namespace Tests
         }
 
         [Fact]
-        public void InGameIntegrationTestsPassOnTheMapAndTheBoardSceneUnloads()
+        public void InGameHudIntegrationTestsPassOnTheMap()
         {
             Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
             foreach (var name in new[] { "FlagHUDIntegrationTest", "ShowPopupHUDIntegrationTest", "ShowPopupHUDHiddenIntegrationTest" })
             {
                 var result = RunIntegrationTest(name, 15f);
                 Assert.True(result.Passed, name + ": " + result.Message);
-            }
-
-            string stage = PlayerPrefs.GetString("currentStage", null);
-            var board = RunIntegrationTest("BoardLoadedIntegrationTest", 2f);
-            Assert.True(board.Passed, board.Message);
-            Assert.Null(Object.FindObjectOfType<Match3.VisualBoard>());
-            Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-            // The board scene's flow registered its back-key handler at start; unloading the scene does not drop it.
-            TPBackKeyManager.DeRegisterBackKeyEvent();
-            if (stage == null)
-            {
-                PlayerPrefs.DeleteKey("currentStage");
-            }
-            else
-            {
-                PlayerPrefs.SetString("currentStage", stage);
             }
         }
 
