@@ -72,7 +72,15 @@ namespace FendaDex.Ads.Config.OldConfigs.Json
                 }
                 else
                 {
-                    cachedConfig = parser.Parse(fileContent);
+                    // A body the parser cannot read counts as an invalid config, like a null parse.
+                    try
+                    {
+                        cachedConfig = parser.Parse(fileContent);
+                    }
+                    catch (Exception e)
+                    {
+                        this.LogError("Ad config json could not be parsed: {0}", e.Message);
+                    }
                     if (cachedConfig == null)
                     {
                         cachedConfig = LogFailAndGetCache(INVALID_JSON_ERROR_MSG);
