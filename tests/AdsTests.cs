@@ -5,12 +5,20 @@ using System.IO;
 using System.Linq;
 using FendaDex;
 using FendaDex.Ads;
+using FendaDex.Ads.AdInterstitial;
+using FendaDex.Ads.Common;
 using FendaDex.App;
+using AudienceNetwork;
+using CityBuilding;
 using Firebase.Analytics;
 using Game.Scripts.General;
 using GameServerStandIn;
+using Match3;
 using UnityEngine;
+using UnityEngine.UI;
 using Valroren.Ads;
+using Valroren.HUD;
+using Valroren.ScreenFlow;
 using Xunit;
 
 namespace Tests
@@ -87,6 +95,50 @@ namespace Tests
             }
         }
 
+        /// <summary>How many loads of that network at that location completed since the mark.</summary>
+        static int Loaded(int mark, string location, string network)
+        {
+            return Events(mark, "tp_ads_cache_completed")
+                .Count(e => e["tadlocation"] == location && e["tadnetwork"] == network && e["tcache_completed"] == "true");
+        }
+
+        static void RunGameSeconds(float seconds)
+        {
+            Engine.RunFrames((int)Math.Ceiling(seconds / Engine.FrameDeltaTime));
+        }
+
+        /// <summary>The dummy ad on screen (the "DummyAd" countdown popup), or null.</summary>
+        static TPDummyAd ShownDummyAd()
+        {
+            return UnityEngine.Object.FindObjectOfType<TPDummyAd>();
+        }
+
+        /// <summary>Shows a dummy interstitial, closes its popup as the player does and waits for whenClosed.</summary>
+        static void ShowAndCloseDummyAd(IInterstitialAds interstitial, AdLocation location)
+        {
+            bool closed = false;
+            interstitial.ShowAd(location, () => closed = true);
+            Assert.False(closed);
+            ShownDummyAd().CloseVideo();
+            GameWorld.RunUntil(() => closed);
+        }
+
+        /// <summary>Turns the build setting for dummy ads on for the action, then back as it was.</summary>
+        static void WithDummyAds(Action action)
+        {
+            BuildInfoData buildInfo = TPBuildInfo.GetBuildInfo();
+            bool dummyAds = buildInfo.dummyAds;
+            buildInfo.dummyAds = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                buildInfo.dummyAds = dummyAds;
+            }
+        }
+
         const string ConfigWithDefaults = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-defaults""},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}], ""types"": {}}}";
 
@@ -137,6 +189,191 @@ namespace Tests
             {
                 File.WriteAllText(CacheFile, savedCache);
             }
+        }
+            /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
+        static void WatchMapVideo(GameObject videoButton)
+        {
+            videoButton.GetComponent<Button>().onClick.Invoke();
+            var offer = ScreenManager.instance.GetShownPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID);
+            offer.acceptButton.onClick.Invoke();
+            // The game barely renders while the ad runs.
+            Assert.Equal(1, Application.targetFrameRate);
+        }
+
+        static void SetRewardedVideosClosedEarly(bool closedEarly)
+        {
+            IronSource.SimulateNoReward = closedEarly;
+            Vungle.SimulateNoReward = closedEarly;
+            RewardedVideoAd.SimulateNoReward = closedEarly;
+        }
+
+        [Fact]
+        public void MapVideoPaysItsRewardOnlyForAWatchedAd()
+        {
+            var screens = ScreenManager.instance;
+            GameObject videoButton = HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject;
+            int chapter = PlayerStatus.GetCurrentChapter();
+            int coins = PlayerStatus.GetCurrentSC();
+            int frameRate = Application.targetFrameRate;
+            int mark = EventMark();
+            try
+            {
+                // Map videos come after the first chapter: the "MapHudButton" request turns ready and
+                // unlocks the button.
+                PlayerStatus.SetCurrentChapter(1);
+                SetRewardedVideosClosedEarly(true);
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+
+                WatchMapVideo(videoButton);
+                GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID) != null);
+                Assert.Equal(coins, PlayerStatus.GetCurrentSC());
+                Assert.Null(screens.GetShownPopup(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID));
+                Assert.Equal(frameRate, Application.targetFrameRate);
+                screens.GetShownPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID).closeButton.onClick.Invoke();
+
+                // A new request follows; an ad watched to the end pays its coins and starts the
+                // cooldown that locks the button.
+                SetRewardedVideosClosedEarly(false);
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID) != null);
+                var reward = screens.GetShownPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Assert.Equal(coins + reward.RewardAmount, PlayerStatus.GetCurrentSC());
+                Assert.True(TalriDor.Clocks.GetClock(RewardedCriteria.MAP_AD_TIMER_KEY).RemainingTime.TotalSeconds > 0);
+                Engine.RunFrames(10);
+                Assert.False(videoButton.activeSelf);
+                reward.closeButton.onClick.Invoke();
+
+                var completed = Events(mark, "tp_ads_impression_completed").Where(e => e["game_location"] == "MapHudButton");
+                Assert.Equal(new[] { "false", "true" }, completed.Select(e => e["complete"]));
+            }
+            finally
+            {
+                SetRewardedVideosClosedEarly(false);
+                PlayerStatus.SetCurrentSC(coins, "AdsTests");
+                TalriDor.Clocks.RemoveClock(RewardedCriteria.MAP_AD_TIMER_KEY);
+                PlayerStatus.SetCurrentChapter(chapter);
+            }
+        }
+            // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
+        const string InterstitialConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-interstitial"",
+                ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
+            ""types"": {""interstitials"": {""EndGameScreen"": {""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1,
+                ""cap"": {""amount"": 2, ""period"": 0.002}}}}}}";
+
+        [Fact]
+        public void InterstitialAtEndGameScreenShowsOnlyWhenItsCriteriaAllowAndAlwaysCallsBack()
+        {
+            var endGame = new AdLocation("EndGameScreen");
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            int closed = 0;
+            int mark = EventMark();
+            Func<string, string> denied = criterion => Events(mark, "tp_ads_impression_denied").Last()[criterion];
+            Action waitPastCutOff = () =>
+            {
+                DateTime since = DateTime.UtcNow;
+                GameWorld.RunUntil(() => DateTime.UtcNow - since > TimeSpan.FromSeconds(0.6), 100000);
+            };
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    // Still in the tutorial and at once after start: refused, and whenClosed fires.
+                    PlayerStatus.UpdateCurrentStage(5);
+                    IInterstitialAds interstitial = StartAds(InterstitialConfig).Interstitial;
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(1, closed);
+                    Assert.Equal(new[] { "false", "false", "true", "true" },
+                        new[] { denied("game_criteria"), denied("time_to_first_ad"), denied("cut_off"), denied("cap") });
+
+                    // Past the tutorial and the time to the first ad: the ad shows, and whenClosed
+                    // fires when it is closed.
+                    PlayerStatus.UpdateCurrentStage(12);
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+
+                    // Within the cut-off: refused.
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(2, closed);
+                    Assert.Equal(new[] { "false", "true" }, new[] { denied("cut_off"), denied("cap") });
+
+                    // After it: the second ad of the period shows; the third is over the cap.
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 2);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+                    waitPastCutOff();
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(3, closed);
+                    Assert.Equal(new[] { "true", "false" }, new[] { denied("cut_off"), denied("cap") });
+                    Assert.Equal(2, Events(mark, "tp_ads_impression").Count(e => e["game_location"] == "EndGameScreen"));
+                }
+                finally
+                {
+                    PlayerStatus.UpdateCurrentStage(stage);
+                }
+            });
+        }
+            const string HistoryConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-history"",
+                ""interstitial"": {""timeToFirstAd"": 0, ""cutOffTimer"": 0, ""loadCutOffTimer"": 1}},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
+            ""types"": {""interstitials"": {""HistoryCapped"": {""timeToFirstLoad"": 0, ""cap"": {""amount"": 1, ""period"": 1}},
+                ""HistoryFree"": {""timeToFirstLoad"": 0}}}}}";
+
+        [Fact]
+        public void AdHistoryAndCapsOutliveARestartAndSessionCountsStartOverWithEachSession()
+        {
+            var capped = new AdLocation("HistoryCapped");
+            var free = new AdLocation("HistoryFree");
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            Func<int, Dictionary<string, string>> lastImpression = mark => Events(mark, "tp_ads_impression").Last(e => e["game_location"] == "HistoryFree");
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    PlayerStatus.UpdateCurrentStage(12);
+                    int mark = EventMark();
+                    IInterstitialAds interstitial = StartAds(HistoryConfig).Interstitial;
+                    GameWorld.RunUntil(() => Loaded(mark, "HistoryCapped", "dummy") == 1 && Loaded(mark, "HistoryFree", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, capped);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var before = lastImpression(mark);
+                    Assert.Equal(new[] { "1", "0" }, new[] { before["tadsession_order"], before["tadsession_loc_order"] });
+                    int lifetime = int.Parse(before["taduser_order"]) + 1;
+
+                    // A restart over the same saved data: the cap still holds, the lifetime count
+                    // goes on, and the new session's counts start at zero. (The first module runs
+                    // on and logs its own loads, so the restarted one is given the game time its
+                    // dummy loads take: 2 s the first time, then 1 s cut-off plus 5 s.)
+                    ISession session = SessionFactory.Create(0, new AppAnalytics(SyriVik.Instance));
+                    mark = EventMark();
+                    interstitial = StartAds(HistoryConfig, session).Interstitial;
+                    interstitial.ShowAd(capped, null);
+                    Assert.Equal("false", Events(mark, "tp_ads_impression_denied").Single()["cap"]);
+                    RunGameSeconds(3);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var restarted = lastImpression(mark);
+                    Assert.Equal(new[] { "0", "0", lifetime.ToString() },
+                        new[] { restarted["tadsession_order"], restarted["tadsession_loc_order"], restarted["taduser_order"] });
+
+                    // A pause longer than the session interval starts a new session: the count of
+                    // the ad just shown starts over.
+                    ITPAppComponent sessionModule = (ITPAppComponent)session;
+                    sessionModule.NotifyAppPause();
+                    Engine.Frame();
+                    sessionModule.NotifyAppResume();
+                    RunGameSeconds(7);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var newSession = lastImpression(mark);
+                    Assert.Equal(new[] { "0", "0", (lifetime + 1).ToString() },
+                        new[] { newSession["tadsession_order"], newSession["tadsession_loc_order"], newSession["taduser_order"] });
+                }
+                finally
+                {
+                    PlayerStatus.UpdateCurrentStage(stage);
+                }
+            });
         }
     }
 }
