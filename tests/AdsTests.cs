@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using FendaDex;
 using FendaDex.Ads;
+using FendaDex.Ads.AdBanner;
 using FendaDex.Ads.AdInterstitial;
+using FendaDex.Ads.AdNative;
 using FendaDex.Ads.Common;
 using FendaDex.App;
 using AudienceNetwork;
@@ -13,6 +15,7 @@ using CityBuilding;
 using Firebase.Analytics;
 using Game.Scripts.General;
 using GameServerStandIn;
+using GoogleMobileAds.Api;
 using Match3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -374,6 +377,136 @@ namespace Tests
                     PlayerStatus.UpdateCurrentStage(stage);
                 }
             });
+        }
+            // Rewarded at "Waterfall": Vungle alone has weight, so it is drawn first; the rest follow by
+        // backfill priority (Audience Network 1, then dummy 2), not in the order listed here.
+        const string WaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall""},
+            ""networks"": [
+                {""name"": ""vungle"", ""type"": [""rewarded""], ""rewardedWeight"": 1, ""rewardedBackfillPriority"": 3, ""rewardedTryNext"": 1,
+                    ""networkParams"": {""appId"": ""ads-tests"", ""incentivizedInterstitialIds"": {
+                        ""Waterfall"": ""ADS_TESTS_VUNGLE"", ""defaultScreen"": ""ADS_TESTS_VUNGLE_DEFAULT""}}},
+                {""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 2},
+                {""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 1,
+                    ""networkParams"": {""incentivizedInterstitialIds"": {
+                        ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
+            ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
+
+        [Fact]
+        public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
+        {
+            float frameTime = Engine.FrameDeltaTime;
+            int mark = EventMark();
+            Func<string, List<Dictionary<string, string>>> waterfall = name => Events(mark, name).Where(e => e["tadlocation"] == "Waterfall").ToList();
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    // Vungle stays silent and Audience Network has no fill.
+                    Vungle.SimulateNoAnswer = true;
+                    RewardedVideoAd.SimulateLoadFailure = true;
+                    TPAds ads = StartAds(WaterfallConfig);
+                    RunGameSeconds(0.5f);
+                    Assert.Equal(new[] { "vungle" }, waterfall("tp_ads_request").Select(e => e["tadnetwork"]));
+
+                    // Vungle's try-next time (1 s) starts Audience Network; its failure starts the
+                    // dummy at once, whose ad (2 s) makes the location ready.
+                    RunGameSeconds(1);
+                    Assert.Equal(new[] { "vungle:1", "facebookaudience:2", "dummy:3" },
+                        waterfall("tp_ads_request").Select(e => e["tadnetwork"] + ":" + e["tadnetwork_order"]));
+                    Assert.Equal(new[] { "facebookaudience:false:false" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
+                    Assert.Single(waterfall("tp_ads_request").Select(e => e["tcache_request_id"]).Distinct());
+                    RunGameSeconds(2.5f);
+                    var rewarded = new IncentivizedAdMediatorWrapper(ads.Rewarded);
+                    rewarded.CreateRequest(new AdLocation("Waterfall"));
+                    Assert.True(rewarded.HasAvailableAd());
+                    rewarded.CancelRequest();
+
+                    // Vungle's load is given up at its abort time (240 s).
+                    Engine.FrameDeltaTime = 1;
+                    Engine.RunFrames(240);
+                    Assert.Equal(new[] { "facebookaudience:false:false", "dummy:true:false", "vungle:false:true" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
+                }
+                finally
+                {
+                    Engine.FrameDeltaTime = frameTime;
+                    Vungle.SimulateNoAnswer = false;
+                    RewardedVideoAd.SimulateLoadFailure = false;
+                }
+            });
+        }
+            /// <summary>A native ad view as a game would lay one out: title, call to action and images.</summary>
+        static TPNativeAd NativeAdView()
+        {
+            var view = new GameObject("NativeAdView").AddComponent<TPNativeAd>();
+            Func<string, GameObject> child = name =>
+            {
+                var go = new GameObject(name);
+                go.transform.SetParent(view.transform);
+                return go;
+            };
+            view.Title = child("Title").AddComponent<Text>();
+            view.CallToAction = child("CallToAction").AddComponent<Text>();
+            view.CallToActionButton = child("CallToActionButton").AddComponent<Button>();
+            view.IconImage = child("Icon").AddComponent<Image>();
+            view.AdChoicesImage = child("AdChoices").AddComponent<Image>();
+            return view;
+        }
+
+        [Fact]
+        public void BannerShowsHidesAndComesBackAndNativeAdsRefillAfterEachShow()
+        {
+            var screen = new AdLocation("MapScene");
+            int mark = EventMark();
+            IBannerAds banner = TalriDor.Ads.Banner;
+            var views = new List<GameObject>();
+            try
+            {
+                // A banner shows; a new one can show once it is hidden; one that fails to load is
+                // lost and leaves the slot free.
+                banner.ShowAd(screen, BannerPosition.BOTTOM);
+                Engine.RunFrames(3);
+                banner.HideAd();
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                banner.HideAd();
+                MobileAds.SimulateLoadFailure = true;
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                MobileAds.SimulateLoadFailure = false;
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                var shown = Events(mark, "tp_ads_impression").Where(e => e["tadtype"] == "banner").ToList();
+                Assert.Equal(3, shown.Count);
+                Assert.All(shown, e => Assert.Equal(new[] { "MapScene", "defaultScreen", "adx", "1" },
+                    new[] { e["game_location"], e["tadlocation"], e["tadnetwork"], e["tadnetwork_order"] }));
+                Assert.Equal(new[] { 1, 2 }, shown.Skip(1).Select(e => int.Parse(e["tadsession_loc_order"]) - int.Parse(shown[0]["tadsession_loc_order"])));
+                Assert.Equal("banner", Events(mark, "tp_ads_lost_impression").Single()["tadtype"]);
+
+                // A native ad fills the game's view once, then the next one loads.
+                INativeAds native = TalriDor.Ads.Native;
+                GameWorld.RunUntil(() => native.HasAvailableAd(screen));
+                TPNativeAd view = NativeAdView();
+                views.Add(view.gameObject);
+                var parent = new GameObject("NativeAdSlot").transform;
+                views.Add(parent.gameObject);
+                TPNativeAd ad = native.ShowAd(screen, view, parent);
+                Assert.Equal(parent, ad.transform.parent);
+                Assert.Equal("Ad", ad.Title.text);
+                Assert.NotNull(ad.IconImage.sprite);
+                Assert.False(native.HasAvailableAd(screen));
+                Assert.Null(native.ShowAd(screen, view, parent));
+                GameWorld.RunUntil(() => native.HasAvailableAd(screen));
+                var impression = Events(mark, "tp_ads_impression").Single(e => e["tadtype"] == "native");
+                Assert.Equal(new[] { "facebookaudience", "1" }, new[] { impression["tadnetwork"], impression["tadnetwork_order"] });
+            }
+            finally
+            {
+                MobileAds.SimulateLoadFailure = false;
+                banner.HideAd();
+                views.ForEach(UnityEngine.Object.Destroy);
+            }
         }
     }
 }

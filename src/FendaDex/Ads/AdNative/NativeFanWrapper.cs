@@ -21,7 +21,8 @@ namespace FendaDex.Ads.AdNative
         const int SESSION_LOCATION_ORDER = 1;
         const int SESSION_ORDER = 1;
         const int USER_ORDER = 1;
-        const int BACKFILL_INDEX = 1;
+        // The only network of the native waterfall: 0-based, as every other caller passes it.
+        const int BACKFILL_INDEX = 0;
 
         /// <summary>
         /// Every location in this map gets an entry in adsByLocation at construction, so lookups by
@@ -88,8 +89,8 @@ namespace FendaDex.Ads.AdNative
             // callback, which is left empty.
             adObject.AdObject.ExternalLogImpression();
             adsAnalytics.LogAdImpression(location, location, NetworkId,
-                SESSION_LOCATION_ORDER, SESSION_ORDER, USER_ORDER, AD_TYPE,
-                BACKFILL_INDEX, GetRequestId(location));
+                BACKFILL_INDEX, SESSION_LOCATION_ORDER, SESSION_ORDER, AD_TYPE,
+                USER_ORDER, GetRequestId(location));
 
             var loadedNativeAdPrefab = UnityEngine.Object.Instantiate(adPrefab);
             loadedNativeAdPrefab.Set(adObject, adParent);
@@ -150,7 +151,7 @@ namespace FendaDex.Ads.AdNative
             };
             nativeAd.AdObject.NativeAdDidClick = () =>
             {
-                adsAnalytics.LogAdImpressionClicked(location, location, SESSION_ORDER,
+                adsAnalytics.LogAdImpressionClicked(location, location, BACKFILL_INDEX,
                     AD_TYPE, NetworkId, GetRequestId(location));
             };
 

@@ -18,7 +18,6 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
         bool shouldGiveReward;
         bool didClose;
         Promise showingAdPromise;
-        Promise loadingAdPromise;
 
         public AdNetworkId NetworkId { get; private set; }
 
@@ -77,15 +76,14 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             // Set the adListener callback functions.
             // For full documentation of their operation please see FB's developer documentation at:
             // https://developers.facebook.com/docs/audience-network/ios/rewarded-videos
-            RegisterCallbacks(location, ad);
+            // Each load gets its own promise, settled by this ad's callbacks only.
+            var loadingAdPromise = new Promise();
+            RegisterCallbacks(location, ad, loadingAdPromise);
 
             // Initiate a request to load an ad.
             ad.LoadAd();
             this.Log("Attempting to load ad.");
 
-            // This single field is settled by the load callbacks of every location, so they always
-            // act on the promise from the most recent PrepareAd call.
-            loadingAdPromise = new Promise();
             return loadingAdPromise;
         }
 
@@ -129,7 +127,7 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             return showingAdPromise;
         }
 
-        void RegisterCallbacks(AdLocation location, RewardedVideoAd ad) {
+        void RegisterCallbacks(AdLocation location, RewardedVideoAd ad, Promise loadingAdPromise) {
             // The reward is raised before the end event, so listeners handling AdEnded can rely on
             // the reward having been granted.
             ad.rewardedVideoAdComplete = () => {
