@@ -193,14 +193,27 @@ namespace Tests
                 File.WriteAllText(CacheFile, savedCache);
             }
         }
-            /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
+            /// <summary>Waits until the popup is up (shown, its buttons wired) and returns it.</summary>
+        static T WaitForPopup<T>(string screenId) where T : TPScreenBase
+        {
+            Func<T> popup = () => ScreenManager.instance.GetShownPopup<T>(screenId);
+            GameWorld.RunUntil(() => popup() != null && popup().IsShown);
+            return popup();
+        }
+
+        /// <summary>Closes the popup with its close button and waits until it is gone.</summary>
+        static void ClosePopup(PopupBase popup)
+        {
+            string screenId = popup.name;
+            popup.closeButton.onClick.Invoke();
+            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(screenId) == null);
+        }
+
+        /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
         static void WatchMapVideo(GameObject videoButton)
         {
             videoButton.GetComponent<Button>().onClick.Invoke();
-            var offer = ScreenManager.instance.GetShownPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID);
-            offer.acceptButton.onClick.Invoke();
-            // The game barely renders while the ad runs.
-            Assert.Equal(1, Application.targetFrameRate);
+            WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).acceptButton.onClick.Invoke();
         }
 
         static void SetRewardedVideosClosedEarly(bool closedEarly)
@@ -221,31 +234,31 @@ namespace Tests
             int mark = EventMark();
             try
             {
-                // Map videos come after the first chapter: the "MapHudButton" request turns ready and
-                // unlocks the button.
+                // Map videos come after the first chapter: the map's "MapHudButton" request (made
+                // when the map opens) turns ready and unlocks the button.
                 PlayerStatus.SetCurrentChapter(1);
+                MapAdsManager.instance.InitRewardedAd();
                 SetRewardedVideosClosedEarly(true);
                 GameWorld.RunUntil(() => videoButton.activeSelf);
 
                 WatchMapVideo(videoButton);
-                GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID) != null);
+                // The game barely renders while the ad runs.
+                Assert.Equal(1, Application.targetFrameRate);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
                 Assert.Equal(coins, PlayerStatus.GetCurrentSC());
                 Assert.Null(screens.GetShownPopup(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID));
                 Assert.Equal(frameRate, Application.targetFrameRate);
-                screens.GetShownPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID).closeButton.onClick.Invoke();
 
                 // A new request follows; an ad watched to the end pays its coins and starts the
                 // cooldown that locks the button.
                 SetRewardedVideosClosedEarly(false);
                 GameWorld.RunUntil(() => videoButton.activeSelf);
                 WatchMapVideo(videoButton);
-                GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID) != null);
-                var reward = screens.GetShownPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                var reward = WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
                 Assert.Equal(coins + reward.RewardAmount, PlayerStatus.GetCurrentSC());
                 Assert.True(TalriDor.Clocks.GetClock(RewardedCriteria.MAP_AD_TIMER_KEY).RemainingTime.TotalSeconds > 0);
-                Engine.RunFrames(10);
                 Assert.False(videoButton.activeSelf);
-                reward.closeButton.onClick.Invoke();
+                ClosePopup(reward);
 
                 var completed = Events(mark, "tp_ads_impression_completed").Where(e => e["game_location"] == "MapHudButton");
                 Assert.Equal(new[] { "false", "true" }, completed.Select(e => e["complete"]));
@@ -258,7 +271,95 @@ namespace Tests
                 PlayerStatus.SetCurrentChapter(chapter);
             }
         }
-            // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
+            const string FanOnlyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-fan""},
+            ""networks"": [{""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 1,
+                ""networkParams"": {""incentivizedInterstitialIds"": {""FanScreen"": ""ADS_TESTS_FAN_SCREEN"", ""defaultScreen"": ""ADS_TESTS_FAN_OTHER""}}}],
+            ""types"": {""rewarded"": {""FanScreen"": {}}}}}";
+
+        [Fact]
+        public void RewardedVideoThatFailsToShowGivesNothingAndTheNextOnePaysOnce()
+        {
+            var screens = ScreenManager.instance;
+            GameObject videoButton = HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject;
+            int chapter = PlayerStatus.GetCurrentChapter();
+            int coins = PlayerStatus.GetCurrentSC();
+            int frameRate = Application.targetFrameRate;
+            int mark = EventMark();
+            try
+            {
+                // With Vungle and Audience Network out of fill, the map's videos come from
+                // IronSource once the ad held now is used (closed early here).
+                PlayerStatus.SetCurrentChapter(1);
+                Vungle.SimulateLoadFailure = true;
+                RewardedVideoAd.SimulateLoadFailure = true;
+                SetRewardedVideosClosedEarly(true);
+                MapAdsManager.instance.InitRewardedAd();
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                SetRewardedVideosClosedEarly(false);
+
+                // IronSource fails to show: no reward, and the game goes on.
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                IronSource.SimulateShowFailure = true;
+                mark = EventMark();
+                WatchMapVideo(videoButton);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                Assert.Equal(coins, PlayerStatus.GetCurrentSC());
+                Assert.Equal(frameRate, Application.targetFrameRate);
+                var error = Events(mark, "tp_ads_network_error").Single();
+                Assert.Equal(new[] { "supersonic", "520" }, new[] { error["tadnetwork"], error["network_error_code"] });
+                IronSource.SimulateShowFailure = false;
+
+                // Its next video shows and pays once.
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                var reward = WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Engine.RunFrames(10);
+                Assert.Equal(coins + reward.RewardAmount, PlayerStatus.GetCurrentSC());
+                Assert.Null(screens.GetShownPopup(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                Assert.Equal(frameRate, Application.targetFrameRate);
+                Assert.Equal(new[] { "supersonic:true" }, Events(mark, "tp_ads_impression_completed")
+                    .Where(e => e["game_location"] == "MapHudButton").Select(e => e["tadnetwork"] + ":" + e["complete"]));
+                ClosePopup(reward);
+            }
+            finally
+            {
+                IronSource.SimulateShowFailure = false;
+                SetRewardedVideosClosedEarly(false);
+                Vungle.SimulateLoadFailure = false;
+                RewardedVideoAd.SimulateLoadFailure = false;
+                PlayerStatus.SetCurrentSC(coins, "AdsTests");
+                TalriDor.Clocks.RemoveClock(RewardedCriteria.MAP_AD_TIMER_KEY);
+                PlayerStatus.SetCurrentChapter(chapter);
+            }
+
+            // An Audience Network video the SDK cannot show: no reward at once; the next one pays.
+            var results = new List<bool>();
+            var fan = new IncentivizedAdMediatorWrapper(StartAds(FanOnlyConfig).Rewarded);
+            var fanScreen = new AdLocation("FanScreen");
+            try
+            {
+                fan.CreateRequest(fanScreen);
+                GameWorld.RunUntil(fan.HasAvailableAd);
+                RewardedVideoAd.SimulateShowFailure = true;
+                fan.ShowAd(results.Add);
+                Assert.Equal(new[] { false }, results);
+                RewardedVideoAd.SimulateShowFailure = false;
+                fan.CreateRequest(fanScreen);
+                GameWorld.RunUntil(fan.HasAvailableAd);
+                fan.ShowAd(results.Add);
+                GameWorld.RunUntil(() => results.Count == 2);
+                Engine.RunFrames(10);
+                Assert.Equal(new[] { false, true }, results);
+            }
+            finally
+            {
+                RewardedVideoAd.SimulateShowFailure = false;
+            }
+        }
+
+        // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
         const string InterstitialConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-interstitial"",
                 ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
@@ -420,13 +521,22 @@ namespace Tests
                     var rewarded = new IncentivizedAdMediatorWrapper(ads.Rewarded);
                     rewarded.CreateRequest(new AdLocation("Waterfall"));
                     Assert.True(rewarded.HasAvailableAd());
-                    rewarded.CancelRequest();
 
                     // Vungle's load is given up at its abort time (240 s).
                     Engine.FrameDeltaTime = 1;
                     Engine.RunFrames(240);
+                    Engine.FrameDeltaTime = frameTime;
                     Assert.Equal(new[] { "facebookaudience:false:false", "dummy:true:false", "vungle:false:true" },
                         waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
+
+                    // Once the ad is used the location loads again, and Audience Network, which had
+                    // no fill, is asked anew rather than taken as loaded.
+                    mark = EventMark();
+                    rewarded.ShowAd(watched => { });
+                    ShownDummyAd().CloseVideo();
+                    RunGameSeconds(1.5f);
+                    Assert.Equal(new[] { "facebookaudience:false" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"]));
                 }
                 finally
                 {
@@ -507,6 +617,47 @@ namespace Tests
                 banner.HideAd();
                 views.ForEach(UnityEngine.Object.Destroy);
             }
+        }
+            const string DummyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-dummy""},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 1}],
+            ""types"": {""rewarded"": {""DummyScreen"": {}}}}}";
+
+        [Fact]
+        public void DummyAdsShowTheCountdownPopupOnlyWhenTheBuildAsksAndRewardOnlyACountdownWatchedToTheEnd()
+        {
+            var location = new AdLocation("DummyScreen");
+            var results = new List<bool>();
+
+            // Without the build setting a config naming the dummy network serves nothing.
+            var rewarded = new IncentivizedAdMediatorWrapper(StartAds(DummyConfig).Rewarded);
+            rewarded.CreateRequest(location);
+            RunGameSeconds(3);
+            Assert.False(rewarded.HasAvailableAd());
+            rewarded.CancelRequest();
+
+            WithDummyAds(() =>
+            {
+                rewarded = new IncentivizedAdMediatorWrapper(StartAds(DummyConfig).Rewarded);
+                rewarded.CreateRequest(location);
+                RunGameSeconds(2.5f);
+                rewarded.ShowAd(results.Add);
+                Assert.Equal("05", ShownDummyAd().timeRemaining.text);
+                ShownDummyAd().CloseVideo();
+                GameWorld.RunUntil(() => results.Count == 1);
+                Assert.Null(ShownDummyAd());
+
+                // The next dummy ad is ready 15 s later; its countdown runs to "OK!" and the
+                // player's close then pays the reward.
+                rewarded.CreateRequest(location);
+                RunGameSeconds(16);
+                rewarded.ShowAd(results.Add);
+                RunGameSeconds(5.5f);
+                Assert.Equal("OK!", ShownDummyAd().timeRemaining.text);
+                Assert.Single(results);
+                ShownDummyAd().CloseVideo();
+                GameWorld.RunUntil(() => results.Count == 2);
+                Assert.Equal(new[] { false, true }, results);
+            });
         }
     }
 }

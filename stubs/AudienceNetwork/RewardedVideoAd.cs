@@ -9,6 +9,9 @@ namespace AudienceNetwork
         /// <summary>Test switch: rewarded video loads fail with a no-fill error.</summary>
         public static bool SimulateLoadFailure;
 
+        /// <summary>Test switch: showing a loaded ad fails (Show answers false and calls nothing back).</summary>
+        public static bool SimulateShowFailure;
+
         /// <summary>Test switch: the video is closed before its end, without the reward.</summary>
         public static bool SimulateNoReward;
 
@@ -57,7 +60,7 @@ namespace AudienceNetwork
         /// <summary>Shows a loaded ad; answers false (and calls nothing back) when none is loaded.</summary>
         public bool Show()
         {
-            if (!loaded || disposed)
+            if (!loaded || disposed || SimulateShowFailure)
             {
                 return false;
             }

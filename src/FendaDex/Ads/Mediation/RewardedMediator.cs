@@ -343,11 +343,12 @@ namespace FendaDex.Ads.Mediation
             RewardedAdRequest request,
             string impressionId,
             Exception error,
-            INetwork selectedRewardedNetwork
+            IRewardedNetwork selectedRewardedNetwork
         )
         {
-            // On error the caller is told no reward was earned. The network handlers registered
-            // for this show stay attached until an AdClosed event arrives.
+            // On error the caller is told no reward was earned. No AdClosed follows a failed show,
+            // so the network handlers registered for it are removed here.
+            UnregisterNetworksCallbacks(selectedRewardedNetwork);
             whenAdClosedCallback(false);
             preLoadManager.ScheduleLoadAffectedLocation(request.ActualLocation, selectedRewardedNetwork);
             analytics.LogAdImpressionNetworkError(

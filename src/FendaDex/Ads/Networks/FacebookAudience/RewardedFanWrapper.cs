@@ -119,7 +119,10 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             // the SDK calls back synchronously.
             OnAdOpened();
             OnAdStarted();
-            ad.Show();
+            // An ad the SDK cannot show calls nothing back, so its show fails here.
+            if(!ad.Show()) {
+                return Promise.Rejected(new InvalidOperationException("The ad for the location " + location + " could not be shown."));
+            }
 
             // The promise is created after Show and is resolved only by the close callback,
             // through OnAdClosed.
@@ -153,6 +156,8 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
                 this.Log("Rewarded video did fail without error.");
                 // Called if loading fails without error.
                 loadingAdPromise.Reject(new Exceptions.PromiseException("Rewarded video failed to load without error"));
+                // The failed ad is dropped, so the next PrepareAd loads a new one.
+                adObjects.Remove(location);
                 SetAvailability(location, false);
             };
 
@@ -160,6 +165,7 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
                 this.Log("Rewarded video failed to load with error: {0}", error);
                 // Called if loading fails with an error. The error message is included in the arguments.
                 loadingAdPromise.Reject(new Exceptions.PromiseException("Rewarded video failed to load with error: " + error));
+                adObjects.Remove(location);
                 SetAvailability(location, false);
             };
 

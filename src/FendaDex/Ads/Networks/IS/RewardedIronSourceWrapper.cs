@@ -153,6 +153,13 @@ namespace FendaDex.Ads.Networks.IS
 		private void RewardedVideoAdShowFailedEvent (IronSourceError error)
 		{
 			this.Log ("RewardedVideoAdShowFailedEvent {0} {1}", error.getCode (), error.getDescription ());
+			// The show is over: its promise fails and the next ad may be shown.
+			ongoingAd = false;
+			if (showingAdPromise != null)
+			{
+				showingAdPromise.Reject (new AdNetworkException (error.getCode ().ToString (), error.getDescription ()));
+				showingAdPromise = null;
+			}
 		}
 
 		private void SetAvailability (bool available)
