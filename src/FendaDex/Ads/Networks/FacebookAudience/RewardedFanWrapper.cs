@@ -18,7 +18,6 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
         bool shouldGiveReward;
         bool didClose;
         Promise showingAdPromise;
-        Promise loadingAdPromise;
 
         public AdNetworkId NetworkId { get; private set; }
 
@@ -77,15 +76,14 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             // Set the adListener callback functions.
             // For full documentation of their operation please see FB's developer documentation at:
             // https://developers.facebook.com/docs/audience-network/ios/rewarded-videos
-            RegisterCallbacks(location, ad);
+            // Each load gets its own promise, settled by this ad's callbacks only.
+            var loadingAdPromise = new Promise();
+            RegisterCallbacks(location, ad, loadingAdPromise);
 
             // Initiate a request to load an ad.
             ad.LoadAd();
             this.Log("Attempting to load ad.");
 
-            // This single field is settled by the load callbacks of every location, so they always
-            // act on the promise from the most recent PrepareAd call.
-            loadingAdPromise = new Promise();
             return loadingAdPromise;
         }
 
@@ -121,7 +119,10 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             // the SDK calls back synchronously.
             OnAdOpened();
             OnAdStarted();
-            ad.Show();
+            // An ad the SDK cannot show calls nothing back, so its show fails here.
+            if(!ad.Show()) {
+                return Promise.Rejected(new InvalidOperationException("The ad for the location " + location + " could not be shown."));
+            }
 
             // The promise is created after Show and is resolved only by the close callback,
             // through OnAdClosed.
@@ -129,7 +130,7 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
             return showingAdPromise;
         }
 
-        void RegisterCallbacks(AdLocation location, RewardedVideoAd ad) {
+        void RegisterCallbacks(AdLocation location, RewardedVideoAd ad, Promise loadingAdPromise) {
             // The reward is raised before the end event, so listeners handling AdEnded can rely on
             // the reward having been granted.
             ad.rewardedVideoAdComplete = () => {
@@ -155,6 +156,8 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
                 this.Log("Rewarded video did fail without error.");
                 // Called if loading fails without error.
                 loadingAdPromise.Reject(new Exceptions.PromiseException("Rewarded video failed to load without error"));
+                // The failed ad is dropped, so the next PrepareAd loads a new one.
+                adObjects.Remove(location);
                 SetAvailability(location, false);
             };
 
@@ -162,6 +165,7 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
                 this.Log("Rewarded video failed to load with error: {0}", error);
                 // Called if loading fails with an error. The error message is included in the arguments.
                 loadingAdPromise.Reject(new Exceptions.PromiseException("Rewarded video failed to load with error: " + error));
+                adObjects.Remove(location);
                 SetAvailability(location, false);
             };
 

@@ -1,0 +1,663 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using FendaDex;
+using FendaDex.Ads;
+using FendaDex.Ads.AdBanner;
+using FendaDex.Ads.AdInterstitial;
+using FendaDex.Ads.AdNative;
+using FendaDex.Ads.Common;
+using FendaDex.App;
+using AudienceNetwork;
+using CityBuilding;
+using Firebase.Analytics;
+using Game.Scripts.General;
+using GameServerStandIn;
+using GoogleMobileAds.Api;
+using Match3;
+using UnityEngine;
+using UnityEngine.UI;
+using Valroren.Ads;
+using Valroren.HUD;
+using Valroren.ScreenFlow;
+using Xunit;
+
+namespace Tests
+{
+    // The ads module: its config from the game server, interstitials, rewarded videos with their reward,
+    // the network waterfall, the ad history, banners, native ads and dummy ads. TalriDor.Ads is the
+    // module the game runs on; a "restart" or another config is a second module built by the game's own
+    // factory (TPAdsFactory, as TalriDor builds it) with the game server serving that config.
+    public class AdsTests
+    {
+        static readonly string CacheFile = Path.Combine(Application.persistentDataPath, "adconfig.json");
+
+        public AdsTests()
+        {
+            GameWorld.Start();
+        }
+
+        /// <summary>
+        /// Builds the ads module as TalriDor does, with the game's ad criteria, while the game server
+        /// serves the given body (null: it has no config and answers 404), and starts it as the
+        /// lifecycle does: Initialize, then wait for Initialized.
+        /// </summary>
+        static TPAds StartAds(string configBody, ISession session = null)
+        {
+            string path = Path.Combine(Application.persistentDataPath, "ads-tests-config.json");
+            File.Delete(path);
+            if (configBody != null)
+            {
+                File.WriteAllText(path, configBody);
+            }
+
+            string served = GameServer.AdsConfigPath;
+            GameServer.AdsConfigPath = path;
+            try
+            {
+                var tutorial = new TutorialCriterion();
+                var rewarded = new RewardedCriteria();
+                var arguments = new TPArguments
+                {
+                    InterstitialLoadAdCriterion = tutorial,
+                    InterstitialShowAdCriterion = tutorial,
+                    RewardedLoadAdCriterion = rewarded,
+                    RewardedShowAdCriterion = rewarded
+                };
+                session = session ?? SessionFactory.Create(1800, new AppAnalytics(SyriVik.Instance));
+                TPAds ads = TPAdsFactory.Create(session, arguments, TalriDor.PrivacyPolicy);
+                ITPAppComponent module = ads;
+                module.Initialize();
+                GameWorld.RunUntil(module.Initialized, 300);
+                return ads;
+            }
+            finally
+            {
+                GameServer.AdsConfigPath = served;
+            }
+        }
+
+        static int EventMark()
+        {
+            lock (FirebaseAnalytics.LoggedEvents)
+            {
+                return FirebaseAnalytics.LoggedEvents.Count;
+            }
+        }
+
+        /// <summary>The parameters of each event of that name logged since the mark, values as text.</summary>
+        static List<Dictionary<string, string>> Events(int mark, string name)
+        {
+            lock (FirebaseAnalytics.LoggedEvents)
+            {
+                return FirebaseAnalytics.LoggedEvents.Skip(mark).Where(e => e.Key == name)
+                    .Select(e => e.Value.ToDictionary(p => p.Key, p => Convert.ToString(p.Value, CultureInfo.InvariantCulture)))
+                    .ToList();
+            }
+        }
+
+        /// <summary>How many loads of that network at that location completed since the mark.</summary>
+        static int Loaded(int mark, string location, string network)
+        {
+            return Events(mark, "tp_ads_cache_completed")
+                .Count(e => e["tadlocation"] == location && e["tadnetwork"] == network && e["tcache_completed"] == "true");
+        }
+
+        static void RunGameSeconds(float seconds)
+        {
+            Engine.RunFrames((int)Math.Ceiling(seconds / Engine.FrameDeltaTime));
+        }
+
+        /// <summary>The dummy ad on screen (the "DummyAd" countdown popup), or null.</summary>
+        static TPDummyAd ShownDummyAd()
+        {
+            return UnityEngine.Object.FindObjectOfType<TPDummyAd>();
+        }
+
+        /// <summary>Shows a dummy interstitial, closes its popup as the player does and waits for whenClosed.</summary>
+        static void ShowAndCloseDummyAd(IInterstitialAds interstitial, AdLocation location)
+        {
+            bool closed = false;
+            interstitial.ShowAd(location, () => closed = true);
+            Assert.False(closed);
+            ShownDummyAd().CloseVideo();
+            GameWorld.RunUntil(() => closed);
+        }
+
+        /// <summary>Turns the build setting for dummy ads on for the action, then back as it was.</summary>
+        static void WithDummyAds(Action action)
+        {
+            BuildInfoData buildInfo = TPBuildInfo.GetBuildInfo();
+            bool dummyAds = buildInfo.dummyAds;
+            buildInfo.dummyAds = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                buildInfo.dummyAds = dummyAds;
+            }
+        }
+
+        const string ConfigWithDefaults = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-defaults""},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}], ""types"": {}}}";
+
+        [Fact]
+        public void ConfigComesFromTheServerIsCachedAndServesWhenTheServerFailsOrSendsGarbage()
+        {
+            string savedCache = File.ReadAllText(CacheFile);
+            int requests = GameServer.Requests.Count;
+            int mark = EventMark();
+            try
+            {
+                TPAds fetched = StartAds(ConfigWithDefaults);
+                GameServerRequest request = GameServer.Requests.Skip(requests).Single(r => r.Path == "/ads-config/v1/configs");
+                Assert.Equal("store=google", request.Query);
+                Assert.Equal("release", request.Headers["X-Fenbetor-Game-Build-Key"]);
+                Assert.Equal(ConfigWithDefaults, File.ReadAllText(CacheFile));
+                var config = Events(mark, "tp_ads_config").Single();
+                Assert.Equal(new[] { "ads-tests-defaults", "success" }, new[] { config["json_identifier"], config["json_source"] });
+                Assert.False(config.ContainsKey("error_msg"));
+
+                // The parser's defaults: every type served gets "defaultScreen", and an interstitial
+                // waits 30 s into the session and keeps a 60 s cut-off.
+                int closed = 0;
+                fetched.Interstitial.ShowAd(new AdLocation("SomeScreen"), () => closed++);
+                Assert.Equal(1, closed);
+                var denied = Events(mark, "tp_ads_impression_denied").Single();
+                Assert.Equal(new[] { "defaultScreen", "false", "true" }, new[] { denied["tadlocation"], denied["time_to_first_ad"], denied["cut_off"] });
+
+                // No answer from the server: the cached copy serves.
+                mark = EventMark();
+                TPAds cached = StartAds(null);
+                config = Events(mark, "tp_ads_config").Single();
+                Assert.Equal(new[] { "ads-tests-defaults", "cached", "connection_error" },
+                    new[] { config["json_identifier"], config["json_source"], config["error_msg"] });
+                cached.Interstitial.ShowAd(new AdLocation("SomeScreen"), () => closed++);
+                Assert.Equal(2, closed);
+                Assert.Equal("defaultScreen", Events(mark, "tp_ads_impression_denied").Single()["tadlocation"]);
+
+                // A body that is no JSON counts as no answer: the module still starts, from the cache.
+                mark = EventMark();
+                StartAds(@"{""ads_json"": {""configs"": ");
+                config = Events(mark, "tp_ads_config").Single();
+                Assert.Equal(new[] { "ads-tests-defaults", "cached", "invalid_json_error" },
+                    new[] { config["json_identifier"], config["json_source"], config["error_msg"] });
+                Assert.Equal(ConfigWithDefaults, File.ReadAllText(CacheFile));
+            }
+            finally
+            {
+                File.WriteAllText(CacheFile, savedCache);
+            }
+        }
+            /// <summary>Waits until the popup is up (shown, its buttons wired) and returns it.</summary>
+        static T WaitForPopup<T>(string screenId) where T : TPScreenBase
+        {
+            Func<T> popup = () => ScreenManager.instance.GetShownPopup<T>(screenId);
+            GameWorld.RunUntil(() => popup() != null && popup().IsShown);
+            return popup();
+        }
+
+        /// <summary>Closes the popup with its close button and waits until it is gone.</summary>
+        static void ClosePopup(PopupBase popup)
+        {
+            string screenId = popup.name;
+            popup.closeButton.onClick.Invoke();
+            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(screenId) == null);
+        }
+
+        /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
+        static void WatchMapVideo(GameObject videoButton)
+        {
+            videoButton.GetComponent<Button>().onClick.Invoke();
+            WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).acceptButton.onClick.Invoke();
+        }
+
+        static void SetRewardedVideosClosedEarly(bool closedEarly)
+        {
+            IronSource.SimulateNoReward = closedEarly;
+            Vungle.SimulateNoReward = closedEarly;
+            RewardedVideoAd.SimulateNoReward = closedEarly;
+        }
+
+        [Fact]
+        public void MapVideoPaysItsRewardOnlyForAWatchedAd()
+        {
+            var screens = ScreenManager.instance;
+            GameObject videoButton = HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject;
+            int chapter = PlayerStatus.GetCurrentChapter();
+            int coins = PlayerStatus.GetCurrentSC();
+            int frameRate = Application.targetFrameRate;
+            int mark = EventMark();
+            try
+            {
+                // Map videos come after the first chapter: the map's "MapHudButton" request (made
+                // when the map opens) turns ready and unlocks the button.
+                PlayerStatus.SetCurrentChapter(1);
+                MapAdsManager.instance.InitRewardedAd();
+                SetRewardedVideosClosedEarly(true);
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+
+                WatchMapVideo(videoButton);
+                // The game barely renders while the ad runs.
+                Assert.Equal(1, Application.targetFrameRate);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                Assert.Equal(coins, PlayerStatus.GetCurrentSC());
+                Assert.Null(screens.GetShownPopup(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID));
+                Assert.Equal(frameRate, Application.targetFrameRate);
+
+                // A new request follows; an ad watched to the end pays its coins and starts the
+                // cooldown that locks the button.
+                SetRewardedVideosClosedEarly(false);
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                var reward = WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Assert.Equal(coins + reward.RewardAmount, PlayerStatus.GetCurrentSC());
+                Assert.True(TalriDor.Clocks.GetClock(RewardedCriteria.MAP_AD_TIMER_KEY).RemainingTime.TotalSeconds > 0);
+                Assert.False(videoButton.activeSelf);
+                ClosePopup(reward);
+
+                var completed = Events(mark, "tp_ads_impression_completed").Where(e => e["game_location"] == "MapHudButton");
+                Assert.Equal(new[] { "false", "true" }, completed.Select(e => e["complete"]));
+            }
+            finally
+            {
+                SetRewardedVideosClosedEarly(false);
+                PlayerStatus.SetCurrentSC(coins, "AdsTests");
+                TalriDor.Clocks.RemoveClock(RewardedCriteria.MAP_AD_TIMER_KEY);
+                PlayerStatus.SetCurrentChapter(chapter);
+            }
+        }
+            const string FanOnlyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-fan""},
+            ""networks"": [{""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 1,
+                ""networkParams"": {""incentivizedInterstitialIds"": {""FanScreen"": ""ADS_TESTS_FAN_SCREEN"", ""defaultScreen"": ""ADS_TESTS_FAN_OTHER""}}}],
+            ""types"": {""rewarded"": {""FanScreen"": {}}}}}";
+
+        [Fact]
+        public void RewardedVideoThatFailsToShowGivesNothingAndTheNextOnePaysOnce()
+        {
+            var screens = ScreenManager.instance;
+            GameObject videoButton = HUDController.instance.GetInstantiatedElement(MapAdsManager.VIDEO_AD_ELEMENT_ID).gameObject;
+            int chapter = PlayerStatus.GetCurrentChapter();
+            int coins = PlayerStatus.GetCurrentSC();
+            int frameRate = Application.targetFrameRate;
+            int mark = EventMark();
+            try
+            {
+                // With Vungle and Audience Network out of fill, the map's videos come from
+                // IronSource once the ad held now is used (closed early here).
+                PlayerStatus.SetCurrentChapter(1);
+                Vungle.SimulateLoadFailure = true;
+                RewardedVideoAd.SimulateLoadFailure = true;
+                SetRewardedVideosClosedEarly(true);
+                MapAdsManager.instance.InitRewardedAd();
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                SetRewardedVideosClosedEarly(false);
+
+                // IronSource fails to show: no reward, and the game goes on.
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                IronSource.SimulateShowFailure = true;
+                mark = EventMark();
+                WatchMapVideo(videoButton);
+                ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                Assert.Equal(coins, PlayerStatus.GetCurrentSC());
+                Assert.Equal(frameRate, Application.targetFrameRate);
+                var error = Events(mark, "tp_ads_network_error").Single();
+                Assert.Equal(new[] { "supersonic", "520" }, new[] { error["tadnetwork"], error["network_error_code"] });
+                IronSource.SimulateShowFailure = false;
+
+                // Its next video shows and pays once.
+                GameWorld.RunUntil(() => videoButton.activeSelf);
+                WatchMapVideo(videoButton);
+                var reward = WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                Engine.RunFrames(10);
+                Assert.Equal(coins + reward.RewardAmount, PlayerStatus.GetCurrentSC());
+                Assert.Null(screens.GetShownPopup(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
+                Assert.Equal(frameRate, Application.targetFrameRate);
+                Assert.Equal(new[] { "supersonic:true" }, Events(mark, "tp_ads_impression_completed")
+                    .Where(e => e["game_location"] == "MapHudButton").Select(e => e["tadnetwork"] + ":" + e["complete"]));
+                ClosePopup(reward);
+            }
+            finally
+            {
+                IronSource.SimulateShowFailure = false;
+                SetRewardedVideosClosedEarly(false);
+                Vungle.SimulateLoadFailure = false;
+                RewardedVideoAd.SimulateLoadFailure = false;
+                PlayerStatus.SetCurrentSC(coins, "AdsTests");
+                TalriDor.Clocks.RemoveClock(RewardedCriteria.MAP_AD_TIMER_KEY);
+                PlayerStatus.SetCurrentChapter(chapter);
+            }
+
+            // An Audience Network video the SDK cannot show: no reward at once; the next one pays.
+            var results = new List<bool>();
+            var fan = new IncentivizedAdMediatorWrapper(StartAds(FanOnlyConfig).Rewarded);
+            var fanScreen = new AdLocation("FanScreen");
+            try
+            {
+                fan.CreateRequest(fanScreen);
+                GameWorld.RunUntil(fan.HasAvailableAd);
+                RewardedVideoAd.SimulateShowFailure = true;
+                fan.ShowAd(results.Add);
+                Assert.Equal(new[] { false }, results);
+                RewardedVideoAd.SimulateShowFailure = false;
+                fan.CreateRequest(fanScreen);
+                GameWorld.RunUntil(fan.HasAvailableAd);
+                fan.ShowAd(results.Add);
+                GameWorld.RunUntil(() => results.Count == 2);
+                Engine.RunFrames(10);
+                Assert.Equal(new[] { false, true }, results);
+            }
+            finally
+            {
+                RewardedVideoAd.SimulateShowFailure = false;
+            }
+        }
+
+        // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
+        const string InterstitialConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-interstitial"",
+                ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
+            ""types"": {""interstitials"": {""EndGameScreen"": {""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1,
+                ""cap"": {""amount"": 2, ""period"": 0.002}}}}}}";
+
+        [Fact]
+        public void InterstitialAtEndGameScreenShowsOnlyWhenItsCriteriaAllowAndAlwaysCallsBack()
+        {
+            var endGame = new AdLocation("EndGameScreen");
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            int closed = 0;
+            int mark = EventMark();
+            Func<string, string> denied = criterion => Events(mark, "tp_ads_impression_denied").Last()[criterion];
+            Action waitPastCutOff = () =>
+            {
+                DateTime since = DateTime.UtcNow;
+                GameWorld.RunUntil(() => DateTime.UtcNow - since > TimeSpan.FromSeconds(0.6), 100000);
+            };
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    // Still in the tutorial and at once after start: refused, and whenClosed fires.
+                    PlayerStatus.UpdateCurrentStage(5);
+                    IInterstitialAds interstitial = StartAds(InterstitialConfig).Interstitial;
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(1, closed);
+                    Assert.Equal(new[] { "false", "false", "true", "true" },
+                        new[] { denied("game_criteria"), denied("time_to_first_ad"), denied("cut_off"), denied("cap") });
+
+                    // Past the tutorial and the time to the first ad: the ad shows, and whenClosed
+                    // fires when it is closed.
+                    PlayerStatus.UpdateCurrentStage(12);
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+
+                    // Within the cut-off: refused.
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(2, closed);
+                    Assert.Equal(new[] { "false", "true" }, new[] { denied("cut_off"), denied("cap") });
+
+                    // After it: the second ad of the period shows; the third is over the cap.
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 2);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+                    waitPastCutOff();
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(3, closed);
+                    Assert.Equal(new[] { "true", "false" }, new[] { denied("cut_off"), denied("cap") });
+                    Assert.Equal(2, Events(mark, "tp_ads_impression").Count(e => e["game_location"] == "EndGameScreen"));
+                }
+                finally
+                {
+                    PlayerStatus.UpdateCurrentStage(stage);
+                }
+            });
+        }
+            const string HistoryConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-history"",
+                ""interstitial"": {""timeToFirstAd"": 0, ""cutOffTimer"": 0, ""loadCutOffTimer"": 1}},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
+            ""types"": {""interstitials"": {""HistoryCapped"": {""timeToFirstLoad"": 0, ""cap"": {""amount"": 1, ""period"": 1}},
+                ""HistoryFree"": {""timeToFirstLoad"": 0}}}}}";
+
+        [Fact]
+        public void AdHistoryAndCapsOutliveARestartAndSessionCountsStartOverWithEachSession()
+        {
+            var capped = new AdLocation("HistoryCapped");
+            var free = new AdLocation("HistoryFree");
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            Func<int, Dictionary<string, string>> lastImpression = mark => Events(mark, "tp_ads_impression").Last(e => e["game_location"] == "HistoryFree");
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    PlayerStatus.UpdateCurrentStage(12);
+                    int mark = EventMark();
+                    IInterstitialAds interstitial = StartAds(HistoryConfig).Interstitial;
+                    GameWorld.RunUntil(() => Loaded(mark, "HistoryCapped", "dummy") == 1 && Loaded(mark, "HistoryFree", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, capped);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var before = lastImpression(mark);
+                    Assert.Equal(new[] { "1", "0" }, new[] { before["tadsession_order"], before["tadsession_loc_order"] });
+                    int lifetime = int.Parse(before["taduser_order"]) + 1;
+
+                    // A restart over the same saved data: the cap still holds, the lifetime count
+                    // goes on, and the new session's counts start at zero. (The first module runs
+                    // on and logs its own loads, so the restarted one is given the game time its
+                    // dummy loads take: 2 s the first time, then 1 s cut-off plus 5 s.)
+                    ISession session = SessionFactory.Create(0, new AppAnalytics(SyriVik.Instance));
+                    mark = EventMark();
+                    interstitial = StartAds(HistoryConfig, session).Interstitial;
+                    interstitial.ShowAd(capped, null);
+                    Assert.Equal("false", Events(mark, "tp_ads_impression_denied").Single()["cap"]);
+                    RunGameSeconds(3);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var restarted = lastImpression(mark);
+                    Assert.Equal(new[] { "0", "0", lifetime.ToString() },
+                        new[] { restarted["tadsession_order"], restarted["tadsession_loc_order"], restarted["taduser_order"] });
+
+                    // A pause longer than the session interval starts a new session: the count of
+                    // the ad just shown starts over.
+                    ITPAppComponent sessionModule = (ITPAppComponent)session;
+                    sessionModule.NotifyAppPause();
+                    Engine.Frame();
+                    sessionModule.NotifyAppResume();
+                    RunGameSeconds(7);
+                    ShowAndCloseDummyAd(interstitial, free);
+                    var newSession = lastImpression(mark);
+                    Assert.Equal(new[] { "0", "0", (lifetime + 1).ToString() },
+                        new[] { newSession["tadsession_order"], newSession["tadsession_loc_order"], newSession["taduser_order"] });
+                }
+                finally
+                {
+                    PlayerStatus.UpdateCurrentStage(stage);
+                }
+            });
+        }
+            // Rewarded at "Waterfall": Vungle alone has weight, so it is drawn first; the rest follow by
+        // backfill priority (Audience Network 1, then dummy 2), not in the order listed here.
+        const string WaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall""},
+            ""networks"": [
+                {""name"": ""vungle"", ""type"": [""rewarded""], ""rewardedWeight"": 1, ""rewardedBackfillPriority"": 3, ""rewardedTryNext"": 1,
+                    ""networkParams"": {""appId"": ""ads-tests"", ""incentivizedInterstitialIds"": {
+                        ""Waterfall"": ""ADS_TESTS_VUNGLE"", ""defaultScreen"": ""ADS_TESTS_VUNGLE_DEFAULT""}}},
+                {""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 2},
+                {""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 1,
+                    ""networkParams"": {""incentivizedInterstitialIds"": {
+                        ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
+            ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
+
+        [Fact]
+        public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
+        {
+            float frameTime = Engine.FrameDeltaTime;
+            int mark = EventMark();
+            Func<string, List<Dictionary<string, string>>> waterfall = name => Events(mark, name).Where(e => e["tadlocation"] == "Waterfall").ToList();
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    // Vungle stays silent and Audience Network has no fill.
+                    Vungle.SimulateNoAnswer = true;
+                    RewardedVideoAd.SimulateLoadFailure = true;
+                    TPAds ads = StartAds(WaterfallConfig);
+                    RunGameSeconds(0.5f);
+                    Assert.Equal(new[] { "vungle" }, waterfall("tp_ads_request").Select(e => e["tadnetwork"]));
+
+                    // Vungle's try-next time (1 s) starts Audience Network; its failure starts the
+                    // dummy at once, whose ad (2 s) makes the location ready.
+                    RunGameSeconds(1);
+                    Assert.Equal(new[] { "vungle:1", "facebookaudience:2", "dummy:3" },
+                        waterfall("tp_ads_request").Select(e => e["tadnetwork"] + ":" + e["tadnetwork_order"]));
+                    Assert.Equal(new[] { "facebookaudience:false:false" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
+                    Assert.Single(waterfall("tp_ads_request").Select(e => e["tcache_request_id"]).Distinct());
+                    RunGameSeconds(2.5f);
+                    var rewarded = new IncentivizedAdMediatorWrapper(ads.Rewarded);
+                    rewarded.CreateRequest(new AdLocation("Waterfall"));
+                    Assert.True(rewarded.HasAvailableAd());
+
+                    // Vungle's load is given up at its abort time (240 s).
+                    Engine.FrameDeltaTime = 1;
+                    Engine.RunFrames(240);
+                    Engine.FrameDeltaTime = frameTime;
+                    Assert.Equal(new[] { "facebookaudience:false:false", "dummy:true:false", "vungle:false:true" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
+
+                    // Once the ad is used the location loads again, and Audience Network, which had
+                    // no fill, is asked anew rather than taken as loaded.
+                    mark = EventMark();
+                    rewarded.ShowAd(watched => { });
+                    ShownDummyAd().CloseVideo();
+                    RunGameSeconds(1.5f);
+                    Assert.Equal(new[] { "facebookaudience:false" },
+                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"]));
+                }
+                finally
+                {
+                    Engine.FrameDeltaTime = frameTime;
+                    Vungle.SimulateNoAnswer = false;
+                    RewardedVideoAd.SimulateLoadFailure = false;
+                }
+            });
+        }
+            /// <summary>A native ad view as a game would lay one out: title, call to action and images.</summary>
+        static TPNativeAd NativeAdView()
+        {
+            var view = new GameObject("NativeAdView").AddComponent<TPNativeAd>();
+            Func<string, GameObject> child = name =>
+            {
+                var go = new GameObject(name);
+                go.transform.SetParent(view.transform);
+                return go;
+            };
+            view.Title = child("Title").AddComponent<Text>();
+            view.CallToAction = child("CallToAction").AddComponent<Text>();
+            view.CallToActionButton = child("CallToActionButton").AddComponent<Button>();
+            view.IconImage = child("Icon").AddComponent<Image>();
+            view.AdChoicesImage = child("AdChoices").AddComponent<Image>();
+            return view;
+        }
+
+        [Fact]
+        public void BannerShowsHidesAndComesBackAndNativeAdsRefillAfterEachShow()
+        {
+            var screen = new AdLocation("MapScene");
+            int mark = EventMark();
+            IBannerAds banner = TalriDor.Ads.Banner;
+            var views = new List<GameObject>();
+            try
+            {
+                // A banner shows; a new one can show once it is hidden; one that fails to load is
+                // lost and leaves the slot free.
+                banner.ShowAd(screen, BannerPosition.BOTTOM);
+                Engine.RunFrames(3);
+                banner.HideAd();
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                banner.HideAd();
+                MobileAds.SimulateLoadFailure = true;
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                MobileAds.SimulateLoadFailure = false;
+                banner.ShowAd(screen, BannerPosition.TOP);
+                Engine.RunFrames(3);
+                var shown = Events(mark, "tp_ads_impression").Where(e => e["tadtype"] == "banner").ToList();
+                Assert.Equal(3, shown.Count);
+                Assert.All(shown, e => Assert.Equal(new[] { "MapScene", "defaultScreen", "adx", "1" },
+                    new[] { e["game_location"], e["tadlocation"], e["tadnetwork"], e["tadnetwork_order"] }));
+                Assert.Equal(new[] { 1, 2 }, shown.Skip(1).Select(e => int.Parse(e["tadsession_loc_order"]) - int.Parse(shown[0]["tadsession_loc_order"])));
+                Assert.Equal("banner", Events(mark, "tp_ads_lost_impression").Single()["tadtype"]);
+
+                // A native ad fills the game's view once, then the next one loads.
+                INativeAds native = TalriDor.Ads.Native;
+                GameWorld.RunUntil(() => native.HasAvailableAd(screen));
+                TPNativeAd view = NativeAdView();
+                views.Add(view.gameObject);
+                var parent = new GameObject("NativeAdSlot").transform;
+                views.Add(parent.gameObject);
+                TPNativeAd ad = native.ShowAd(screen, view, parent);
+                Assert.Equal(parent, ad.transform.parent);
+                Assert.Equal("Ad", ad.Title.text);
+                Assert.NotNull(ad.IconImage.sprite);
+                Assert.False(native.HasAvailableAd(screen));
+                Assert.Null(native.ShowAd(screen, view, parent));
+                GameWorld.RunUntil(() => native.HasAvailableAd(screen));
+                var impression = Events(mark, "tp_ads_impression").Single(e => e["tadtype"] == "native");
+                Assert.Equal(new[] { "facebookaudience", "1" }, new[] { impression["tadnetwork"], impression["tadnetwork_order"] });
+            }
+            finally
+            {
+                MobileAds.SimulateLoadFailure = false;
+                banner.HideAd();
+                views.ForEach(UnityEngine.Object.Destroy);
+            }
+        }
+            const string DummyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-dummy""},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 1}],
+            ""types"": {""rewarded"": {""DummyScreen"": {}}}}}";
+
+        [Fact]
+        public void DummyAdsShowTheCountdownPopupOnlyWhenTheBuildAsksAndRewardOnlyACountdownWatchedToTheEnd()
+        {
+            var location = new AdLocation("DummyScreen");
+            var results = new List<bool>();
+
+            // Without the build setting a config naming the dummy network serves nothing.
+            var rewarded = new IncentivizedAdMediatorWrapper(StartAds(DummyConfig).Rewarded);
+            rewarded.CreateRequest(location);
+            RunGameSeconds(3);
+            Assert.False(rewarded.HasAvailableAd());
+            rewarded.CancelRequest();
+
+            WithDummyAds(() =>
+            {
+                rewarded = new IncentivizedAdMediatorWrapper(StartAds(DummyConfig).Rewarded);
+                rewarded.CreateRequest(location);
+                RunGameSeconds(2.5f);
+                rewarded.ShowAd(results.Add);
+                Assert.Equal("05", ShownDummyAd().timeRemaining.text);
+                ShownDummyAd().CloseVideo();
+                GameWorld.RunUntil(() => results.Count == 1);
+                Assert.Null(ShownDummyAd());
+
+                // The next dummy ad is ready 15 s later; its countdown runs to "OK!" and the
+                // player's close then pays the reward.
+                rewarded.CreateRequest(location);
+                RunGameSeconds(16);
+                rewarded.ShowAd(results.Add);
+                RunGameSeconds(5.5f);
+                Assert.Equal("OK!", ShownDummyAd().timeRemaining.text);
+                Assert.Single(results);
+                ShownDummyAd().CloseVideo();
+                GameWorld.RunUntil(() => results.Count == 2);
+                Assert.Equal(new[] { false, true }, results);
+            });
+        }
+    }
+}
