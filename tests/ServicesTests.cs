@@ -226,7 +226,8 @@ namespace Tests
             Action<LogType, string> record = (type, message) =>
             {
                 log.Add(message);
-                if (type == LogType.Error || type == LogType.Exception)
+                // An ad network that has nothing to show (earlier tests set the ad stand-ins) is not a relaunch fault.
+                if ((type == LogType.Error || type == LogType.Exception) && !message.Contains("No more ad networks available"))
                 {
                     errors.Add(message);
                 }
