@@ -1,13 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using CityBuilding;
 using FendaDex;
+using FendaDex.Persistence;
+using GameServerStandIn;
 using Match3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Valroren;
+using Valroren.CityBuilding;
 using Valroren.HUD;
 using Valroren.ScreenFlow;
 using Xunit;
@@ -164,10 +168,12 @@ namespace Tests
             }
         }
 
+        // The load runs on the next frame: waits for the new map (its objects built) rather than the old one.
         static void ReloadMap()
         {
+            var map = MapScreenFlowController.instance;
             SceneManager.LoadScene("MapScene");
-            GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && HUDController.instance.GetInstantiatedElement("TopBar") != null);
+            GameWorld.RunUntil(() => MapScreenFlowController.instance != map && MapManager.Instance.Initialized && HUDController.instance.GetInstantiatedElement("TopBar") != null);
         }
 
         [Fact]
@@ -287,27 +293,72 @@ namespace Tests
         }
 
         [Fact]
-        public void StoryDownloadShowsProgressThenTheConnectionErrorWhenTheChapterIsMissing()
+        public void StoryDownloadShowsTheErrorRetriesAndStoresTheChapterWithProgress()
         {
             const string error = "dlcTabletConnectionError";
-            int requests = GameServerStandIn.GameServer.Requests.Count;
+            const string pack = "story_chapter_1";
+            const string lastChapterKey = "LAST_DOWNLOADED_CHAPTER";
+            var bar = InitializationProgressBar.instance;
+            var map = MapScreenFlowController.instance;
+            string serverFolder = GameServer.DlcFolder;
+            string folder = Path.Combine(Application.persistentDataPath, "dlc-" + Path.GetRandomFileName());
+            Func<int> requests = () => GameServer.Requests.Count(r => r.Path.Contains(pack));
+            int before = requests();
             int chapter = PlayerStatus.GetCurrentChapter();
+            bool hadLastChapter = TPPlayerPrefs.Instance.HasKey(lastChapterKey);
+            int lastChapter = TPPlayerPrefs.Instance.Get<int>(lastChapterKey);
             try
             {
-                // Chapter 1 is not shipped and the stand-in server holds no story chapter: the download fails.
+                // Chapter 1 is not shipped and the server holds no such pack: the download fails.
+                GameServer.DlcFolder = folder;
                 PlayerStatus.SetCurrentChapter(1);
-                MapScreenFlowController.instance.FakeHomeScreenFlow.StartFakeHome();
+                map.FakeHomeScreenFlow.StartFakeHome();
                 WaitShown<TPScreenBase>("fakeHomeScreen");
-                Assert.True(InitializationProgressBar.instance.InitializationBarVisibility);
-                GameWorld.RunUntil(() => Shown(error) != null, 3000);
+                Assert.True(bar.InitializationBarVisibility);
+                var popup = WaitShown<DLCConnectionErrorPopup>(error);
                 Assert.Null(Shown("fakeHomeScreen"));
-                Assert.Equal(1, GameServerStandIn.GameServer.Requests.Skip(requests).Count(r => r.Path.Contains("story_chapter_1")));
+                Assert.Equal(before + 1, requests());
+
+                // Now the server holds the chapter (a pack with no map pieces and chapter 0's bounds, so the map stays
+                // the same while it stays loaded for the run): the retry (wired once the popup is up) downloads it,
+                // the bar fills, the chapter is stored and the map reloads.
+                Directory.CreateDirectory(Path.Combine(folder, "bundles"));
+                File.WriteAllText(Path.Combine(folder, pack + ".json"),
+                    "{\"Url\":\"https://server.example/dlc/v1/bundles/" + pack + "\",\"ContentId\":\"0123456789abcdef0123456789abcdef\"}");
+                File.WriteAllText(Path.Combine(folder, "bundles", pack), "{\"assets\":["
+                    + "{\"type\":\"Valroren.CityBuilding.ChapterDLCConfig\",\"name\":\"ChapterDLCConfig\",\"fields\":{\"chapter\":1}},"
+                    + "{\"type\":\"Valroren.CityBuilding.BGPieceList\",\"name\":\"BGPieceList\",\"fields\":"
+                    + "{\"BGPieces\":[],\"BoundPosition\":[-12.83867,-1.333856],\"BoundLocalScale\":[20.48,20.4718]}}]}");
+                GameWorld.RunUntil(() => popup.IsShown);
+                popup.retryButton.onClick.Invoke();
+                WaitShown<TPScreenBase>("fakeHomeScreen");
+                Assert.True(bar.InitializationBarVisibility);
+                GameWorld.RunUntil(() => MapScreenFlowController.instance != map && MapManager.Instance.Initialized);
+                Assert.Equal(before + 3, requests());
+                Assert.Equal(1f, bar.InitializationProgress);
+                Assert.False(bar.InitializationBarVisibility);
+                Assert.Null(StoryDLCManager.Instance.GetNextRequiredDLC());
+                // The game records the chapter after the current one.
+                Assert.Equal(2, TPPlayerPrefs.Instance.Get<int>(lastChapterKey));
             }
             finally
             {
                 CloseAll();
-                InitializationProgressBar.instance.InitializationBarVisibility = false;
+                bar.InitializationBarVisibility = false;
+                GameServer.DlcFolder = serverFolder;
+                bool deleted = false;
+                TalriDor.DLC.DeleteFromCache(pack, () => deleted = true);
+                GameWorld.RunUntil(() => deleted);
+                if (hadLastChapter)
+                {
+                    TPPlayerPrefs.Instance.Set(lastChapterKey, lastChapter);
+                }
+                else
+                {
+                    TPPlayerPrefs.Instance.DeleteValue(lastChapterKey);
+                }
                 PlayerStatus.SetCurrentChapter(chapter);
+                ReloadMap();
             }
         }
     }

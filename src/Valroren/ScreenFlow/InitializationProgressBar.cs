@@ -59,7 +59,7 @@ namespace Valroren.ScreenFlow
 
         public void FillTo(float progress, float time)
         {
-            DOVirtual.Float(InitializationProgress, progress, time, value => InitializationProgress = value);
+            DOVirtual.Float(InitializationProgress, progress, time, value => InitializationProgress = value).Play();
         }
     }
 }

@@ -2,11 +2,13 @@
 // server's placeholder hosts are redirected (UnityWebRequest.HostOverrides, filled from env GAME_SERVER_URL or
 // RedirectGameServer) to a local server; loopback URLs go through as they are; every other host fails at once
 // as a network error (no network here). Completion is posted to the frame loop, so callbacks run on the main thread.
+// DownloadHandlerAssetBundle fills a bundle from a JSON list of assets (see there).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -215,13 +217,36 @@ namespace UnityEngine.Networking
         public string text => Encoding.UTF8.GetString(received);
     }
 
-    /// <summary>A downloaded asset bundle: no bundle format is read here, the bundle is named after the file it came from.</summary>
+    /// <summary>A downloaded asset bundle, named after the file it came from. No real bundle format is read: a file
+    /// holding JSON {"assets": [...]}, each asset in the shape of a Resources asset file with its "name", fills the
+    /// bundle; any other file gives an empty bundle.</summary>
     public class DownloadHandlerAssetBundle : DownloadHandler
     {
         public static AssetBundle GetContent(UnityWebRequest www)
         {
             var data = www.downloadHandler.data;
-            return data.Length == 0 ? null : new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(new Uri(www.url).AbsolutePath) };
+            if (data.Length == 0)
+            {
+                return null;
+            }
+            var bundle = new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(new Uri(www.url).AbsolutePath) };
+            try
+            {
+                using (var document = JsonDocument.Parse(data))
+                {
+                    if (document.RootElement.ValueKind == JsonValueKind.Object && document.RootElement.TryGetProperty("assets", out var assets))
+                    {
+                        foreach (var asset in assets.EnumerateArray())
+                        {
+                            bundle.assets.Add(Resources.ReadAsset(asset, bundle.name));
+                        }
+                    }
+                }
+            }
+            catch (JsonException)
+            {
+            }
+            return bundle;
         }
     }
 
