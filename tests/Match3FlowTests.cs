@@ -241,6 +241,29 @@ namespace Tests
         }
 
         [Fact]
+        public void EventLevelLostGoesBackToTheEventMapAtTheEventsFirstStage()
+        {
+            using (new SavedState())
+            {
+                var events = Valroren.SpecialEvents.SpecialEventsManager.Instance;
+                SetLives(3);
+                Assert.True(events.EnterParallelProgressionEvent());
+                int eventStage = PlayerStatus.GetCurrentStageIndex();
+                ProgressionController.SetCurrentStageIndex(2);
+                EnterLevel();
+                Level.ShuffleGameOver();
+                GameWorld.RunUntil(() => SceneIs("EventMapScene"), 1500);
+
+                Assert.False(Shown("gameOver"));
+                Assert.Equal(2, PlayerStatus.GetCurrentLives());
+                Assert.True(Valroren.GameContextController.instance.IsContextActive(Valroren.GameContext.EVENT_PARALLEL_PROGRESSION));
+                Assert.Equal(1, PlayerStatus.GetCurrentStageIndex());
+                ProgressionController.SetCurrentStageIndex(eventStage);
+                events.ExitParallelProgressionEvent();
+            }
+        }
+
+        [Fact]
         public void GameOverPopupRetryReloadsTheLevelAndRefuseGoesToTheMap()
         {
             using (new SavedState())

@@ -143,6 +143,18 @@ namespace FendaDex
         }
 
         /// <summary>
+        /// A screen destroyed while shown (its scene unloaded) drops its entry from a manager that
+        /// lives on.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (_backKeyRegistered && FindObjectOfType<TPBackKeyManager>() != null)
+            {
+                DeRegisterBackKey();
+            }
+        }
+
+        /// <summary>
         /// The back-key manager has already popped this entry; it is pushed again when the
         /// listeners leave the screen open.
         /// </summary>
