@@ -41,8 +41,7 @@ namespace Tests
 
             Assert.True(events.EnterParallelProgressionEvent());
             Assert.True(GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION));
-            // The event's HUD elements are loaded into the HUD once per event (the first entry), so which
-            // scene's HUD holds them depends on the tests run before.
+            Assert.All(events.CurrentParallelEventManager.dlc.GetHUDConfigs(), c => Assert.NotNull(HUDController.instance.GetInstantiatedElement(c.elementId)));
             events.ExitParallelProgressionEvent();
             Assert.Equal(GameContext.DEFAULT, GameContextController.instance.progressionContext);
 

@@ -20,16 +20,35 @@ namespace Valroren.HUD
         private readonly Dictionary<string, bool> _unlocked = new Dictionary<string, bool>();
         private readonly Dictionary<string, HUDGroupState> _defaultStates = new Dictionary<string, HUDGroupState>();
 
+        // Configs loaded at run time (a special event's HUD, loaded once per event) stay loaded in
+        // the HUD of every later scene, as the event's skins and texts do.
+        private static readonly List<HUDElementConfig> _loadedConfigs = new List<HUDElementConfig>();
+
         protected override void Awake()
         {
             base.Awake();
             foreach (var config in elementConfigs)
             {
-                LoadConfig(config);
+                AddElement(config);
+            }
+            // A config whose bundle was unloaded is gone.
+            _loadedConfigs.RemoveAll(config => config == null);
+            foreach (var config in _loadedConfigs)
+            {
+                AddElement(config);
             }
         }
 
         public void LoadConfig(HUDElementConfig config)
+        {
+            if (config != null && !_loadedConfigs.Contains(config))
+            {
+                _loadedConfigs.Add(config);
+            }
+            AddElement(config);
+        }
+
+        private void AddElement(HUDElementConfig config)
         {
             if (config == null || config.prefab == null || _elements.ContainsKey(config.elementId))
             {
