@@ -27,6 +27,7 @@ namespace Tests
         const string Rainbow = "preGameBooster_RAINBOW";
         const string SavedCredits = "TPObjectSerializer/_TPCreditManager";
         const string SavedCounts = "TPObjectSerializer/_TPProductCount";
+        const string OneTime = "one_time_test_product";
 
         // A Google Play receipt as Unity IAP hands it over: the unified receipt around the store's payload.
         static readonly string GoogleReceipt = Json(new { Store = "GooglePlay", TransactionID = "GPA.1",
@@ -71,6 +72,22 @@ namespace Tests
             var shop = ShopManager.Create(iap, TalriDor.Credits);
             ((ITPAppComponent)shop).Initialize();
             return shop;
+        }
+
+        // A store of the build's store or another, over the catalogue's real-money products and a one-time
+        // (non-consumable) product built in memory: the shipped catalogue has none.
+        static IIAPManagerComponent StartStore(string store)
+        {
+            var buildInfo = TPBuildInfo.GetBuildInfo();
+            string shipped = buildInfo.store;
+            buildInfo.store = store;
+            var iap = IAPManagerFactory.Create(new ShopAnalytics(SyriVik.Instance));
+            iap.Initialize();
+            buildInfo.store = shipped;
+            var oneTime = new ProductNonConsumable(new TPProductConfigEntry { productType = TPProductConfigEntry.TPProductType.TPNonConsumable, Name = OneTime, isIap = true }, 0);
+            iap.InitializeProducts(TalriDor.Shop.Products.Cast<TPProductProtected>().Append(oneTime));
+            Engine.Frame();
+            return iap;
         }
 
         // The remote-config server holds this value (null: none) once the game fetches again.
@@ -289,6 +306,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AOneTimeProductTheStoreHoldsAsOwnedIsRefusedButABoughtPackCanBeBoughtAgain()
+        {
+            var pack = TalriDor.Shop.GetProduct("sc_pack_1");
+            double sc = Credits.GetCreditValue(SC);
+            int since = EventCount;
+            var results = new List<string>();
+            IAPPurchaseCompleted record = (succeeded, reason) => results.Add(succeeded + " " + reason);
+
+            StandardPurchasingModule.TestApprovePurchase("sc_pack_1", GoogleReceipt);
+            TalriDor.Shop.BuyWithIAP(pack, record);
+            GameWorld.RunUntil(() => results.Count == 1);
+            TalriDor.Shop.BuyWithIAP(pack, record);
+            GameWorld.RunUntil(() => results.Count == 2);
+
+            var iap = StartStore(TPBuildInfo.GetBuildInfo().store);
+            iap.PurchaseSucceeded += (sender, e) => results.Add("bought " + e.ProductName);
+            iap.PurchaseFailed += (sender, e) => results.Add(e.ProductName + " " + e.FailReason);
+            StandardPurchasingModule.TestApprovePurchase(OneTime, GoogleReceipt);
+            iap.BuyProduct(OneTime);
+            GameWorld.RunUntil(() => results.Count == 3);
+            int requests = Events("tp_iap_request", since).Count;
+            iap.BuyProduct(OneTime);
+
+            Assert.Equal(new[] { "True Unknown", "False PaymentDeclined", "bought " + OneTime, OneTime + " DuplicateTransaction" }, results);
+            Assert.Equal(requests, Events("tp_iap_request", since).Count);
+            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 2);
+            Credits.SetCredits(SC, sc, "test");
+        }
+
+        [Fact]
         public void ARealMoneyPurchaseTheStoreNeverAnswersFailsAfterSixtySeconds()
         {
             var results = new List<string>();
@@ -339,6 +386,37 @@ namespace Tests
 
             GameWorld.RunUntil(() => rejected.Count == 3);
             Assert.Equal(new[] { "google", "apple before the store is ready", "apple, nothing to restore" }, rejected);
+        }
+
+        [Fact]
+        public void RestoringOnTheAppleStoreRedeliversOwnedOneTimeProductsAsRestoredAndCreditsNoPackTwice()
+        {
+            var iap = StartStore("apple");
+            var shop = ShopManager.Create(iap, Credits);
+            ((ITPAppComponent)shop).Initialize();
+            var delivered = new List<string>();
+            iap.PurchaseSucceeded += (sender, e) => delivered.Add(e.ProductName + (e.ProductFromRestore ? " restored" : " bought"));
+            double sc = Credits.GetCreditValue(SC);
+            int since = EventCount;
+            var answers = new List<string>();
+
+            // The receipts are read as the build's store (Google Play) reads them.
+            StandardPurchasingModule.TestApprovePurchase("sc_pack_2", GoogleReceipt);
+            shop.BuyWithIAP(shop.GetProduct("sc_pack_2"), (succeeded, reason) => answers.Add(succeeded + " " + reason));
+            StandardPurchasingModule.TestApprovePurchase(OneTime, GoogleReceipt);
+            GameWorld.RunUntil(() => answers.Count == 1);
+            iap.BuyProduct(OneTime);
+            GameWorld.RunUntil(() => delivered.Count == 2);
+            shop.RestorePurchases().Then(() => answers.Add("restored")).Catch(e => answers.Add("rejected"));
+            GameWorld.RunUntil(() => answers.Count == 2);
+
+            Assert.Equal(new[] { "True Unknown", "restored" }, answers);
+            Assert.Equal(new[] { "sc_pack_2 bought", OneTime + " bought", OneTime + " restored" }, delivered);
+            Assert.Equal(sc + 550, Credits.GetCreditValue(SC));
+            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 3);
+            Assert.Equal(new[] { OneTime + " false", OneTime + " true", "sc_pack_2 false" },
+                Events("tp_iap_purchase", since).Select(e => e["product_id"] + " " + e["tpurchase_restore"]).OrderBy(e => e));
+            Credits.SetCredits(SC, sc, "test");
         }
     }
 }

@@ -142,16 +142,18 @@ namespace UnityEngine.Purchasing
         public static bool TestHoldPurchases { get; set; }
     }
 
-    /// <summary>The store behind the controller: lists the products and declines payment.</summary>
+    /// <summary>The store behind the controller: lists the products, declines payment and restores what a test approved.</summary>
     sealed class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         internal static readonly List<KeyValuePair<string, string>> approvals = new List<KeyValuePair<string, string>>();
 
         readonly IStoreListener listener;
+        readonly List<Product> listed;
 
         internal StandInStore(IStoreListener listener, List<Product> products)
         {
             this.listener = listener;
+            this.listed = products;
             this.products = new ProductCollection(products);
         }
 
@@ -188,10 +190,20 @@ namespace UnityEngine.Purchasing
             return this is T extension ? extension : default(T);
         }
 
-        /// <summary>Answers false on the next frame: the stand-in store has no purchases to restore.</summary>
+        /// <summary>On the next frame re-delivers through ProcessPurchase each one-time (non-consumable) product
+        /// this store holds as bought (only purchases a test approved), then answers true, or false when it
+        /// holds none to restore.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
-            SdkMainThread.Post(() => callback(false));
+            SdkMainThread.Post(() =>
+            {
+                var owned = listed.Where(p => p.definition.type == ProductType.NonConsumable && p.hasReceipt).ToList();
+                foreach (var product in owned)
+                {
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
+                }
+                callback(owned.Count > 0);
+            });
         }
     }
 }
