@@ -403,8 +403,8 @@ namespace Tests
             // The receipts are read as the build's store (Google Play) reads them.
             StandardPurchasingModule.TestApprovePurchase("sc_pack_2", GoogleReceipt);
             shop.BuyWithIAP(shop.GetProduct("sc_pack_2"), (succeeded, reason) => answers.Add(succeeded + " " + reason));
-            StandardPurchasingModule.TestApprovePurchase(OneTime, GoogleReceipt);
             GameWorld.RunUntil(() => answers.Count == 1);
+            StandardPurchasingModule.TestApprovePurchase(OneTime, GoogleReceipt);
             iap.BuyProduct(OneTime);
             GameWorld.RunUntil(() => delivered.Count == 2);
             shop.RestorePurchases().Then(() => answers.Add("restored")).Catch(e => answers.Add("rejected"));
