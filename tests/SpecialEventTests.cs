@@ -5,6 +5,7 @@ using Firebase.Analytics;
 using Match3;
 using ModularBundle;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Valroren;
 using Valroren.HUD;
@@ -122,7 +123,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensAndExpiry()
+        public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensExpiresAndABoughtOneGivesItsLives()
         {
             ModularBundleManager bundles = ModularBundleManager.instance;
             string pauseDate = PlayerPrefs.GetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, string.Empty);
@@ -160,6 +161,23 @@ namespace Tests
             GameWorld.RunUntil(() => bundles.GetActiveOffer() == null, 120);
             Engine.RunFrames(70);
             Assert.False(hudButton.gameObject.activeSelf);
+
+            // Bought: the bundle's lives (a credit the shop grants) reach the lives the game counts and shows.
+            var credits = TalriDor.Credits.CreditKeys.ToDictionary(k => k, TalriDor.Credits.GetCreditValue);
+            int lives = LivesManager.instance.CurrentLives;
+            LivesManager.instance.IncreaseLives(1 - lives, "test");
+            bundles.ShowAndStartActiveOffer(p => popup = p);
+            Engine.RunFrames(2);
+            StandardPurchasingModule.TestApprovePurchase(bundles.GetActiveOffer().bundle.productID, "{\"Store\":\"GooglePlay\",\"Payload\":\"{}\"}");
+            popup.buyButton.onClick.Invoke();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID) != null);
+            Assert.Equal(new[] { 5, 5 }, new[] { LivesManager.instance.CurrentLives, PlayerStatus.GetCurrentLives() });
+            screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID).Hide();
+            foreach (var credit in credits)
+            {
+                TalriDor.Credits.SetCredits(credit.Key, credit.Value, "test");
+            }
+            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
             PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, pauseDate);
         }
 

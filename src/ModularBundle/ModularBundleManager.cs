@@ -205,6 +205,13 @@ namespace ModularBundle
                 }
                 if (succeeded)
                 {
+                    // The bundle's lives come as the lives credit, which the lives manager does not
+                    // read again: it takes them in (capped) and tells the HUD.
+                    int lives = PlayerStatus.GetCurrentLives() - LivesManager.instance.CurrentLives;
+                    if (lives != 0)
+                    {
+                        LivesManager.instance.IncreaseLives(lives, product.Name);
+                    }
                     StopOffer(true);
                 }
             });
