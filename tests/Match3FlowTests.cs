@@ -253,9 +253,9 @@ namespace Tests
                 EnterLevel();
                 Level.ShuffleGameOver();
                 GameWorld.RunUntil(() => SceneIs("EventMapScene"), 1500);
+
                 var hud = Valroren.HUD.HUDController.instance;
                 Assert.All(events.CurrentParallelEventManager.dlc.GetHUDConfigs(), c => Assert.NotNull(hud.GetInstantiatedElement(c.elementId)));
-
                 Assert.False(Shown("gameOver"));
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
                 Assert.True(Valroren.GameContextController.instance.IsContextActive(Valroren.GameContext.EVENT_PARALLEL_PROGRESSION));
