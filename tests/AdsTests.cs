@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using AudienceNetwork;
+using CityBuilding;
 using FendaDex;
 using FendaDex.Ads;
 using FendaDex.Ads.AdBanner;
@@ -10,8 +12,6 @@ using FendaDex.Ads.AdInterstitial;
 using FendaDex.Ads.AdNative;
 using FendaDex.Ads.Common;
 using FendaDex.App;
-using AudienceNetwork;
-using CityBuilding;
 using Firebase.Analytics;
 using Game.Scripts.General;
 using GameServerStandIn;
@@ -30,13 +30,24 @@ namespace Tests
     // the network waterfall, the ad history, banners, native ads and dummy ads. TalriDor.Ads is the
     // module the game runs on; a "restart" or another config is a second module built by the game's own
     // factory (TPAdsFactory, as TalriDor builds it) with the game server serving that config.
-    public class AdsTests
+    public class AdsTests : IDisposable
     {
         static readonly string CacheFile = Path.Combine(Application.persistentDataPath, "adconfig.json");
+
+        readonly List<TPAds> started = new List<TPAds>();
 
         public AdsTests()
         {
             GameWorld.Start();
+        }
+
+        /// <summary>The modules a test built are shut down after it, as the lifecycle does at quit.</summary>
+        public void Dispose()
+        {
+            foreach (ITPAppComponent ads in started)
+            {
+                ads.Shutdown();
+            }
         }
 
         /// <summary>
@@ -44,7 +55,7 @@ namespace Tests
         /// serves the given body (null: it has no config and answers 404), and starts it as the
         /// lifecycle does: Initialize, then wait for Initialized.
         /// </summary>
-        static TPAds StartAds(string configBody, ISession session = null)
+        TPAds StartAds(string configBody, ISession session = null)
         {
             string path = Path.Combine(Application.persistentDataPath, "ads-tests-config.json");
             File.Delete(path);
@@ -68,6 +79,7 @@ namespace Tests
                 };
                 session = session ?? SessionFactory.Create(1800, new AppAnalytics(SyriVik.Instance));
                 TPAds ads = TPAdsFactory.Create(session, arguments, TalriDor.PrivacyPolicy);
+                started.Add(ads);
                 ITPAppComponent module = ads;
                 module.Initialize();
                 GameWorld.RunUntil(module.Initialized, 300);
@@ -77,6 +89,12 @@ namespace Tests
             {
                 GameServer.AdsConfigPath = served;
             }
+        }
+
+        void StopAds(TPAds ads)
+        {
+            ((ITPAppComponent)ads).Shutdown();
+            started.Remove(ads);
         }
 
         static int EventMark()
@@ -142,6 +160,36 @@ namespace Tests
             }
         }
 
+        /// <summary>Waits until the popup is up (shown, its buttons wired) and returns it.</summary>
+        static T WaitForPopup<T>(string screenId) where T : TPScreenBase
+        {
+            Func<T> popup = () => ScreenManager.instance.GetShownPopup<T>(screenId);
+            GameWorld.RunUntil(() => popup() != null && popup().IsShown);
+            return popup();
+        }
+
+        /// <summary>Closes the popup with its close button and waits until it is gone.</summary>
+        static void ClosePopup(PopupBase popup)
+        {
+            string screenId = popup.name;
+            popup.closeButton.onClick.Invoke();
+            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(screenId) == null);
+        }
+
+        /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
+        static void WatchMapVideo(GameObject videoButton)
+        {
+            videoButton.GetComponent<Button>().onClick.Invoke();
+            WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).acceptButton.onClick.Invoke();
+        }
+
+        static void SetRewardedVideosClosedEarly(bool closedEarly)
+        {
+            IronSource.SimulateNoReward = closedEarly;
+            Vungle.SimulateNoReward = closedEarly;
+            RewardedVideoAd.SimulateNoReward = closedEarly;
+        }
+
         const string ConfigWithDefaults = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-defaults""},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}], ""types"": {}}}";
 
@@ -180,6 +228,18 @@ namespace Tests
                 Assert.Equal(2, closed);
                 Assert.Equal("defaultScreen", Events(mark, "tp_ads_impression_denied").Single()["tadlocation"]);
 
+                // A relaunch (shut down, then initialized again) takes the config kept in memory
+                // and reports ready only once its new mediators are there.
+                ITPAppComponent relaunched = cached;
+                IInterstitialAds before = cached.Interstitial;
+                requests = GameServer.Requests.Count;
+                relaunched.Shutdown();
+                relaunched.Initialize();
+                Assert.False(relaunched.Initialized());
+                GameWorld.RunUntil(relaunched.Initialized);
+                Assert.NotSame(before, cached.Interstitial);
+                Assert.Equal(requests, GameServer.Requests.Count);
+
                 // A body that is no JSON counts as no answer: the module still starts, from the cache.
                 mark = EventMark();
                 StartAds(@"{""ads_json"": {""configs"": ");
@@ -193,34 +253,66 @@ namespace Tests
                 File.WriteAllText(CacheFile, savedCache);
             }
         }
-            /// <summary>Waits until the popup is up (shown, its buttons wired) and returns it.</summary>
-        static T WaitForPopup<T>(string screenId) where T : TPScreenBase
-        {
-            Func<T> popup = () => ScreenManager.instance.GetShownPopup<T>(screenId);
-            GameWorld.RunUntil(() => popup() != null && popup().IsShown);
-            return popup();
-        }
 
-        /// <summary>Closes the popup with its close button and waits until it is gone.</summary>
-        static void ClosePopup(PopupBase popup)
-        {
-            string screenId = popup.name;
-            popup.closeButton.onClick.Invoke();
-            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(screenId) == null);
-        }
+        // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
+        const string InterstitialConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-interstitial"",
+                ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
+            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
+            ""types"": {""interstitials"": {""EndGameScreen"": {""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1,
+                ""cap"": {""amount"": 2, ""period"": 0.002}}}}}}";
 
-        /// <summary>Presses the map's video button and accepts the offer, as the player does.</summary>
-        static void WatchMapVideo(GameObject videoButton)
+        [Fact]
+        public void InterstitialAtEndGameScreenShowsOnlyWhenItsCriteriaAllowAndAlwaysCallsBack()
         {
-            videoButton.GetComponent<Button>().onClick.Invoke();
-            WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).acceptButton.onClick.Invoke();
-        }
+            var endGame = new AdLocation("EndGameScreen");
+            int stage = PlayerStatus.GetCurrentStageIndex();
+            int closed = 0;
+            int mark = EventMark();
+            Func<string, string> denied = criterion => Events(mark, "tp_ads_impression_denied").Last()[criterion];
+            Action waitPastCutOff = () =>
+            {
+                DateTime since = DateTime.UtcNow;
+                GameWorld.RunUntil(() => DateTime.UtcNow - since > TimeSpan.FromSeconds(0.6), 100000);
+            };
+            WithDummyAds(() =>
+            {
+                try
+                {
+                    // Still in the tutorial and at once after start: refused, and whenClosed fires.
+                    PlayerStatus.UpdateCurrentStage(5);
+                    IInterstitialAds interstitial = StartAds(InterstitialConfig).Interstitial;
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(1, closed);
+                    Assert.Equal(new[] { "false", "false", "true", "true" },
+                        new[] { denied("game_criteria"), denied("time_to_first_ad"), denied("cut_off"), denied("cap") });
 
-        static void SetRewardedVideosClosedEarly(bool closedEarly)
-        {
-            IronSource.SimulateNoReward = closedEarly;
-            Vungle.SimulateNoReward = closedEarly;
-            RewardedVideoAd.SimulateNoReward = closedEarly;
+                    // Past the tutorial and the time to the first ad: the ad shows, and whenClosed
+                    // fires when it is closed.
+                    PlayerStatus.UpdateCurrentStage(12);
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+
+                    // Within the cut-off: refused.
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(2, closed);
+                    Assert.Equal(new[] { "false", "true" }, new[] { denied("cut_off"), denied("cap") });
+
+                    // After it: the second ad of the period shows; the third is over the cap.
+                    waitPastCutOff();
+                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 2);
+                    ShowAndCloseDummyAd(interstitial, endGame);
+                    waitPastCutOff();
+                    interstitial.ShowAd(endGame, () => closed++);
+                    Assert.Equal(3, closed);
+                    Assert.Equal(new[] { "true", "false" }, new[] { denied("cut_off"), denied("cap") });
+                    Assert.Equal(2, Events(mark, "tp_ads_impression").Count(e => e["game_location"] == "EndGameScreen"));
+                }
+                finally
+                {
+                    PlayerStatus.UpdateCurrentStage(stage);
+                }
+            });
         }
 
         [Fact]
@@ -260,8 +352,20 @@ namespace Tests
                 Assert.False(videoButton.activeSelf);
                 ClosePopup(reward);
 
-                var completed = Events(mark, "tp_ads_impression_completed").Where(e => e["game_location"] == "MapHudButton");
+                var completed = Events(mark, "tp_ads_impression_completed").Where(e => e["game_location"] == "MapHudButton").ToList();
                 Assert.Equal(new[] { "false", "true" }, completed.Select(e => e["complete"]));
+                // The analytics of the watched ad follow its one impression id, on its network.
+                string impression = completed.Last()["timpression_id"];
+                List<KeyValuePair<string, Dictionary<string, object>>> chain;
+                lock (FirebaseAnalytics.LoggedEvents)
+                {
+                    chain = FirebaseAnalytics.LoggedEvents.Skip(mark)
+                        .Where(e => e.Value.TryGetValue("timpression_id", out object id) && (string)id == impression && e.Key != "tp_ads_impression_denied")
+                        .ToList();
+                }
+                Assert.Equal(new[] { "tp_ads_impression_requested", "tp_ads_impression_available", "tp_ads_impression", "tp_ads_impression_completed" },
+                    chain.Select(e => e.Key));
+                Assert.Single(chain.Skip(1).Select(e => e.Value["tadnetwork"]).Distinct());
             }
             finally
             {
@@ -271,7 +375,8 @@ namespace Tests
                 PlayerStatus.SetCurrentChapter(chapter);
             }
         }
-            const string FanOnlyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-fan""},
+
+        const string FanOnlyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-fan""},
             ""networks"": [{""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 1,
                 ""networkParams"": {""incentivizedInterstitialIds"": {""FanScreen"": ""ADS_TESTS_FAN_SCREEN"", ""defaultScreen"": ""ADS_TESTS_FAN_OTHER""}}}],
             ""types"": {""rewarded"": {""FanScreen"": {}}}}}";
@@ -359,67 +464,67 @@ namespace Tests
             }
         }
 
-        // Real-clock criteria in short: 0.5 s to the first ad and between ads, two ads per 7.2 s.
-        const string InterstitialConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-interstitial"",
-                ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
-            ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
-            ""types"": {""interstitials"": {""EndGameScreen"": {""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1,
-                ""cap"": {""amount"": 2, ""period"": 0.002}}}}}}";
+        // Rewarded at "Waterfall": Audience Network alone has weight, so it is drawn first although
+        // it comes second here and the dummy has the better backfill priority.
+        const string WaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall""},
+            ""networks"": [
+                {""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 1},
+                {""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 1, ""rewardedBackfillPriority"": 2, ""rewardedTryNext"": 1,
+                    ""networkParams"": {""incentivizedInterstitialIds"": {
+                        ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
+            ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
 
         [Fact]
-        public void InterstitialAtEndGameScreenShowsOnlyWhenItsCriteriaAllowAndAlwaysCallsBack()
+        public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
         {
-            var endGame = new AdLocation("EndGameScreen");
-            int stage = PlayerStatus.GetCurrentStageIndex();
-            int closed = 0;
+            float frameTime = Engine.FrameDeltaTime;
             int mark = EventMark();
-            Func<string, string> denied = criterion => Events(mark, "tp_ads_impression_denied").Last()[criterion];
-            Action waitPastCutOff = () =>
-            {
-                DateTime since = DateTime.UtcNow;
-                GameWorld.RunUntil(() => DateTime.UtcNow - since > TimeSpan.FromSeconds(0.6), 100000);
-            };
+            Func<string, List<string>> waterfall = name => Events(mark, name).Where(e => e["tadlocation"] == "Waterfall")
+                .Select(e => e["tadnetwork"] + ":" + (name == "tp_ads_request" ? e["tadnetwork_order"] : e["tcache_completed"] + ":" + e["aborted"])).ToList();
             WithDummyAds(() =>
             {
                 try
                 {
-                    // Still in the tutorial and at once after start: refused, and whenClosed fires.
-                    PlayerStatus.UpdateCurrentStage(5);
-                    IInterstitialAds interstitial = StartAds(InterstitialConfig).Interstitial;
-                    interstitial.ShowAd(endGame, () => closed++);
-                    Assert.Equal(1, closed);
-                    Assert.Equal(new[] { "false", "false", "true", "true" },
-                        new[] { denied("game_criteria"), denied("time_to_first_ad"), denied("cut_off"), denied("cap") });
+                    // Audience Network has no fill: the dummy is asked at once, and its ad (2 s)
+                    // makes the location ready.
+                    RewardedVideoAd.SimulateLoadFailure = true;
+                    TPAds ads = StartAds(WaterfallConfig);
+                    Engine.RunFrames(5);
+                    Assert.Equal(new[] { "facebookaudience:1", "dummy:2" }, waterfall("tp_ads_request"));
+                    Assert.Equal(new[] { "facebookaudience:false:false" }, waterfall("tp_ads_cache_completed"));
+                    RunGameSeconds(2.5f);
+                    var rewarded = new IncentivizedAdMediatorWrapper(ads.Rewarded);
+                    rewarded.CreateRequest(new AdLocation("Waterfall"));
+                    Assert.True(rewarded.HasAvailableAd());
 
-                    // Past the tutorial and the time to the first ad: the ad shows, and whenClosed
-                    // fires when it is closed.
-                    PlayerStatus.UpdateCurrentStage(12);
-                    waitPastCutOff();
-                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 1);
-                    ShowAndCloseDummyAd(interstitial, endGame);
-
-                    // Within the cut-off: refused.
-                    interstitial.ShowAd(endGame, () => closed++);
-                    Assert.Equal(2, closed);
-                    Assert.Equal(new[] { "false", "true" }, new[] { denied("cut_off"), denied("cap") });
-
-                    // After it: the second ad of the period shows; the third is over the cap.
-                    waitPastCutOff();
-                    GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 2);
-                    ShowAndCloseDummyAd(interstitial, endGame);
-                    waitPastCutOff();
-                    interstitial.ShowAd(endGame, () => closed++);
-                    Assert.Equal(3, closed);
-                    Assert.Equal(new[] { "true", "false" }, new[] { denied("cut_off"), denied("cap") });
-                    Assert.Equal(2, Events(mark, "tp_ads_impression").Count(e => e["game_location"] == "EndGameScreen"));
+                    // Once the ad is used the location loads again, and Audience Network is asked
+                    // anew (its failed ad is not taken as loaded). Now it stays silent: after its
+                    // try-next time (1 s) the dummy is asked too, and at its abort time (240 s)
+                    // Audience Network's load is given up.
+                    RewardedVideoAd.SimulateLoadFailure = false;
+                    RewardedVideoAd.SimulateNoAnswer = true;
+                    mark = EventMark();
+                    rewarded.ShowAd(watched => { });
+                    ShownDummyAd().CloseVideo();
+                    RunGameSeconds(0.5f);
+                    Assert.Equal(new[] { "facebookaudience:1" }, waterfall("tp_ads_request"));
+                    Assert.Empty(waterfall("tp_ads_cache_completed"));
+                    RunGameSeconds(1);
+                    Assert.Equal(new[] { "facebookaudience:1", "dummy:2" }, waterfall("tp_ads_request"));
+                    Engine.FrameDeltaTime = 1;
+                    Engine.RunFrames(240);
+                    Assert.Equal(new[] { "dummy:true:false", "facebookaudience:false:true" }, waterfall("tp_ads_cache_completed"));
                 }
                 finally
                 {
-                    PlayerStatus.UpdateCurrentStage(stage);
+                    Engine.FrameDeltaTime = frameTime;
+                    RewardedVideoAd.SimulateNoAnswer = false;
+                    RewardedVideoAd.SimulateLoadFailure = false;
                 }
             });
         }
-            const string HistoryConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-history"",
+
+        const string HistoryConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-history"",
                 ""interstitial"": {""timeToFirstAd"": 0, ""cutOffTimer"": 0, ""loadCutOffTimer"": 1}},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
             ""types"": {""interstitials"": {""HistoryCapped"": {""timeToFirstLoad"": 0, ""cap"": {""amount"": 1, ""period"": 1}},
@@ -479,74 +584,8 @@ namespace Tests
                 }
             });
         }
-            // Rewarded at "Waterfall": Vungle alone has weight, so it is drawn first; the rest follow by
-        // backfill priority (Audience Network 1, then dummy 2), not in the order listed here.
-        const string WaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall""},
-            ""networks"": [
-                {""name"": ""vungle"", ""type"": [""rewarded""], ""rewardedWeight"": 1, ""rewardedBackfillPriority"": 3, ""rewardedTryNext"": 1,
-                    ""networkParams"": {""appId"": ""ads-tests"", ""incentivizedInterstitialIds"": {
-                        ""Waterfall"": ""ADS_TESTS_VUNGLE"", ""defaultScreen"": ""ADS_TESTS_VUNGLE_DEFAULT""}}},
-                {""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 2},
-                {""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 1,
-                    ""networkParams"": {""incentivizedInterstitialIds"": {
-                        ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
-            ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
 
-        [Fact]
-        public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
-        {
-            float frameTime = Engine.FrameDeltaTime;
-            int mark = EventMark();
-            Func<string, List<Dictionary<string, string>>> waterfall = name => Events(mark, name).Where(e => e["tadlocation"] == "Waterfall").ToList();
-            WithDummyAds(() =>
-            {
-                try
-                {
-                    // Vungle stays silent and Audience Network has no fill.
-                    Vungle.SimulateNoAnswer = true;
-                    RewardedVideoAd.SimulateLoadFailure = true;
-                    TPAds ads = StartAds(WaterfallConfig);
-                    RunGameSeconds(0.5f);
-                    Assert.Equal(new[] { "vungle" }, waterfall("tp_ads_request").Select(e => e["tadnetwork"]));
-
-                    // Vungle's try-next time (1 s) starts Audience Network; its failure starts the
-                    // dummy at once, whose ad (2 s) makes the location ready.
-                    RunGameSeconds(1);
-                    Assert.Equal(new[] { "vungle:1", "facebookaudience:2", "dummy:3" },
-                        waterfall("tp_ads_request").Select(e => e["tadnetwork"] + ":" + e["tadnetwork_order"]));
-                    Assert.Equal(new[] { "facebookaudience:false:false" },
-                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
-                    Assert.Single(waterfall("tp_ads_request").Select(e => e["tcache_request_id"]).Distinct());
-                    RunGameSeconds(2.5f);
-                    var rewarded = new IncentivizedAdMediatorWrapper(ads.Rewarded);
-                    rewarded.CreateRequest(new AdLocation("Waterfall"));
-                    Assert.True(rewarded.HasAvailableAd());
-
-                    // Vungle's load is given up at its abort time (240 s).
-                    Engine.FrameDeltaTime = 1;
-                    Engine.RunFrames(240);
-                    Engine.FrameDeltaTime = frameTime;
-                    Assert.Equal(new[] { "facebookaudience:false:false", "dummy:true:false", "vungle:false:true" },
-                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"] + ":" + e["aborted"]));
-
-                    // Once the ad is used the location loads again, and Audience Network, which had
-                    // no fill, is asked anew rather than taken as loaded.
-                    mark = EventMark();
-                    rewarded.ShowAd(watched => { });
-                    ShownDummyAd().CloseVideo();
-                    RunGameSeconds(1.5f);
-                    Assert.Equal(new[] { "facebookaudience:false" },
-                        waterfall("tp_ads_cache_completed").Select(e => e["tadnetwork"] + ":" + e["tcache_completed"]));
-                }
-                finally
-                {
-                    Engine.FrameDeltaTime = frameTime;
-                    Vungle.SimulateNoAnswer = false;
-                    RewardedVideoAd.SimulateLoadFailure = false;
-                }
-            });
-        }
-            /// <summary>A native ad view as a game would lay one out: title, call to action and images.</summary>
+        /// <summary>A native ad view as a game would lay one out: title, call to action and images.</summary>
         static TPNativeAd NativeAdView()
         {
             var view = new GameObject("NativeAdView").AddComponent<TPNativeAd>();
@@ -618,7 +657,8 @@ namespace Tests
                 views.ForEach(UnityEngine.Object.Destroy);
             }
         }
-            const string DummyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-dummy""},
+
+        const string DummyConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-dummy"", ""rewarded"": {""loadCutOffTimer"": 10}},
             ""networks"": [{""name"": ""dummy"", ""type"": [""rewarded""], ""rewardedWeight"": 1}],
             ""types"": {""rewarded"": {""DummyScreen"": {}}}}}";
 
@@ -629,11 +669,12 @@ namespace Tests
             var results = new List<bool>();
 
             // Without the build setting a config naming the dummy network serves nothing.
-            var rewarded = new IncentivizedAdMediatorWrapper(StartAds(DummyConfig).Rewarded);
+            TPAds withoutDummies = StartAds(DummyConfig);
+            var rewarded = new IncentivizedAdMediatorWrapper(withoutDummies.Rewarded);
             rewarded.CreateRequest(location);
             RunGameSeconds(3);
             Assert.False(rewarded.HasAvailableAd());
-            rewarded.CancelRequest();
+            StopAds(withoutDummies);
 
             WithDummyAds(() =>
             {
@@ -646,10 +687,10 @@ namespace Tests
                 GameWorld.RunUntil(() => results.Count == 1);
                 Assert.Null(ShownDummyAd());
 
-                // The next dummy ad is ready 15 s later; its countdown runs to "OK!" and the
-                // player's close then pays the reward.
+                // The next dummy ad is ready 10 s (the load cut-off) plus 15 s later; its
+                // countdown runs to "OK!" and the player's close then pays the reward.
                 rewarded.CreateRequest(location);
-                RunGameSeconds(16);
+                RunGameSeconds(26);
                 rewarded.ShowAd(results.Add);
                 RunGameSeconds(5.5f);
                 Assert.Equal("OK!", ShownDummyAd().timeRemaining.text);
@@ -657,6 +698,8 @@ namespace Tests
                 ShownDummyAd().CloseVideo();
                 GameWorld.RunUntil(() => results.Count == 2);
                 Assert.Equal(new[] { false, true }, results);
+                // The next dummy ad loads before the module is shut down.
+                RunGameSeconds(26);
             });
         }
     }

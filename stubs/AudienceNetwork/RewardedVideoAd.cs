@@ -9,6 +9,9 @@ namespace AudienceNetwork
         /// <summary>Test switch: rewarded video loads fail with a no-fill error.</summary>
         public static bool SimulateLoadFailure;
 
+        /// <summary>Test switch: loads get no answer at all (the SDK stays silent).</summary>
+        public static bool SimulateNoAnswer;
+
         /// <summary>Test switch: showing a loaded ad fails (Show answers false and calls nothing back).</summary>
         public static bool SimulateShowFailure;
 
@@ -38,6 +41,10 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
+            if (SimulateNoAnswer)
+            {
+                return;
+            }
             bool fail = SimulateLoadFailure;
             SdkMainThread.Post(() =>
             {

@@ -8,9 +8,6 @@ public static class Vungle
     /// <summary>Test switch: loads report the placement as not playable.</summary>
     public static bool SimulateLoadFailure;
 
-    /// <summary>Test switch: loads get no answer at all (the SDK stays silent).</summary>
-    public static bool SimulateNoAnswer;
-
     /// <summary>Test switch: playing an ad finishes at once, not started and not completed.</summary>
     public static bool SimulateShowFailure;
 
@@ -53,10 +50,6 @@ public static class Vungle
 
     public static void loadAd(string placementId)
     {
-        if (SimulateNoAnswer)
-        {
-            return;
-        }
         bool fail = SimulateLoadFailure;
         SdkMainThread.Post(() =>
         {

@@ -82,6 +82,8 @@ namespace FendaDex.Ads
             // Throws if Shutdown runs before the config callback has created the mediators.
             rewardedMediator.Shutdown();
             interstitialMediator.Shutdown();
+            // A relaunch then waits for the new mediators before the game asks for them.
+            initialized = false;
         }
 
         void ITPAppComponent.NotifyAppPause()
