@@ -259,7 +259,7 @@ namespace Tests
                 ""interstitial"": {""timeToFirstAd"": 0.5, ""cutOffTimer"": 0.5}},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}],
             ""types"": {""interstitials"": {""EndGameScreen"": {""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1,
-                ""cap"": {""amount"": 2, ""period"": 0.002}}}}}}";
+                ""cap"": {""amount"": 2, ""period"": 0.002}}, ""NoCutOffScreen"": {""ignoreCutOff"": true, ""timeToFirstLoad"": 0, ""loadCutOffTimer"": 1}}}}}";
 
         [Fact]
         public void InterstitialAtEndGameScreenShowsOnlyWhenItsCriteriaAllowAndAlwaysCallsBack()
@@ -293,10 +293,12 @@ namespace Tests
                     GameWorld.RunUntil(() => Loaded(mark, "EndGameScreen", "dummy") == 1);
                     ShowAndCloseDummyAd(interstitial, endGame);
 
-                    // Within the cut-off: refused.
+                    // Within the cut-off: refused, but for a location that ignores it.
                     interstitial.ShowAd(endGame, () => closed++);
                     Assert.Equal(2, closed);
                     Assert.Equal(new[] { "false", "true" }, new[] { denied("cut_off"), denied("cap") });
+                    GameWorld.RunUntil(() => Loaded(mark, "NoCutOffScreen", "dummy") == 1);
+                    ShowAndCloseDummyAd(interstitial, new AdLocation("NoCutOffScreen"));
 
                     // After it: the second ad of the period shows; the third is over the cap.
                     waitPastCutOff();
