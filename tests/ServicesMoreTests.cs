@@ -195,8 +195,11 @@ namespace Tests
             string user = auth.GetGameUserId();
             string token = FirebaseMessaging.TestToken;
             string installation = PlayerPrefs.GetString("TPAuthInstallationId", string.Empty);
-            GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == token);
-            GameWorld.RunUntil(() => PlayerPrefs.GetString("TPPushNotificationLastSentToken", string.Empty) == token);
+            // The server holds the token for the user and the game has taken its answer: no registration is in flight.
+            Func<string, string, bool> registered = (gameUser, fcmToken) => GameServer.GetRegisteredPushToken(gameUser) == fcmToken
+                && PlayerPrefs.GetString("TPPushNotificationLastSentToken", string.Empty) == fcmToken
+                && PlayerPrefs.GetString("TPPushNotificationLastGameUserId", string.Empty) == gameUser;
+            GameWorld.RunUntil(() => registered(user, token));
             int registrations = PushRegistrations();
             try
             {
@@ -211,22 +214,26 @@ namespace Tests
                 Assert.Equal(registrations, PushRegistrations());
 
                 FirebaseMessaging.SendTestToken("refreshed-token");
-                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == "refreshed-token");
+                GameWorld.RunUntil(() => registered(user, "refreshed-token"));
 
                 PlayerPrefs.SetString("TPAuthInstallationId", "push-test-installation");
                 Assert.Null(Settle(auth.LoginWithInstallation()));
                 string otherUser = auth.GetGameUserId();
                 Assert.NotEqual(user, otherUser);
-                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(otherUser) == "refreshed-token");
+                GameWorld.RunUntil(() => registered(otherUser, "refreshed-token"));
                 Engine.RunFrames(10);
                 Assert.Equal(registrations + 2, PushRegistrations());
             }
             finally
             {
+                // The token back, then the user, one registration at a time: two in flight reach the
+                // server in either order, and the last one to arrive stays registered.
+                string currentUser = auth.GetGameUserId();
+                FirebaseMessaging.SendTestToken(token);
+                GameWorld.RunUntil(() => registered(currentUser, token));
                 PlayerPrefs.SetString("TPAuthInstallationId", installation);
                 Settle(auth.LoginWithInstallation());
-                FirebaseMessaging.SendTestToken(token);
-                GameWorld.RunUntil(() => GameServer.GetRegisteredPushToken(user) == token);
+                GameWorld.RunUntil(() => registered(user, token));
             }
         }
 
