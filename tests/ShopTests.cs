@@ -365,8 +365,7 @@ namespace Tests
 
             Assert.Equal("$0.99", prices["sc_pack_1"]);
             Assert.Equal("80 playerSC", prices["booster_more_moves"]);
-            Assert.Equal("$0.99", prices["bundle_starter_offer"]);
-            Assert.DoesNotContain("bundle_starter", prices.Keys);
+            Assert.DoesNotContain("bundle_starter_offer", prices.Keys);
             GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(ShopScreenFlow.SHOP_POPUP_ID) == null);
         }
 
