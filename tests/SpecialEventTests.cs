@@ -5,6 +5,7 @@ using Firebase.Analytics;
 using Match3;
 using ModularBundle;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Valroren;
 using Valroren.HUD;
@@ -41,8 +42,7 @@ namespace Tests
 
             Assert.True(events.EnterParallelProgressionEvent());
             Assert.True(GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION));
-            // The event's HUD elements are loaded into the HUD once per event (the first entry), so which
-            // scene's HUD holds them depends on the tests run before.
+            Assert.All(events.CurrentParallelEventManager.dlc.GetHUDConfigs(), c => Assert.NotNull(HUDController.instance.GetInstantiatedElement(c.elementId)));
             events.ExitParallelProgressionEvent();
             Assert.Equal(GameContext.DEFAULT, GameContextController.instance.progressionContext);
 
@@ -123,7 +123,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensAndExpiry()
+        public void BundleOfferShowsBuyFailsToFeedbackHUDButtonReopensExpiresAndABoughtOneGivesItsLives()
         {
             ModularBundleManager bundles = ModularBundleManager.instance;
             string pauseDate = PlayerPrefs.GetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, string.Empty);
@@ -161,6 +161,23 @@ namespace Tests
             GameWorld.RunUntil(() => bundles.GetActiveOffer() == null, 120);
             Engine.RunFrames(70);
             Assert.False(hudButton.gameObject.activeSelf);
+
+            // Bought: the bundle's lives (a credit the shop grants) reach the lives the game counts and shows.
+            var credits = TalriDor.Credits.CreditKeys.ToDictionary(k => k, TalriDor.Credits.GetCreditValue);
+            int lives = LivesManager.instance.CurrentLives;
+            LivesManager.instance.IncreaseLives(1 - lives, "test");
+            bundles.ShowAndStartActiveOffer(p => popup = p);
+            Engine.RunFrames(2);
+            StandardPurchasingModule.TestApprovePurchase(bundles.GetActiveOffer().bundle.productID, "{\"Store\":\"GooglePlay\",\"Payload\":\"{}\"}");
+            popup.buyButton.onClick.Invoke();
+            GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID) != null);
+            Assert.Equal(new[] { 5, 5 }, new[] { LivesManager.instance.CurrentLives, PlayerStatus.GetCurrentLives() });
+            screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID).Hide();
+            foreach (var credit in credits)
+            {
+                TalriDor.Credits.SetCredits(credit.Key, credit.Value, "test");
+            }
+            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
             PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, pauseDate);
         }
 
