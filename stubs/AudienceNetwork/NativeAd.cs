@@ -35,7 +35,7 @@ namespace AudienceNetwork
         public void LoadAd()
         {
             bool fail = SimulateLoadFailure;
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (fail)
                 {

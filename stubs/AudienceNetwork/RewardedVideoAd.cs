@@ -46,7 +46,7 @@ namespace AudienceNetwork
                 return;
             }
             bool fail = SimulateLoadFailure;
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (disposed)
                 {
@@ -73,10 +73,10 @@ namespace AudienceNetwork
             }
             loaded = false;
             bool rewarded = !SimulateNoReward;
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 rewardedVideoAdWillLogImpression?.Invoke();
-                SdkMainThread.Post(() =>
+                Engine.Post(() =>
                 {
                     if (rewarded)
                     {

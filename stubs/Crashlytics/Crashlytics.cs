@@ -10,22 +10,18 @@ namespace Fabric.Crashlytics
 
         public static void RecordCustomException(string name, string reason, string stackTrace)
         {
-            RecordedExceptions.Add(new CrashlyticsReport(name, reason, stackTrace));
+            RecordedExceptions.Add(new CrashlyticsReport(name));
         }
     }
 
     /// <summary>Test record: one custom exception given to Crashlytics.</summary>
     public sealed class CrashlyticsReport
     {
-        public CrashlyticsReport(string name, string reason, string stackTrace)
+        public CrashlyticsReport(string name)
         {
             Name = name;
-            Reason = reason;
-            StackTrace = stackTrace;
         }
 
         public string Name { get; private set; }
-        public string Reason { get; private set; }
-        public string StackTrace { get; private set; }
     }
 }

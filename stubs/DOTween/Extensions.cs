@@ -27,7 +27,6 @@ namespace DG.Tweening
 
         public static T SetRecyclable<T>(this T t, bool recyclable) where T : Tween
         {
-            t.recyclable = recyclable;
             return t;
         }
 

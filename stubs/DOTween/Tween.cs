@@ -18,7 +18,6 @@ namespace DG.Tweening
         internal int loops = 1;
         internal Ease ease;
         internal bool autoKill = DOTween.defaultAutoKill;
-        internal bool recyclable;
         internal bool independentUpdate;
         internal TweenCallback onComplete;
         internal TweenCallback onPlay;

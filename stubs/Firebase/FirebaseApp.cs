@@ -7,34 +7,23 @@ namespace Firebase
     public enum DependencyStatus
     {
         Available,
-        UnavailableDisabled,
-        UnavailableInvalid,
-        UnavailableMissing,
-        UnavailablePermission,
-        UnavailableUpdating,
-        UnavailableUpdaterequired,
         UnavailableOther
     }
 
     public enum LogLevel
     {
         Verbose,
-        Debug,
-        Info,
-        Warning,
-        Error,
         Assert
     }
 
     public enum InitResult
     {
-        Success,
         FailedMissingDependency
     }
 
     public sealed class FirebaseApp
     {
-        public static LogLevel LogLevel { get; set; } = LogLevel.Info;
+        public static LogLevel LogLevel { get; set; }
 
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {

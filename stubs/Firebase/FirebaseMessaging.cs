@@ -1,6 +1,5 @@
 // Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the token is raised on the frame after a handler
-// subscribes, from a hidden runner. Test hooks: TestToken (the token handed out), SendTestToken (the token is
-// refreshed), SendTestMessage (a push arrives).
+// subscribes. Test hooks: TestToken (the token handed out), SendTestToken (the token is refreshed).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +10,6 @@ namespace Firebase.Messaging
     {
         static EventHandler<TokenReceivedEventArgs> tokenReceived;
         static bool tokenPending;
-        static FirebaseMessagingRunner runner;
 
         /// <summary>Test hook: the registration token given to the game.</summary>
         public static string TestToken = "test-fcm-token";
@@ -22,13 +20,7 @@ namespace Firebase.Messaging
             {
                 tokenReceived += value;
                 tokenPending = true;
-                if (runner == null)
-                {
-                    var go = new GameObject("FirebaseMessaging");
-                    go.hideFlags = HideFlags.HideAndDontSave;
-                    UnityEngine.Object.DontDestroyOnLoad(go);
-                    runner = go.AddComponent<FirebaseMessagingRunner>();
-                }
+                Engine.Post(RaisePendingToken);
             }
             remove
             {
@@ -36,7 +28,16 @@ namespace Firebase.Messaging
             }
         }
 
-        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+        /// <summary>No push message arrives here.</summary>
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
+        }
 
         /// <summary>Test hook: Firebase refreshes the registration token and hands the new one to the game at once.</summary>
         public static void SendTestToken(string token)
@@ -45,13 +46,7 @@ namespace Firebase.Messaging
             tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
         }
 
-        /// <summary>Test hook: delivers a push message to the game's handlers at once.</summary>
-        public static void SendTestMessage(string from, IDictionary<string, string> data)
-        {
-            MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage(from, data)));
-        }
-
-        internal static void RaisePendingToken()
+        static void RaisePendingToken()
         {
             if (tokenPending)
             {
@@ -73,33 +68,13 @@ namespace Firebase.Messaging
 
     public sealed class MessageReceivedEventArgs : EventArgs
     {
-        public MessageReceivedEventArgs(FirebaseMessage message)
-        {
-            Message = message;
-        }
-
         public FirebaseMessage Message { get; private set; }
     }
 
     public sealed class FirebaseMessage
     {
-        public FirebaseMessage(string from, IDictionary<string, string> data)
-        {
-            From = from;
-            Data = data ?? new Dictionary<string, string>();
-        }
-
         public string From { get; private set; }
 
         public IDictionary<string, string> Data { get; private set; }
-    }
-
-    /// <summary>Hidden object whose Update hands out the token on the frame loop.</summary>
-    class FirebaseMessagingRunner : MonoBehaviour
-    {
-        void Update()
-        {
-            FirebaseMessaging.RaisePendingToken();
-        }
     }
 }

@@ -65,7 +65,6 @@ namespace GameServerStandIn
         private static readonly Dictionary<string, string> pushTokensByGameUser = new Dictionary<string, string>();
 
         private static HttpListener listener;
-        private static Thread thread;
 
         private class Account
         {
@@ -124,14 +123,6 @@ namespace GameServerStandIn
             }
         }
 
-        public static void ClearRequests()
-        {
-            lock (sync)
-            {
-                requests.Clear();
-            }
-        }
-
         /// <summary>
         /// Starts the server on a free port of 127.0.0.1 (once; later calls return the same URL) and
         /// points the game server's placeholder hosts and the receipt verifier at it (the
@@ -152,8 +143,7 @@ namespace GameServerStandIn
                 listener.Prefixes.Add(baseUrl + "/");
                 listener.Start();
 
-                thread = new Thread(Serve) { IsBackground = true, Name = "GameServerStandIn" };
-                thread.Start(listener);
+                new Thread(Serve) { IsBackground = true, Name = "GameServerStandIn" }.Start(listener);
 
                 BaseUrl = baseUrl;
                 Environment.SetEnvironmentVariable(URL_ENVIRONMENT_VARIABLE, baseUrl);
@@ -173,7 +163,6 @@ namespace GameServerStandIn
 
                 listener.Close();
                 listener = null;
-                thread = null;
                 BaseUrl = null;
                 Environment.SetEnvironmentVariable(URL_ENVIRONMENT_VARIABLE, null);
                 foreach (string host in UnityWebRequest.GameServerHosts)

@@ -1,6 +1,5 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): MobileAds, AdRequest and banners that load on the next frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -30,29 +29,19 @@ namespace GoogleMobileAds.Api
         Bottom,
     }
 
+    /// <summary>Extras such as "npa" (non-personalised ads) change nothing for a stand-in fill.</summary>
     public class AdRequest
     {
-        readonly Dictionary<string, string> extras;
-
-        AdRequest(Dictionary<string, string> extras)
-        {
-            // Extras such as "npa" (non-personalised ads) change nothing for a stand-in fill.
-            this.extras = extras;
-        }
-
         public class Builder
         {
-            readonly Dictionary<string, string> extras = new Dictionary<string, string>();
-
             public Builder AddExtra(string key, string value)
             {
-                extras[key] = value;
                 return this;
             }
 
             public AdRequest Build()
             {
-                return new AdRequest(new Dictionary<string, string>(extras));
+                return new AdRequest();
             }
         }
     }
@@ -78,7 +67,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             bool fail = MobileAds.SimulateLoadFailure;
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (destroyed)
                 {

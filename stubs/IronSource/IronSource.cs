@@ -58,7 +58,7 @@ public sealed class IronSource
 
     public void loadInterstitial()
     {
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             if (!adUnits.Contains(IronSourceAdUnits.INTERSTITIAL))
             {
@@ -85,15 +85,15 @@ public sealed class IronSource
     {
         if (!interstitialReady || SimulateShowFailure)
         {
-            SdkMainThread.Post(() => IronSourceEvents.RaiseInterstitialAdShowFailed(new IronSourceError(520, "Show failed")));
+            Engine.Post(() => IronSourceEvents.RaiseInterstitialAdShowFailed(new IronSourceError(520, "Show failed")));
             return;
         }
         interstitialReady = false;
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             IronSourceEvents.RaiseInterstitialAdOpened();
             IronSourceEvents.RaiseInterstitialAdShowSucceeded();
-            SdkMainThread.Post(IronSourceEvents.RaiseInterstitialAdClosed);
+            Engine.Post(IronSourceEvents.RaiseInterstitialAdClosed);
         });
     }
 
@@ -106,17 +106,17 @@ public sealed class IronSource
     {
         if (!rewardedVideoAvailable || SimulateShowFailure)
         {
-            SdkMainThread.Post(() => IronSourceEvents.RaiseRewardedVideoAdShowFailed(new IronSourceError(520, "Show failed")));
+            Engine.Post(() => IronSourceEvents.RaiseRewardedVideoAdShowFailed(new IronSourceError(520, "Show failed")));
             return;
         }
         rewardedVideoAvailable = false;
         bool rewarded = !SimulateNoReward;
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             IronSourceEvents.RaiseRewardedVideoAvailabilityChanged(false);
             IronSourceEvents.RaiseRewardedVideoAdOpened();
             IronSourceEvents.RaiseRewardedVideoAdStarted();
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (rewarded)
                 {
@@ -132,7 +132,7 @@ public sealed class IronSource
 
     void LoadRewardedVideo()
     {
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             if (!SimulateLoadFailure && !rewardedVideoAvailable)
             {

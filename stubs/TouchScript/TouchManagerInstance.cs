@@ -28,14 +28,5 @@ namespace TouchScript
     /// <summary>One touch on the screen.</summary>
     public class TouchPoint
     {
-        public TouchPoint(int id, Vector2 position)
-        {
-            Id = id;
-            Position = position;
-        }
-
-        public int Id { get; private set; }
-
-        public Vector2 Position { get; set; }
     }
 }

@@ -51,7 +51,7 @@ public static class Vungle
     public static void loadAd(string placementId)
     {
         bool fail = SimulateLoadFailure;
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             if (!fail)
             {
@@ -70,14 +70,14 @@ public static class Vungle
     {
         if (!playable.Remove(placementId) || SimulateShowFailure)
         {
-            SdkMainThread.Post(() => onAdFinishedEvent?.Invoke(placementId, new AdFinishedEventArgs()));
+            Engine.Post(() => onAdFinishedEvent?.Invoke(placementId, new AdFinishedEventArgs()));
             return;
         }
         bool completed = !SimulateNoReward;
-        SdkMainThread.Post(() =>
+        Engine.Post(() =>
         {
             onAdStartedEvent?.Invoke(placementId);
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 onAdFinishedEvent?.Invoke(placementId, new AdFinishedEventArgs { IsCompletedView = completed });
             });

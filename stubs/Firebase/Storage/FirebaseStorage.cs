@@ -1,9 +1,8 @@
 // Stand-in for Firebase Storage (Firebase.Storage): a local folder plays the bucket; object bytes are
-// files under RootFolder and each object's metadata sits beside it in "<name>.metadata.json".
+// files under RootFolder.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace Firebase.Storage
@@ -30,8 +29,6 @@ namespace Firebase.Storage
 
     public class StorageReference
     {
-        private const string METADATA_SUFFIX = ".metadata.json";
-
         public string Path { get; private set; }
 
         public string Name
@@ -63,7 +60,6 @@ namespace Firebase.Storage
                         ? new Dictionary<string, string>(customMetadata.CustomMetadata)
                         : new Dictionary<string, string>()
                 };
-                File.WriteAllText(file + METADATA_SUFFIX, JsonSerializer.Serialize(metadata));
                 return Task.FromResult(metadata);
             }
             catch (Exception exception)
