@@ -12,15 +12,13 @@ namespace Facebook.Unity
     public enum HttpMethod
     {
         GET,
-        POST,
         DELETE
     }
 
     public enum OGActionType
     {
         SEND,
-        ASKFOR,
-        TURN
+        ASKFOR
     }
 
     public interface IResult

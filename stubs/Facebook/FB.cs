@@ -74,7 +74,7 @@ namespace Facebook.Unity
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            Answer(callback, SendRequest(message, actionType, objectId, to == null ? new List<string>() : to.ToList(), data, title));
+            Answer(callback, SendRequest(actionType, to == null ? new List<string>() : to.ToList(), data));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -82,7 +82,7 @@ namespace Facebook.Unity
             // The friend picker offers the test friends; the "player" picks them all (none to pick: cancelled).
             var excluded = excludeIds == null ? new List<string>() : excludeIds.ToList();
             var picked = TestFriends.Select(f => f.Id).Where(id => !excluded.Contains(id)).Take(maxRecipients ?? int.MaxValue).ToList();
-            Answer(callback, picked.Count == 0 && IsLoggedIn ? FacebookResult.Cancel() : SendRequest(message, actionType, objectId, picked, data, title));
+            Answer(callback, picked.Count == 0 && IsLoggedIn ? FacebookResult.Cancel() : SendRequest(actionType, picked, data));
         }
 
         public static class Mobile
@@ -98,14 +98,14 @@ namespace Facebook.Unity
             callback?.Invoke(result);
         }
 
-        static FacebookResult SendRequest(string message, OGActionType actionType, string objectId, List<string> to, string data, string title)
+        static FacebookResult SendRequest(OGActionType actionType, List<string> to, string data)
         {
             if (!IsLoggedIn)
             {
                 return FacebookResult.Failed("Not logged in");
             }
             var requestId = "test-request-" + nextRequestId++;
-            SentAppRequests.Add(new FacebookSentRequest(message, actionType, objectId, to, data, title));
+            SentAppRequests.Add(new FacebookSentRequest(actionType, to, data));
             var raw = new JsonObject { ["request"] = requestId, ["to"] = string.Join(",", to) };
             return new FacebookResult(raw.ToJsonString()) { RequestID = requestId, To = to };
         }
@@ -122,7 +122,9 @@ namespace Facebook.Unity
             var parameters = parts.Length > 1 ? parts[1] : string.Empty;
             if (method == HttpMethod.DELETE)
             {
-                var ids = node.Length > 0 ? new List<string> { node } : ParseIds(parameters);
+                var ids = node.Length > 0
+                    ? new List<string> { node }
+                    : JsonNode.Parse(parameters.Substring("ids=".Length)).AsArray().Select(n => (string)n).ToList();
                 var answer = new JsonObject();
                 foreach (var id in ids)
                 {
@@ -148,19 +150,6 @@ namespace Facebook.Unity
             }
             var friend = TestFriends.FirstOrDefault(f => f.Id == node);
             return friend != null ? new FacebookResult(friend.ToJson().ToJsonString()) : FacebookResult.Failed("Unsupported get request: " + query);
-        }
-
-        static List<string> ParseIds(string parameters)
-        {
-            var value = parameters.StartsWith("ids=") ? parameters.Substring("ids=".Length) : string.Empty;
-            try
-            {
-                return JsonNode.Parse(value).AsArray().Select(n => (string)n).ToList();
-            }
-            catch (Exception)
-            {
-                return value.Split(',').Where(s => s.Length > 0).ToList();
-            }
         }
     }
 
@@ -192,22 +181,16 @@ namespace Facebook.Unity
     /// <summary>Test record: an app request the game sent.</summary>
     public class FacebookSentRequest
     {
-        public FacebookSentRequest(string message, OGActionType actionType, string objectId, List<string> to, string data, string title)
+        public FacebookSentRequest(OGActionType actionType, List<string> to, string data)
         {
-            Message = message;
             ActionType = actionType;
-            ObjectId = objectId;
             To = to;
             Data = data;
-            Title = title;
         }
 
-        public string Message { get; private set; }
         public OGActionType ActionType { get; private set; }
-        public string ObjectId { get; private set; }
         public List<string> To { get; private set; }
         public string Data { get; private set; }
-        public string Title { get; private set; }
     }
 
     class FacebookResult : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
