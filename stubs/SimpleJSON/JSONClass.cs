@@ -1,6 +1,7 @@
 // Stand-in replacement for the SimpleJSON library: the JSON object node (written from the game's calls).
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace SimpleJSON
@@ -10,8 +11,7 @@ namespace SimpleJSON
     /// </summary>
     public class JSONClass : JSONNode, IEnumerable
     {
-        private readonly Dictionary<string, JSONNode> values = new Dictionary<string, JSONNode>();
-        private readonly List<string> keys = new List<string>();
+        private readonly OrderedDictionary<string, JSONNode> values = new OrderedDictionary<string, JSONNode>();
 
         public override JSONNode this[string aKey]
         {
@@ -24,45 +24,31 @@ namespace SimpleJSON
 
         public override IEnumerable<JSONNode> Childs
         {
-            get
-            {
-                foreach (var key in keys)
-                {
-                    yield return values[key];
-                }
-            }
+            get { return values.Values; }
         }
 
         public void Add(string aKey, JSONNode aItem)
         {
-            if (!values.ContainsKey(aKey))
-            {
-                keys.Add(aKey);
-            }
-
             values[aKey] = aItem ?? new JSONMissing();
         }
 
         public IEnumerable<string> GetKeys()
         {
-            return keys.ToArray();
+            return values.Keys.ToArray();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            foreach (var key in keys)
-            {
-                yield return new KeyValuePair<string, JSONNode>(key, values[key]);
-            }
+            return values.GetEnumerator();
         }
 
         internal override void WriteTo(Utf8JsonWriter writer)
         {
             writer.WriteStartObject();
-            foreach (var key in keys)
+            foreach (var pair in values)
             {
-                writer.WritePropertyName(key);
-                values[key].WriteTo(writer);
+                writer.WritePropertyName(pair.Key);
+                pair.Value.WriteTo(writer);
             }
             writer.WriteEndObject();
         }
