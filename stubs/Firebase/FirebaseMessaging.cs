@@ -29,15 +29,7 @@ namespace Firebase.Messaging
         }
 
         /// <summary>No push message arrives here.</summary>
-        public static event EventHandler<MessageReceivedEventArgs> MessageReceived
-        {
-            add
-            {
-            }
-            remove
-            {
-            }
-        }
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
         /// <summary>Test hook: Firebase refreshes the registration token and hands the new one to the game at once.</summary>
         public static void SendTestToken(string token)

@@ -40,7 +40,7 @@ namespace GameServerStandIn
     ///        links the Facebook user to the token's account (401 bad token, 409 linked elsewhere)
     ///        An account answer: {game_user_id, server_user_id, id_token, cross_app_id_token, anonymous}.
     ///   POST /push/v2/user/me/register-token        header X-Fenbetor-Game-User-Id-Token, {firebase_token}
-    ///   GET  /dlc/v1/dlcs/{name}/download?store=S   DlcFolder/S/{name}.json or DlcFolder/{name}.json, else 404
+    ///   GET  /dlc/v1/dlcs/{name}/download?store=S   DlcFolder/{name}.json, else 404
     ///        (the game reads {"Url": bundle URL, "ContentId": hex Hash128} from it)
     ///   GET  /dlc/v1/bundles/{file}                 DlcFolder/bundles/{file}, else 404
     ///   GET  /ads-config/v1/configs?store=S         the text of AdsConfigPath (ads-config.json beside the server)
@@ -286,7 +286,7 @@ namespace GameServerStandIn
 
             if (segments.Length == 5 && segments[0] == "dlc" && segments[1] == "v1" && segments[2] == "dlcs" && segments[4] == "download")
             {
-                return request.Method == "GET" ? DlcMetadata(segments[3], GetQueryValue(request.Query, "store")) : MethodNotAllowed();
+                return request.Method == "GET" ? DlcMetadata(segments[3]) : MethodNotAllowed();
             }
 
             if (segments.Length == 4 && segments[0] == "dlc" && segments[1] == "v1" && segments[2] == "bundles")
@@ -431,22 +431,10 @@ namespace GameServerStandIn
             return Json(200, new Dictionary<string, object>());
         }
 
-        private static Answer DlcMetadata(string dlcFileName, string store)
+        private static Answer DlcMetadata(string dlcFileName)
         {
-            if (!IsPlainName(dlcFileName) || (!string.IsNullOrEmpty(store) && !IsPlainName(store)))
-            {
-                return Error(400, "Bad Request", "Invalid DLC name or store");
-            }
-
-            var candidates = new List<string>();
-            if (!string.IsNullOrEmpty(store))
-            {
-                candidates.Add(System.IO.Path.Combine(DlcFolder, store, dlcFileName + ".json"));
-            }
-            candidates.Add(System.IO.Path.Combine(DlcFolder, dlcFileName + ".json"));
-
-            string file = candidates.FirstOrDefault(File.Exists);
-            if (file == null)
+            string file = System.IO.Path.Combine(DlcFolder, dlcFileName + ".json");
+            if (!IsPlainName(dlcFileName) || !File.Exists(file))
             {
                 return Error(404, "Not Found", "No DLC named " + dlcFileName);
             }
@@ -516,20 +504,6 @@ namespace GameServerStandIn
             return element.TryGetProperty(name, out value) && value.ValueKind == JsonValueKind.String
                 ? value.GetString()
                 : null;
-        }
-
-        private static string GetQueryValue(string query, string name)
-        {
-            foreach (string pair in (query ?? string.Empty).Split('&'))
-            {
-                int equals = pair.IndexOf('=');
-                if (equals > 0 && Uri.UnescapeDataString(pair.Substring(0, equals)) == name)
-                {
-                    return Uri.UnescapeDataString(pair.Substring(equals + 1));
-                }
-            }
-
-            return null;
         }
 
         private static bool IsPlainName(string name)
