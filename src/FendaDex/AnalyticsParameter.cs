@@ -35,19 +35,11 @@ namespace FendaDex
         }
 
         /// <summary>
-        /// The value as text, numbers in the invariant culture.
+        /// "name=value", numbers in the invariant culture.
         /// </summary>
-        public string ValueAsString
-        {
-            get
-            {
-                return Type == ParameterType.DOUBLE ? DoubleValue.ToString(CultureInfo.InvariantCulture) : StringValue;
-            }
-        }
-
         public override string ToString()
         {
-            return Name + "=" + ValueAsString;
+            return Name + "=" + (Type == ParameterType.DOUBLE ? DoubleValue.ToString(CultureInfo.InvariantCulture) : StringValue);
         }
     }
 }

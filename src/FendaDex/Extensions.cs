@@ -71,11 +71,6 @@ namespace FendaDex
             promise.Reject(new Exception(message));
         }
 
-        public static void Reject<T>(this Promise<T> promise, string message)
-        {
-            promise.Reject(new Exception(message));
-        }
-
         public static void Log(this object source, string format, params object[] args)
         {
             FenleLix.Log(Compose(source, format, args));

@@ -56,12 +56,6 @@ namespace FendaDex
             DontDestroyOnLoad(gameObject);
         }
 
-        public void SendEvent(SyriVikEvent analyticsEvent)
-        {
-            analyticsEvent.ThrowIfNull(nameof(analyticsEvent));
-            SendEvent(analyticsEvent.Name, analyticsEvent.Parameters);
-        }
-
         public void SendEvent(string eventName, List<AnalyticsParameter> eventParameters)
         {
             eventName.ThrowIfNullOrEmpty(nameof(eventName));

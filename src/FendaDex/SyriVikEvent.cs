@@ -53,12 +53,7 @@ namespace FendaDex
 
         public void Submit()
         {
-            SyriVik.Instance.SendEvent(this);
-        }
-
-        public override string ToString()
-        {
-            return SyriVik.CreteEventLogString(EventName, parameters);
+            SyriVik.Instance.SendEvent(Name, Parameters);
         }
     }
 }

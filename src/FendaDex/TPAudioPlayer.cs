@@ -23,11 +23,11 @@ namespace FendaDex
             AudioSource = gameObject.AddComponent<AudioSource>();
         }
 
-        public void SetAudioHandle(TPAudioHandle audioHandle, Func<bool> isMuted = null)
+        public void SetAudioHandle(TPAudioHandle audioHandle, Func<bool> isMuted)
         {
             handle = audioHandle;
             this.isMuted = isMuted;
-            AudioSource.mute = isMuted != null && isMuted();
+            AudioSource.mute = isMuted();
         }
 
         public void Pause()
@@ -75,7 +75,7 @@ namespace FendaDex
 
         private void Update()
         {
-            if (handle != null && isMuted != null)
+            if (handle != null)
             {
                 AudioSource.mute = isMuted();
             }

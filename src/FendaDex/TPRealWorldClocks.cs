@@ -14,21 +14,13 @@ namespace FendaDex
         private const string START_TIMES_KEY = "_TPRealWorldClocksStart";
         private const string END_TIMES_KEY = "_TPRealWorldClocksEnd";
 
-        private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
-        private readonly ITPObjectSerializer serializer;
+        private readonly ITPObjectSerializer serializer = TPObjectSerializer.Instance;
         private Dictionary<string, double> startTimes;
         private Dictionary<string, double> endTimes;
 
         public static TPRealWorldClocks Create()
         {
-            return new TPRealWorldClocks(TPObjectSerializer.Instance);
-        }
-
-        public TPRealWorldClocks(ITPObjectSerializer serializer)
-        {
-            serializer.ThrowIfNull("serializer");
-            this.serializer = serializer;
+            return new TPRealWorldClocks();
         }
 
         /// <summary>
@@ -144,12 +136,12 @@ namespace FendaDex
         private static double ToSeconds(DateTime time)
         {
             DateTime utc = time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : time;
-            return (utc - EPOCH).TotalSeconds;
+            return (utc - DateTime.UnixEpoch).TotalSeconds;
         }
 
         private static DateTime FromSeconds(double seconds)
         {
-            return EPOCH.AddSeconds(seconds);
+            return DateTime.UnixEpoch.AddSeconds(seconds);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace FendaDex
     {
         private static readonly TimeSpan FETCH_TIMEOUT = TimeSpan.FromSeconds(3);
 
-        private readonly IRemoteConfigSystem remoteConfigSystem;
+        private readonly IRemoteConfigSystem remoteConfigSystem = new FirebaseRemoteConfigSystem();
 
         private bool initializing;
         private bool initialized;
@@ -22,15 +22,9 @@ namespace FendaDex
 
         public event Action FinishedInitialization;
 
-        public TPRemoteConfig() : this(new FirebaseRemoteConfigSystem())
+        public TPRemoteConfig()
         {
-        }
-
-        internal TPRemoteConfig(IRemoteConfigSystem remoteConfigSystem)
-        {
-            remoteConfigSystem.ThrowIfNull("remoteConfigSystem");
-            this.remoteConfigSystem = remoteConfigSystem;
-            this.remoteConfigSystem.OnCompleteFetch += OnCompleteFetch;
+            remoteConfigSystem.OnCompleteFetch += OnCompleteFetch;
         }
 
         /// <summary>

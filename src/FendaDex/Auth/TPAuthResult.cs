@@ -18,10 +18,5 @@ namespace FendaDex.Auth
             Token = token;
             Message = message;
         }
-
-        public override string ToString()
-        {
-            return string.Format("[TPAuthResult: Success={0}, Message={1}]", Success, Message);
-        }
     }
 }

@@ -73,18 +73,7 @@ namespace FendaDex.CloudSave
 
         public void EnableAutoSave(int autoSaveIntervalInSeconds)
         {
-            if (autoSaveIntervalInSeconds <= 0)
-            {
-                throw new ArgumentOutOfRangeException("autoSaveIntervalInSeconds", "The auto save interval must be positive");
-            }
-
             DisableAutoSave();
-            if (TalriDor.CoroutineManager == null)
-            {
-                this.LogError("Cannot enable the cloud auto save before TalriDor has its coroutine manager");
-                return;
-            }
-
             autoSaveCoroutine = TalriDor.CoroutineManager.StartCoroutine(AutoSave(autoSaveIntervalInSeconds));
         }
 
@@ -92,11 +81,7 @@ namespace FendaDex.CloudSave
         {
             if (autoSaveCoroutine != null)
             {
-                if (TalriDor.CoroutineManager != null)
-                {
-                    TalriDor.CoroutineManager.StopCoroutine(autoSaveCoroutine);
-                }
-
+                TalriDor.CoroutineManager.StopCoroutine(autoSaveCoroutine);
                 autoSaveCoroutine = null;
             }
         }

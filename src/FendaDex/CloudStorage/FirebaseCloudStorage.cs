@@ -40,19 +40,9 @@ namespace FendaDex.CloudStorage
                 return promise;
             }
 
-            if (uploadData == null)
-            {
-                promise.Reject(new ArgumentNullException("uploadData"));
-                return promise;
-            }
-
             var metadataChange = customFileMetadata == null
                 ? null
-                : new MetadataChange
-                {
-                    ContentType = customFileMetadata.ContentType,
-                    CustomMetadata = customFileMetadata.CustomMetadata
-                };
+                : new MetadataChange { ContentType = customFileMetadata.ContentType };
 
             UnityMainThread mainThread = TPSingleton<UnityMainThread>.Instance;
             reference.PutBytesAsync(uploadData, metadataChange).ContinueWith(task =>
@@ -66,8 +56,7 @@ namespace FendaDex.CloudStorage
                     }
 
                     StorageMetadata metadata = task.Result;
-                    promise.Resolve(new TPCloudStorageMetadata(metadata.Path, metadata.Name, metadata.SizeBytes,
-                        metadata.ContentType, metadata.UpdatedTime, metadata.CustomMetadata));
+                    promise.Resolve(new TPCloudStorageMetadata(metadata.Path, metadata.SizeBytes, metadata.UpdatedTime));
                 });
             });
 
@@ -112,13 +101,7 @@ namespace FendaDex.CloudStorage
                 return false;
             }
 
-            if (string.IsNullOrEmpty(fileName))
-            {
-                promise.Reject(new ArgumentException("Cloud storage needs a file name"));
-                return false;
-            }
-
-            reference = storage.GetReference(USERS_FOLDER + "/" + userId + "/" + fileName.TrimStart('/'));
+            reference = storage.GetReference(USERS_FOLDER + "/" + userId + "/" + fileName);
             return true;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace FendaDex.CloudStorage
 {
@@ -10,25 +9,15 @@ namespace FendaDex.CloudStorage
     {
         public string Path { get; private set; }
 
-        public string Name { get; private set; }
-
         public long SizeBytes { get; private set; }
-
-        public string ContentType { get; private set; }
 
         public DateTime UpdatedTimeUtc { get; private set; }
 
-        public IDictionary<string, string> CustomMetadata { get; private set; }
-
-        public TPCloudStorageMetadata(string path, string name, long sizeBytes, string contentType,
-            DateTime updatedTimeUtc, IDictionary<string, string> customMetadata)
+        public TPCloudStorageMetadata(string path, long sizeBytes, DateTime updatedTimeUtc)
         {
             Path = path;
-            Name = name;
             SizeBytes = sizeBytes;
-            ContentType = contentType;
             UpdatedTimeUtc = updatedTimeUtc;
-            CustomMetadata = customMetadata ?? new Dictionary<string, string>();
         }
 
         public override string ToString()

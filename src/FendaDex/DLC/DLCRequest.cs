@@ -7,7 +7,7 @@ namespace FendaDex.DLC
     /// <summary>
     /// One DLC download, started on creation: the metadata comes from the manager (disk, server or
     /// cache), is cached, and then the asset bundle of that version is downloaded. The callback
-    /// gets the bundle, or null when anything failed (Error says what).
+    /// gets the bundle, or null when anything failed.
     /// </summary>
     public class DLCRequest
     {
@@ -25,10 +25,6 @@ namespace FendaDex.DLC
         public string RequestId { get; private set; }
 
         public bool IsDone { get; private set; }
-
-        public string Error { get; private set; }
-
-        public AssetBundle AssetBundle { get; private set; }
 
         /// <summary>
         /// From 0 to 1; the bundle download is all of it.
@@ -98,20 +94,18 @@ namespace FendaDex.DLC
             dlcAnalytics.LogContentDownload(DLCName + Variant, webRequest.downloadHandler.data.Length, DateTime.UtcNow - downloadStartUtc,
                 webRequest.responseCode.ToString(), lastProgress);
 
-            Finish(assetBundle, null);
+            Finish(assetBundle);
         }
 
         private void Fail(string reason)
         {
             this.LogError("DLC {0}{1} not fetched: {2}", DLCName, Variant, reason);
             dlcAnalytics.LogContentError(DLCName + Variant, RequestId, reason);
-            Finish(null, reason);
+            Finish(null);
         }
 
-        private void Finish(AssetBundle assetBundle, string error)
+        private void Finish(AssetBundle assetBundle)
         {
-            AssetBundle = assetBundle;
-            Error = error;
             IsDone = true;
 
             if (onDone != null)

@@ -22,7 +22,7 @@ namespace FendaDex.Fixture
             this.playerPrefs = playerPrefs;
         }
 
-        public static string GetVersionKey(string providerIdentifier)
+        private static string GetVersionKey(string providerIdentifier)
         {
             return providerIdentifier + VERSION_KEY_SUFFIX;
         }

@@ -21,22 +21,9 @@ namespace FendaDex.Persistence
     {
         private const string KEY_PREFIX = "TPObjectSerializer/";
 
-        private static TPObjectSerializer instance;
-
         internal static readonly JsonSerializerOptions Options = CreateOptions();
 
-        public static ITPObjectSerializer Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new TPObjectSerializer();
-                }
-
-                return instance;
-            }
-        }
+        public static ITPObjectSerializer Instance { get; } = new TPObjectSerializer();
 
         public void SerializeAndSave<T>(string key, T value)
         {

@@ -16,20 +16,7 @@ namespace FendaDex.Persistence
         private const string INDEX_KEY = "TPPlayerPrefs";
         private const string KEY_PREFIX = "TPPlayerPrefs/";
 
-        private static TPPlayerPrefs instance;
-
-        public static TPPlayerPrefs Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new TPPlayerPrefs();
-                }
-
-                return instance;
-            }
-        }
+        public static TPPlayerPrefs Instance { get; } = new TPPlayerPrefs();
 
         public void Set<T>(string id, T objValue)
         {

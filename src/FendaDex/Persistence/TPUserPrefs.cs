@@ -10,10 +10,5 @@ namespace FendaDex.Persistence
         public string type;
 
         public string value;
-
-        public override string ToString()
-        {
-            return string.Format("{0} ({1}) = {2}", id, type, value);
-        }
     }
 }

@@ -13,14 +13,11 @@ namespace FendaDex.SaveArchive
 
         public DateTime UtcTimestamp { get; private set; }
 
-        public string GameInformationText { get; private set; }
-
         public SaveFileInfo(string filePath, SaveFileHeader header)
         {
             FilePath = filePath;
             SaveId = header.SaveId;
             UtcTimestamp = header.UtcTimestamp;
-            GameInformationText = header.GameInformationText;
         }
 
         public override string ToString()

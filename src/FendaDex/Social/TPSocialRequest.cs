@@ -57,11 +57,5 @@ namespace FendaDex.Social
 
             return RequestType.OTHER;
         }
-
-        public override string ToString()
-        {
-            return string.Format("[TPSocialRequest: requestId={0}, requestType={1}, objectId={2}, from={3}, to={4}]",
-                requestId, requestType, objectId, from, to);
-        }
     }
 }

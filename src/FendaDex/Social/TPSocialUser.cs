@@ -17,10 +17,5 @@ namespace FendaDex.Social
             PictureUrl = pictureUrl;
             Name = name;
         }
-
-        public override string ToString()
-        {
-            return string.Format("[TPSocialUser: Id={0}, Name={1}]", Id, Name);
-        }
     }
 }

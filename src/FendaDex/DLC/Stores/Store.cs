@@ -1,13 +1,9 @@
 namespace FendaDex.DLC.Stores
 {
     /// <summary>
-    /// The stores DLC content is published for; the lower-case names are the folder and query
-    /// names, as for FendaDex.Store.
+    /// Named only by DLCManager's using alias, which nothing reads; the stores are FendaDex.Store.
     /// </summary>
     public enum Store
     {
-        google,
-        apple,
-        amazon
     }
 }
