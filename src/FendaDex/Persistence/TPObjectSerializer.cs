@@ -5,8 +5,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
-using JsonFxIgnoreAttribute = JsonFx.Json.JsonIgnoreAttribute;
-using JsonFxNameAttribute = JsonFx.Json.JsonNameAttribute;
+using JsonFx.Json;
 using UnityEngine;
 
 namespace FendaDex.Persistence
@@ -20,6 +19,8 @@ namespace FendaDex.Persistence
     public class TPObjectSerializer : ITPObjectSerializer
     {
         private const string KEY_PREFIX = "TPObjectSerializer/";
+
+        private static readonly JsonResolverStrategy JsonFxResolver = new JsonResolverStrategy();
 
         internal static readonly JsonSerializerOptions Options = CreateOptions();
 
@@ -112,8 +113,8 @@ namespace FendaDex.Persistence
         }
 
         /// <summary>
-        /// JsonName (or a subclass such as TPSerializeName) gives a member its JSON name, taken from
-        /// the attribute's constructor argument; JsonIgnore (or a subclass) leaves it out.
+        /// JsonFx's default resolver names and skips members: JsonName (or a subclass such as
+        /// TPSerializeName) gives a member its JSON name; JsonIgnore (or a subclass) leaves it out.
         /// </summary>
         private static void ApplyJsonFxAttributes(JsonTypeInfo typeInfo)
         {
@@ -131,45 +132,15 @@ namespace FendaDex.Persistence
                     continue;
                 }
 
-                foreach (var attribute in member.GetCustomAttributesData())
+                if (JsonFxResolver.IsIgnored(member))
                 {
-                    if (typeof(JsonFxIgnoreAttribute).IsAssignableFrom(attribute.AttributeType))
-                    {
-                        typeInfo.Properties.RemoveAt(i);
-                        break;
-                    }
-
-                    if (typeof(JsonFxNameAttribute).IsAssignableFrom(attribute.AttributeType))
-                    {
-                        var name = GetNameArgument(attribute);
-                        if (!string.IsNullOrEmpty(name))
-                        {
-                            property.Name = name;
-                        }
-                    }
+                    typeInfo.Properties.RemoveAt(i);
+                }
+                else
+                {
+                    property.Name = JsonFxResolver.GetName(member);
                 }
             }
-        }
-
-        private static string GetNameArgument(CustomAttributeData attribute)
-        {
-            foreach (var argument in attribute.ConstructorArguments)
-            {
-                if (argument.Value is string name)
-                {
-                    return name;
-                }
-            }
-
-            foreach (var argument in attribute.NamedArguments)
-            {
-                if (argument.TypedValue.Value is string name)
-                {
-                    return name;
-                }
-            }
-
-            return null;
         }
 
         /// <summary>
