@@ -1,7 +1,6 @@
 // Stand-in for Firebase Storage (Firebase.Storage): a local folder plays the bucket; object bytes are
 // files under RootFolder.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -31,11 +30,6 @@ namespace Firebase.Storage
     {
         public string Path { get; private set; }
 
-        public string Name
-        {
-            get { return System.IO.Path.GetFileName(Path); }
-        }
-
         internal StorageReference(string path)
         {
             Path = path;
@@ -49,18 +43,7 @@ namespace Firebase.Storage
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
                 File.WriteAllBytes(file, bytes);
 
-                var metadata = new StorageMetadata
-                {
-                    Path = Path,
-                    Name = Name,
-                    SizeBytes = bytes.LongLength,
-                    ContentType = customMetadata != null ? customMetadata.ContentType : null,
-                    UpdatedTime = DateTime.UtcNow,
-                    CustomMetadata = customMetadata != null && customMetadata.CustomMetadata != null
-                        ? new Dictionary<string, string>(customMetadata.CustomMetadata)
-                        : new Dictionary<string, string>()
-                };
-                return Task.FromResult(metadata);
+                return Task.FromResult(new StorageMetadata { Path = Path, SizeBytes = bytes.LongLength, UpdatedTime = DateTime.UtcNow });
             }
             catch (Exception exception)
             {
@@ -96,17 +79,13 @@ namespace Firebase.Storage
     public class StorageMetadata
     {
         public string Path { get; set; }
-        public string Name { get; set; }
         public long SizeBytes { get; set; }
-        public string ContentType { get; set; }
         public DateTime UpdatedTime { get; set; }
-        public Dictionary<string, string> CustomMetadata { get; set; }
     }
 
     public class MetadataChange
     {
         public string ContentType { get; set; }
-        public IDictionary<string, string> CustomMetadata { get; set; }
     }
 
     public class StorageException : Exception
