@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using FendaDex;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,18 +18,8 @@ namespace Match3
         public Button refuseButton;
         public GameObject rewardVideoButton;
 
-        private readonly List<BoosterInfo.PreGameBoosters> _selectedBoosters = new List<BoosterInfo.PreGameBoosters>();
-
         public event Action OnPlay;
         public event Action OnRefuse;
-
-        public IList<BoosterInfo.PreGameBoosters> SelectedBoosters
-        {
-            get
-            {
-                return _selectedBoosters.AsReadOnly();
-            }
-        }
 
         protected override void Awake()
         {
@@ -56,11 +45,6 @@ namespace Match3
 
         public void SelectBooster(BoosterInfo.PreGameBoosters booster)
         {
-            if (!_selectedBoosters.Contains(booster))
-            {
-                _selectedBoosters.Add(booster);
-            }
-
             PlayerStatus.Instance.playerBoosters.TogglePreGameBooster(booster, true);
         }
 

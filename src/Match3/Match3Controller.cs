@@ -49,8 +49,6 @@ namespace Match3
 
         public int MovesLeft { get; private set; }
 
-        public int MovesPlayed { get; private set; }
-
         public bool IsGameOver { get; private set; }
 
         public bool IsWon { get; private set; }
@@ -60,8 +58,6 @@ namespace Match3
         public bool IsTouchEnabled { get; private set; }
 
         public bool IsBGMLooping { get; private set; }
-
-        public bool IsBonusLoopPlaying { get; private set; }
 
         private TPAudioHandle _bgmHandle;
 
@@ -108,11 +104,9 @@ namespace Match3
         {
             stageConfig = stage;
             MovesLeft = stage != null ? stage.numberOfMoves : 0;
-            MovesPlayed = 0;
             CoinsCounter = 0;
             IsGameOver = false;
             IsWon = false;
-            IsBonusLoopPlaying = false;
             _winFinished = false;
             GoalsManager.instance.SetGoals(stage);
         }
@@ -176,12 +170,10 @@ namespace Match3
                 return;
             }
 
-            IsBonusLoopPlaying = true;
             global::Match3RemoteConfig config = ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig();
             int coinsByPiece = config != null ? config.bonusCoinAmountBySpecialPiece : 0;
             CoinsCounter += MovesLeft * coinsByPiece;
             MovesLeft = 0;
-            IsBonusLoopPlaying = false;
         }
 
         /// <summary>
@@ -216,7 +208,6 @@ namespace Match3
             }
 
             MovesLeft--;
-            MovesPlayed++;
             if (GoalsManager.instance.AreGoalsCompleted())
             {
                 Win();

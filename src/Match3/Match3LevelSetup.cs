@@ -18,8 +18,6 @@ namespace Match3
 
         public const string TEST_STAGES_PATH = "TestResources/";
 
-        public int stageIndex { get; private set; }
-
         void Awake()
         {
             Match3Controller controller = Match3Controller.instance;
@@ -60,7 +58,6 @@ namespace Match3
             }
 
             StageConfig currentStage = ProgressionController.GetCurrentStage(out index);
-            stageIndex = index;
             if (stage == null)
             {
                 stage = currentStage;

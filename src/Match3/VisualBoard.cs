@@ -26,8 +26,6 @@ namespace Match3
 
         private readonly Dictionary<int, Transform> _pieces = new Dictionary<int, Transform>();
 
-        public bool IsBuilt { get; private set; }
-
         void Awake()
         {
             Instance = this;
@@ -63,7 +61,6 @@ namespace Match3
             StageConfig stage = Match3Controller.instance != null ? Match3Controller.instance.stageConfig : null;
             if (stage == null)
             {
-                IsBuilt = false;
                 return;
             }
 
@@ -77,8 +74,6 @@ namespace Match3
                     _pieces[Key(tile.x, tile.y, layer)] = piece.transform;
                 }
             }
-
-            IsBuilt = true;
         }
 
         /// <summary>

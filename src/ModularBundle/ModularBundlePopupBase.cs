@@ -1,19 +1,16 @@
 using System;
 using FendaDex;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace ModularBundle
 {
     /// <summary>
     /// A bundle offer popup that tells its opener how it ended, once: bought, cancelled (the offer
-    /// stopped while shown) or closed (hidden any other way). Its buy button sends BuyBundle to the
-    /// popup.
+    /// stopped while shown) or closed (hidden any other way). The prefab's ButtonMethodCall on the
+    /// buy button sends BuyBundle to the popup.
     /// </summary>
     public class ModularBundlePopupBase : PopupBase
     {
-        public const string BUY_MESSAGE = "BuyBundle";
-
         public Button buyButton;
 
         private Action _onBuy;
@@ -30,21 +27,6 @@ namespace ModularBundle
 
             OnHide -= ReportClosed;
             OnHide += ReportClosed;
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            if (buyButton != null)
-            {
-                buyButton.onClick.RemoveListener(OnBuyButton);
-                buyButton.onClick.AddListener(OnBuyButton);
-            }
-        }
-
-        private void OnBuyButton()
-        {
-            gameObject.SendMessage(BUY_MESSAGE, SendMessageOptions.RequireReceiver);
         }
 
         protected void ReportBought()

@@ -13,14 +13,7 @@ namespace Match3.Config
         /// </summary>
         public static string GetMD5Hash(string input)
         {
-            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(input));
-            StringBuilder builder = new StringBuilder(hash.Length * 2);
-            foreach (byte b in hash)
-            {
-                builder.Append(b.ToString("x2"));
-            }
-
-            return builder.ToString();
+            return System.Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(input)));
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Valroren.CityBuilding
 {
@@ -10,6 +9,5 @@ namespace Valroren.CityBuilding
     public class CustomizableMapElementState
     {
         public string StateId;
-        public List<CustomizableOption> Options;
     }
 }

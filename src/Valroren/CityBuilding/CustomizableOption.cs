@@ -3,12 +3,9 @@ using UnityEngine;
 namespace Valroren.CityBuilding
 {
     /// <summary>
-    /// One look a customizable map element can take: its id, the prefab shown and its price.
+    /// One look a customizable map element can take.
     /// </summary>
     public class CustomizableOption : ScriptableObject
     {
-        public string OptionId;
-        public GameObject OptionObj;
-        public int Price;
     }
 }

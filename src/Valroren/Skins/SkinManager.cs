@@ -41,13 +41,8 @@ namespace Valroren.Skins
         {
             _skins[config.skinGroup] = new Skin
             {
-                imageSkins = ToDictionary(config.imageSkins),
-                textSkins = ToDictionary(config.textSkins),
                 prefabSkins = ToDictionary(config.prefabSkins),
-                layoutSkins = ToDictionary(config.layoutSkins),
-                rawImageSkins = ToDictionary(config.rawImageSkins),
-                AudioSkins = ToDictionary(config.audioSkins),
-                TextEffects = ToDictionary(config.textEffectSkins)
+                AudioSkins = ToDictionary(config.audioSkins)
             };
         }
 

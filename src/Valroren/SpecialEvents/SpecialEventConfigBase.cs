@@ -45,11 +45,6 @@ namespace Valroren.SpecialEvents
             return end == DateTime.MaxValue ? TimeSpan.MaxValue : end - DateTime.UtcNow;
         }
 
-        public TimeSpan GetDuration()
-        {
-            return GetEndTime() - GetStartTime();
-        }
-
         /// <summary>
         /// Inside its window now.
         /// </summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using FendaDex;
 using UnityEngine;
@@ -26,9 +25,6 @@ namespace Valroren.SpecialEvents
         private const string EVENT_CONFIG_ASSET = "EventConfig.asset";
 
         public List<string> parallelProgressionEvents = new List<string> { "ParallelProgressionEvent" };
-
-        public event Action<ParallelProgressionEvent> OnParallelEventStarted;
-        public event Action<ParallelProgressionEvent> OnParallelEventEnded;
 
         private ParallelProgressionEventManager _currentParallelEventManager;
 
@@ -102,10 +98,6 @@ namespace Valroren.SpecialEvents
                 {
                     _currentParallelEventManager.StartEvent();
                     FenleLix.Log(string.Format("SpecialEventsManager: event {0} started, {1} left", config.id, config.GetRemainingTime()));
-                    if (OnParallelEventStarted != null)
-                    {
-                        OnParallelEventStarted(config);
-                    }
                 }
                 return;
             }
@@ -153,8 +145,7 @@ namespace Valroren.SpecialEvents
         /// </summary>
         public void EndParallelProgressionEvent()
         {
-            ParallelProgressionEvent config = GetActiveEvent<ParallelProgressionEvent>();
-            if (config == null)
+            if (!IsParallelProgressionEventRunning())
             {
                 return;
             }
@@ -165,11 +156,6 @@ namespace Valroren.SpecialEvents
             }
 
             _currentParallelEventManager.EndEvent();
-
-            if (OnParallelEventEnded != null)
-            {
-                OnParallelEventEnded(config);
-            }
         }
 
         /// <summary>

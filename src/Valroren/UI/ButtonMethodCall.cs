@@ -11,29 +11,17 @@ namespace Valroren.UI
     [RequireComponent(typeof(Button))]
     public class ButtonMethodCall : MonoBehaviour
     {
-        public Button button;
         public GameObject target;
         public string methodName;
 
         void Awake()
         {
-            if (button == null)
-            {
-                button = GetComponent<Button>();
-            }
-
-            if (button != null)
-            {
-                button.onClick.AddListener(Call);
-            }
+            GetComponent<Button>().onClick.AddListener(Call);
         }
 
         private void Call()
         {
-            if (target != null && !string.IsNullOrEmpty(methodName))
-            {
-                target.SendMessage(methodName, SendMessageOptions.RequireReceiver);
-            }
+            target.SendMessage(methodName, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -6,20 +6,17 @@ namespace Valroren.UI
 {
     /// <summary>
     /// Moves a UI element in (Show) and out (Hide) over a short time, then raises OnFinishedShow
-    /// or OnFinishedHide. The entrance plays by itself when the element starts (playOnStart),
-    /// unless a Show or Hide was asked for before. Either end is reported on a later frame, never
+    /// or OnFinishedHide. The entrance plays by itself when the element starts, unless a Show or
+    /// Hide was asked for before. Either end is reported on a later frame, never
     /// inside the call that started it.
     /// </summary>
     public class SimpleInOutAnimation : MonoBehaviour
     {
         public float showDuration = 0.3f;
         public float hideDuration = 0.3f;
-        public bool playOnStart = true;
 
         public event Action OnFinishedShow;
         public event Action OnFinishedHide;
-
-        public bool IsShown { get; private set; }
 
         private Coroutine _running;
 
@@ -27,7 +24,7 @@ namespace Valroren.UI
 
         void Start()
         {
-            if (playOnStart && !_played)
+            if (!_played)
             {
                 Show(0f, false);
             }
@@ -74,7 +71,6 @@ namespace Valroren.UI
             while (time < duration);
 
             _running = null;
-            IsShown = show;
             Action finished = show ? OnFinishedShow : OnFinishedHide;
             if (finished != null)
             {
