@@ -1,12 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// One component of type T reached through Instance (or instance). On first use it is found
-/// among the live objects, or created on a new GameObject named after the type.
-/// The singleton does not keep its object across scene loads: a subclass that must live that long
-/// calls DontDestroyOnLoad itself (PlayerStatus does). A scene load therefore destroys a scene
-/// singleton, and the copy the reloaded scene creates takes its place in Awake. This is what lets
-/// a relaunch through SceneManager.LoadScene(0) run ValrorenInitialization.Start again.
+/// One component of type T reached through Instance (or instance): found among the live objects,
+/// or created on a new GameObject named after the type. It does not outlive a scene load unless
+/// the subclass calls DontDestroyOnLoad (PlayerStatus does); the reloaded scene's copy takes its
+/// place in Awake, so a relaunch through SceneManager.LoadScene(0) runs ValrorenInitialization again.
 /// </summary>
 public abstract class TPSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {

@@ -6,18 +6,12 @@ using Valroren.ScreenFlow;
 namespace Valroren.SpecialEvents
 {
     /// <summary>
-    /// Owns the special events of the run. On wake it looks through the parallel progression events
-    /// it knows (parallelProgressionEvents: names of event content bundles) and takes the first whose
-    /// time window is open, or that was started and not ended yet: it loads that event's bundle,
-    /// makes its ParallelProgressionEventManager the current one, and starts the event when it has
-    /// not been started. The event ends when its time is over (the manager's timeout check) or
-    /// through EndParallelProgressionEvent. Entering the event switches the game to the event's
-    /// context and loads its skins, texts, audio, HUD and popups; exiting switches back to the
-    /// default context.
-    /// The map scene holds one (the first scene that does starts the event checks).
-    /// An event's content ships with the game: the bundle is made of every asset under
-    /// Resources/SpecialEvents/&lt;event name&gt;/, named as in the downloaded bundle
-    /// (EventConfig, ParallelProgressionConfig1, EventSkin...).
+    /// Owns the run's special events (the map scene holds one). On wake it takes the first parallel
+    /// progression event (parallelProgressionEvents: names of event content bundles) whose time
+    /// window is open or that was left started, loads its bundle, makes its
+    /// ParallelProgressionEventManager the current one and starts the event if needed; the event
+    /// ends when its time is over. An event's content ships with the game: its bundle is every asset
+    /// under Resources/SpecialEvents/&lt;event name&gt;/, named as in the downloaded bundle.
     /// </summary>
     public class SpecialEventsManager : TPSingleton<SpecialEventsManager>
     {
