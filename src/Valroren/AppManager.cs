@@ -4,7 +4,7 @@ namespace Valroren
 {
     /// <summary>
     /// App-wide actions: quitting, and the waiting overlay shown while input is locked
-    /// (Resources "WaitingScreen" unless set).
+    /// (Resources "WaitingScreen").
     /// </summary>
     public class AppManager : TPSingleton<AppManager>
     {
@@ -15,10 +15,7 @@ namespace Valroren
         protected override void Awake()
         {
             base.Awake();
-            if (waitingScreenPrefab == null)
-            {
-                waitingScreenPrefab = Resources.Load<GameObject>(WAITING_SCREEN_PATH);
-            }
+            waitingScreenPrefab = Resources.Load<GameObject>(WAITING_SCREEN_PATH);
         }
 
         public void QuitApp()
