@@ -2,21 +2,20 @@ namespace FendaDex
 {
     using System;
     using System.Collections.Generic;
+    using System.Reflection;
     using FendaDex.InteractionAndInterface;
     using UnityEngine;
     using UnityEngine.Audio;
 
     /// <summary>
     /// Pooled sound playback: per-name handle lists, one player per active handle, simultaneous and
-    /// cooldown limits, and mixer snapshots. TalriDor creates it and reaches it as TalriDor.Audio;
-    /// the players live under one host object that survives scene loads.
+    /// cooldown limits, and mixer snapshots.
     /// </summary>
     public class TPAudio : IAudioManager, ITPAppComponent
     {
         public bool mute = false;
         private bool currentMuteState;
 
-        private bool initialized;
         private GameObject host;
         private TPObjectPool audioSources;
         private Dictionary<string, AudioMixerSnapshot> snapshots;
@@ -31,7 +30,7 @@ namespace FendaDex
 
         private readonly IPlayerAudioConfigProvider playerAudioConfig;
 
-        private string className;
+        private static string className;
         private const string COULD_NOT_FIND_AUDIO_MIXER_ERROR = "TPAudio: Could not find the specified audio mixer group";
         private const string CONFIG_IS_NULL_ERROR = "TPAudio: config to be added is null";
         private const string NO_AUDIO_ENTRY_TO_BE_ADDED_ERROR = "TPAudio: there is no audio entry to be added.";
@@ -42,20 +41,14 @@ namespace FendaDex
         #region Public Methods
 
         /// <summary>
-        /// The registries exist from the start, so calls made before Initialize find no sound
-        /// rather than failing. The player's sound choices, when given, mute the music (the entries
-        /// of the "Music" mixer group) and the sound effects (every other entry).
+        /// Loads the mixer and the configs at once, so every call finds them. The player's sound
+        /// choices, when given, mute the music (the entries of the "Music" mixer group) and the
+        /// sound effects (every other entry).
         /// </summary>
         public TPAudio(IPlayerAudioConfigProvider playerAudioConfig = null)
         {
             this.playerAudioConfig = playerAudioConfig;
-            audioSources = new TPObjectPool("TPAudio", INITIAL_HANDLES_LIST_SIZE);
-            config = new Dictionary<string, TPAudioConfigEntry>();
-            snapshots = new Dictionary<string, AudioMixerSnapshot>();
-            activeHandles = new Dictionary<string, List<TPAudioHandle>>();
-            activePlayers = new Dictionary<TPAudioHandle, TPAudioPlayer>();
-            activeCooldowns = new Dictionary<string, float>();
-            className = GetType().Name;
+            Init();
         }
 
         /// <summary>
@@ -317,10 +310,7 @@ namespace FendaDex
 
         public void SetMixerFloat(string key, float value)
         {
-            if (mixer != null)
-            {
-                mixer.SetFloat(key, value);
-            }
+            mixer.SetFloat(key, value);
         }
 
         public void TransitionToSnapshot(string snapshotName, float time)
@@ -423,10 +413,10 @@ namespace FendaDex
 
             FenleLix.Assert(variation >= -1, string.Format("[{0}]: Invalid variation range", className));
             FenleLix.Assert(variation < audioConfig.audioClips.Count, string.Format("[{0}]: Variation out of range", className));
-            // -1 picks a random clip variation. The asserts only log; an entry without clips
-            // plays no clip.
+            // -1 picks a random clip variation. The asserts only log, so an out-of-range index
+            // still reaches the clip list.
             variation = (variation != -1) ? variation : UnityEngine.Random.Range(0, audioConfig.audioClips.Count);
-            source.clip = audioConfig.audioClips.Count > 0 ? audioConfig.audioClips[variation] : null;
+            source.clip = audioConfig.audioClips[variation];
 
             source.loop = audioConfig.isLoop;
             source.outputAudioMixerGroup = audioConfig.audioGroup;
@@ -519,7 +509,7 @@ namespace FendaDex
             GameObject go = new GameObject("TPAudioPlayer");
             go.transform.SetParent(GetHost().transform);
             PoolableObject po = go.AddComponent<PoolableObject>();
-            // Tags the poolable with this manager's hash code.
+            // Tags the poolable with this component's hash code.
             po.hash = GetHashCode();
             TPAudioPlayer player = go.AddComponent<TPAudioPlayer>();
             player.Init();
@@ -579,11 +569,6 @@ namespace FendaDex
 
         private AudioMixerGroup FindAudioMixerGroup(string audioGroupName)
         {
-            if (mixer == null)
-            {
-                return null;
-            }
-
             // FindMatchingGroups matches by path, so only an exact name match is accepted here.
             AudioMixerGroup[] groups = mixer.FindMatchingGroups(audioGroupName);
 
@@ -614,10 +599,7 @@ namespace FendaDex
                 foreach (TPAudioConfigEntry uConfig in uConfigFile.audioEntries)
                 {
                     config[uConfig.soundName] = uConfig;
-                    if (uConfig.audioGroup != null)
-                    {
-                        groupsNames.Add(uConfig.audioGroup.name);
-                    }
+                    groupsNames.Add(uConfig.audioGroup.name);
                 }
             }
 
@@ -642,8 +624,8 @@ namespace FendaDex
             AudioMixer[] mixers = Resources.LoadAll<AudioMixer>("TPAudio");
             FenleLix.Assert(mixers.Length > 0, string.Format("[{0}]: Could not find a mixer on Resources/TPAudio/Mixer", className));
             FenleLix.Assert(mixers.Length == 1, string.Format("[{0}]: More than one mixer on TPAudio folder", className));
-            // Takes the first mixer even when the asserts fail; without one, sounds play unrouted.
-            mixer = mixers.Length > 0 ? mixers[0] : null;
+            // Takes the first mixer even when the asserts fail.
+            mixer = mixers[0];
         }
 
         /// <summary>
@@ -662,6 +644,14 @@ namespace FendaDex
 
         private void Init()
         {
+            audioSources = new TPObjectPool("TPAudio", INITIAL_HANDLES_LIST_SIZE);
+            activeHandles = new Dictionary<string, List<TPAudioHandle>>();
+            activePlayers = new Dictionary<TPAudioHandle, TPAudioPlayer>();
+            activeCooldowns = new Dictionary<string, float>();
+
+            // className is static and used by the log messages.
+            className = MethodBase.GetCurrentMethod().DeclaringType.Name;
+
             // The mixer must load before the config, because the players and group names depend on
             // it.
             this.LoadMixer();
@@ -675,10 +665,7 @@ namespace FendaDex
 
             // Mixer transitions run in unscaled time, so snapshots still change when the game is
             // paused or timeScale is 0.
-            if (mixer != null)
-            {
-                mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
-            }
+            mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
         }
 
         #endregion
@@ -686,15 +673,10 @@ namespace FendaDex
         #region ITPAppComponent
 
         /// <summary>
-        /// Loads the configs once; a relaunch after Shutdown keeps them.
+        /// The configs were loaded by the constructor; a relaunch after Shutdown keeps them.
         /// </summary>
         void ITPAppComponent.Initialize()
         {
-            if (!initialized)
-            {
-                Init();
-                initialized = true;
-            }
         }
 
         /// <summary>
@@ -730,7 +712,7 @@ namespace FendaDex
 
         bool ITPAppComponent.Initialized()
         {
-            return initialized;
+            return true;
         }
 
         #endregion
