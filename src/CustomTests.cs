@@ -32,6 +32,7 @@ public class CustomTests : MonoBehaviour
 
         parameters.Add(param);
         SyriVik.instance.SendEvent(analyticEvent, parameters);
+
         outputText.text = "Analytics: sent " + analyticEvent;
 
     }
@@ -41,6 +42,7 @@ public class CustomTests : MonoBehaviour
 
         CrashLyticsCustomWarning();
         CrashLyticsCustomError();
+        
         outputText.text = "Crashlytics: recorded TEST_FABRIC warning and error";
     }
 

@@ -102,11 +102,7 @@ namespace FendaDex
                     content = File.ReadAllText(path);
                 }
             }
-            catch (IOException exception)
-            {
-                FenleLix.LogError(string.Format("[Utils] Could not read {0}: {1}", path, exception.Message));
-            }
-            catch (UnauthorizedAccessException exception)
+            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
             {
                 FenleLix.LogError(string.Format("[Utils] Could not read {0}: {1}", path, exception.Message));
             }

@@ -100,6 +100,8 @@ namespace Match3
 
 		private bool _lostMatch3Stage;
 
+		private StoryConfig _storyConfig;
+
 		private int _lastStage = -1;
 
 		private int _mostRecentLostStage = -1;

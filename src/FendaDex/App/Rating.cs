@@ -1,3 +1,4 @@
+using FendaDex;
 using FendaDex.Persistence;
 using UnityEngine;
 using UnityEngine.SceneManagement;

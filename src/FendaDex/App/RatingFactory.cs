@@ -1,11 +1,16 @@
 using System;
+using FendaDex;
 
 namespace FendaDex.App
 {
-    static class RatingFactory
+    class RatingFactory
     {
         const string APP_STORE_URL = "itms-apps://itunes.apple.com/app/id{0}";
         const string PLAY_STORE_URL = "https://play.google.com/store/apps/details?id={0}";
+        public RatingFactory()
+        {
+        }
+
         /// <summary>
         /// Creates a new instance of Rating based on the app store.
         /// </summary>

@@ -47,6 +47,7 @@ namespace Valroren.SpecialEvents {
 			// A session that restarts mid-event resumes the timeout polling here, so
 			// OnEventTimeout can still fire without StartEvent being called again.
 			if(ParallelProgressionPersistence.GetEventStarted(_parallelProgressionConfig.id)) {
+			    
                 StartTimer();
 			}
         }
@@ -137,9 +138,10 @@ namespace Valroren.SpecialEvents {
 			
 			SkinConfig skinConfig = dlc.GetSkinConfig();
 			// After EndEvent the bundle is unloaded and its skin is already off.
-			if(skinConfig != null) {
-				SkinManager.instance.DeactivateSkinGroup(skinConfig.skinGroup);
+			if(skinConfig == null) {
+				return;
 			}
+            SkinManager.instance.DeactivateSkinGroup(skinConfig.skinGroup);
 		}
 
 		public void LostEvent() {
