@@ -100,8 +100,8 @@ namespace FendaDex
             currentScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
             SetCurrentScreen(currentScene);
 
-            // The handler is built and subscribed once, so several Awake calls add no duplicate
-            // scene-load handlers.
+            // The handler is built once and kept, but Initialize subscribes it again each time it
+            // runs, so several Awake calls add duplicate scene-load handlers.
             if (onSceneLoaded == null)
             {
                 onSceneLoaded = (scene, mode) =>
@@ -113,9 +113,10 @@ namespace FendaDex
                     currentScene = scene.name;
                     SetCurrentScreen(scene.name);
                 };
-
-                UnityEngine.SceneManagement.SceneManager.sceneLoaded += onSceneLoaded;
             }
+            
+
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += onSceneLoaded;
 
             initialized = true;
         }

@@ -1,4 +1,4 @@
-using System;
+using System.IO;
 
 namespace FendaDex
 {
@@ -6,11 +6,4 @@ namespace FendaDex
     /// Follows the usual .NET event shape of sender plus event arguments.
     /// </summary>
     public delegate void ErrorEventHandler(object sender, ErrorEventArgs args);
-
-    /// <summary>
-    /// The arguments of an ErrorEventHandler event; it carries no data.
-    /// </summary>
-    public class ErrorEventArgs : EventArgs
-    {
-    }
 }

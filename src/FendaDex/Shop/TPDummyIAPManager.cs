@@ -30,7 +30,6 @@ namespace FendaDex.Shop
 
         public void RestorePurchases(Action<bool> callback)
         {
-            callback(true);
         }
 
         public void BuyProduct(string productName)

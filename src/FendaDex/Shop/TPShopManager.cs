@@ -297,7 +297,7 @@ namespace FendaDex.Shop
 
         void LoadProductPurchaseCount()
         {
-            this.productPurchaseCount = TPObjectSerializer.Instance.LoadAndDeserialize<Dictionary<string, int>>(PERSISTENT_PURCHASE_COUNT) ?? new Dictionary<string, int>();
+            this.productPurchaseCount = TPObjectSerializer.Instance.LoadAndDeserialize<Dictionary<string, int>>(PERSISTENT_PURCHASE_COUNT);
         }
 
         private void IncrementPurchaseCount(TPProduct tpProduct)
@@ -311,13 +311,12 @@ namespace FendaDex.Shop
         void IapManagerOnPurchaseSucceeded(object sender, IAPProductPurchasedEventArgs args)
         {
             var purchasedProduct = this.GetTPProduct(args.ProductName);
-            // A store product missing from the configuration is logged and skipped, and a
-            // pending purchase is answered as failed.
+            // A store product missing from the configuration is logged and skipped, and the
+            // pending callback is left waiting.
             if (purchasedProduct == null)
             {
                 var purchaseMethod = args.ProductFromRestore ? "restored" : "purchased";
                 this.LogError("The {0} product {1} is not registered and will be skipped", purchaseMethod, args.ProductName);
-                this.RunCallback(false, PurchaseFailureReason.ProductUnavailable);
                 return;
             }
             

@@ -136,7 +136,6 @@ namespace FendaDex.Shop.Internal
             if (!IsInitialized())
             {
                 FenleLix.LogError("RestorePurchases FAIL. Not initialized.");
-                callback(false);
                 return;
             }
 
@@ -150,7 +149,6 @@ namespace FendaDex.Shop.Internal
             else
             {
                 FenleLix.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + iapStore.Type);
-                callback(false);
             }
         }
 
