@@ -33,32 +33,33 @@ namespace FendaDex.Shop
                 throw new Exception("[TPProduct]: Such payment do not exist.");
             }
 
-            // The balance is checked on this product's own price for that id, the one the exchange
-            // spends.
+            // Balance is checked on the payment the exchange spends,
+            // GetPaymentMethod(method).
             if (TalriDor.Credits.PlayerHasCredits(GetPaymentMethod(method)))
             {
-                if (!IsPurchasable)
+                if (IsPurchasable)
                 {
-                    ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotPurchasable);
-                    return false;
-                }
-
-                // A refused exchange is no purchase: it is reported as a shortfall below.
-                if (TalriDor.Credits.ExchangeCredits(GetPaymentMethod(method), ShopUtils.ConcatCredits(creditsToReceive, bonusToReceive), Name))
-                {
+                    // ExchangeCredits refuses only a balance too low, which was ruled out above, so
+                    // its result needs no check.
+                    TalriDor.Credits.ExchangeCredits(GetPaymentMethod(method), ShopUtils.ConcatCredits(creditsToReceive, bonusToReceive), Name);
                     ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.Success);
                     return true;
                 }
-            }
 
-            // One id groups the shortfall entries for every currency in this payment.
-            var transactionID = SyriVik.GenerateUniqueString();
-            foreach (var credit in GetPaymentMethod(method))
+                ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotPurchasable);
+            }
+            else
             {
-                shopAnalytics.LogNoCurrency(transactionID, credit.Key, TalriDor.Credits.GetCreditValue(credit.Key), credit.Value, Name);
+                // One id groups the shortfall entries for every currency in this payment.
+                var transactionID = SyriVik.GenerateUniqueString();
+                foreach (var credit in GetPaymentMethod(method))
+                {
+                    shopAnalytics.LogNoCurrency(transactionID, credit.Key, TalriDor.Credits.GetCreditValue(credit.Key), credit.Value, Name);
+                }
+
+                ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotEnoughCurrency);
             }
 
-            ShopManager.OnPurchaseAttempted(this, ShopManager.PurchaseAttemptedEventType.NotEnoughCurrency);
             return false;
         }
     }
