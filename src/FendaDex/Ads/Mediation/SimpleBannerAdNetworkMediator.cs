@@ -110,8 +110,8 @@ namespace FendaDex.Ads.Mediation
 						networkCurrentlyShowing.HideAd();
 					}
 
-					// successNetworkIndex is a position in this call's priority list; analytics
-					// reports it 1-based, so index 0 reports 1.
+					// successNetworkIndex is a position in this call's priority list, so the
+					// reported rank is 1-based: index 0 reports 1.
 					var adNetworkId = adNetworkPriority[successNetworkIndex];
 					networkCurrentlyShowing = networksById[adNetworkId];
 					this.IncrementImpressionCount(actualLocation);
