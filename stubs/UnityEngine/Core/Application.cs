@@ -38,10 +38,10 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>The last URL given to OpenURL (for tests); null if none since the last Engine.Reset.</summary>
+        /// <summary>The last URL given to OpenURL (for tests); null if none.</summary>
         public static string lastOpenedURL { get; private set; }
 
-        /// <summary>Whether Quit was called since the last Engine.Reset.</summary>
+        /// <summary>Whether Quit was called.</summary>
         public static bool quitRequested { get; private set; }
 
         public static void OpenURL(string url)
@@ -55,13 +55,6 @@ namespace UnityEngine
         {
             quitRequested = true;
             Engine.SendApplicationQuit();
-        }
-
-        internal static void ResetState()
-        {
-            lastOpenedURL = null;
-            quitRequested = false;
-            targetFrameRate = -1;
         }
     }
 

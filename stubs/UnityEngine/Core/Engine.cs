@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine: the player's runtime behind the object model (live objects, messages,
 // coroutines, Invoke, Destroy, the frame loop). The host (stubs/Player) and the tests drive it through
-// Engine.Frame / RunFrames / RunUntil, send application events, post work from other threads and Reset it.
+// Engine.Frame / RunFrames / RunUntil, send application events and post work from other threads.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -25,9 +25,6 @@ namespace UnityEngine
         static int backgroundWork;
         static bool inEndOfFrame;
         static readonly object logLock = new object();
-
-        /// <summary>Bumped by Reset; work started in an older world drops its results.</summary>
-        internal static int generation;
 
         static string resourcesPath;
 
@@ -212,41 +209,6 @@ namespace UnityEngine
         public static void RegisterScene(int buildIndex, string name, Action build)
         {
             SceneManagement.SceneManager.Register(buildIndex, name, build);
-        }
-
-        // ---------------------------------------------------------------- reset
-
-        /// <summary>Destroys every object and clears the runtime (time, scenes, coroutines, queues, caches,
-        /// PlayerPrefs in memory), so that a test starts from an empty world. Application.persistentDataPath,
-        /// scene registrations, web host overrides and settings stay.</summary>
-        public static void Reset()
-        {
-            generation++;
-            // OnDestroy handlers may create objects again (lazy singletons): a few rounds.
-            for (var round = 0; round < 5 && gameObjects.Count > 0; round++)
-            {
-                foreach (var go in gameObjects.ToArray())
-                {
-                    if (!go.destroyed && go.transform.parent == null)
-                    {
-                        Guard(() => DestroyNow(go));
-                    }
-                }
-            }
-            gameObjects.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            invokes.Clear();
-            destroyQueue.Clear();
-            delayedDestroys.Clear();
-            while (posted.TryDequeue(out _))
-            {
-            }
-            Time.ResetClock();
-            SceneManagement.SceneManager.ResetState();
-            Resources.ClearCache();
-            PlayerPrefs.Unload();
-            Application.ResetState();
         }
 
         // ---------------------------------------------------------------- the object model

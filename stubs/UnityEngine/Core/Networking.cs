@@ -111,11 +111,10 @@ namespace UnityEngine.Networking
                 throw new InvalidOperationException("UnityWebRequest has already been sent; its request cannot be sent again");
             }
             operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            var generation = Engine.generation;
             var target = Redirect(url);
             if (target == null)
             {
-                Engine.Post(() => Finish(generation, 0, null, "Cannot resolve destination host"));
+                Engine.Post(() => Finish(0, null, "Cannot resolve destination host"));
                 return operation;
             }
             var request = new HttpRequestMessage(new HttpMethod(method), target);
@@ -146,16 +145,16 @@ namespace UnityEngine.Networking
                         var data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                         var code = (int)response.StatusCode;
                         var httpError = code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null;
-                        Engine.Post(() => Finish(generation, code, data, httpError));
+                        Engine.Post(() => Finish(code, data, httpError));
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    Engine.Post(() => Finish(generation, 0, null, "Request timeout"));
+                    Engine.Post(() => Finish(0, null, "Request timeout"));
                 }
                 catch (Exception)
                 {
-                    Engine.Post(() => Finish(generation, 0, null, "Cannot connect to destination host"));
+                    Engine.Post(() => Finish(0, null, "Cannot connect to destination host"));
                 }
                 finally
                 {
@@ -183,13 +182,9 @@ namespace UnityEngine.Networking
             return uri.IsLoopback && (uri.Scheme == "http" || uri.Scheme == "https") ? url : null;
         }
 
-        // On the main thread: fills in the result and completes the operation (dropped after Engine.Reset).
-        void Finish(int generation, long code, byte[] data, string errorText)
+        // On the main thread: fills in the result and completes the operation.
+        void Finish(long code, byte[] data, string errorText)
         {
-            if (generation != Engine.generation)
-            {
-                return;
-            }
             responseCode = code;
             isNetworkError = code == 0;
             isHttpError = code >= 400;

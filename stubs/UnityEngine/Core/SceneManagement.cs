@@ -30,12 +30,6 @@ namespace UnityEngine.SceneManagement
         internal int handle => sceneHandle;
         public string name => sceneName;
         public int buildIndex => sceneBuildIndex;
-        public bool isLoaded => SceneManager.IsLoaded(sceneHandle);
-
-        public bool IsValid()
-        {
-            return sceneHandle != 0;
-        }
     }
 
     public static class SceneManager
@@ -64,9 +58,11 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
+        // At start one empty untitled scene is loaded and active.
         static SceneManager()
         {
-            ResetState();
+            active = new Scene(nextHandle++, "", -1);
+            loaded.Add(active);
         }
 
         public static Scene GetActiveScene()
@@ -122,11 +118,6 @@ namespace UnityEngine.SceneManagement
         {
             registrations.RemoveAll(r => r.buildIndex == buildIndex || r.name == name);
             registrations.Add(new Registration { buildIndex = buildIndex, name = name, build = build });
-        }
-
-        internal static bool IsLoaded(int handle)
-        {
-            return handle != 0 && loaded.Any(s => s.handle == handle);
         }
 
         internal static int SceneForNewObjects()
@@ -207,16 +198,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             load.operation.Complete();
-        }
-
-        // Back to one empty untitled scene, nothing queued, no sceneLoaded handlers; registrations stay.
-        internal static void ResetState()
-        {
-            queue.Clear();
-            loaded.Clear();
-            sceneLoaded = null;
-            active = new Scene(nextHandle++, "", -1);
-            loaded.Add(active);
         }
     }
 }

@@ -11,16 +11,5 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-
-        internal static void ResetClock()
-        {
-            time = 0f;
-            deltaTime = 0f;
-            unscaledTime = 0f;
-            unscaledDeltaTime = 0f;
-            realtimeSinceStartup = 0f;
-            timeScale = 1f;
-            frameCount = 0;
-        }
     }
 }
