@@ -41,11 +41,6 @@ namespace UnityEngine
             return owner.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return owner.GetComponentsInChildren<T>();
@@ -104,34 +99,9 @@ namespace UnityEngine
             Engine.StopCoroutine(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopAllCoroutines(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
-            Engine.Invoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.Invoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
+            Engine.Invoke(this, methodName, time);
         }
     }
 }

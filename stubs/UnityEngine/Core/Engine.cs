@@ -18,7 +18,6 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<Object> destroyQueue = new List<Object>();
-        static readonly List<KeyValuePair<Object, float>> delayedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly AutoResetEvent postedSignal = new AutoResetEvent(false);
         static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
@@ -59,7 +58,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float time;
-            public float repeatRate;
         }
 
         // ---------------------------------------------------------------- the frame loop
@@ -451,35 +449,20 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Destroy
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.destroyed || RefuseAsset(obj))
             {
                 return;
             }
-            if (delay <= 0f)
+            if (!destroyQueue.Contains(obj))
             {
-                if (!destroyQueue.Contains(obj))
-                {
-                    destroyQueue.Add(obj);
-                }
-            }
-            else
-            {
-                delayedDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+                destroyQueue.Add(obj);
             }
         }
 
         static void RunDestroys()
         {
-            foreach (var entry in delayedDestroys.ToArray())
-            {
-                if (Time.time >= entry.Value)
-                {
-                    delayedDestroys.Remove(entry);
-                    Destroy(entry.Key, 0f);
-                }
-            }
             for (var round = 0; round < 100 && destroyQueue.Count > 0; round++)
             {
                 var batch = destroyQueue.ToArray();
@@ -696,17 +679,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToArray())
-            {
-                if (co.owner == (object)owner && co.routine == routine)
-                {
-                    StopCoroutine(co);
-                }
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines.ToArray())
@@ -877,14 +849,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeatRate)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeatRate = repeatRate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time });
         }
 
         static void RunInvokes()
@@ -904,14 +871,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (entry.repeatRate < 0f)
-                {
-                    invokes.Remove(entry);
-                }
-                else
-                {
-                    entry.time += Math.Max(entry.repeatRate, 0.0001f);
-                }
+                invokes.Remove(entry);
                 if (!SendMessage(entry.owner, entry.method))
                 {
                     Debug.LogError("Trying to Invoke method: " + entry.owner.GetType().Name + "." + entry.method + " couldn't be called.");

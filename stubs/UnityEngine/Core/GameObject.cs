@@ -18,19 +18,8 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, new Type[0])
+        public GameObject(string name) : this(name, false)
         {
-        }
-
-        public GameObject(string name, params Type[] components)
-        {
-            this.name = name;
-            Engine.Register(this);
-            Engine.AddComponent(this, typeof(Transform));
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         internal GameObject(string name, bool template)
@@ -44,7 +33,6 @@ namespace UnityEngine
             Engine.AddComponent(this, typeof(Transform));
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }

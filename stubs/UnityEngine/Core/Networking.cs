@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
@@ -72,7 +72,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isError => isNetworkError;
 
         public static UnityWebRequest Get(string uri)
         {
@@ -192,10 +191,6 @@ namespace UnityEngine.Networking
             (downloadHandler as DownloadHandlerBuffer)?.SetData(data);
             isDone = true;
             operation.Complete();
-        }
-
-        public void Dispose()
-        {
         }
     }
 

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextInstanceId = 1;
-        int instanceId = NextId();
         string objectName;
         internal bool destroyed;
         // Loaded through Resources: Destroy and DestroyImmediate(obj) leave it alone.
@@ -22,22 +20,11 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        internal static int NextId()
-        {
-            return System.Threading.Interlocked.Increment(ref nextInstanceId);
-        }
-
         internal Object CloneMemberwise()
         {
             var copy = (Object)MemberwiseClone();
-            copy.instanceId = NextId();
             copy.isAsset = false;
             return copy;
-        }
-
-        public int GetInstanceID()
-        {
-            return instanceId;
         }
 
         public override string ToString()
@@ -52,7 +39,7 @@ namespace UnityEngine
 
         public override int GetHashCode()
         {
-            return instanceId;
+            return base.GetHashCode();
         }
 
         static bool IsNull(Object o)
@@ -82,12 +69,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Engine.Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.Destroy(obj, t);
+            Engine.Destroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -157,14 +139,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -57,29 +56,6 @@ namespace UnityEngine
             }
         }
 
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (sync)
-            {
-                return Data.floats.TryGetValue(key, out var value) ? value : defaultValue;
-            }
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            lock (sync)
-            {
-                Remove(key);
-                Data.floats[key] = value;
-                Save();
-            }
-        }
-
         public static string GetString(string key)
         {
             return GetString(key, "");
@@ -107,7 +83,7 @@ namespace UnityEngine
         {
             lock (sync)
             {
-                return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
+                return Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key);
             }
         }
 
@@ -116,15 +92,6 @@ namespace UnityEngine
             lock (sync)
             {
                 Remove(key);
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (sync)
-            {
-                store = new Store();
                 Save();
             }
         }
@@ -143,7 +110,6 @@ namespace UnityEngine
         static void Remove(string key)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
 
