@@ -9,10 +9,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
     /// <summary>The listener list shared by the UnityEvent kinds; Invoke calls a snapshot, in the order added.</summary>
     public abstract class UnityEventBase
     {
@@ -80,37 +76,11 @@ namespace UnityEngine.Events
             Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in Snapshot<UnityAction<T0>>())
             {
                 call(arg0);
-            }
-        }
-    }
-
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            Remove(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var call in Snapshot<UnityAction<T0, T1>>())
-            {
-                call(arg0, arg1);
             }
         }
     }
