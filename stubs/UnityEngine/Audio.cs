@@ -5,43 +5,32 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        /// <summary>Seconds; 0 (unknown) makes a play last until the next frame.</summary>
-        public float length { get; set; }
     }
 
-    /// <summary>Plays in unscaled time: a clip that does not loop stops after its length divided by the pitch.</summary>
+    /// <summary>Plays in unscaled time: a clip (of unknown length) that does not loop stops after the frame it started in.</summary>
     public class AudioSource : Behaviour
     {
         bool playing;
         float startTime;
+        float pausedAt = -1f;
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public float spatialBlend { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public bool isPlaying
         {
             get
             {
-                if (playing && !loop && clip != null)
+                if (playing && !loop && clip != null && Time.unscaledTime - startTime > 0f)
                 {
-                    var elapsed = Time.unscaledTime - startTime;
-                    var length = clip.length / System.Math.Max(System.Math.Abs(pitch), 0.01f);
-                    if (length > 0f ? elapsed >= length : elapsed > 0f)
-                    {
-                        playing = false;
-                    }
+                    playing = false;
                 }
                 return playing;
             }
         }
-
-        public float time => playing ? Time.unscaledTime - startTime : 0f;
 
         public void Play()
         {
@@ -74,7 +63,5 @@ namespace UnityEngine
                 pausedAt = -1f;
             }
         }
-
-        float pausedAt = -1f;
     }
 }
