@@ -11,21 +11,6 @@ namespace UnityEngine
     {
         public List<Object> assets { get; set; } = new List<Object>();
 
-        public string[] GetAllAssetNames()
-        {
-            return assets.Where(a => a != null).Select(a => a.name).ToArray();
-        }
-
-        public bool Contains(string name)
-        {
-            return LoadAsset(name, typeof(Object)) != null;
-        }
-
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
-        }
-
         public T LoadAsset<T>(string name) where T : Object
         {
             return (T)LoadAsset(name, typeof(T));
@@ -35,11 +20,6 @@ namespace UnityEngine
         public Object LoadAsset(string name, Type type)
         {
             return assets.FirstOrDefault(a => a != null && type.IsInstanceOfType(a) && NameMatches(a.name, name));
-        }
-
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            return assets.OfType<T>().ToArray();
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -115,16 +95,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return u64_0.GetHashCode() ^ u64_1.GetHashCode();
-        }
-
-        public static bool operator ==(Hash128 a, Hash128 b)
-        {
-            return a.Equals(b);
-        }
-
-        public static bool operator !=(Hash128 a, Hash128 b)
-        {
-            return !a.Equals(b);
         }
     }
 }

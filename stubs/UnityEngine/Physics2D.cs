@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
-
         /// <summary>The world box of the shape (scaled, not rotated).</summary>
         public Bounds bounds
         {
@@ -14,8 +12,7 @@ namespace UnityEngine
             {
                 var scale = transform.lossyScale;
                 var size = LocalSize;
-                var center = transform.position + Vector3.Scale(offset, scale);
-                return new Bounds(center, new Vector3(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y), 0f));
+                return new Bounds(transform.position, new Vector3(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y), 0f));
             }
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine: cameras, renderers, sprites, textures, materials, shaders, fonts and text meshes; they hold state, nothing is drawn.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -10,30 +9,19 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; } = true;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-        public float aspect => (float)pixelWidth / pixelHeight;
-
-        /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         /// <summary>Pixels per world unit of the orthographic view.</summary>
-        float PixelsPerUnit => pixelHeight / (2f * orthographicSize);
+        float PixelsPerUnit => Screen.height / (2f * orthographicSize);
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            return new Vector3(pixelWidth / 2f + local.x * PixelsPerUnit, pixelHeight / 2f + local.y * PixelsPerUnit, local.z);
+            return new Vector3(Screen.width / 2f + local.x * PixelsPerUnit, Screen.height / 2f + local.y * PixelsPerUnit, local.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            var local = new Vector3((position.x - pixelWidth / 2f) / PixelsPerUnit, (position.y - pixelHeight / 2f) / PixelsPerUnit, position.z);
+            var local = new Vector3((position.x - Screen.width / 2f) / PixelsPerUnit, (position.y - Screen.height / 2f) / PixelsPerUnit, position.z);
             return transform.position + transform.rotation * local;
         }
     }
@@ -61,7 +49,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         // For a placeholder or a Resources asset (no shader yet).
         Material()
@@ -75,21 +62,7 @@ namespace UnityEngine
             name = shader == null ? "Material" : shader.name;
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            floats = new Dictionary<string, float>(source.floats);
-            colors = new Dictionary<string, Color>(source.colors);
-        }
-
         public Shader shader { get; set; }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
 
         public void SetFloat(string name, float value)
         {
@@ -100,88 +73,40 @@ namespace UnityEngine
         {
             return floats.TryGetValue(name, out var value) ? value : 0f;
         }
-
-        public void SetColor(string name, Color value)
-        {
-            colors[name] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            return colors.TryGetValue(name, out var value) ? value : Color.white;
-        }
-
-        public bool HasProperty(string name)
-        {
-            return floats.ContainsKey(name) || colors.ContainsKey(name);
-        }
     }
 
-    public enum TextureFormat
-    {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
-    }
-
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         public Texture2D(int width, int height)
-            : this(width, height, TextureFormat.RGBA32, true)
         {
         }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            this.width = width;
-            this.height = height;
-            format = textureFormat;
-        }
-
-        public TextureFormat format { get; }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
+        const float PixelsPerUnit = 100f;
+        Rect rect;
+        Vector2 pivot;
 
-        /// <summary>Local bounds in world units, the pivot at the origin.</summary>
+        /// <summary>Local bounds in world units (100 pixels a unit), the pivot at the origin.</summary>
         public Bounds bounds
         {
             get
             {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-                var center = new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f);
+                var size = new Vector3(rect.width / PixelsPerUnit, rect.height / PixelsPerUnit, 0f);
+                var center = new Vector3((rect.width / 2f - pivot.x) / PixelsPerUnit, (rect.height / 2f - pivot.y) / PixelsPerUnit, 0f);
                 return new Bounds(center, size);
             }
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f);
-        }
-
         /// <summary>pivot is given relative to the rect (0..1) as in Unity; the sprite keeps it in pixels.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite
             {
                 name = texture == null ? "Sprite" : texture.name,
-                texture = texture,
                 rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit
+                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height)
             };
         }
     }
@@ -190,10 +115,7 @@ namespace UnityEngine
     {
         Material[] materialList = new Material[0];
 
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -201,22 +123,10 @@ namespace UnityEngine
             set { materialList = value == null ? new Material[0] : new[] { value }; }
         }
 
-        public Material material
-        {
-            get { return sharedMaterial; }
-            set { sharedMaterial = value; }
-        }
-
-        public Material[] sharedMaterials
+        public Material[] materials
         {
             get { return (Material[])materialList.Clone(); }
             set { materialList = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
-        public Material[] materials
-        {
-            get { return sharedMaterials; }
-            set { sharedMaterials = value; }
         }
 
         /// <summary>The world box of the content (scaled, not rotated); without content a zero-size box at the position.</summary>
@@ -238,8 +148,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         internal override Bounds LocalBounds => sprite == null ? new Bounds(Vector3.zero, Vector3.zero) : sprite.bounds;
     }
@@ -250,15 +158,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleCenter = 4
     }
 
     public class Font : Object
@@ -269,9 +169,5 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; } = string.Empty;
-        public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
-        public Font font { get; set; }
-        public TextAnchor anchor { get; set; }
     }
 }
