@@ -76,11 +76,6 @@ namespace UnityEngine.UI
             get { return targetGraphic as Image; }
             set { targetGraphic = value; }
         }
-
-        public virtual bool IsInteractable()
-        {
-            return interactable;
-        }
     }
 
     public class Button : Selectable

@@ -50,24 +50,6 @@ namespace UnityEngine
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return owner.CompareTag(tag);
-        }
     }
 
     public class Behaviour : Component
