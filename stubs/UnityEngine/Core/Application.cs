@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine: Application (paths, identity, platform, OpenURL, Quit) as an Android player.
-// The host and the tests may set the paths and the identity before the game reads them.
+// The host and the tests may set the persistent data path before the game reads it.
 using System;
 using System.IO;
 
@@ -29,13 +29,13 @@ namespace UnityEngine
             }
         }
 
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string identifier { get; set; } = "com.example.game";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static string streamingAssetsPath { get; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string identifier { get; } = "com.example.game";
+        public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>The last URL given to OpenURL (for tests); null if none.</summary>

@@ -25,33 +25,11 @@ namespace UnityEngine
         static bool inEndOfFrame;
         static readonly object logLock = new object();
 
-        static string resourcesPath;
-
-        /// <summary>The folder Resources reads (default: env UNITY_RESOURCES, else Resources next to the
-        /// assemblies, where Game.csproj copies src/Resources). Setting it empties the asset cache.</summary>
-        public static string ResourcesPath
-        {
-            get
-            {
-                return resourcesPath
-                    ?? Environment.GetEnvironmentVariable("UNITY_RESOURCES")
-                    ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
-            }
-            set
-            {
-                resourcesPath = value;
-                Resources.ClearCache();
-            }
-        }
-
         /// <summary>Seconds of game time per frame (unscaled). Default 1/30 s.</summary>
         public static float FrameDeltaTime { get; set; } = 1f / 30f;
 
         /// <summary>Every Debug.Log* line (also from other threads), with its kind. Tests read the log here.</summary>
         public static event Action<LogType, string> LogWritten;
-
-        /// <summary>Whether Debug.Log* also writes to standard output (default true).</summary>
-        public static bool LogToConsole { get; set; } = true;
 
         sealed class InvokeEntry
         {
@@ -885,10 +863,7 @@ namespace UnityEngine
         {
             lock (logLock)
             {
-                if (LogToConsole)
-                {
-                    Console.WriteLine(text);
-                }
+                Console.WriteLine(text);
                 var handler = LogWritten;
                 if (handler != null)
                 {
