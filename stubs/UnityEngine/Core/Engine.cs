@@ -46,10 +46,9 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = FrameDeltaTime;
-            Time.deltaTime = FrameDeltaTime * Time.timeScale;
+            Time.deltaTime = FrameDeltaTime;
             Time.unscaledTime += Time.unscaledDeltaTime;
             Time.time += Time.deltaTime;
-            Time.realtimeSinceStartup += Time.unscaledDeltaTime;
 
             // While requests run on other threads, give them a moment so that frames do not race past them.
             if (posted.IsEmpty && Volatile.Read(ref backgroundWork) > 0)

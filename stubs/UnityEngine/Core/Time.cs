@@ -1,5 +1,4 @@
-// Stand-in for Unity's engine: Time, advanced by Engine.Frame() by Engine.FrameDeltaTime per frame
-// (realtimeSinceStartup too: the clock is simulated).
+// Stand-in for Unity's engine: Time, advanced by Engine.Frame() by Engine.FrameDeltaTime per frame (the clock is simulated).
 namespace UnityEngine
 {
     public static class Time
@@ -8,8 +7,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 }
