@@ -835,10 +835,6 @@ namespace UnityEngine
         {
             foreach (var entry in invokes.ToArray())
             {
-                if (!invokes.Contains(entry))
-                {
-                    continue;
-                }
                 if (entry.owner.destroyed)
                 {
                     invokes.Remove(entry);
