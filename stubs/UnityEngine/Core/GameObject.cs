@@ -35,7 +35,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => activeSelfFlag;
 
         public bool activeInHierarchy

@@ -103,7 +103,6 @@ namespace UnityEngine
             var go = new GameObject(source.name, true);
             go.activeSelfFlag = source.activeSelfFlag;
             go.tag = source.tag;
-            go.layer = source.layer;
             if (source.transform is RectTransform)
             {
                 EnsureRectTransform(go);
