@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine: the player's runtime behind the object model (live objects, messages,
 // coroutines, Invoke, Destroy, the frame loop). The host (stubs/Player) and the tests drive it through
-// Engine.Frame / RunFrames / RunUntil, send application events, post work from other threads and Reset it.
+// Engine.Frame / RunFrames / RunUntil, send application events and post work from other threads.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -18,7 +18,6 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<Object> destroyQueue = new List<Object>();
-        static readonly List<KeyValuePair<Object, float>> delayedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly AutoResetEvent postedSignal = new AutoResetEvent(false);
         static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
@@ -26,43 +25,17 @@ namespace UnityEngine
         static bool inEndOfFrame;
         static readonly object logLock = new object();
 
-        /// <summary>Bumped by Reset; work started in an older world drops its results.</summary>
-        internal static int generation;
-
-        static string resourcesPath;
-
-        /// <summary>The folder Resources reads (default: env UNITY_RESOURCES, else Resources next to the
-        /// assemblies, where Game.csproj copies src/Resources). Setting it empties the asset cache.</summary>
-        public static string ResourcesPath
-        {
-            get
-            {
-                return resourcesPath
-                    ?? Environment.GetEnvironmentVariable("UNITY_RESOURCES")
-                    ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
-            }
-            set
-            {
-                resourcesPath = value;
-                Resources.ClearCache();
-            }
-        }
-
         /// <summary>Seconds of game time per frame (unscaled). Default 1/30 s.</summary>
         public static float FrameDeltaTime { get; set; } = 1f / 30f;
 
         /// <summary>Every Debug.Log* line (also from other threads), with its kind. Tests read the log here.</summary>
         public static event Action<LogType, string> LogWritten;
 
-        /// <summary>Whether Debug.Log* also writes to standard output (default true).</summary>
-        public static bool LogToConsole { get; set; } = true;
-
         sealed class InvokeEntry
         {
             public MonoBehaviour owner;
             public string method;
             public float time;
-            public float repeatRate;
         }
 
         // ---------------------------------------------------------------- the frame loop
@@ -73,10 +46,9 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = FrameDeltaTime;
-            Time.deltaTime = FrameDeltaTime * Time.timeScale;
+            Time.deltaTime = FrameDeltaTime;
             Time.unscaledTime += Time.unscaledDeltaTime;
             Time.time += Time.deltaTime;
-            Time.realtimeSinceStartup += Time.unscaledDeltaTime;
 
             // While requests run on other threads, give them a moment so that frames do not race past them.
             if (posted.IsEmpty && Volatile.Read(ref backgroundWork) > 0)
@@ -212,41 +184,6 @@ namespace UnityEngine
         public static void RegisterScene(int buildIndex, string name, Action build)
         {
             SceneManagement.SceneManager.Register(buildIndex, name, build);
-        }
-
-        // ---------------------------------------------------------------- reset
-
-        /// <summary>Destroys every object and clears the runtime (time, scenes, coroutines, queues, caches,
-        /// PlayerPrefs in memory), so that a test starts from an empty world. Application.persistentDataPath,
-        /// scene registrations, web host overrides and settings stay.</summary>
-        public static void Reset()
-        {
-            generation++;
-            // OnDestroy handlers may create objects again (lazy singletons): a few rounds.
-            for (var round = 0; round < 5 && gameObjects.Count > 0; round++)
-            {
-                foreach (var go in gameObjects.ToArray())
-                {
-                    if (!go.destroyed && go.transform.parent == null)
-                    {
-                        Guard(() => DestroyNow(go));
-                    }
-                }
-            }
-            gameObjects.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            invokes.Clear();
-            destroyQueue.Clear();
-            delayedDestroys.Clear();
-            while (posted.TryDequeue(out _))
-            {
-            }
-            Time.ResetClock();
-            SceneManagement.SceneManager.ResetState();
-            Resources.ClearCache();
-            PlayerPrefs.Unload();
-            Application.ResetState();
         }
 
         // ---------------------------------------------------------------- the object model
@@ -489,35 +426,20 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Destroy
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.destroyed || RefuseAsset(obj))
             {
                 return;
             }
-            if (delay <= 0f)
+            if (!destroyQueue.Contains(obj))
             {
-                if (!destroyQueue.Contains(obj))
-                {
-                    destroyQueue.Add(obj);
-                }
-            }
-            else
-            {
-                delayedDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+                destroyQueue.Add(obj);
             }
         }
 
         static void RunDestroys()
         {
-            foreach (var entry in delayedDestroys.ToArray())
-            {
-                if (Time.time >= entry.Value)
-                {
-                    delayedDestroys.Remove(entry);
-                    Destroy(entry.Key, 0f);
-                }
-            }
             for (var round = 0; round < 100 && destroyQueue.Count > 0; round++)
             {
                 var batch = destroyQueue.ToArray();
@@ -734,17 +656,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToArray())
-            {
-                if (co.owner == (object)owner && co.routine == routine)
-                {
-                    StopCoroutine(co);
-                }
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines.ToArray())
@@ -915,24 +826,15 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeatRate)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeatRate = repeatRate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time });
         }
 
         static void RunInvokes()
         {
             foreach (var entry in invokes.ToArray())
             {
-                if (!invokes.Contains(entry))
-                {
-                    continue;
-                }
                 if (entry.owner.destroyed)
                 {
                     invokes.Remove(entry);
@@ -942,14 +844,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (entry.repeatRate < 0f)
-                {
-                    invokes.Remove(entry);
-                }
-                else
-                {
-                    entry.time += Math.Max(entry.repeatRate, 0.0001f);
-                }
+                invokes.Remove(entry);
                 if (!SendMessage(entry.owner, entry.method))
                 {
                     Debug.LogError("Trying to Invoke method: " + entry.owner.GetType().Name + "." + entry.method + " couldn't be called.");
@@ -963,10 +858,7 @@ namespace UnityEngine
         {
             lock (logLock)
             {
-                if (LogToConsole)
-                {
-                    Console.WriteLine(text);
-                }
+                Console.WriteLine(text);
                 var handler = LogWritten;
                 if (handler != null)
                 {

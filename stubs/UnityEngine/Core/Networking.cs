@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
@@ -72,7 +72,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isError => isNetworkError;
 
         public static UnityWebRequest Get(string uri)
         {
@@ -110,12 +109,11 @@ namespace UnityEngine.Networking
             {
                 throw new InvalidOperationException("UnityWebRequest has already been sent; its request cannot be sent again");
             }
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            var generation = Engine.generation;
+            operation = new UnityWebRequestAsyncOperation();
             var target = Redirect(url);
             if (target == null)
             {
-                Engine.Post(() => Finish(generation, 0, null, "Cannot resolve destination host"));
+                Engine.Post(() => Finish(0, null, "Cannot resolve destination host"));
                 return operation;
             }
             var request = new HttpRequestMessage(new HttpMethod(method), target);
@@ -146,16 +144,16 @@ namespace UnityEngine.Networking
                         var data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                         var code = (int)response.StatusCode;
                         var httpError = code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null;
-                        Engine.Post(() => Finish(generation, code, data, httpError));
+                        Engine.Post(() => Finish(code, data, httpError));
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    Engine.Post(() => Finish(generation, 0, null, "Request timeout"));
+                    Engine.Post(() => Finish(0, null, "Request timeout"));
                 }
                 catch (Exception)
                 {
-                    Engine.Post(() => Finish(generation, 0, null, "Cannot connect to destination host"));
+                    Engine.Post(() => Finish(0, null, "Cannot connect to destination host"));
                 }
                 finally
                 {
@@ -183,13 +181,9 @@ namespace UnityEngine.Networking
             return uri.IsLoopback && (uri.Scheme == "http" || uri.Scheme == "https") ? url : null;
         }
 
-        // On the main thread: fills in the result and completes the operation (dropped after Engine.Reset).
-        void Finish(int generation, long code, byte[] data, string errorText)
+        // On the main thread: fills in the result and completes the operation.
+        void Finish(long code, byte[] data, string errorText)
         {
-            if (generation != Engine.generation)
-            {
-                return;
-            }
             responseCode = code;
             isNetworkError = code == 0;
             isHttpError = code >= 400;
@@ -198,15 +192,10 @@ namespace UnityEngine.Networking
             isDone = true;
             operation.Complete();
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class DownloadHandler
