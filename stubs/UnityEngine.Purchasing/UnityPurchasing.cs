@@ -14,7 +14,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.products.ToList();
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (products.Count == 0)
                 {
@@ -166,7 +166,7 @@ namespace UnityEngine.Purchasing
             {
                 return;
             }
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 if (product == null || products.WithID(product.definition.id) != product)
                 {
@@ -195,7 +195,7 @@ namespace UnityEngine.Purchasing
         /// holds none to restore.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
-            SdkMainThread.Post(() =>
+            Engine.Post(() =>
             {
                 var owned = listed.Where(p => p.definition.type == ProductType.NonConsumable && p.hasReceipt).ToList();
                 foreach (var product in owned)

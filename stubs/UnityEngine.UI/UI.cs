@@ -37,9 +37,6 @@ namespace UnityEngine.UI
             get { return content; }
             set { content = value ?? string.Empty; }
         }
-
-        public int fontSize { get; set; } = 14;
-        public bool supportRichText { get; set; } = true;
     }
 
     public struct ColorBlock
@@ -144,8 +141,6 @@ namespace UnityEngine.UI
     {
         string content = string.Empty;
 
-        public Text textComponent { get; set; }
-
         public string text
         {
             get { return content; }
@@ -155,9 +150,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
-        public bool horizontal { get; set; } = true;
     }
 
     public abstract class LayoutGroup : UIBehaviour
