@@ -119,10 +119,17 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, SendMessageOptions options)
         {
+            SendMessage(methodName, null, options);
+        }
+
+        /// <summary>Runs methodName on each component that has it: with value where the method takes one
+        /// argument (and value is given), else the method without parameters.</summary>
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
             var received = false;
             foreach (var c in components.ToArray())
             {
-                received |= Engine.SendMessage(c, methodName);
+                received |= (value != null && Engine.SendMessage(c, methodName, value)) || Engine.SendMessage(c, methodName);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
