@@ -141,13 +141,14 @@ namespace Tests
                 PlayerStatus.SetCurrentSC(price + 7, "test");
                 Press("TopBar", "Lives");
                 var refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
-                refill.TryRefillLives();
+                Action<string> press = button => refill.transform.Find("RefillLayout/" + button).GetComponent<Button>().onClick.Invoke();
+                press("RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Equal(5, PlayerStatus.GetCurrentLives());
 
                 SetLives(0);
                 int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
-                refill.TryRefillLives();
+                press("RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events), e => e.Key == "tp_no_currency");
                 WaitShown<ShopPopup>("shop");
@@ -155,7 +156,7 @@ namespace Tests
                 refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
 
                 // No Facebook account answers the login: the popup closes and the not-connected popup follows.
-                refill.AskForLivesButtonPressed();
+                press("AskLivesButton");
                 GameWorld.RunUntil(() => Shown(LivesScreenFlow.REFILL_LIVES_POPUP_ID) == null);
                 WaitShown<TPScreenBase>("fbNotConnectedPopup");
                 Assert.True(refill == null || refill.triedAskLives);
