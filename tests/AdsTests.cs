@@ -134,13 +134,19 @@ namespace Tests
             return UnityEngine.Object.FindObjectOfType<TPDummyAd>();
         }
 
+        /// <summary>Presses the close button of the dummy ad on screen.</summary>
+        static void CloseDummyAd()
+        {
+            ShownDummyAd().transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+        }
+
         /// <summary>Shows a dummy interstitial, closes its popup as the player does and waits for whenClosed.</summary>
         static void ShowAndCloseDummyAd(IInterstitialAds interstitial, AdLocation location)
         {
             bool closed = false;
             interstitial.ShowAd(location, () => closed = true);
             Assert.False(closed);
-            ShownDummyAd().CloseVideo();
+            CloseDummyAd();
             GameWorld.RunUntil(() => closed);
         }
 
@@ -507,7 +513,7 @@ namespace Tests
                     RewardedVideoAd.SimulateNoAnswer = true;
                     mark = EventMark();
                     rewarded.ShowAd(watched => { });
-                    ShownDummyAd().CloseVideo();
+                    CloseDummyAd();
                     RunGameSeconds(0.5f);
                     Assert.Equal(new[] { "facebookaudience:1" }, waterfall("tp_ads_request"));
                     Assert.Empty(waterfall("tp_ads_cache_completed"));
@@ -685,7 +691,7 @@ namespace Tests
                 RunGameSeconds(2.5f);
                 rewarded.ShowAd(results.Add);
                 Assert.Equal("05", ShownDummyAd().timeRemaining.text);
-                ShownDummyAd().CloseVideo();
+                CloseDummyAd();
                 GameWorld.RunUntil(() => results.Count == 1);
                 Assert.Null(ShownDummyAd());
 
@@ -697,7 +703,7 @@ namespace Tests
                 RunGameSeconds(5.5f);
                 Assert.Equal("OK!", ShownDummyAd().timeRemaining.text);
                 Assert.Single(results);
-                ShownDummyAd().CloseVideo();
+                CloseDummyAd();
                 GameWorld.RunUntil(() => results.Count == 2);
                 Assert.Equal(new[] { false, true }, results);
                 // The next dummy ad loads before the module is shut down.
