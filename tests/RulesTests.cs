@@ -153,6 +153,16 @@ namespace Tests
             }
         }
 
+        /// <summary>Types the name in the map's name popup, presses a pronoun button and confirms.</summary>
+        static void EnterName(string pronounButton, string name)
+        {
+            var popup = MapScreenFlowController.instance.ShowEnterYourNamePopUp();
+            popup.nameInputField.text = name;
+            popup.transform.Find(pronounButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            popup.confirmButton.onClick.Invoke();
+            GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(MapScreenFlowController.ENTER_YOUR_NAME_POPUP_ID) == null);
+        }
+
         [Fact]
         public void PlayerNameIsStoredWithTheEnglishPronounForAnalyticsAndShownInTheLanguagesWordOrder()
         {
@@ -165,7 +175,7 @@ namespace Tests
             try
             {
                 LocalizationManager.CurrentLanguage = "Korean";
-                PlayerStatus.SetPlayerName("input_name_title_1", "Mina");
+                EnterName("PronounButton1", "Mina");
 
                 var setup = FirebaseAnalytics.LoggedEvents.Last(e => e.Key == "user_setup").Value;
                 Assert.Equal(new object[] { "Captain", "Mina" }, new[] { setup["title"], setup["name"] });
@@ -174,7 +184,7 @@ namespace Tests
                 LocalizationManager.CurrentLanguage = "English";
                 Assert.Equal("Captain Mina", PlayerStatus.GetPlayerName());
 
-                PlayerStatus.SetPlayerName(PlayerStatus.JUST_PRONOUN_LOCALE_KEY, "Mina");
+                EnterName("PronounButton3", "Mina");
                 Assert.Equal("Mina", PlayerStatus.GetPlayerName());
             }
             finally
