@@ -1,9 +1,11 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using FendaDex;
 using FendaDex.GarroNor;
 using I2.Loc;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -27,6 +29,11 @@ namespace Tests
             return Object.FindObjectOfType<FenleLixUI>();
         }
 
+        static void Press(Component owner, string button)
+        {
+            owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        }
+
         static string Slot(FenleLixUI ui, int index)
         {
             return ui.TextContainer.transform.Find("Log" + index).GetComponent<Text>().text;
@@ -46,18 +53,18 @@ namespace Tests
             var ui = DebugCanvas();
             Assert.NotNull(ui);
 
-            ui.OnPressShowLogs();
+            Press(ui, "DebugCanvas/Menu/ShowLogs");
             FenleLix.Log("dbgt first line");
             FenleLix.Log("dbgt second line");
             Engine.Frame();
             Assert.True(SlotOf(ui, "dbgt second line") > SlotOf(ui, "dbgt first line"));
             Assert.True(SlotOf(ui, "dbgt first line") > 150);
 
-            ui.OnPressShowBuildInfo();
+            Press(ui, "DebugCanvas/Menu/ShowBuildInfo");
             Assert.True(ui.BuildInfoScroll.gameObject.activeSelf);
             Assert.False(ui.LogsScroll.gameObject.activeSelf);
             Assert.Equal(TPBuildInfo.GetBuildInfo().ToString(), ui.BuildInfoText.text);
-            ui.OnPressShowLogs();
+            Press(ui, "DebugCanvas/Menu/ShowLogs");
 
             float frameTime = Engine.FrameDeltaTime;
             Engine.FrameDeltaTime = 0.01f;
@@ -69,6 +76,15 @@ namespace Tests
             Assert.InRange(int.Parse(match.Groups[1].Value), 95, 105);
             Assert.InRange(double.Parse(match.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 9.5, 10.5);
             Debug.isDebugBuild = debugBuild;
+
+            // Holding the Debug button over two seconds hides the canvas; the next test makes a new one.
+            var button = ui.DebugCanvas.transform.Find("DebugButton");
+            button.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData(null));
+            Thread.Sleep(2100);
+            button.GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData(null));
+            Assert.False(ui.DebugCanvas.gameObject.activeSelf);
+            Object.Destroy(ui.gameObject);
+            Engine.Frame();
         }
 
         [Fact]
@@ -76,7 +92,7 @@ namespace Tests
         {
             bool debugBuild = Debug.isDebugBuild;
             var ui = DebugCanvas();
-            ui.OnPressShowLogs();
+            Press(ui, "DebugCanvas/Menu/ShowLogs");
 
             Debug.isDebugBuild = false;
             FenleLix.Log("dbgt release log");
@@ -92,7 +108,7 @@ namespace Tests
             Engine.Frame();
             Assert.NotEqual(-1, SlotOf(ui, "dbgt dev warning"));
 
-            ui.OnPressClearLogs();
+            Press(ui, "DebugCanvas/Menu/ClearLogs");
             Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(string.Empty, Slot(ui, i)));
             FenleLix.Log("dbgt after clear");
             Engine.Frame();
@@ -107,27 +123,27 @@ namespace Tests
             var qa = DebugCanvas().DebugCanvas.transform.Find("QA").GetComponent<CustomTests>();
             var output = qa.outputText;
 
-            qa.FacebookTest();
+            Press(qa, "FacebookTest");
             Assert.Equal("FB: " + Facebook.Unity.FB.AppId, output.text);
 
-            qa.FirebaseRemoteConfig("AdsRemoteConfig");
+            Press(qa, "FirebaseRemoteConfig");
             Assert.Contains("EnableMapAds", output.text);
 
             int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
-            qa.AnalyticsTest("dbgt_event");
-            Assert.Equal("Analytics: sent dbgt_event", output.text);
-            GameWorld.RunUntil(() => Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).Any(e => e.Key == "dbgt_event"));
-            var sent = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).First(e => e.Key == "dbgt_event");
-            Assert.Equal("dbgt_eventParamValue", sent.Value["dbgt_eventParam"]);
+            Press(qa, "AnalyticsTest");
+            Assert.Equal("Analytics: sent analyticsTest", output.text);
+            GameWorld.RunUntil(() => Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).Any(e => e.Key == "analyticsTest"));
+            var sent = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).First(e => e.Key == "analyticsTest");
+            Assert.Equal("analyticsTestParamValue", sent.Value["analyticsTestParam"]);
 
             int reports = Fabric.Crashlytics.Crashlytics.RecordedExceptions.Count;
-            qa.CrashlyticsTest();
+            Press(qa, "CrashlyticsTest");
             Assert.Equal(new[] { "WARNING: TEST_FABRIC", "ERROR: TEST_FABRIC" },
                 Fabric.Crashlytics.Crashlytics.RecordedExceptions.Skip(reports).Select(r => r.Name));
             Assert.StartsWith("Crashlytics:", output.text);
 
             var triggers = qa.transform.parent.Find("BundleTriggers").GetComponent<ModularBundleTriggersTest>();
-            triggers.TestSC();
+            Press(triggers, "TestSC");
             Assert.Equal("sclessthan trigger\n" + (Match3.PlayerStatus.GetCurrentSC() < 1000 ? "valid" : "invalid"), triggers.triggerText.text);
         }
 

@@ -190,29 +190,29 @@ namespace Tests
             int sc = PlayerStatus.GetCurrentSC();
             int rainbows = PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW);
 
-            Func<Action, string> run = test =>
+            Func<string, string> run = button =>
             {
-                test();
+                screen.transform.Find(button).GetComponent<Button>().onClick.Invoke();
                 return screen.triggerText.text;
             };
 
             PlayerStatus.SetCurrentSC(999, "test");
-            Assert.Equal("sclessthan trigger\nvalid", run(screen.TestSC));
+            Assert.Equal("sclessthan trigger\nvalid", run("TestSC"));
             PlayerStatus.SetCurrentSC(1000, "test");
-            Assert.Equal("sclessthan trigger\ninvalid", run(screen.TestSC));
+            Assert.Equal("sclessthan trigger\ninvalid", run("TestSC"));
 
             PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, DateTime.Now.AddDays(-2).ToString());
-            Assert.Equal("daysout trigger\nvalid", run(screen.TestDaysOut));
+            Assert.Equal("daysout trigger\nvalid", run("TestDaysOut"));
             PlayerPrefs.SetString(PlayerStatus.LAST_APPLICATION_PAUSE_DATE_KEY, DateTime.Now.AddDays(-1).ToString());
-            Assert.Equal("daysout trigger\ninvalid", run(screen.TestDaysOut));
+            Assert.Equal("daysout trigger\ninvalid", run("TestDaysOut"));
 
             int times = PlayerStatus.GetNumberOfTimesOnActualLevel();
             PlayerStatus.IncrementNumberOfTimesOnActualLevel();
             PlayerStatus.IncrementNumberOfTimesOnActualLevel();
-            Assert.Equal("consecutiveloses trigger\nvalid", run(screen.TestLoses));
+            Assert.Equal("consecutiveloses trigger\nvalid", run("TestLoses"));
 
             PlayerStatus.SetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW, 100, "test");
-            Assert.Equal("boosterslessthan trigger\ninvalid", run(screen.TestBoosters));
+            Assert.Equal("boosterslessthan trigger\ninvalid", run("TestBoosters"));
 
             PlayerStatus.ResetNumberOfTimesOnActualLevel();
             for (int i = 0; i < times; i++)
