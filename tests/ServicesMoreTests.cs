@@ -131,6 +131,7 @@ namespace Tests
             string bucket = FirebaseStorage.RootFolder;
             FirebaseStorage.RootFolder = Path.Combine(Application.persistentDataPath, "cloud-" + Path.GetRandomFileName());
             byte[] db = File.ReadAllBytes(TPDB.Instance.DBPath);
+            int sc = PlayerStatus.GetCurrentSC();
             var cloud = TalriDor.CloudSave;
             bool enabled = cloud.ServicesAreEnabled;
             var encoder = new SaveFileEncoder();
@@ -149,10 +150,13 @@ namespace Tests
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual(uploaded.Header.SaveId, encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
 
+                // Another device's saves hold the wallet of the first upload; this device's goes on.
+                byte[] savedDb = uploaded.Files.Single(f => f.Path == "TPDB.db").Content;
                 Func<string, double, int, byte[]> otherDevice = (id, minutes, fixtures) => encoder.Encode(new SaveFile(
                     new SaveFileHeader { SaveId = id, UtcTimestamp = DateTime.UtcNow.AddMinutes(minutes), GameFixtureVersion = fixtures,
                         TPFixtureVersion = uploaded.Header.TPFixtureVersion },
-                    new[] { new SaveFile.Entry("TPDB.db", true, new byte[] { 42 }) }));
+                    new[] { new SaveFile.Entry("TPDB.db", true, savedDb) }));
+                PlayerStatus.SetCurrentSC(sc + 100, "test");
 
                 // A save from a newer game is neither restored nor overwritten.
                 File.WriteAllBytes(file, otherDevice("newer-game", 5, uploaded.Header.GameFixtureVersion + 1));
@@ -163,13 +167,13 @@ namespace Tests
                 File.WriteAllBytes(file, otherDevice("older", -60, uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual("older", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
-                Assert.Equal(db, File.ReadAllBytes(TPDB.Instance.DBPath));
+                Assert.Equal(sc + 100, PlayerStatus.GetCurrentSC());
 
                 // Another device's newer save: the game takes it, and the app relaunches with it.
                 File.WriteAllBytes(file, otherDevice("newer", 5, uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 GameWorld.RunUntil(Scenes.FirstGameSceneIsActive, 3000);
-                Assert.Equal(new byte[] { 42 }, File.ReadAllBytes(TPDB.Instance.DBPath));
+                Assert.Equal(sc, PlayerStatus.GetCurrentSC());
                 Assert.Equal("newer", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
             }
             finally
@@ -179,6 +183,7 @@ namespace Tests
                     cloud.DisableServices();
                 }
                 File.WriteAllBytes(TPDB.Instance.DBPath, db);
+                PlayerStatus.SetCurrentSC(sc, "test");
                 FirebaseStorage.RootFolder = bucket;
             }
         }

@@ -201,17 +201,16 @@ namespace Tests
         }
 
         [Fact]
-        public void RestoringALocalSaveWritesTheSavedContentBackAndRelaunchesTheGame()
+        public void RestoringALocalSaveBringsTheWalletBackAndRelaunchesTheGame()
         {
-            string db = TPDB.Instance.DBPath;
-            byte[] original = File.ReadAllBytes(db);
-            File.WriteAllText(db, "saved state");
+            int sc = PlayerStatus.GetCurrentSC();
+            PlayerStatus.SetCurrentSC(600, "test");
 
             var slot = TalriDor.LocalSave.Save();
             Assert.Equal(Path.Combine(Application.persistentDataPath, "LocalSaves"), Path.GetDirectoryName(slot.FilePath));
             Assert.Contains(TalriDor.LocalSave.GetSaveFiles(), s => s.FilePath == slot.FilePath && s.SaveId == slot.SaveId);
 
-            File.WriteAllText(db, "later state");
+            PlayerStatus.SetCurrentSC(1377, "test");
             // A save made by a newer game (its fixtures are ahead of these) is not restored.
             var prefs = TPPlayerPrefs.Instance;
             int fixtures = prefs.Get("GameFixVersion", 0);
@@ -219,7 +218,7 @@ namespace Tests
             TalriDor.LocalSave.Load(slot);
             prefs.Set("GameFixVersion", fixtures);
             Assert.True(TalriDor.IsInitialized);
-            Assert.Equal("later state", File.ReadAllText(db));
+            Assert.Equal(1377, PlayerStatus.GetCurrentSC());
 
             var log = new List<string>();
             var errors = new List<string>();
@@ -237,9 +236,10 @@ namespace Tests
             var interstitials = TalriDor.Ads.Interstitial;
             TalriDor.LocalSave.Load(slot);
 
-            Assert.Equal("saved state", File.ReadAllText(db));
             Assert.False(TalriDor.IsInitialized);
             GameWorld.RunUntil(Scenes.FirstGameSceneIsActive, 3000);
+            // The relaunched wallet is read from the restored TPDB.
+            Assert.Equal(600, PlayerStatus.GetCurrentSC());
             // The game then runs on (the ads' first loads come within 40 s).
             Engine.RunFrames(1300);
             Engine.LogWritten -= record;
@@ -256,7 +256,7 @@ namespace Tests
             Assert.True(closed);
             Assert.Equal(events, FirebaseAnalytics.LoggedEvents.Count);
 
-            File.WriteAllBytes(db, original);
+            PlayerStatus.SetCurrentSC(sc, "test");
             File.Delete(slot.FilePath);
         }
 

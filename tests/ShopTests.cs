@@ -54,7 +54,7 @@ namespace Tests
 
         static Dictionary<string, double> Saved()
         {
-            return TPObjectSerializer.Instance.DeserializeFromJson<Dictionary<string, double>>(PlayerPrefs.GetString(SavedCredits));
+            return TPObjectSerializer.Instance.DeserializeFromJson<Dictionary<string, double>>(TPDB.Instance.GetString(SavedCredits));
         }
 
         // Another start of a module over the same saved data, built as TalriDor builds it.
@@ -181,23 +181,23 @@ namespace Tests
         [Fact]
         public void StartingCreditsAreTheConfigsThenTheRemoteDefaultsThenTheSavedValues()
         {
-            string saved = PlayerPrefs.GetString(SavedCredits);
+            string saved = TPDB.Instance.GetString(SavedCredits);
             FetchRemote("DefaultCredits", "{\"playerSC\": 1234, \"gold\": 9}");
             try
             {
-                PlayerPrefs.DeleteKey(SavedCredits);
+                TPDB.Instance.DeleteKey(SavedCredits);
                 var first = StartCredits();
                 Assert.Equal(new[] { 1234d, 5d, 0d }, new[] { first.GetCreditValue(SC), first.GetCreditValue("playerLives"), first.GetCreditValue(MoreMoves) });
                 Assert.DoesNotContain("gold", first.CreditKeys);
 
-                PlayerPrefs.SetString(SavedCredits, "{\"playerSC\": 42, \"gold\": 3}");
+                TPDB.Instance.SetString(SavedCredits, "{\"playerSC\": 42, \"gold\": 3}");
                 var next = StartCredits();
                 Assert.Equal(new[] { 42d, 5d }, new[] { next.GetCreditValue(SC), next.GetCreditValue("playerLives") });
                 Assert.DoesNotContain("gold", next.CreditKeys);
             }
             finally
             {
-                PlayerPrefs.SetString(SavedCredits, saved);
+                TPDB.Instance.SetString(SavedCredits, saved);
                 FetchRemote("DefaultCredits", null);
             }
         }
@@ -213,12 +213,12 @@ namespace Tests
             Assert.True(TalriDor.Shop.BuyWithCredits(product, product.CreditPaymentMethods.First()));
             Assert.Equal(product.PurchaseCount, StartShop(out _).GetProduct(product.Name).PurchaseCount);
 
-            string saved = PlayerPrefs.GetString(SavedCounts);
-            PlayerPrefs.DeleteKey(SavedCounts);
+            string saved = TPDB.Instance.GetString(SavedCounts);
+            TPDB.Instance.DeleteKey(SavedCounts);
             var firstRun = StartShop(out _);
             Assert.Equal(TalriDor.Shop.Products.Select(p => p.Name), firstRun.Products.Select(p => p.Name));
             Assert.All(firstRun.Products, p => Assert.Equal(0, p.PurchaseCount));
-            PlayerPrefs.SetString(SavedCounts, saved);
+            TPDB.Instance.SetString(SavedCounts, saved);
             Credits.SubtractCredits(MoreMoves, 1, "test");
         }
 

@@ -6,13 +6,12 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
 using JsonFx.Json;
-using UnityEngine;
 
 namespace FendaDex.Persistence
 {
     /// <summary>
     /// The framework's serializer: JSON through System.Text.Json (public fields included), saved
-    /// in PlayerPrefs under "TPObjectSerializer/" + key. Enums are written by name. Members typed
+    /// in the TPDB under "TPObjectSerializer/" + key. Enums are written by name. Members typed
     /// object read back as plain values: string, bool, int, long or double, null,
     /// Dictionary&lt;string, object&gt; and object[].
     /// </summary>
@@ -30,20 +29,19 @@ namespace FendaDex.Persistence
         {
             key.ThrowIfNullOrEmpty(nameof(key));
 
-            PlayerPrefs.SetString(KEY_PREFIX + key, Serialize(value, typeof(T)));
-            PlayerPrefs.Save();
+            TPDB.Instance.SetString(KEY_PREFIX + key, Serialize(value, typeof(T)));
         }
 
         public T LoadAndDeserialize<T>(string key)
         {
             key.ThrowIfNullOrEmpty(nameof(key));
 
-            if (!PlayerPrefs.HasKey(KEY_PREFIX + key))
+            if (!TPDB.Instance.HasKey(KEY_PREFIX + key))
             {
                 return default(T);
             }
 
-            return DeserializeFromJson<T>(PlayerPrefs.GetString(KEY_PREFIX + key));
+            return DeserializeFromJson<T>(TPDB.Instance.GetString(KEY_PREFIX + key));
         }
 
         public string SerializeToJson(object value)

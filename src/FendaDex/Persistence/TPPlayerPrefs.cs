@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 namespace FendaDex.Persistence
 {
     /// <summary>
-    /// Typed key-value store kept in Unity's PlayerPrefs, ready before any module exists. Each
+    /// Typed key-value store kept in the TPDB, ready before any module exists. Each
     /// entry is a TPUserPrefs saved as JSON under "TPPlayerPrefs/" + id; the list of ids is kept
     /// under "TPPlayerPrefs" so that GetAllUserPrefs can list them. Values go through the
     /// TPObjectSerializer's JSON, so int, bool, double, string, DateTime, dictionaries and plain
@@ -28,7 +27,7 @@ namespace FendaDex.Persistence
                 type = (objValue == null ? typeof(T) : objValue.GetType()).ToString(),
                 value = TPObjectSerializer.Serialize(objValue, typeof(T))
             };
-            PlayerPrefs.SetString(KEY_PREFIX + id, TPObjectSerializer.Serialize(entry, typeof(TPUserPrefs)));
+            TPDB.Instance.SetString(KEY_PREFIX + id, TPObjectSerializer.Serialize(entry, typeof(TPUserPrefs)));
 
             var ids = LoadIds();
             if (!ids.Contains(id))
@@ -36,8 +35,6 @@ namespace FendaDex.Persistence
                 ids.Add(id);
                 SaveIds(ids);
             }
-
-            PlayerPrefs.Save();
         }
 
         public T Get<T>(string id, T defaultValue = default(T))
@@ -67,20 +64,18 @@ namespace FendaDex.Persistence
         {
             id.ThrowIfNullOrEmpty(nameof(id));
 
-            PlayerPrefs.DeleteKey(KEY_PREFIX + id);
+            TPDB.Instance.DeleteKey(KEY_PREFIX + id);
 
             var ids = LoadIds();
             if (ids.Remove(id))
             {
                 SaveIds(ids);
             }
-
-            PlayerPrefs.Save();
         }
 
         public bool HasKey(string id)
         {
-            return !string.IsNullOrEmpty(id) && PlayerPrefs.HasKey(KEY_PREFIX + id);
+            return !string.IsNullOrEmpty(id) && TPDB.Instance.HasKey(KEY_PREFIX + id);
         }
 
         public List<TPUserPrefs> GetAllUserPrefs()
@@ -90,22 +85,22 @@ namespace FendaDex.Persistence
 
         private static TPUserPrefs LoadEntry(string id)
         {
-            if (!PlayerPrefs.HasKey(KEY_PREFIX + id))
+            if (!TPDB.Instance.HasKey(KEY_PREFIX + id))
             {
                 return null;
             }
 
             TPUserPrefs entry;
-            TPObjectSerializer.TryDeserialize(PlayerPrefs.GetString(KEY_PREFIX + id), out entry);
+            TPObjectSerializer.TryDeserialize(TPDB.Instance.GetString(KEY_PREFIX + id), out entry);
             return entry;
         }
 
         private static List<string> LoadIds()
         {
             List<string> ids = null;
-            if (PlayerPrefs.HasKey(INDEX_KEY))
+            if (TPDB.Instance.HasKey(INDEX_KEY))
             {
-                TPObjectSerializer.TryDeserialize(PlayerPrefs.GetString(INDEX_KEY), out ids);
+                TPObjectSerializer.TryDeserialize(TPDB.Instance.GetString(INDEX_KEY), out ids);
             }
 
             return ids ?? new List<string>();
@@ -113,7 +108,7 @@ namespace FendaDex.Persistence
 
         private static void SaveIds(List<string> ids)
         {
-            PlayerPrefs.SetString(INDEX_KEY, TPObjectSerializer.Serialize(ids, typeof(List<string>)));
+            TPDB.Instance.SetString(INDEX_KEY, TPObjectSerializer.Serialize(ids, typeof(List<string>)));
         }
     }
 }
