@@ -152,25 +152,27 @@ namespace Tests
 
                 // Another device's saves hold the wallet of the first upload; this device's goes on.
                 byte[] savedDb = uploaded.Files.Single(f => f.Path == "TPDB.db").Content;
-                Func<string, double, int, byte[]> otherDevice = (id, minutes, fixtures) => encoder.Encode(new SaveFile(
-                    new SaveFileHeader { SaveId = id, UtcTimestamp = DateTime.UtcNow.AddMinutes(minutes), GameFixtureVersion = fixtures,
+                Func<string, DateTime, int, byte[]> otherDevice = (id, time, fixtures) => encoder.Encode(new SaveFile(
+                    new SaveFileHeader { SaveId = id, UtcTimestamp = time, GameFixtureVersion = fixtures,
                         TPFixtureVersion = uploaded.Header.TPFixtureVersion },
                     new[] { new SaveFile.Entry("TPDB.db", true, savedDb) }));
                 PlayerStatus.SetCurrentSC(sc + 100, "test");
 
                 // A save from a newer game is neither restored nor overwritten.
-                File.WriteAllBytes(file, otherDevice("newer-game", 5, uploaded.Header.GameFixtureVersion + 1));
+                File.WriteAllBytes(file, otherDevice("newer-game", DateTime.UtcNow.AddMinutes(5), uploaded.Header.GameFixtureVersion + 1));
                 Assert.NotNull(Settle(cloud.Sync()));
                 Assert.Equal("newer-game", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
 
                 // Another device's older save: the game keeps the local one, which goes up.
-                File.WriteAllBytes(file, otherDevice("older", -60, uploaded.Header.GameFixtureVersion));
+                File.WriteAllBytes(file, otherDevice("older", DateTime.UtcNow.AddMinutes(-60), uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual("older", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
                 Assert.Equal(sc + 100, PlayerStatus.GetCurrentSC());
 
-                // Another device's newer save: the game takes it, and the app relaunches with it.
-                File.WriteAllBytes(file, otherDevice("newer", 5, uploaded.Header.GameFixtureVersion));
+                // Another device's save made after this device's last upload, before this sync: the game takes it,
+                // and the app relaunches with it.
+                DateTime lastUpload = encoder.Decode(File.ReadAllBytes(file)).Header.UtcTimestamp;
+                File.WriteAllBytes(file, otherDevice("newer", lastUpload.AddTicks(1), uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 GameWorld.RunUntil(Scenes.FirstGameSceneIsActive, 3000);
                 Assert.Equal(sc, PlayerStatus.GetCurrentSC());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using FendaDex.CloudStorage;
 using FendaDex.SaveArchive;
@@ -12,13 +13,15 @@ namespace FendaDex.CloudSave
     /// Keeps the player's save in the cloud storage, one file per game user. Upload stores a new
     /// save of the current game; Sync compares the cloud copy with the last one this device
     /// uploaded or took: unchanged (or none) means the local game goes up, otherwise the game
-    /// decides the conflict (keep local, take the cloud copy, or cancel). The services are off
+    /// decides the conflict (keep local, take the cloud copy, or cancel), the local side dated
+    /// when the save this device last uploaded or took was made. The services are off
     /// until enabled; the switch is kept in PlayerPrefs.
     /// </summary>
     internal class CloudSaveServices : ICloudSaveServices
     {
         private const string ENABLED_KEY = "TPCloudSaveEnabled";
         private const string LAST_SYNCED_SAVE_ID_KEY_PREFIX = "TPCloudSaveLastSyncedSaveId_";
+        private const string LAST_SYNCED_TIME_KEY_PREFIX = "TPCloudSaveLastSyncedTime_";
         private const string CLOUD_SAVE_FOLDER = "cloudsave/";
         private const string CLOUD_SAVE_EXTENSION = ".tpsave";
         private const string CONTENT_TYPE = "application/zip";
@@ -166,7 +169,14 @@ namespace FendaDex.CloudSave
             }
 
             SaveFile local = saveArchive.CreateSave();
-            gameSaveManager.ResolveSaveConflict(local.Header, remote.Header)
+            // The local progress is as new as the last sync, not as this check: a save another
+            // device made since then wins.
+            var localHeader = new SaveFileHeader
+            {
+                UtcTimestamp = GetLastSyncedTime(syncUserId),
+                GameInformationText = local.Header.GameInformationText
+            };
+            gameSaveManager.ResolveSaveConflict(localHeader, remote.Header)
                 .Then(result => OnConflictResolved(promise, syncUserId, local, remote, result))
                 .Catch(exception => promise.Reject(exception))
                 .Done();
@@ -183,7 +193,7 @@ namespace FendaDex.CloudSave
                     Settle(promise, UploadSave(local, syncUserId));
                     break;
                 case CloudSaveConflictSolution.Remote:
-                    SetLastSyncedSaveId(syncUserId, remote.Header.SaveId);
+                    SetLastSynced(syncUserId, remote.Header);
                     promise.Resolve();
                     // The restore shuts the app down and relaunches it with the cloud save.
                     saveArchive.RestoreSave(remote);
@@ -203,7 +213,7 @@ namespace FendaDex.CloudSave
             cloudStorage.UploadFile(GetCloudFileName(uploadUserId), bytes, metadata)
                 .Then(storedMetadata =>
                 {
-                    SetLastSyncedSaveId(uploadUserId, saveFile.Header.SaveId);
+                    SetLastSynced(uploadUserId, saveFile.Header);
                     this.Log("Cloud save uploaded: {0}", storedMetadata);
                     promise.Resolve();
                 })
@@ -262,9 +272,20 @@ namespace FendaDex.CloudSave
             return PlayerPrefs.GetString(LAST_SYNCED_SAVE_ID_KEY_PREFIX + forUserId, string.Empty);
         }
 
-        private static void SetLastSyncedSaveId(string forUserId, string saveId)
+        /// <summary>
+        /// When the save this device last uploaded or took was made; DateTime.MinValue before the first.
+        /// </summary>
+        private static DateTime GetLastSyncedTime(string forUserId)
         {
-            PlayerPrefs.SetString(LAST_SYNCED_SAVE_ID_KEY_PREFIX + forUserId, saveId ?? string.Empty);
+            string ticks = PlayerPrefs.GetString(LAST_SYNCED_TIME_KEY_PREFIX + forUserId, "0");
+            return new DateTime(long.Parse(ticks, CultureInfo.InvariantCulture), DateTimeKind.Utc);
+        }
+
+        private static void SetLastSynced(string forUserId, SaveFileHeader header)
+        {
+            PlayerPrefs.SetString(LAST_SYNCED_SAVE_ID_KEY_PREFIX + forUserId, header.SaveId ?? string.Empty);
+            PlayerPrefs.SetString(LAST_SYNCED_TIME_KEY_PREFIX + forUserId,
+                header.UtcTimestamp.Ticks.ToString(CultureInfo.InvariantCulture));
         }
 
         #endregion
