@@ -16,7 +16,10 @@ using Match3;
 using Player;
 using RSG;
 using UnityEngine;
+using UnityEngine.UI;
 using Valroren.CityBuilding;
+using Valroren.HUD;
+using Valroren.RemoteConfig;
 using Valroren.ScreenFlow;
 using Valroren.Social;
 using Valroren.Utils;
@@ -58,23 +61,32 @@ namespace Tests
         }
 
         [Fact]
-        public void SocialFetchesFriendsAsksSendsAndClaimsLives()
+        public void FacebookConnectFromTheHudLogsInAndSocialFetchesFriendsAsksSendsAndClaimsLives()
         {
             int events = FirebaseAnalytics.LoggedEvents.Count;
             int sent = FB.SentAppRequests.Count;
             int lives = PlayerStatus.GetCurrentLives();
+            int sc = PlayerStatus.GetCurrentSC();
             FB.TestLoginResult = new AccessToken("fb-token", "fb-me");
             FB.TestFriends.Add(new FacebookTestUser("fb-ann", "Ann", null));
             FB.TestAppRequests.Add(Request("req-gift", "send", "fb-ann", "fb-me"));
             FB.TestAppRequests.Add(Request("req-ask", "askfor", "fb-ann", "fb-me"));
-            bool? loggedIn = null;
-            System.Action<FacebookLogInOutResult> onLogin = result => loggedIn = result.success;
             FacebookLivesInboxPopup inbox = null;
+            string feedback = FacebookScreenFlow.FB_CONNECT_REWARD_FEEDBACK_POPUP_ID;
             try
             {
-                FacebookManager.instance.AddLogInListener(onLogin);
-                FacebookManager.instance.Login();
-                Assert.True(loggedIn);
+                // The map HUD's Facebook button, then the reward popup's connect button: the game logs in with Facebook
+                // (game auth, tp_facebook_login, the logged user) and grants the reward.
+                HUDController.instance.GetInstantiatedElement("MapBottomHUD").transform.Find("FacebookConnectButton")
+                    .GetComponent<Button>().onClick.Invoke();
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
+                ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
+                    .connectButton.onClick.Invoke();
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback) != null && EventsSince(events, "tp_facebook_login").Any());
+                Assert.Equal("fb-me", TalriDor.Login.LoggedUser.UserId);
+                Assert.False(TalriDor.Auth.IsAnonymous());
+                Assert.Equal(sc + ValrorenEconomyRemoteConfig.GetFacebookConnectRewardRemoteConfig().scReward, PlayerStatus.GetCurrentSC());
+                ScreenManager.instance.GetShownPopup(feedback).Hide();
 
                 List<TPSocialUser> friends = null;
                 TalriDor.Social.FetchFriends(list => friends = list);
@@ -110,7 +122,6 @@ namespace Tests
             }
             finally
             {
-                FacebookManager.instance.RemoveLogInListener(onLogin);
                 if (inbox != null)
                 {
                     inbox.HidePopUp();
@@ -118,10 +129,12 @@ namespace Tests
                 FB.TestLoginResult = null;
                 FB.TestFriends.Clear();
                 FB.TestAppRequests.Clear();
-                TalriDor.Social.Logout(null);
-                GameWorld.RunUntil(() => inbox == null && !TalriDor.Social.IsLoggedIn());
+                TalriDor.Login.Logout();
+                GameWorld.RunUntil(() => inbox == null && ScreenManager.instance.GetShownPopup(feedback) == null
+                    && !TalriDor.Login.IsLoggedIntoSocial() && TalriDor.Auth.GetGameUserId() != "");
                 Engine.RunFrames(2);
                 LivesManager.instance.IncreaseLives(lives - PlayerStatus.GetCurrentLives(), "test");
+                PlayerStatus.SetCurrentSC(sc, "test");
             }
         }
 

@@ -6,8 +6,9 @@ using Match3;
 namespace Valroren.Social
 {
     /// <summary>
-    /// Facebook login for the game's screens over TalriDor.Social: Login tells every listener
-    /// the result; the first successful login date is kept.
+    /// Facebook login for the game's screens over TalriDor.Login (social login, then game auth,
+    /// cloud save and analytics): Login tells every listener the result; the first successful
+    /// login date is kept.
     /// </summary>
     public class FacebookManager : TPSingleton<FacebookManager>
     {
@@ -25,19 +26,19 @@ namespace Valroren.Social
 
         public bool IsLoggedIn()
         {
-            return TalriDor.Social.IsLoggedIn();
+            return TalriDor.Login.IsLoggedIntoSocial();
         }
 
         public void Login()
         {
-            TalriDor.Social.Login((success, loggedUser, message) =>
+            TalriDor.Login.Login((success, message, provider) =>
             {
                 if (success && PlayerStatus.GetFirstFacebookLogin() == default(DateTime))
                 {
                     PlayerStatus.SetFirstFacebookLogin();
                 }
 
-                var result = new FacebookLogInOutResult(success, message);
+                var result = new FacebookLogInOutResult(success, message, provider);
                 // A copy, as listeners remove themselves when called.
                 foreach (var listener in _logInListeners.ToArray())
                 {
