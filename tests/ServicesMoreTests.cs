@@ -16,7 +16,10 @@ using Match3;
 using Player;
 using RSG;
 using UnityEngine;
+using UnityEngine.UI;
 using Valroren.CityBuilding;
+using Valroren.HUD;
+using Valroren.RemoteConfig;
 using Valroren.ScreenFlow;
 using Valroren.Social;
 using Valroren.Utils;
@@ -58,23 +61,32 @@ namespace Tests
         }
 
         [Fact]
-        public void SocialFetchesFriendsAsksSendsAndClaimsLives()
+        public void FacebookConnectFromTheHudLogsInAndSocialFetchesFriendsAsksSendsAndClaimsLives()
         {
             int events = FirebaseAnalytics.LoggedEvents.Count;
             int sent = FB.SentAppRequests.Count;
             int lives = PlayerStatus.GetCurrentLives();
+            int sc = PlayerStatus.GetCurrentSC();
             FB.TestLoginResult = new AccessToken("fb-token", "fb-me");
             FB.TestFriends.Add(new FacebookTestUser("fb-ann", "Ann", null));
             FB.TestAppRequests.Add(Request("req-gift", "send", "fb-ann", "fb-me"));
             FB.TestAppRequests.Add(Request("req-ask", "askfor", "fb-ann", "fb-me"));
-            bool? loggedIn = null;
-            System.Action<FacebookLogInOutResult> onLogin = result => loggedIn = result.success;
             FacebookLivesInboxPopup inbox = null;
+            string feedback = FacebookScreenFlow.FB_CONNECT_REWARD_FEEDBACK_POPUP_ID;
             try
             {
-                FacebookManager.instance.AddLogInListener(onLogin);
-                FacebookManager.instance.Login();
-                Assert.True(loggedIn);
+                // The map HUD's Facebook button, then the reward popup's connect button: the game logs in with Facebook
+                // (game auth, tp_facebook_login, the logged user) and grants the reward.
+                HUDController.instance.GetInstantiatedElement("MapBottomHUD").transform.Find("FacebookConnectButton")
+                    .GetComponent<Button>().onClick.Invoke();
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
+                ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
+                    .connectButton.onClick.Invoke();
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback) != null && EventsSince(events, "tp_facebook_login").Any());
+                Assert.Equal("fb-me", TalriDor.Login.LoggedUser.UserId);
+                Assert.False(TalriDor.Auth.IsAnonymous());
+                Assert.Equal(sc + ValrorenEconomyRemoteConfig.GetFacebookConnectRewardRemoteConfig().scReward, PlayerStatus.GetCurrentSC());
+                ScreenManager.instance.GetShownPopup(feedback).Hide();
 
                 List<TPSocialUser> friends = null;
                 TalriDor.Social.FetchFriends(list => friends = list);
@@ -110,7 +122,6 @@ namespace Tests
             }
             finally
             {
-                FacebookManager.instance.RemoveLogInListener(onLogin);
                 if (inbox != null)
                 {
                     inbox.HidePopUp();
@@ -118,10 +129,12 @@ namespace Tests
                 FB.TestLoginResult = null;
                 FB.TestFriends.Clear();
                 FB.TestAppRequests.Clear();
-                TalriDor.Social.Logout(null);
-                GameWorld.RunUntil(() => inbox == null && !TalriDor.Social.IsLoggedIn());
+                TalriDor.Login.Logout();
+                GameWorld.RunUntil(() => inbox == null && ScreenManager.instance.GetShownPopup(feedback) == null
+                    && !TalriDor.Login.IsLoggedIntoSocial() && TalriDor.Auth.GetGameUserId() != "");
                 Engine.RunFrames(2);
                 LivesManager.instance.IncreaseLives(lives - PlayerStatus.GetCurrentLives(), "test");
+                PlayerStatus.SetCurrentSC(sc, "test");
             }
         }
 
@@ -131,6 +144,7 @@ namespace Tests
             string bucket = FirebaseStorage.RootFolder;
             FirebaseStorage.RootFolder = Path.Combine(Application.persistentDataPath, "cloud-" + Path.GetRandomFileName());
             byte[] db = File.ReadAllBytes(TPDB.Instance.DBPath);
+            int sc = PlayerStatus.GetCurrentSC();
             var cloud = TalriDor.CloudSave;
             bool enabled = cloud.ServicesAreEnabled;
             var encoder = new SaveFileEncoder();
@@ -149,27 +163,32 @@ namespace Tests
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual(uploaded.Header.SaveId, encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
 
-                Func<string, double, int, byte[]> otherDevice = (id, minutes, fixtures) => encoder.Encode(new SaveFile(
-                    new SaveFileHeader { SaveId = id, UtcTimestamp = DateTime.UtcNow.AddMinutes(minutes), GameFixtureVersion = fixtures,
+                // Another device's saves hold the wallet of the first upload; this device's goes on.
+                byte[] savedDb = uploaded.Files.Single(f => f.Path == "TPDB.db").Content;
+                Func<string, DateTime, int, byte[]> otherDevice = (id, time, fixtures) => encoder.Encode(new SaveFile(
+                    new SaveFileHeader { SaveId = id, UtcTimestamp = time, GameFixtureVersion = fixtures,
                         TPFixtureVersion = uploaded.Header.TPFixtureVersion },
-                    new[] { new SaveFile.Entry("TPDB.db", true, new byte[] { 42 }) }));
+                    new[] { new SaveFile.Entry("TPDB.db", true, savedDb) }));
+                PlayerStatus.SetCurrentSC(sc + 100, "test");
 
                 // A save from a newer game is neither restored nor overwritten.
-                File.WriteAllBytes(file, otherDevice("newer-game", 5, uploaded.Header.GameFixtureVersion + 1));
+                File.WriteAllBytes(file, otherDevice("newer-game", DateTime.UtcNow.AddMinutes(5), uploaded.Header.GameFixtureVersion + 1));
                 Assert.NotNull(Settle(cloud.Sync()));
                 Assert.Equal("newer-game", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
 
                 // Another device's older save: the game keeps the local one, which goes up.
-                File.WriteAllBytes(file, otherDevice("older", -60, uploaded.Header.GameFixtureVersion));
+                File.WriteAllBytes(file, otherDevice("older", DateTime.UtcNow.AddMinutes(-60), uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 Assert.NotEqual("older", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
-                Assert.Equal(db, File.ReadAllBytes(TPDB.Instance.DBPath));
+                Assert.Equal(sc + 100, PlayerStatus.GetCurrentSC());
 
-                // Another device's newer save: the game takes it, and the app relaunches with it.
-                File.WriteAllBytes(file, otherDevice("newer", 5, uploaded.Header.GameFixtureVersion));
+                // Another device's save made after this device's last upload, before this sync: the game takes it,
+                // and the app relaunches with it.
+                DateTime lastUpload = encoder.Decode(File.ReadAllBytes(file)).Header.UtcTimestamp;
+                File.WriteAllBytes(file, otherDevice("newer", lastUpload.AddTicks(1), uploaded.Header.GameFixtureVersion));
                 Assert.Null(Settle(cloud.Sync()));
                 GameWorld.RunUntil(Scenes.FirstGameSceneIsActive, 3000);
-                Assert.Equal(new byte[] { 42 }, File.ReadAllBytes(TPDB.Instance.DBPath));
+                Assert.Equal(sc, PlayerStatus.GetCurrentSC());
                 Assert.Equal("newer", encoder.Decode(File.ReadAllBytes(file)).Header.SaveId);
             }
             finally
@@ -179,6 +198,7 @@ namespace Tests
                     cloud.DisableServices();
                 }
                 File.WriteAllBytes(TPDB.Instance.DBPath, db);
+                PlayerStatus.SetCurrentSC(sc, "test");
                 FirebaseStorage.RootFolder = bucket;
             }
         }
