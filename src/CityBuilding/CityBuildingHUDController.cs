@@ -7,7 +7,7 @@ namespace CityBuilding
     /// <summary>
     /// The map's HUD: the top bar and the bottom bar. DisableHUD hides both until no screen is up
     /// and no dialog is about to play. It also starts the map's rewarded-video request, which
-    /// unlocks the video button while an ad is ready.
+    /// unlocks the video button while an ad is ready, and cancels it when the map goes.
     /// </summary>
     public class CityBuildingHUDController : TPSingleton<CityBuildingHUDController>
     {
@@ -31,6 +31,11 @@ namespace CityBuilding
         private void Start()
         {
             MapAdsManager.instance.InitRewardedAd();
+        }
+
+        private void OnDestroy()
+        {
+            MapAdsManager.instance.RemoveRewardedAd();
         }
 
         private void Update()
