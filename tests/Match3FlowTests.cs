@@ -201,7 +201,8 @@ namespace Tests
                     var bundle = WaitFor<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
                     Engine.RunFrames(5);
                     Assert.False(Shown("gameOver"));
-                    bundle.Hide();
+                    Input.SimulateKeyDown(KeyCode.Escape);
+                    GameWorld.RunUntil(() => !Shown("modularBundlePopup"));
                 }
                 WaitFor<GameOverPopup>("gameOver");
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
