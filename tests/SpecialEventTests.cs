@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FendaDex;
 using Firebase.Analytics;
@@ -6,6 +7,7 @@ using Match3;
 using ModularBundle;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Valroren;
 using Valroren.HUD;
@@ -59,6 +61,26 @@ namespace Tests
             events.CheckEvents();
             Assert.True(events.IsParallelProgressionEventRunning());
             Assert.Equal(started + 1, CountEvents("event_started"));
+        }
+
+        [Fact]
+        public void MapAccessButtonEntersTheEventMapAndItsExitButtonGoesBackToTheMap()
+        {
+            var log = new List<string>();
+            Action<LogType, string> record = (type, line) => log.Add(line);
+            Engine.LogWritten += record;
+
+            GameObject.Find("EventAccessHUDButton(Clone)").GetComponent<Button>().onClick.Invoke();
+            GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "EventMapScene");
+            Assert.True(GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION));
+
+            HUDController.instance.GetInstantiatedElement("EventExitButton").GetComponent<Button>().onClick.Invoke();
+            GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene");
+            Engine.RunFrames(2);
+            Engine.LogWritten -= record;
+            Assert.Equal(GameContext.DEFAULT, GameContextController.instance.progressionContext);
+            // The map HUD cancelled its rewarded request when it went, so the new map's request is the only one.
+            Assert.DoesNotContain(log, line => line.Contains("already has a request"));
         }
 
         [Fact]

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using FendaDex;
+using Match3;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Valroren.HUD;
 using Valroren.ScreenFlow;
 
 namespace Valroren.SpecialEvents
@@ -17,6 +21,8 @@ namespace Valroren.SpecialEvents
     {
         public const string EVENTS_RESOURCES_PATH = "SpecialEvents";
         private const string EVENT_CONFIG_ASSET = "EventConfig.asset";
+        private const string EXIT_BUTTON_ELEMENT_ID = "EventExitButton";
+        private const float SCENE_LOADING_TIME = 3f;
 
         public List<string> parallelProgressionEvents = new List<string> { "ParallelProgressionEvent" };
 
@@ -166,7 +172,36 @@ namespace Valroren.SpecialEvents
             base.Awake();
             transform.SetParent(null);
             DontDestroyOnLoad(gameObject);
+            SceneManager.sceneLoaded += OnSceneLoaded;
             CheckEvents();
+        }
+
+        /// <summary>
+        /// While the event runs, the map shows the event's access button, which enters the event
+        /// and loads the event map; there the event's exit button (one of its HUD elements) leaves
+        /// the event and loads the map.
+        /// </summary>
+        private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name == ParallelProgressionMatch3ToMap.MAP_SCENE_NAME && IsParallelProgressionEventRunning())
+            {
+                GameObject button = Instantiate(_currentParallelEventManager.dlc.GetEventMapButton(), ScreenManager.instance.GetCanvas(CanvasLayer.DEFAULT).transform);
+                button.GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    if (EnterParallelProgressionEvent())
+                    {
+                        ScreenManager.instance.LoadScene(ParallelProgressionMatch3ToMap.MAP_EVENT_SCENE_NAME, SCENE_LOADING_TIME);
+                    }
+                });
+            }
+            else if (scene.name == ParallelProgressionMatch3ToMap.MAP_EVENT_SCENE_NAME)
+            {
+                HUDController.instance.GetInstantiatedElement(EXIT_BUTTON_ELEMENT_ID).GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    ExitParallelProgressionEvent();
+                    ScreenManager.instance.LoadScene(ParallelProgressionMatch3ToMap.MAP_SCENE_NAME, SCENE_LOADING_TIME);
+                });
+            }
         }
 
         private void OnParallelEventTimeout()
