@@ -37,7 +37,7 @@ namespace TouchScript.Gestures
     {
         public event EventHandler<EventArgs> Pressed;
 
-        /// <summary>Test hook: a finger goes down at screenPosition; answers whether Pressed fired.</summary>
+        /// <summary>Test hook: a finger goes down at screenPosition and lifts; answers whether Pressed fired.</summary>
         public bool TestPress(Vector2 screenPosition)
         {
             if (!CanFire)
@@ -46,6 +46,7 @@ namespace TouchScript.Gestures
             }
             ScreenPosition = screenPosition;
             Pressed?.Invoke(this, EventArgs.Empty);
+            ScreenPosition = new Vector2(float.NaN, float.NaN);
             return true;
         }
     }
@@ -54,7 +55,7 @@ namespace TouchScript.Gestures
     {
         public event EventHandler<EventArgs> LongPressed;
 
-        /// <summary>Test hook: a finger is held at screenPosition long enough; answers whether LongPressed fired.</summary>
+        /// <summary>Test hook: a finger is held at screenPosition long enough and lifts; answers whether LongPressed fired.</summary>
         public bool TestLongPress(Vector2 screenPosition)
         {
             if (!CanFire)
@@ -63,6 +64,7 @@ namespace TouchScript.Gestures
             }
             ScreenPosition = screenPosition;
             LongPressed?.Invoke(this, EventArgs.Empty);
+            ScreenPosition = new Vector2(float.NaN, float.NaN);
             return true;
         }
     }
