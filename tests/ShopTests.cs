@@ -363,28 +363,28 @@ namespace Tests
             GameWorld.RunUntil(() => popup.IsShown);
             popup.closeButton.onClick.Invoke();
 
-            Assert.Equal("$0.99", prices["sc_pack_1"]);
+            Assert.Equal(new[] { "$0.99", "$4.99" }, new[] { prices["sc_pack_1"], prices["sc_pack_2"] });
             Assert.Equal("80 playerSC", prices["booster_more_moves"]);
             Assert.DoesNotContain("bundle_starter_offer", prices.Keys);
             GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(ShopScreenFlow.SHOP_POPUP_ID) == null);
         }
 
         [Fact]
-        public void RestoringPurchasesIsRejectedWhereTheStoreCannotRestore()
+        public void RestoringPurchasesIsRejectedWhereTheStoreCannotRestoreAndResolvesWithNothingToRestore()
         {
-            var rejected = new List<string>();
-            TalriDor.Shop.RestorePurchases().Catch(e => rejected.Add("google"));
+            var answers = new List<string>();
+            TalriDor.Shop.RestorePurchases().Catch(e => answers.Add("google rejected"));
 
             var buildInfo = TPBuildInfo.GetBuildInfo();
             buildInfo.store = "apple";
             var apple = StartShop(out _);
             buildInfo.store = "google";
-            apple.RestorePurchases().Catch(e => rejected.Add("apple before the store is ready"));
+            apple.RestorePurchases().Catch(e => answers.Add("apple before the store is ready rejected"));
             Engine.Frame();
-            apple.RestorePurchases().Catch(e => rejected.Add("apple, nothing to restore"));
+            apple.RestorePurchases().Then(() => answers.Add("apple, nothing to restore, restored"));
 
-            GameWorld.RunUntil(() => rejected.Count == 3);
-            Assert.Equal(new[] { "google", "apple before the store is ready", "apple, nothing to restore" }, rejected);
+            GameWorld.RunUntil(() => answers.Count == 3);
+            Assert.Equal(new[] { "google rejected", "apple before the store is ready rejected", "apple, nothing to restore, restored" }, answers);
         }
 
         [Fact]

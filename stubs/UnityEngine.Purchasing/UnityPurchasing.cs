@@ -1,8 +1,11 @@
-// Stand-in for Unity Purchasing (UnityEngine.Purchasing): an UNPAID store (every purchase declined) with a test-only approval hook.
+// Stand-in for Unity Purchasing (UnityEngine.Purchasing): an UNPAID store (every purchase declined) with a test-only approval hook;
+// the prices come from its price list, prices.json beside it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine.Purchasing.Extension;
 
 namespace UnityEngine.Purchasing
@@ -46,8 +49,24 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             var definition = new ProductDefinition(id, storeIDs.StoreSpecificId(storeName) ?? id, type);
-            products.Add(new Product(definition, new ProductMetadata("$0.99", 0.99m, "USD")));
+            products.Add(new Product(definition, PriceOf(definition.storeSpecificId)));
             return this;
+        }
+
+        /// <summary>The store's price of a product from the price list (by store-specific id:
+        /// {localizedPriceString, localizedPrice, isoCurrencyCode}); a product it does not list has no price.</summary>
+        static ProductMetadata PriceOf(string storeSpecificId)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "UnityEngine.Purchasing", "prices.json");
+            using (var list = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                if (!list.RootElement.TryGetProperty(storeSpecificId, out var price))
+                {
+                    return new ProductMetadata(string.Empty, 0m, string.Empty);
+                }
+                return new ProductMetadata(price.GetProperty("localizedPriceString").GetString(),
+                    price.GetProperty("localizedPrice").GetDecimal(), price.GetProperty("isoCurrencyCode").GetString());
+            }
         }
     }
 
@@ -191,18 +210,17 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>On the next frame re-delivers through ProcessPurchase each one-time (non-consumable) product
-        /// this store holds as bought (only purchases a test approved), then answers true, or false when it
-        /// holds none to restore.</summary>
+        /// this store holds as bought (only purchases a test approved), then answers true: the restore finished,
+        /// also when there was nothing to restore.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
             Engine.Post(() =>
             {
-                var owned = listed.Where(p => p.definition.type == ProductType.NonConsumable && p.hasReceipt).ToList();
-                foreach (var product in owned)
+                foreach (var product in listed.Where(p => p.definition.type == ProductType.NonConsumable && p.hasReceipt))
                 {
                     listener.ProcessPurchase(new PurchaseEventArgs(product));
                 }
-                callback(owned.Count > 0);
+                callback(true);
             });
         }
     }
