@@ -278,7 +278,7 @@ namespace Tests
             try
             {
                 status.wonMatch3Stage = true;
-                // A win moves the stage index on by one (not clamped to the shipped stages).
+                // Back from winning the first rating stage: a win moves the stage index on by one.
                 ProgressionController.UpdateCurrentStageIndex(Match3Constants.ratingStages[0] + 1 - stage);
                 SceneManager.LoadScene("MapScene");
                 WaitShown<TPScreenBase>("ratingPopup");

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using FendaDex;
+using Firebase.Analytics;
 using Match3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -213,11 +214,19 @@ namespace Tests
         {
             using (new SavedState())
             {
-                // The last life: the "EndGameScreen" interstitial, then the map.
+                // The last life at stage 12, past the tutorial stages: the "EndGameScreen" interstitial is asked
+                // for with its tutorial criterion met (the clock criteria decide the rest), then the map.
                 SetLives(1);
+                PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, 12);
+                int mark = FirebaseAnalytics.LoggedEvents.Count;
                 EnterLevel();
+                Assert.Equal(12, Level.stageConfig.id);
                 Level.ShuffleGameOver();
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
+                var asked = FirebaseAnalytics.LoggedEvents.Skip(mark).Where(e => e.Key.StartsWith("tp_ads_impression") &&
+                    e.Value.TryGetValue("game_location", out var at) && (string)at == "EndGameScreen").ToList();
+                Assert.NotEmpty(asked);
+                Assert.DoesNotContain(asked, e => e.Value.TryGetValue("game_criteria", out var met) && (string)met == "false");
                 Assert.Equal(0, PlayerStatus.GetCurrentLives());
                 Assert.True(TPSingleton<PlayerStatus>.Instance.LostAllLives);
 

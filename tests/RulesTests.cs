@@ -125,12 +125,12 @@ namespace Tests
             var inGame = BoosterInfo.InGameBoosters.RAINBOW;
             bool preLocked = PlayerStatus.IsBoosterLocked(pre), inLocked = PlayerStatus.IsBoosterLocked(inGame);
             int preAmount = PlayerStatus.GetPreGameBoosterAmount(pre), inAmount = PlayerStatus.GetInGameBoosterAmount(inGame);
-            Remote(("BoosterRemoteConfigNew", "{\"unlockPreGameMoreMoves\": 99, \"unlockPreGameLineArea\": 3, \"unlockPreGameRainbow\": 99, " +
-                "\"unlockPreGameDoubleLine\": 99, \"unlockPreGameDoubleArea\": 99, \"unlockPreGameRainbowArea\": 99, " +
-                "\"unlockInGamePopsicle\": 99, \"unlockInGamePopsicleLine\": 99, \"unlockInGameRainbow\": 4}"));
+            // The shipped unlock stages: the line-area pre-game booster at 12, the in-game rainbow at 14.
+            var unlocks = ValrorenEconomyRemoteConfig.GetBoosterRemoteConfig();
+            Assert.Equal(new[] { 12, 14 }, new[] { unlocks.unlockPreGameLineArea, unlocks.unlockInGameRainbow });
             try
             {
-                ProgressionController.SetCurrentStageIndex(2);
+                ProgressionController.SetCurrentStageIndex(11);
                 PlayerStatus.LockBooster(pre);
                 PlayerStatus.LockBooster(inGame);
                 PlayerStatus.UnlockBoosters();
@@ -141,10 +141,10 @@ namespace Tests
                 Assert.False(PlayerStatus.IsBoosterLocked(pre));
                 Assert.Equal(preAmount + 3, PlayerStatus.GetPreGameBoosterAmount(pre));
                 Assert.True(PlayerStatus.IsBoosterLocked(inGame));
+                Assert.False(PlayerStatus.GetPlayerFinishedMatch3());
             }
             finally
             {
-                Remote(("BoosterRemoteConfigNew", null));
                 ProgressionController.SetCurrentStageIndex(stage);
                 if (preLocked) PlayerStatus.LockBooster(pre); else PlayerStatus.UnlockBooster(pre);
                 if (inLocked) PlayerStatus.LockBooster(inGame); else PlayerStatus.UnlockBooster(inGame);
@@ -192,7 +192,7 @@ namespace Tests
             int stored = PlayerStatus.GetCurrentStageIndex(), index = 2;
             ProgressionController.SetCurrentStageIndex(index);
             var shipped = progression.progressionConfig.stages;
-            Assert.Equal(5, progression.GetTotalNumberOfStages());
+            Assert.Equal(28, progression.GetTotalNumberOfStages());
             Assert.Same(shipped[index - 1], ProgressionController.GetCurrentStage(out int current));
             Assert.Equal(index, current);
             var changes = new List<int>();
@@ -434,7 +434,7 @@ namespace Tests
         public void RemoteConfigReadersGiveTheShippedDefaultOrTheRemoteValue()
         {
             Assert.Equal(new[] { 90f, 30f }, new[] { ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().refillPrice, ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().lifeRefillTime });
-            Assert.Equal(5, ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig().lastStageOfMatch3);
+            Assert.Equal(28, ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig().lastStageOfMatch3);
             Assert.Empty(ProgressionRemoteConfig.instance.progression);
             Assert.Empty(MissionRemoteConfig.instance.missionValues);
             Assert.Equal(new[] { 3d, 50d }, new[] { MoreMovesSpecialOfferRemoteConfig.instance.numberOfTries, MoreMovesSpecialOfferRemoteConfig.instance.discountPercentage });
