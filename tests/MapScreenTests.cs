@@ -141,6 +141,9 @@ namespace Tests
                 PlayerStatus.SetCurrentSC(price + 7, "test");
                 Press("TopBar", "Lives");
                 var refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                Engine.RunFrames(40);
+                Assert.Equal("Out of lives", refill.titleText.text);
+                Assert.Matches(@"^Next life in \d\d:\d\d$", refill.descriptionText.text);
                 refill.TryRefillLives();
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Equal(5, PlayerStatus.GetCurrentLives());
@@ -227,6 +230,7 @@ namespace Tests
                 PlayerStatus.SetCurrentShells(42, "test");
                 SetLives(5);
                 Engine.RunFrames(3);
+                Assert.Equal("FULL", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
                 Assert.Equal("1 234", Hud("TopBar", "SC/Count").GetComponent<Text>().text);
                 Assert.Equal("42", Hud("TopBar", "Shells/Count").GetComponent<Text>().text);
                 Assert.Equal("5", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);

@@ -153,6 +153,7 @@ namespace Tests
 
                 Assert.Equal(1, PlayerPrefs.GetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, 0));
                 Assert.Equal(1, ScreenManager.instance.GetShownConfigs().Count(c => c.screenId == "match3Tutorial"));
+                Assert.Equal("Match three", ScreenManager.instance.GetShownPopup<Match3TutorialPopup>("match3Tutorial").titleText.text);
                 CloseTutorial();
                 Engine.RunFrames(5);
                 Assert.False(Shown("match3Tutorial"));

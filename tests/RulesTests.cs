@@ -158,21 +158,18 @@ namespace Tests
         {
             string language = LocalizationManager.CurrentLanguage;
             string storedKey = PlayerPrefs.GetString("playerPronounLocaleKey", ""), storedName = PlayerPrefs.GetString("playerName", "");
-            LocalizationManager.GlobalSource.AddTerm("input_name_title_1", "English", "Captain");
-            LocalizationManager.GlobalSource.AddTerm("input_name_title_1", "Korean", "선장");
-            LocalizationManager.GlobalSource.AddTerm(PlayerStatus.JUST_PRONOUN_LOCALE_KEY, "English", "Just my name");
-            LocalizationManager.GlobalSource.AddTerm(PlayerStatus.JUST_PRONOUN_LOCALE_KEY, "Korean", "이름만");
             try
             {
+                // The shipped terms: Korean puts the name first.
                 LocalizationManager.CurrentLanguage = "Korean";
                 PlayerStatus.SetPlayerName("input_name_title_1", "Mina");
 
                 var setup = FirebaseAnalytics.LoggedEvents.Last(e => e.Key == "user_setup").Value;
-                Assert.Equal(new object[] { "Captain", "Mina" }, new[] { setup["title"], setup["name"] });
+                Assert.Equal(new object[] { "Mr.", "Mina" }, new[] { setup["title"], setup["name"] });
                 Assert.Equal("Korean", LocalizationManager.CurrentLanguage);
-                Assert.Equal("Mina선장", PlayerStatus.GetPlayerName());
-                LocalizationManager.CurrentLanguage = "English";
-                Assert.Equal("Captain Mina", PlayerStatus.GetPlayerName());
+                Assert.Equal("Mina씨", PlayerStatus.GetPlayerName());
+                LocalizationManager.CurrentLanguage = "French";
+                Assert.Equal("M. Mina", PlayerStatus.GetPlayerName());
 
                 PlayerStatus.SetPlayerName(PlayerStatus.JUST_PRONOUN_LOCALE_KEY, "Mina");
                 Assert.Equal("Mina", PlayerStatus.GetPlayerName());

@@ -137,8 +137,10 @@ namespace Tests
             Assert.NotNull(popup);
             Engine.RunFrames(90);
             Assert.NotNull(popup.bundleTheme);
-            Assert.False(string.IsNullOrEmpty(popup.originalPriceText.text));
-            Assert.False(string.IsNullOrEmpty(popup.newPriceText.text));
+            // The offer's title term in the player's language; the store's prices of the plain bundle and of the cheaper offer.
+            Assert.NotEqual(bundles.GetActiveOffer().bundle.titleLocaleKey, popup.headerTitleText.text);
+            Func<Text, decimal> price = text => decimal.Parse(text.text.TrimStart('$'), System.Globalization.CultureInfo.InvariantCulture);
+            Assert.True(price(popup.originalPriceText) > price(popup.newPriceText));
             Assert.False(string.IsNullOrEmpty(popup.timerValue.text));
             HUDElement hudButton = HUDController.instance.GetInstantiatedElement(ModularBundleManager.HUD_BUTTON_ELEMENT_ID);
             Assert.True(hudButton != null && hudButton.gameObject.activeSelf);
@@ -147,6 +149,7 @@ namespace Tests
             GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID) != null);
             GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) == null);
             Assert.Equal(sc, PlayerStatus.GetCurrentSC());
+            Assert.Equal("Purchase failed", screens.GetShownPopup<ModularBundleFeedbackPopup>(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID).titleLocalize.GetComponent<Text>().text);
             screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_FEEDBACK_POPUP_ID).Hide();
             GameWorld.RunUntil(() => screens.GetShownPopup(MapScreenFlowController.MODULAR_BUNDLE_POPUP_ID) != null);
 
