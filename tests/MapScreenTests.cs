@@ -141,6 +141,9 @@ namespace Tests
                 PlayerStatus.SetCurrentSC(price + 7, "test");
                 Press("TopBar", "Lives");
                 var refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                Engine.RunFrames(40);
+                Assert.Equal("Out of lives", refill.titleText.text);
+                Assert.Matches(@"^Next life in \d\d:\d\d$", refill.descriptionText.text);
                 Action<string> press = button => refill.transform.Find("RefillLayout/" + button).GetComponent<Button>().onClick.Invoke();
                 press("RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
@@ -228,6 +231,7 @@ namespace Tests
                 PlayerStatus.SetCurrentShells(42, "test");
                 SetLives(5);
                 Engine.RunFrames(3);
+                Assert.Equal("FULL", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
                 Assert.Equal("1 234", Hud("TopBar", "SC/Count").GetComponent<Text>().text);
                 Assert.Equal("42", Hud("TopBar", "Shells/Count").GetComponent<Text>().text);
                 Assert.Equal("5", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
@@ -279,7 +283,7 @@ namespace Tests
             try
             {
                 status.wonMatch3Stage = true;
-                // A win moves the stage index on by one (not clamped to the shipped stages).
+                // Back from winning the first rating stage: a win moves the stage index on by one.
                 ProgressionController.UpdateCurrentStageIndex(Match3Constants.ratingStages[0] + 1 - stage);
                 SceneManager.LoadScene("MapScene");
                 WaitShown<TPScreenBase>("ratingPopup");
