@@ -82,10 +82,12 @@ namespace Tests
                 GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
                 ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
                     .connectButton.onClick.Invoke();
-                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback) != null && EventsSince(events, "tp_facebook_login").Any());
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback)?.IsShown == true && EventsSince(events, "tp_facebook_login").Any());
                 Assert.Equal("fb-me", TalriDor.Login.LoggedUser.UserId);
                 Assert.False(TalriDor.Auth.IsAnonymous());
                 Assert.Equal(sc + ValrorenEconomyRemoteConfig.GetFacebookConnectRewardRemoteConfig().scReward, PlayerStatus.GetCurrentSC());
+                Assert.Contains(ValrorenEconomyRemoteConfig.GetFacebookConnectRewardRemoteConfig().scReward + " coins",
+                    ScreenManager.instance.GetShownPopup(feedback).GetComponentInChildren<Text>().text);
                 ScreenManager.instance.GetShownPopup(feedback).Hide();
 
                 List<TPSocialUser> friends = null;

@@ -164,6 +164,7 @@ namespace Tests
             Func<Text, decimal> price = text => decimal.Parse(text.text.TrimStart('$'), System.Globalization.CultureInfo.InvariantCulture);
             Assert.True(price(popup.originalPriceText) > price(popup.newPriceText));
             Assert.False(string.IsNullOrEmpty(popup.timerValue.text));
+            Assert.Equal(bundles.GetActiveOffer().bundle.discountAmount + "% OFF", popup.discountText.text);
             HUDElement hudButton = HUDController.instance.GetInstantiatedElement(ModularBundleManager.HUD_BUTTON_ELEMENT_ID);
             Assert.True(hudButton != null && hudButton.gameObject.activeSelf);
 
