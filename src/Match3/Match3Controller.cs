@@ -30,13 +30,6 @@ namespace Match3
         /// </summary>
         public IMatch3EndGameWin endGameWinStrategy;
 
-        /// <summary>
-        /// Raised after a win is committed; each handler gets the continuation that finishes the
-        /// win (bonus, reward, OnEndGameWin) and must call it once, e.g. when the goals-completed
-        /// banner hides. Without a handler the win finishes at once.
-        /// </summary>
-        public event Action<Action> OnGoalsCompleted;
-
         public event Action OnEndGameWin;
 
         public event Action OnGameOverByShuffle;
@@ -61,17 +54,11 @@ namespace Match3
 
         private TPAudioHandle _bgmHandle;
 
-        private bool _winFinished;
-
         void Awake()
         {
             instance = this;
             IsTouchEnabled = true;
             IsBGMLooping = true;
-            if (stageConfig != null)
-            {
-                SetStage(stageConfig);
-            }
         }
 
         void Start()
@@ -107,7 +94,6 @@ namespace Match3
             CoinsCounter = 0;
             IsGameOver = false;
             IsWon = false;
-            _winFinished = false;
             GoalsManager.instance.SetGoals(stage);
         }
 
@@ -229,8 +215,9 @@ namespace Match3
         }
 
         /// <summary>
-        /// The goals are met: the win is committed, then presented (OnGoalsCompleted), then
-        /// finished with the bonus, the coins credited and OnEndGameWin.
+        /// The goals are met: the win is committed, then presented by the goals-completed banner,
+        /// then finished when it hides (without the screen flow at once) with the bonus, the coins
+        /// credited and OnEndGameWin.
         /// </summary>
         public void Win()
         {
@@ -247,9 +234,9 @@ namespace Match3
                 endGameWinStrategy.CommitStageClear();
             }
 
-            if (OnGoalsCompleted != null)
+            if (Match3ScreenFlowController.instance != null)
             {
-                OnGoalsCompleted(FinishWin);
+                Match3ScreenFlowController.instance.ShowGoalsCompletedBanner(FinishWin);
             }
             else
             {
@@ -273,17 +260,11 @@ namespace Match3
         }
 
         /// <summary>
-        /// Runs once: the bonus still owed, the remote end-game coins, the coins credited to the
-        /// player, then OnEndGameWin.
+        /// The bonus still owed, the remote end-game coins, the coins credited to the player, then
+        /// OnEndGameWin.
         /// </summary>
         private void FinishWin()
         {
-            if (_winFinished)
-            {
-                return;
-            }
-
-            _winFinished = true;
             PlayBonusLoop();
             global::Match3RemoteConfig config = ValrorenEconomyRemoteConfig.GetMatch3RemoteConfig();
             if (config != null)

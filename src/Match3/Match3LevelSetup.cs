@@ -9,8 +9,7 @@ namespace Match3
     /// Starts the level of the Match3 scene, beside Match3Controller and
     /// Match3ScreenFlowController: in Awake it picks the stage (the PlayerPrefs "currentStage"
     /// test override, else the progression's current stage), counts the try, resets the level's
-    /// statistics, picks what a win commits for the game context and has the win presented by the
-    /// goals-completed banner.
+    /// statistics and picks what a win commits for the game context.
     /// </summary>
     public class Match3LevelSetup : MonoBehaviour
     {
@@ -29,40 +28,27 @@ namespace Match3
 
             controller.SetStage(LoadStage());
             controller.endGameWinStrategy = CreateEndGameWin();
-            controller.OnGoalsCompleted += PresentGoalsCompleted;
 
             PlayerStatus.IncrementNumberOfTimesOnActualLevel();
             Match3Statistics.Instance.Reset();
         }
 
-        void OnDestroy()
-        {
-            if (Match3Controller.instance != null)
-            {
-                Match3Controller.instance.OnGoalsCompleted -= PresentGoalsCompleted;
-            }
-        }
-
         private StageConfig LoadStage()
         {
-            StageConfig stage = null;
-            int index;
             string stageOverride = PlayerPrefs.GetString(CURRENT_STAGE_OVERRIDE_KEY, string.Empty);
             if (!string.IsNullOrEmpty(stageOverride))
             {
-                stage = Resources.Load<StageConfig>(TEST_STAGES_PATH + stageOverride);
-                if (stage == null)
+                StageConfig testStage = Resources.Load<StageConfig>(TEST_STAGES_PATH + stageOverride);
+                if (testStage != null)
                 {
-                    FenleLix.LogWarning("Match3LevelSetup: no test stage " + stageOverride + ", playing the current stage");
+                    return testStage;
                 }
+
+                FenleLix.LogWarning("Match3LevelSetup: no test stage " + stageOverride + ", playing the current stage");
             }
 
-            StageConfig currentStage = ProgressionController.GetCurrentStage(out index);
-            if (stage == null)
-            {
-                stage = currentStage;
-            }
-
+            int index;
+            StageConfig stage = ProgressionController.GetCurrentStage(out index);
             if (stage == null)
             {
                 FenleLix.LogError("Match3LevelSetup: no stage at index " + index);
@@ -72,41 +58,17 @@ namespace Match3
         }
 
         /// <summary>
-        /// As Match3ScreenFlowController's strategies: each active context overwrites the choice,
-        /// so the last active one in enum order wins.
+        /// The event's levels commit the shared steps only; every other context also gives the
+        /// stage's shell.
         /// </summary>
         private static IMatch3EndGameWin CreateEndGameWin()
         {
-            IMatch3EndGameWin endGameWin = new DefaultEndGameWin();
-            foreach (GameContext gameContext in System.Enum.GetValues(typeof(GameContext)))
+            if (GameContextController.instance.IsContextActive(GameContext.EVENT_PARALLEL_PROGRESSION))
             {
-                if (GameContextController.instance.IsContextActive(gameContext))
-                {
-                    switch (gameContext)
-                    {
-                        case GameContext.EVENT_PARALLEL_PROGRESSION:
-                            endGameWin = new StrategyEndGameWin();
-                            break;
-                        default:
-                            endGameWin = new DefaultEndGameWin();
-                            break;
-                    }
-                }
+                return new StrategyEndGameWin();
             }
 
-            return endGameWin;
-        }
-
-        private static void PresentGoalsCompleted(System.Action finishWin)
-        {
-            if (Match3ScreenFlowController.instance != null)
-            {
-                Match3ScreenFlowController.instance.ShowGoalsCompletedBanner(finishWin);
-            }
-            else
-            {
-                finishWin();
-            }
+            return new DefaultEndGameWin();
         }
     }
 }
