@@ -42,7 +42,7 @@ namespace ModularBundle
         /// </summary>
         public bool HasExistentOffer()
         {
-            return _activeOffer != null && _activeOffer.HasStarted() && GetTimeSpanForCurrentOffer().Ticks > 0;
+            return GetTimeSpanForCurrentOffer().Ticks > 0;
         }
 
         /// <summary>
@@ -148,11 +148,7 @@ namespace ModularBundle
         /// </summary>
         public TimeSpan GetTimeSpanForCurrentOffer()
         {
-            if (_activeOffer == null || !_activeOffer.HasStarted())
-            {
-                return TimeSpan.Zero;
-            }
-            return _activeOffer.EndTime - DateTime.Now;
+            return AlreadyShowedActiveOffer() ? _activeOffer.EndTime - DateTime.Now : TimeSpan.Zero;
         }
 
         /// <summary>

@@ -193,65 +193,22 @@ namespace Valroren.SpecialEvents
         /// </summary>
         public static ParallelProgressionEventData GetEventData(string eventId)
         {
-            SavedEvent saved;
-            if (string.IsNullOrEmpty(eventId) || !TPPlayerPrefs.Instance.TryGet(EVENT_KEY_PREFIX + eventId, out saved) || saved == null)
-            {
-                return null;
-            }
-            return saved.ToData();
+            return string.IsNullOrEmpty(eventId) ? null : TPPlayerPrefs.Instance.Get<SavedEvent>(EVENT_KEY_PREFIX + eventId);
         }
 
         private static void Save(ParallelProgressionEventData data)
         {
-            TPPlayerPrefs.Instance.Set(EVENT_KEY_PREFIX + data.ID, SavedEvent.FromData(data));
+            TPPlayerPrefs.Instance.Set(EVENT_KEY_PREFIX + data.ID, data);
         }
 
         /// <summary>
-        /// The saved form of ParallelProgressionEventData, which has no parameterless constructor.
+        /// ParallelProgressionEventData as read back from the save: the serializer needs a
+        /// parameterless constructor, which ParallelProgressionEventData has not.
         /// </summary>
-        private class SavedEvent
+        private class SavedEvent : ParallelProgressionEventData
         {
-            public string ID;
-            public int TotalStages;
-            public int CurrentStage;
-            public int FurthestStage;
-            public bool ShouldReset;
-            public bool PlayerAccessed;
-            public bool PlayerWon;
-            public int RepeatedTimes;
-            public bool IsEventOver;
-            public bool WonLastStage;
-
-            public static SavedEvent FromData(ParallelProgressionEventData data)
+            public SavedEvent() : base(null, 0)
             {
-                return new SavedEvent
-                {
-                    ID = data.ID,
-                    TotalStages = data.TotalStages,
-                    CurrentStage = data.CurrentStage,
-                    FurthestStage = data.FurthestStage,
-                    ShouldReset = data.ShouldReset,
-                    PlayerAccessed = data.PlayerAccessed,
-                    PlayerWon = data.PlayerWon,
-                    RepeatedTimes = data.RepeatedTimes,
-                    IsEventOver = data.IsEventOver,
-                    WonLastStage = data.WonLastStage
-                };
-            }
-
-            public ParallelProgressionEventData ToData()
-            {
-                return new ParallelProgressionEventData(ID, TotalStages)
-                {
-                    CurrentStage = CurrentStage,
-                    FurthestStage = FurthestStage,
-                    ShouldReset = ShouldReset,
-                    PlayerAccessed = PlayerAccessed,
-                    PlayerWon = PlayerWon,
-                    RepeatedTimes = RepeatedTimes,
-                    IsEventOver = IsEventOver,
-                    WonLastStage = WonLastStage
-                };
             }
         }
     }
