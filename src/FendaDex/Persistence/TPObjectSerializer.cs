@@ -36,11 +36,7 @@ namespace FendaDex.Persistence
         {
             key.ThrowIfNullOrEmpty(nameof(key));
 
-            if (!TPDB.Instance.HasKey(KEY_PREFIX + key))
-            {
-                return default(T);
-            }
-
+            // A missing key reads as null, which deserializes to default(T).
             return DeserializeFromJson<T>(TPDB.Instance.GetString(KEY_PREFIX + key));
         }
 

@@ -85,11 +85,7 @@ namespace FendaDex.Persistence
 
         private static TPUserPrefs LoadEntry(string id)
         {
-            if (!TPDB.Instance.HasKey(KEY_PREFIX + id))
-            {
-                return null;
-            }
-
+            // A missing key reads as null, for which TryDeserialize leaves the entry null.
             TPUserPrefs entry;
             TPObjectSerializer.TryDeserialize(TPDB.Instance.GetString(KEY_PREFIX + id), out entry);
             return entry;
@@ -97,12 +93,8 @@ namespace FendaDex.Persistence
 
         private static List<string> LoadIds()
         {
-            List<string> ids = null;
-            if (TPDB.Instance.HasKey(INDEX_KEY))
-            {
-                TPObjectSerializer.TryDeserialize(TPDB.Instance.GetString(INDEX_KEY), out ids);
-            }
-
+            List<string> ids;
+            TPObjectSerializer.TryDeserialize(TPDB.Instance.GetString(INDEX_KEY), out ids);
             return ids ?? new List<string>();
         }
 
