@@ -97,23 +97,12 @@ namespace Tests
             started.Remove(ads);
         }
 
-        static int EventMark()
-        {
-            lock (FirebaseAnalytics.LoggedEvents)
-            {
-                return FirebaseAnalytics.LoggedEvents.Count;
-            }
-        }
-
         /// <summary>The parameters of each event of that name logged since the mark, values as text.</summary>
         static List<Dictionary<string, string>> Events(int mark, string name)
         {
-            lock (FirebaseAnalytics.LoggedEvents)
-            {
-                return FirebaseAnalytics.LoggedEvents.Skip(mark).Where(e => e.Key == name)
-                    .Select(e => e.Value.ToDictionary(p => p.Key, p => Convert.ToString(p.Value, CultureInfo.InvariantCulture)))
-                    .ToList();
-            }
+            return GameWorld.Events(name, mark)
+                .Select(e => e.ToDictionary(p => p.Key, p => Convert.ToString(p.Value, CultureInfo.InvariantCulture)))
+                .ToList();
         }
 
         /// <summary>How many loads of that network at that location completed since the mark.</summary>
@@ -169,9 +158,9 @@ namespace Tests
         /// <summary>Waits until the popup is up (shown, its buttons wired) and returns it.</summary>
         static T WaitForPopup<T>(string screenId) where T : TPScreenBase
         {
-            Func<T> popup = () => ScreenManager.instance.GetShownPopup<T>(screenId);
-            GameWorld.RunUntil(() => popup() != null && popup().IsShown);
-            return popup();
+            T popup = GameWorld.WaitForPopup<T>(screenId);
+            GameWorld.RunUntil(() => popup.IsShown);
+            return popup;
         }
 
         /// <summary>Closes the popup with its close button and waits until it is gone.</summary>
@@ -189,13 +178,6 @@ namespace Tests
             WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).acceptButton.onClick.Invoke();
         }
 
-        static void SetRewardedVideosClosedEarly(bool closedEarly)
-        {
-            IronSource.SimulateNoReward = closedEarly;
-            Vungle.SimulateNoReward = closedEarly;
-            RewardedVideoAd.SimulateNoReward = closedEarly;
-        }
-
         const string ConfigWithDefaults = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-defaults""},
             ""networks"": [{""name"": ""dummy"", ""type"": [""interstitial""], ""interstitialWeight"": 1}], ""types"": {}}}";
 
@@ -204,7 +186,7 @@ namespace Tests
         {
             string savedCache = File.ReadAllText(CacheFile);
             int requests = GameServer.Requests.Count;
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             try
             {
                 TPAds fetched = StartAds(ConfigWithDefaults);
@@ -225,7 +207,7 @@ namespace Tests
                 Assert.Equal(new[] { "defaultScreen", "false", "true" }, new[] { denied["tadlocation"], denied["time_to_first_ad"], denied["cut_off"] });
 
                 // No answer from the server: the cached copy serves.
-                mark = EventMark();
+                mark = GameWorld.EventCount;
                 TPAds cached = StartAds(null);
                 config = Events(mark, "tp_ads_config").Single();
                 Assert.Equal(new[] { "ads-tests-defaults", "cached", "connection_error" },
@@ -247,7 +229,7 @@ namespace Tests
                 Assert.Equal(requests, GameServer.Requests.Count);
 
                 // A body that is no JSON counts as no answer: the module still starts, from the cache.
-                mark = EventMark();
+                mark = GameWorld.EventCount;
                 StartAds(@"{""ads_json"": {""configs"": ");
                 config = Events(mark, "tp_ads_config").Single();
                 Assert.Equal(new[] { "ads-tests-defaults", "cached", "invalid_json_error" },
@@ -273,7 +255,7 @@ namespace Tests
             var endGame = new AdLocation("EndGameScreen");
             int stage = PlayerStatus.GetCurrentStageIndex();
             int closed = 0;
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             Func<string, string> denied = criterion => Events(mark, "tp_ads_impression_denied").Last()[criterion];
             Action waitPastCutOff = () =>
             {
@@ -331,14 +313,14 @@ namespace Tests
             int chapter = PlayerStatus.GetCurrentChapter();
             int coins = PlayerStatus.GetCurrentSC();
             int frameRate = Application.targetFrameRate;
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             try
             {
                 // Map videos come after the first chapter: the map's "MapHudButton" request (made
                 // when the map opens) turns ready and unlocks the button.
                 PlayerStatus.SetCurrentChapter(1);
                 MapAdsManager.instance.InitRewardedAd();
-                SetRewardedVideosClosedEarly(true);
+                GameWorld.SetRewardedVideosClosedEarly(true);
                 GameWorld.RunUntil(() => videoButton.activeSelf);
 
                 WatchMapVideo(videoButton);
@@ -351,7 +333,7 @@ namespace Tests
 
                 // A new request follows; an ad watched to the end pays its coins and starts the
                 // cooldown that locks the button.
-                SetRewardedVideosClosedEarly(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 GameWorld.RunUntil(() => videoButton.activeSelf);
                 WatchMapVideo(videoButton);
                 var reward = WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
@@ -377,7 +359,7 @@ namespace Tests
             }
             finally
             {
-                SetRewardedVideosClosedEarly(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 PlayerStatus.SetCurrentSC(coins, "AdsTests");
                 TalriDor.Clocks.RemoveClock(RewardedCriteria.MAP_AD_TIMER_KEY);
                 PlayerStatus.SetCurrentChapter(chapter);
@@ -397,7 +379,7 @@ namespace Tests
             int chapter = PlayerStatus.GetCurrentChapter();
             int coins = PlayerStatus.GetCurrentSC();
             int frameRate = Application.targetFrameRate;
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             try
             {
                 // With Vungle and Audience Network out of fill, the map's videos come from
@@ -405,17 +387,17 @@ namespace Tests
                 PlayerStatus.SetCurrentChapter(1);
                 Vungle.SimulateLoadFailure = true;
                 RewardedVideoAd.SimulateLoadFailure = true;
-                SetRewardedVideosClosedEarly(true);
+                GameWorld.SetRewardedVideosClosedEarly(true);
                 MapAdsManager.instance.InitRewardedAd();
                 GameWorld.RunUntil(() => videoButton.activeSelf);
                 WatchMapVideo(videoButton);
                 ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
-                SetRewardedVideosClosedEarly(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
 
                 // IronSource fails to show: no reward, and the game goes on.
                 GameWorld.RunUntil(() => videoButton.activeSelf);
                 IronSource.SimulateShowFailure = true;
-                mark = EventMark();
+                mark = GameWorld.EventCount;
                 WatchMapVideo(videoButton);
                 ClosePopup(WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID));
                 Assert.Equal(coins, PlayerStatus.GetCurrentSC());
@@ -439,7 +421,7 @@ namespace Tests
             finally
             {
                 IronSource.SimulateShowFailure = false;
-                SetRewardedVideosClosedEarly(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 Vungle.SimulateLoadFailure = false;
                 RewardedVideoAd.SimulateLoadFailure = false;
                 PlayerStatus.SetCurrentSC(coins, "AdsTests");
@@ -486,7 +468,7 @@ namespace Tests
         public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
         {
             float frameTime = Engine.FrameDeltaTime;
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             Func<string, List<string>> waterfall = name => Events(mark, name).Where(e => e["tadlocation"] == "Waterfall")
                 .Select(e => e["tadnetwork"] + ":" + (name == "tp_ads_request" ? e["tadnetwork_order"] : e["tcache_completed"] + ":" + e["aborted"])).ToList();
             WithDummyAds(() =>
@@ -511,7 +493,7 @@ namespace Tests
                     // Audience Network's load is given up.
                     RewardedVideoAd.SimulateLoadFailure = false;
                     RewardedVideoAd.SimulateNoAnswer = true;
-                    mark = EventMark();
+                    mark = GameWorld.EventCount;
                     rewarded.ShowAd(watched => { });
                     CloseDummyAd();
                     RunGameSeconds(0.5f);
@@ -550,7 +532,7 @@ namespace Tests
                 try
                 {
                     PlayerStatus.UpdateCurrentStage(12);
-                    int mark = EventMark();
+                    int mark = GameWorld.EventCount;
                     IInterstitialAds interstitial = StartAds(HistoryConfig).Interstitial;
                     GameWorld.RunUntil(() => Loaded(mark, "HistoryCapped", "dummy") == 1 && Loaded(mark, "HistoryFree", "dummy") == 1);
                     ShowAndCloseDummyAd(interstitial, capped);
@@ -564,7 +546,7 @@ namespace Tests
                     // on and logs its own loads, so the restarted one is given the game time its
                     // dummy loads take: 2 s the first time, then 1 s cut-off plus 5 s.)
                     ISession session = SessionFactory.Create(0, new AppAnalytics(SyriVik.Instance));
-                    mark = EventMark();
+                    mark = GameWorld.EventCount;
                     interstitial = StartAds(HistoryConfig, session).Interstitial;
                     interstitial.ShowAd(capped, null);
                     Assert.Equal("false", Events(mark, "tp_ads_impression_denied").Single()["cap"]);
@@ -615,7 +597,7 @@ namespace Tests
         public void BannerShowsHidesAndComesBackAndNativeAdsRefillAfterEachShow()
         {
             var screen = new AdLocation("MapScene");
-            int mark = EventMark();
+            int mark = GameWorld.EventCount;
             IBannerAds banner = TalriDor.Ads.Banner;
             var views = new List<GameObject>();
             try

@@ -1,7 +1,11 @@
-using GameServerStandIn;
+using System.Collections.Generic;
+using System.Linq;
+using FendaDex;
+using Firebase.Analytics;
+using Match3;
 using Player;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using Valroren.ScreenFlow;
 using Xunit;
 
 namespace Tests
@@ -18,16 +22,55 @@ namespace Tests
                 return;
             }
             started = true;
-            GameServer.Start();
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.Initialization);
-            Assert.True(Engine.RunUntil(Scenes.FirstGameSceneIsActive, 3000), "start-up did not reach the first game scene");
+            Assert.True(Program.StartGame(), "start-up did not reach the first game scene");
         }
 
         /// <summary>Runs frames until the condition holds; fails the test when it does not within the frames given.</summary>
         public static void RunUntil(System.Func<bool> condition, int maxFrames = 600)
         {
             Assert.True(Engine.RunUntil(condition, maxFrames), "the condition did not hold within " + maxFrames + " frames");
+        }
+
+        /// <summary>How many analytics events were logged so far: the mark that Events counts from.</summary>
+        public static int EventCount
+        {
+            get
+            {
+                lock (FirebaseAnalytics.LoggedEvents)
+                {
+                    return FirebaseAnalytics.LoggedEvents.Count;
+                }
+            }
+        }
+
+        /// <summary>The parameters of each analytics event of that name logged since the mark (all when none is given).</summary>
+        public static List<Dictionary<string, object>> Events(string name, int since = 0)
+        {
+            lock (FirebaseAnalytics.LoggedEvents)
+            {
+                return FirebaseAnalytics.LoggedEvents.Skip(since).Where(e => e.Key == name).Select(e => e.Value).ToList();
+            }
+        }
+
+        /// <summary>Runs frames until a popup with the id is shown (not yet hidden) and returns it.</summary>
+        public static T WaitForPopup<T>(string id) where T : TPScreenBase
+        {
+            RunUntil(() => ScreenManager.instance != null && ScreenManager.instance.GetShownPopup(id) != null, 1200);
+            return ScreenManager.instance.GetShownPopup<T>(id);
+        }
+
+        // Lives go through the LivesManager, which keeps the count the game charges.
+        public static void SetLives(int lives)
+        {
+            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
+        }
+
+        // Every rewarded network that can serve the ad closes it before its end (or, false, plays it to the end).
+        public static void SetRewardedVideosClosedEarly(bool closedEarly)
+        {
+            IronSource.SimulateNoReward = closedEarly;
+            Vungle.SimulateNoReward = closedEarly;
+            AudienceNetwork.RewardedVideoAd.SimulateNoReward = closedEarly;
         }
     }
 }

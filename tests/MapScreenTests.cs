@@ -43,12 +43,6 @@ namespace Tests
             return ScreenManager.instance.GetShownPopup(id);
         }
 
-        static T WaitShown<T>(string id) where T : TPScreenBase
-        {
-            GameWorld.RunUntil(() => Shown(id) != null);
-            return (T)Shown(id);
-        }
-
         static void Close(params string[] ids)
         {
             foreach (string id in ids)
@@ -76,11 +70,6 @@ namespace Tests
             Assert.False(ScreenManager.instance.HasShownPopups());
         }
 
-        static void SetLives(int lives)
-        {
-            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
-        }
-
         [Fact]
         public void MapPlaysItsMusicAndTheBackKeyAsksToQuit()
         {
@@ -90,7 +79,7 @@ namespace Tests
             Assert.True(music.IsPlaying());
 
             Input.SimulateKeyDown(KeyCode.Escape);
-            var quit = WaitShown<QuitGamePopup>(MapScreenFlowController.QUIT_GAME_POPUP_ID);
+            var quit = GameWorld.WaitForPopup<QuitGamePopup>(MapScreenFlowController.QUIT_GAME_POPUP_ID);
             // Confirm quits through AppManager (Application.Quit would shut the shared game down, so it is not pressed).
             var confirm = (Delegate)typeof(QuitGamePopup).GetField("OnConfirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(quit);
             Assert.Contains(confirm.GetInvocationList(), d => d.Method.Name == "QuitApp" && (object)d.Target == AppManager.instance);
@@ -107,25 +96,25 @@ namespace Tests
             int stage = PlayerStatus.GetCurrentStageIndex();
             try
             {
-                SetLives(3);
+                GameWorld.SetLives(3);
                 Press("MapBottomHUD", "PlayButton");
-                WaitShown<TPScreenBase>("preGamePopup");
+                GameWorld.WaitForPopup<TPScreenBase>("preGamePopup");
                 Close("preGamePopup");
 
-                SetLives(0);
+                GameWorld.SetLives(0);
                 Press("MapBottomHUD", "PlayButton");
-                WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                GameWorld.WaitForPopup<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
                 Close(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
 
                 ProgressionController.UpdateCurrentStageIndex(PlayerStatus.instance.lastStageOfMatch3Progression + 1 - stage);
                 Press("MapBottomHUD", "PlayButton");
-                WaitShown<TPScreenBase>(MapScreenFlowController.END_OF_MVP_POPUP_ID);
+                GameWorld.WaitForPopup<TPScreenBase>(MapScreenFlowController.END_OF_MVP_POPUP_ID);
             }
             finally
             {
                 ProgressionController.UpdateCurrentStageIndex(stage - PlayerStatus.GetCurrentStageIndex());
                 CloseAll();
-                SetLives(lives);
+                GameWorld.SetLives(lives);
             }
         }
 
@@ -137,10 +126,10 @@ namespace Tests
             int price = Valroren.RemoteConfig.ValrorenEconomyRemoteConfig.GetLivesRemoteConfig().refillPrice;
             try
             {
-                SetLives(0);
+                GameWorld.SetLives(0);
                 PlayerStatus.SetCurrentSC(price + 7, "test");
                 Press("TopBar", "Lives");
-                var refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                var refill = GameWorld.WaitForPopup<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
                 Engine.RunFrames(40);
                 Assert.Equal("Out of lives", refill.titleText.text);
                 Assert.Matches(@"^Next life in \d\d:\d\d$", refill.descriptionText.text);
@@ -149,26 +138,26 @@ namespace Tests
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Equal(5, PlayerStatus.GetCurrentLives());
 
-                SetLives(0);
+                GameWorld.SetLives(0);
                 int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
                 press("RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events), e => e.Key == "tp_no_currency");
-                WaitShown<ShopPopup>("shop");
+                GameWorld.WaitForPopup<ShopPopup>("shop");
                 Close("shop");
-                refill = WaitShown<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
+                refill = GameWorld.WaitForPopup<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
 
                 // No Facebook account answers the login: the popup closes and the not-connected popup follows.
                 press("AskLivesButton");
                 GameWorld.RunUntil(() => Shown(LivesScreenFlow.REFILL_LIVES_POPUP_ID) == null);
-                WaitShown<TPScreenBase>("fbNotConnectedPopup");
+                GameWorld.WaitForPopup<TPScreenBase>("fbNotConnectedPopup");
                 Assert.True(refill == null || refill.triedAskLives);
             }
             finally
             {
                 CloseAll();
                 PlayerStatus.SetCurrentSC(sc, "test");
-                SetLives(lives);
+                GameWorld.SetLives(lives);
             }
         }
 
@@ -193,8 +182,8 @@ namespace Tests
                 GameWorld.RunUntil(buttonShown, 2000);
 
                 Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
-                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
-                WaitShown<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
+                GameWorld.WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
+                GameWorld.WaitForPopup<RewardPopup>(MapScreenFlowController.REWARD_FEEDBACK_POPUP_ID);
                 Assert.NotNull(TalriDor.Clocks.GetClock("MapVideoAdTimer"));
                 Engine.RunFrames(30);
                 Assert.False(buttonShown());
@@ -206,8 +195,8 @@ namespace Tests
                 // Whichever network serves the ad, it is closed early.
                 IronSource.SimulateNoReward = Vungle.SimulateNoReward = AudienceNetwork.RewardedVideoAd.SimulateNoReward = true;
                 Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
-                WaitShown<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
-                WaitShown<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
+                GameWorld.WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
+                GameWorld.WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
             }
             finally
             {
@@ -229,14 +218,14 @@ namespace Tests
             {
                 PlayerStatus.SetCurrentSC(1234, "test");
                 PlayerStatus.SetCurrentShells(42, "test");
-                SetLives(5);
+                GameWorld.SetLives(5);
                 Engine.RunFrames(3);
                 Assert.Equal("FULL", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
                 Assert.Equal("1 234", Hud("TopBar", "SC/Count").GetComponent<Text>().text);
                 Assert.Equal("42", Hud("TopBar", "Shells/Count").GetComponent<Text>().text);
                 Assert.Equal("5", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
 
-                SetLives(4);
+                GameWorld.SetLives(4);
                 Engine.RunFrames(40);
                 Assert.Equal("4", Hud("TopBar", "Lives/Count").GetComponent<Text>().text);
                 Assert.Matches(@"^\d\d:\d\d$", Hud("TopBar", "Lives/Timer").GetComponent<Text>().text);
@@ -245,7 +234,7 @@ namespace Tests
             {
                 PlayerStatus.SetCurrentSC(sc, "test");
                 PlayerStatus.SetCurrentShells(shells, "test");
-                SetLives(lives);
+                GameWorld.SetLives(lives);
             }
         }
 
@@ -264,7 +253,7 @@ namespace Tests
                 try
                 {
                     c.open();
-                    WaitShown<TPScreenBase>(c.id);
+                    GameWorld.WaitForPopup<TPScreenBase>(c.id);
                 }
                 finally
                 {
@@ -286,7 +275,7 @@ namespace Tests
                 // Back from winning the first rating stage: a win moves the stage index on by one.
                 ProgressionController.UpdateCurrentStageIndex(Match3Constants.ratingStages[0] + 1 - stage);
                 SceneManager.LoadScene("MapScene");
-                WaitShown<TPScreenBase>("ratingPopup");
+                GameWorld.WaitForPopup<TPScreenBase>("ratingPopup");
             }
             finally
             {
@@ -318,9 +307,9 @@ namespace Tests
                 GameServer.DlcFolder = folder;
                 PlayerStatus.SetCurrentChapter(1);
                 map.FakeHomeScreenFlow.StartFakeHome();
-                WaitShown<TPScreenBase>("fakeHomeScreen");
+                GameWorld.WaitForPopup<TPScreenBase>("fakeHomeScreen");
                 Assert.True(bar.InitializationBarVisibility);
-                var popup = WaitShown<DLCConnectionErrorPopup>(error);
+                var popup = GameWorld.WaitForPopup<DLCConnectionErrorPopup>(error);
                 Assert.Null(Shown("fakeHomeScreen"));
                 Assert.Equal(before + 1, requests());
 
@@ -336,7 +325,7 @@ namespace Tests
                     + "{\"BGPieces\":[],\"BoundPosition\":[-12.83867,-1.333856],\"BoundLocalScale\":[20.48,20.4718]}}]}");
                 GameWorld.RunUntil(() => popup.IsShown);
                 popup.retryButton.onClick.Invoke();
-                WaitShown<TPScreenBase>("fakeHomeScreen");
+                GameWorld.WaitForPopup<TPScreenBase>("fakeHomeScreen");
                 Assert.True(bar.InitializationBarVisibility);
                 GameWorld.RunUntil(() => MapScreenFlowController.instance != map && MapManager.Instance.Initialized);
                 Assert.Equal(before + 3, requests());

@@ -35,9 +35,9 @@ namespace Tests
 
             public void Dispose()
             {
-                SetNoReward(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 BackToMap();
-                SetLives(lives);
+                GameWorld.SetLives(lives);
                 PlayerStatus.SetCurrentSC(coins, "test");
                 PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
                 PlayerPrefs.SetInt(PlayerStatus.PLAYER_HAS_LIVES_TO_BE_CONSUMED_KEY, atStake);
@@ -58,20 +58,6 @@ namespace Tests
                     }
                 }
             }
-        }
-
-        // Lives go through the LivesManager, which keeps the count the game charges.
-        static void SetLives(int lives)
-        {
-            LivesManager.instance.IncreaseLives(lives - LivesManager.instance.CurrentLives, "test");
-        }
-
-        // Every rewarded network that can serve the ad closes it before its end.
-        static void SetNoReward(bool noReward)
-        {
-            IronSource.SimulateNoReward = noReward;
-            AudienceNetwork.RewardedVideoAd.SimulateNoReward = noReward;
-            Vungle.SimulateNoReward = noReward;
         }
 
         static bool SceneIs(string name)
@@ -112,12 +98,6 @@ namespace Tests
         static bool Shown(string id)
         {
             return ScreenManager.instance != null && ScreenManager.instance.GetShownPopup(id) != null;
-        }
-
-        static T WaitFor<T>(string id) where T : TPScreenBase
-        {
-            GameWorld.RunUntil(() => Shown(id), 1200);
-            return ScreenManager.instance.GetShownPopup<T>(id);
         }
 
         static readonly BoosterInfo.PreGameBoosters[] SuggestionBoosters =
@@ -170,8 +150,8 @@ namespace Tests
                 PlayerStatus.SetCurrentSC(100000, "test");
                 int moves = Level.MovesLeft;
                 Level.RunOutOfMoves();
-                WaitFor<TPScreenBase>("gameOverBanner");
-                var popup = WaitFor<OutOfMovesPopUp>("outOfMoves");
+                GameWorld.WaitForPopup<TPScreenBase>("gameOverBanner");
+                var popup = GameWorld.WaitForPopup<OutOfMovesPopUp>("outOfMoves");
                 int price = popup.price;
                 Assert.False(Level.CanPlay());
 
@@ -189,24 +169,24 @@ namespace Tests
         {
             using (new SavedState())
             {
-                SetLives(3);
+                GameWorld.SetLives(3);
                 UnlockSuggestionBoosters(false);
                 EnterLevel();
                 Level.RunOutOfMoves();
-                var popup = WaitFor<OutOfMovesPopUp>("outOfMoves");
+                var popup = GameWorld.WaitForPopup<OutOfMovesPopUp>("outOfMoves");
                 // Little soft currency triggers the starter bundle, offered unless an offer already runs.
                 PlayerStatus.SetCurrentSC(0, "test");
                 bool offerDue = !ModularBundle.ModularBundleManager.instance.HasExistentOffer();
                 popup.declineButton.onClick.Invoke();
                 if (offerDue)
                 {
-                    var bundle = WaitFor<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
+                    var bundle = GameWorld.WaitForPopup<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
                     Engine.RunFrames(5);
                     Assert.False(Shown("gameOver"));
                     Input.SimulateKeyDown(KeyCode.Escape);
                     GameWorld.RunUntil(() => !Shown("modularBundlePopup"));
                 }
-                WaitFor<GameOverPopup>("gameOver");
+                GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
             }
         }
@@ -218,7 +198,7 @@ namespace Tests
             {
                 // The last life at stage 12, past the tutorial stages: the "EndGameScreen" interstitial is asked
                 // for with its tutorial criterion met (the clock criteria decide the rest), then the map.
-                SetLives(1);
+                GameWorld.SetLives(1);
                 PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, 12);
                 int mark = FirebaseAnalytics.LoggedEvents.Count;
                 EnterLevel();
@@ -233,12 +213,12 @@ namespace Tests
                 Assert.True(TPSingleton<PlayerStatus>.Instance.LostAllLives);
 
                 // A try that is a multiple of four with the three boosters unlocked: the suggestion.
-                SetLives(3);
+                GameWorld.SetLives(3);
                 UnlockSuggestionBoosters(true);
                 EnterLevel();
                 PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, 4);
                 Level.ShuffleGameOver();
-                WaitFor<TPScreenBase>("suggestion");
+                GameWorld.WaitForPopup<TPScreenBase>("suggestion");
                 Assert.False(Shown("gameOver"));
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
 
@@ -246,7 +226,7 @@ namespace Tests
                 EnterLevel();
                 PlayerPrefs.SetInt(PlayerStatus.NUMBER_OF_TIMES_ON_LEVEL_KEY, 5);
                 Level.ShuffleGameOver();
-                WaitFor<GameOverPopup>("gameOver");
+                GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 Assert.False(Shown("suggestion"));
             }
         }
@@ -257,7 +237,7 @@ namespace Tests
             using (new SavedState())
             {
                 var events = Valroren.SpecialEvents.SpecialEventsManager.Instance;
-                SetLives(3);
+                GameWorld.SetLives(3);
                 Assert.True(events.EnterParallelProgressionEvent());
                 int eventStage = PlayerStatus.GetCurrentStageIndex();
                 ProgressionController.SetCurrentStageIndex(2);
@@ -281,27 +261,27 @@ namespace Tests
         {
             using (new SavedState())
             {
-                SetLives(4);
+                GameWorld.SetLives(4);
                 UnlockSuggestionBoosters(false);
                 EnterLevel();
                 var controller = Level;
                 Level.EscapeBubble();
-                WaitFor<TPScreenBase>("bubbleGameOverBanner").Hide();
-                var popup = WaitFor<GameOverPopup>("gameOver");
+                GameWorld.WaitForPopup<TPScreenBase>("bubbleGameOverBanner").Hide();
+                var popup = GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 popup.playButton.onClick.Invoke();
                 GameWorld.RunUntil(() => SceneIs("Match3") && Level != null && Level != controller, 1500);
 
                 Engine.RunFrames(2);
                 CloseTutorial();
                 Level.ShuffleGameOver();
-                popup = WaitFor<GameOverPopup>("gameOver");
+                popup = GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 popup.refuseButton.onClick.Invoke();
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
                 Assert.Equal(2, PlayerStatus.GetCurrentLives());
 
                 EnterLevel();
                 Level.ShuffleGameOver();
-                WaitFor<GameOverPopup>("gameOver");
+                GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 Input.SimulateKeyDown(KeyCode.Escape);
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
                 Assert.Equal(1, PlayerStatus.GetCurrentLives());
@@ -313,11 +293,11 @@ namespace Tests
         {
             using (new SavedState())
             {
-                SetLives(4);
+                GameWorld.SetLives(4);
                 UnlockSuggestionBoosters(false);
                 EnterLevel();
                 Input.SimulateKeyDown(KeyCode.Escape);
-                var popup = WaitFor<GiveUpPopup>("giveUp");
+                var popup = GameWorld.WaitForPopup<GiveUpPopup>("giveUp");
                 Assert.True(Level.IsPaused);
                 popup.continueButton.onClick.Invoke();
                 GameWorld.RunUntil(() => !Shown("giveUp"));
@@ -325,9 +305,9 @@ namespace Tests
                 Assert.True(Level.CanPlay());
 
                 Input.SimulateKeyDown(KeyCode.Escape);
-                popup = WaitFor<GiveUpPopup>("giveUp");
+                popup = GameWorld.WaitForPopup<GiveUpPopup>("giveUp");
                 popup.giveUpButton.onClick.Invoke();
-                WaitFor<GameOverPopup>("gameOver");
+                GameWorld.WaitForPopup<GameOverPopup>("gameOver");
                 Assert.Equal(3, PlayerStatus.GetCurrentLives());
             }
         }
@@ -343,8 +323,8 @@ namespace Tests
                 Level.CollectPiece(goal.pieceId, goal.amount);
             }
             Assert.True(Level.PlayMove());
-            WaitFor<TPScreenBase>("allGoalsCompletedBanner");
-            return WaitFor<PostBonusPopup>("postBonus");
+            GameWorld.WaitForPopup<TPScreenBase>("allGoalsCompletedBanner");
+            return GameWorld.WaitForPopup<PostBonusPopup>("postBonus");
         }
 
         [Fact]
@@ -362,14 +342,14 @@ namespace Tests
                 Assert.True(popup.DoubleRewardButton.activeSelf);
 
                 // Closed early: no coins, the watch-the-whole-video popup.
-                SetNoReward(true);
+                GameWorld.SetRewardedVideosClosedEarly(true);
                 popup.DoubleRewardButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                WaitFor<TPScreenBase>("watchWholeVideo");
+                GameWorld.WaitForPopup<TPScreenBase>("watchWholeVideo");
                 Assert.Equal(before + won, PlayerStatus.GetCurrentSC());
                 popup.tapButton.onClick.Invoke();
                 GameWorld.RunUntil(() => SceneIs("MapScene"), 1500);
 
-                SetNoReward(false);
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 PlayerPrefs.SetInt(PlayerStatus.STAGE_INDEX_KEY, stage);
                 before = PlayerStatus.GetCurrentSC();
                 popup = WinLevel();

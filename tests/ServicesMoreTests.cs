@@ -35,14 +35,6 @@ namespace Tests
             GameWorld.Start();
         }
 
-        static List<Dictionary<string, object>> EventsSince(int count, string name)
-        {
-            lock (FirebaseAnalytics.LoggedEvents)
-            {
-                return FirebaseAnalytics.LoggedEvents.Skip(count).Where(e => e.Key == name).Select(e => e.Value).ToList();
-            }
-        }
-
         /// <summary>Runs frames until the promise settles; returns its error, or null when it resolved.</summary>
         static Exception Settle(IPromise promise)
         {
@@ -82,7 +74,7 @@ namespace Tests
                 GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
                 ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
                     .connectButton.onClick.Invoke();
-                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback)?.IsShown == true && EventsSince(events, "tp_facebook_login").Any());
+                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback)?.IsShown == true && GameWorld.Events("tp_facebook_login", events).Any());
                 Assert.Equal("fb-me", TalriDor.Login.LoggedUser.UserId);
                 Assert.False(TalriDor.Auth.IsAnonymous());
                 Assert.Equal(sc + ValrorenEconomyRemoteConfig.GetFacebookConnectRewardRemoteConfig().scReward, PlayerStatus.GetCurrentSC());
@@ -113,7 +105,7 @@ namespace Tests
                 Assert.Equal(new[] { "fb-ann" }, gift.To);
 
                 // Each transaction carries the product, the sender and the recipient in their own fields.
-                var transactions = EventsSince(events, "tp_facebook_transaction")
+                var transactions = GameWorld.Events("tp_facebook_transaction", events)
                     .Select(e => string.Join(" ", e["fb_transaction_type"], e["product_name"], e["fb_from_id"], e["fb_to_id"]));
                 string life = FacebookConstants.LIVES_OBJECT_ID;
                 Assert.Equal(new[]
@@ -294,10 +286,10 @@ namespace Tests
                 Assert.Equal("testpack", Download("testpack").name);
 
                 Assert.Null(Download("nosuchpack"));
-                var error = EventsSince(events, "tp_dlc_content_error").Single();
+                var error = GameWorld.Events("tp_dlc_content_error", events).Single();
                 Assert.Equal("nosuchpack", error["dlc_name"]);
-                Assert.Contains(EventsSince(events, "tp_dlc_metadata_download"), e => (string)e["dlc_name"] == "nosuchpack" && (string)e["error_code"] == "404");
-                Assert.Equal(2, EventsSince(events, "tp_dlc_content_download").Count(e => (string)e["dlc_name"] == "testpack"));
+                Assert.Contains(GameWorld.Events("tp_dlc_metadata_download", events), e => (string)e["dlc_name"] == "nosuchpack" && (string)e["error_code"] == "404");
+                Assert.Equal(2, GameWorld.Events("tp_dlc_content_download", events).Count(e => (string)e["dlc_name"] == "testpack"));
             }
             finally
             {
@@ -372,7 +364,7 @@ namespace Tests
                 GameWorld.RunUntil(() => prompt == null);
                 Assert.Null(ask());
                 Assert.True(FendaDex.App.RatingFactory.Create(new FendaDex.App.AppAnalytics(SyriVik.Instance)).IsRatingDisable());
-                Assert.Equal(new[] { "later", "never" }, EventsSince(events, "tp_rating").Select(e => e["rating"]));
+                Assert.Equal(new[] { "later", "never" }, GameWorld.Events("tp_rating", events).Select(e => e["rating"]));
             }
             finally
             {

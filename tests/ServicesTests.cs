@@ -34,14 +34,6 @@ namespace Tests
             GameWorld.Start();
         }
 
-        static List<Dictionary<string, object>> Events(string name)
-        {
-            lock (FirebaseAnalytics.LoggedEvents)
-            {
-                return FirebaseAnalytics.LoggedEvents.Where(e => e.Key == name).Select(e => e.Value).ToList();
-            }
-        }
-
         static string UserProperty(string name)
         {
             lock (FirebaseAnalytics.UserProperties)
@@ -58,14 +50,14 @@ namespace Tests
             Assert.Equal(firstRun.ToString("yyyyMMdd"), UserProperty("creation_date"));
             Assert.True(DateTime.Today - firstRun.Date <= TimeSpan.FromDays(1));
 
-            var install = Assert.Single(Events("tp_install"));
+            var install = Assert.Single(GameWorld.Events("tp_install"));
             Assert.Equal("Online", install["device_status"]);
             Assert.Equal("false", install["resumed_app"]);
             Assert.True((double)install["load_duration_mili"] >= 0);
             // The next start reads this flag and is no install.
             Assert.True(TPPlayerPrefs.Instance.Get<bool>("notFirstSession", false));
 
-            var session = Events("tp_session_start").First();
+            var session = GameWorld.Events("tp_session_start").First();
             Assert.Equal(new[] { "device_status", "load_duration_mili", "resumed_app" }, session.Keys.OrderBy(k => k));
             Assert.True(int.Parse(UserProperty("cumulative_sessions")) >= 1);
         }
@@ -85,10 +77,10 @@ namespace Tests
         {
             // TalriDor's session: the start was one; a short pause is none.
             Assert.NotNull(UserProperty("sound_state"));
-            int sessions = Events("tp_session_start").Count;
+            int sessions = GameWorld.Events("tp_session_start").Count;
             Engine.SendApplicationPause(true);
             Engine.SendApplicationPause(false);
-            Assert.Equal(sessions, Events("tp_session_start").Count);
+            Assert.Equal(sessions, GameWorld.Events("tp_session_start").Count);
 
             // Time away: the session module through its factory over a test clock, joined to the audio
             // analytics as TalriDor joins them.
@@ -117,7 +109,7 @@ namespace Tests
             module.NotifyGotFocus();
             module.NotifyAppResume();
             Assert.Equal(2, starts);
-            Assert.Equal(sessions + 2, Events("tp_session_start").Count);
+            Assert.Equal(sessions + 2, GameWorld.Events("tp_session_start").Count);
             Assert.Equal(cumulative + 1, int.Parse(UserProperty("cumulative_sessions")));
             Assert.Equal("100-music_off-speaker-app", UserProperty("sound_state"));
 
@@ -185,7 +177,7 @@ namespace Tests
             policy.SetConsent(false);
             Assert.False(policy.HasConsented);
             Assert.False(consentAtNextStart());
-            var changed = Events("tp_privacy_consent_changed").Last();
+            var changed = GameWorld.Events("tp_privacy_consent_changed").Last();
             Assert.Equal("false", changed["new_status"]);
             Assert.Equal("true", changed["previous_status"]);
 
@@ -194,8 +186,8 @@ namespace Tests
             Assert.Equal("http://pp.lannedex.com" + query, Application.lastOpenedURL);
             policy.OpenTermsOfService();
             Assert.Equal("http://tos.lannedex.com" + query, Application.lastOpenedURL);
-            Assert.NotEmpty(Events("tp_opened_pp"));
-            Assert.NotEmpty(Events("tp_opened_tos"));
+            Assert.NotEmpty(GameWorld.Events("tp_opened_pp"));
+            Assert.NotEmpty(GameWorld.Events("tp_opened_tos"));
 
             policy.SetConsent(before);
         }
@@ -232,7 +224,7 @@ namespace Tests
                 }
             };
             Engine.LogWritten += record;
-            int installs = Events("tp_install").Count;
+            int installs = GameWorld.Events("tp_install").Count;
             var interstitials = TalriDor.Ads.Interstitial;
             TalriDor.LocalSave.Load(slot);
 
@@ -247,7 +239,7 @@ namespace Tests
             Assert.Contains(log, m => m.Contains("loaded scene 'Initialization'"));
             Assert.Empty(errors);
             Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-            Assert.Equal(installs, Events("tp_install").Count);
+            Assert.Equal(installs, GameWorld.Events("tp_install").Count);
             // The relaunch made new ads; the ones from before are shut down and load or show no more.
             Assert.NotSame(interstitials, TalriDor.Ads.Interstitial);
             int events = FirebaseAnalytics.LoggedEvents.Count;
@@ -283,12 +275,12 @@ namespace Tests
             Assert.True(auth.IsAnonymous());
 
             int requests = GameServer.Requests.Count;
-            int fbEvents = Events("tp_facebook_login").Count;
+            int fbEvents = GameWorld.Events("tp_facebook_login").Count;
             TalriDor.CloudSave.EnableServices();
             FB.TestLoginResult = new AccessToken("fb-token", "fb-user-" + Guid.NewGuid().ToString("N"));
             var login = new LoginResult();
             TalriDor.Login.Login(login.Answer, Providers.Facebook);
-            GameWorld.RunUntil(() => login.Success != null && Events("tp_facebook_login").Count > fbEvents);
+            GameWorld.RunUntil(() => login.Success != null && GameWorld.Events("tp_facebook_login").Count > fbEvents);
 
             // A new Facebook user is linked to the installation's account, which the cloud save syncs.
             Assert.True(login.Success, login.Message);
@@ -298,7 +290,7 @@ namespace Tests
             Assert.False(auth.IsAnonymous());
             Assert.Equal(anonymousUser, auth.GetGameUserId());
             Assert.True(PlayerPrefs.HasKey("TPCloudSaveLastSyncedSaveId_" + anonymousUser));
-            var loggedIn = Events("tp_facebook_login").Last();
+            var loggedIn = GameWorld.Events("tp_facebook_login").Last();
             Assert.Equal("login", loggedIn["fb_action"]);
             Assert.Equal(FB.TestLoginResult.UserId, loggedIn["fb_id"]);
 
@@ -308,7 +300,7 @@ namespace Tests
             Assert.True(logout.Success, logout.Message);
             Assert.False(TalriDor.Login.IsLoggedIntoSocial());
             Assert.Null(TalriDor.Login.LoggedUser);
-            Assert.Equal("logout", Events("tp_facebook_login").Last()["fb_action"]);
+            Assert.Equal("logout", GameWorld.Events("tp_facebook_login").Last()["fb_action"]);
             Assert.True(auth.IsAnonymous());
             Assert.NotEqual(anonymousUser, auth.GetGameUserId());
             // The cloud save follows the new anonymous user.

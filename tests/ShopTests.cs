@@ -45,13 +45,6 @@ namespace Tests
             return System.Text.Json.JsonSerializer.Serialize(value);
         }
 
-        static int EventCount => FirebaseAnalytics.LoggedEvents.Count;
-
-        static List<Dictionary<string, object>> Events(string name, int since)
-        {
-            return FirebaseAnalytics.LoggedEvents.Skip(since).Where(e => e.Key == name).Select(e => e.Value).ToList();
-        }
-
         static Dictionary<string, double> Saved()
         {
             return TPObjectSerializer.Instance.DeserializeFromJson<Dictionary<string, double>>(TPDB.Instance.GetString(SavedCredits));
@@ -112,7 +105,7 @@ namespace Tests
             Assert.Contains(SC, Credits.CreditKeys);
             Assert.Contains("preGameBooster_RAINBOW_AREA", Credits.CreditKeys);
             double sc = Credits.GetCreditValue(SC), moves = Credits.GetCreditValue(MoreMoves);
-            int since = EventCount;
+            int since = GameWorld.EventCount;
 
             Credits.AddCredits(SC, 30, "test");
             Credits.SubtractCredits(SC, 10, "test");
@@ -121,7 +114,7 @@ namespace Tests
             Credits.SetCredits(MoreMoves, moves, "test");
             Assert.Equal(moves, Credits.GetCreditValue(MoreMoves));
 
-            var logged = Events("tp_virtual_transaction", since);
+            var logged = GameWorld.Events("tp_virtual_transaction", since);
             Assert.Equal(new[] { "playerSC 30 " + sc, "playerSC -10 " + (sc + 30), MoreMoves + " 2 " + moves, "playerSC -20 " + (sc + 20), MoreMoves + " -2 " + (moves + 2) },
                 logged.Select(e => e["transaction_credit"] + " " + e["credit_delta"] + " " + e["credit_current"]));
             Assert.Equal(logged[2]["transaction_id"], logged[3]["transaction_id"]);
@@ -241,14 +234,14 @@ namespace Tests
             var product = TalriDor.Shop.GetProduct("booster_rainbow");
             var cheaperPrice = TalriDor.Shop.GetProduct("booster_more_moves").CreditPaymentMethods.First();
             double sc = Credits.GetCreditValue(SC), rainbow = Credits.GetCreditValue(Rainbow), count = product.PurchaseCount;
-            int since = EventCount;
+            int since = GameWorld.EventCount;
             Credits.SetCredits(SC, 100, "test");
 
             Assert.False(TalriDor.Shop.BuyWithCredits(product, product.CreditPaymentMethods.First()));
             Assert.False(TalriDor.Shop.BuyWithCredits(product, cheaperPrice));
 
             Assert.Equal(new[] { 100, rainbow, count }, new[] { Credits.GetCreditValue(SC), Credits.GetCreditValue(Rainbow), product.PurchaseCount });
-            Assert.Equal(new[] { "playerSC 100 120 booster_rainbow", "playerSC 100 120 booster_rainbow" }, Events("tp_no_currency", since).Select(e =>
+            Assert.Equal(new[] { "playerSC 100 120 booster_rainbow", "playerSC 100 120 booster_rainbow" }, GameWorld.Events("tp_no_currency", since).Select(e =>
                 e["fail_transaction_credit"] + " " + e["fail_credit_current"] + " " + e["fail_credit_delta"] + " " + e["fail_transaction_source"]));
             Credits.SetCredits(SC, sc, "test");
         }
@@ -258,7 +251,7 @@ namespace Tests
         {
             var product = TalriDor.Shop.GetProduct("sc_pack_2");
             double sc = Credits.GetCreditValue(SC), count = product.PurchaseCount;
-            int since = EventCount, requests = GameServer.Requests.Count;
+            int since = GameWorld.EventCount, requests = GameServer.Requests.Count;
             FirebaseAnalytics.UserProperties.TryGetValue("cumulative_purchases", out string purchases);
             var results = new List<string>();
 
@@ -273,13 +266,13 @@ namespace Tests
             Assert.Equal(new[] { sc + 550, count + 1 }, new[] { Credits.GetCreditValue(SC), product.PurchaseCount });
             Assert.Equal(sc + 550, Saved()[SC]);
 
-            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 1);
+            GameWorld.RunUntil(() => GameWorld.Events("tp_iap_purchase", since).Count == 1);
             var verify = GameServer.Requests.Skip(requests).Single(r => r.Path == "/iapverifier/google");
             Assert.Contains("productId=sc_pack_2", verify.Body);
             Assert.Contains("purchaseToken=token-1", verify.Body);
-            var purchase = Events("tp_iap_purchase", since)[0];
+            var purchase = GameWorld.Events("tp_iap_purchase", since)[0];
             Assert.Equal(new object[] { "sc_pack_2", "false" }, new[] { purchase["product_id"], purchase["tpurchase_valid"] });
-            Assert.Equal(2, Events("tp_iap_request", since).Count);
+            Assert.Equal(2, GameWorld.Events("tp_iap_request", since).Count);
             FirebaseAnalytics.UserProperties.TryGetValue("cumulative_purchases", out string purchasesAfter);
             Assert.Equal(purchases, purchasesAfter);
             Credits.SetCredits(SC, sc, "test");
@@ -310,7 +303,7 @@ namespace Tests
         {
             var pack = TalriDor.Shop.GetProduct("sc_pack_1");
             double sc = Credits.GetCreditValue(SC);
-            int since = EventCount;
+            int since = GameWorld.EventCount;
             var results = new List<string>();
             IAPPurchaseCompleted record = (succeeded, reason) => results.Add(succeeded + " " + reason);
 
@@ -326,12 +319,12 @@ namespace Tests
             StandardPurchasingModule.TestApprovePurchase(OneTime, GoogleReceipt);
             iap.BuyProduct(OneTime);
             GameWorld.RunUntil(() => results.Count == 3);
-            int requests = Events("tp_iap_request", since).Count;
+            int requests = GameWorld.Events("tp_iap_request", since).Count;
             iap.BuyProduct(OneTime);
 
             Assert.Equal(new[] { "True Unknown", "False PaymentDeclined", "bought " + OneTime, OneTime + " DuplicateTransaction" }, results);
-            Assert.Equal(requests, Events("tp_iap_request", since).Count);
-            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 2);
+            Assert.Equal(requests, GameWorld.Events("tp_iap_request", since).Count);
+            GameWorld.RunUntil(() => GameWorld.Events("tp_iap_purchase", since).Count == 2);
             Credits.SetCredits(SC, sc, "test");
         }
 
@@ -396,7 +389,7 @@ namespace Tests
             var delivered = new List<string>();
             iap.PurchaseSucceeded += (sender, e) => delivered.Add(e.ProductName + (e.ProductFromRestore ? " restored" : " bought"));
             double sc = Credits.GetCreditValue(SC);
-            int since = EventCount;
+            int since = GameWorld.EventCount;
             var answers = new List<string>();
 
             // The receipts are read as the build's store (Google Play) reads them.
@@ -412,9 +405,9 @@ namespace Tests
             Assert.Equal(new[] { "True Unknown", "restored" }, answers);
             Assert.Equal(new[] { "sc_pack_2 bought", OneTime + " bought", OneTime + " restored" }, delivered);
             Assert.Equal(sc + 550, Credits.GetCreditValue(SC));
-            GameWorld.RunUntil(() => Events("tp_iap_purchase", since).Count == 3);
+            GameWorld.RunUntil(() => GameWorld.Events("tp_iap_purchase", since).Count == 3);
             Assert.Equal(new[] { OneTime + " false", OneTime + " true", "sc_pack_2 false" },
-                Events("tp_iap_purchase", since).Select(e => e["product_id"] + " " + e["tpurchase_restore"]).OrderBy(e => e));
+                GameWorld.Events("tp_iap_purchase", since).Select(e => e["product_id"] + " " + e["tpurchase_restore"]).OrderBy(e => e));
             Credits.SetCredits(SC, sc, "test");
         }
     }

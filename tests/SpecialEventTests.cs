@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FendaDex;
-using Firebase.Analytics;
 using Match3;
 using ModularBundle;
 using UnityEngine;
@@ -23,14 +22,6 @@ namespace Tests
         public SpecialEventTests()
         {
             GameWorld.Start();
-        }
-
-        static int CountEvents(string name)
-        {
-            lock (FirebaseAnalytics.LoggedEvents)
-            {
-                return FirebaseAnalytics.LoggedEvents.Count(e => e.Key == name);
-            }
         }
 
         [Fact]
@@ -56,11 +47,11 @@ namespace Tests
             Assert.True(ParallelProgressionPersistence.GetEventData(id).IsEventOver);
 
             // back to a running event, as at start-up
-            int started = CountEvents("event_started");
+            int started = GameWorld.Events("event_started").Count;
             evt.SetTimeWindow(start, end);
             events.CheckEvents();
             Assert.True(events.IsParallelProgressionEventRunning());
-            Assert.Equal(started + 1, CountEvents("event_started"));
+            Assert.Equal(started + 1, GameWorld.Events("event_started").Count);
         }
 
         [Fact]
@@ -92,7 +83,7 @@ namespace Tests
             int rainbows = PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW);
             LivesManager.instance.IncreaseLives(1 - lives, "test");
             ProgressionController.SetCurrentStageIndex(1);
-            int rewardEvents = CountEvents("event_reward_collected");
+            int rewardEvents = GameWorld.Events("event_reward_collected").Count;
             int stages = ProgressionController.Instance.GetTotalNumberOfStages();
 
             for (int i = 0; i < stages; i++)
@@ -106,7 +97,7 @@ namespace Tests
             Assert.Equal(sc + 500, PlayerStatus.GetCurrentSC());
             Assert.Equal(3, LivesManager.instance.CurrentLives);
             Assert.Equal(rainbows + 1, PlayerStatus.GetPreGameBoosterAmount(BoosterInfo.PreGameBoosters.RAINBOW));
-            Assert.Equal(rewardEvents + 1, CountEvents("event_reward_collected"));
+            Assert.Equal(rewardEvents + 1, GameWorld.Events("event_reward_collected").Count);
 
             ParallelProgressionPersistence.SetPlayerWon(false);
             ProgressionController.SetCurrentStageIndex(1);
