@@ -95,8 +95,8 @@ namespace FendaDex.Ads.Mediation
         }
 
         /// <summary>
-        /// Falls back to the default location, matching GetActualLocation, which maps unconfigured
-        /// locations to the default.
+        /// Resolves the location with GetActualLocation, which maps unconfigured locations to the
+        /// default.
         /// </summary>
         public bool HasAvailableAd(AdLocation location)
         {
@@ -105,7 +105,7 @@ namespace FendaDex.Ads.Mediation
 				Extensions.LogError(this, "Ad not available for location {0} because another ad is being shown.", location.Name);
             }
 
-            return !this.AlreadyShowingAd && (this.availabilityMonitor.HasAvailableAd(location) || this.availabilityMonitor.HasAvailableAd(AdLocation.Default));
+            return !this.AlreadyShowingAd && this.availabilityMonitor.HasAvailableAd(this.GetActualLocation(location));
         }
 		
 		/// <summary>
