@@ -464,6 +464,12 @@ namespace Tests
                         ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
             ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
 
+        // Rewarded at "WaterfallSilent": Audience Network alone, reached only as backfill rank 0, the first rank.
+        const string SilentWaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall-silent"", ""rewarded"": {""loadCutOffTimer"": 10}},
+            ""networks"": [{""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 0, ""rewardedTryNext"": 1,
+                ""networkParams"": {""incentivizedInterstitialIds"": {""WaterfallSilent"": ""ADS_TESTS_FAN_SILENT"", ""defaultScreen"": ""ADS_TESTS_FAN_SILENT_DEFAULT""}}}],
+            ""types"": {""rewarded"": {""WaterfallSilent"": {""initialLoadPriority"": 1}}}}}";
+
         [Fact]
         public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
         {
@@ -504,6 +510,13 @@ namespace Tests
                     Engine.FrameDeltaTime = 1;
                     Engine.RunFrames(240);
                     Assert.Equal(new[] { "dummy:true:false", "facebookaudience:false:true" }, waterfall("tp_ads_cache_completed"));
+
+                    // A silent network with no network after it: past its try-next time the load
+                    // still ends at its abort time, and the location loads again after the cut-off.
+                    mark = GameWorld.EventCount;
+                    StartAds(SilentWaterfallConfig);
+                    Engine.RunFrames(260);
+                    Assert.Equal(2, Events(mark, "tp_ads_request").Count(e => e["tadlocation"] == "WaterfallSilent"));
                 }
                 finally
                 {

@@ -72,15 +72,21 @@ namespace FendaDex.Ads.Mediation.Loading
             var config = networksConfig[network.NetworkId];
             ITimer abortTimer = null;
             ITimer tryNextTimer = null;
+            Action rejectPending = null;
             var startLoadTime = this.timeService.UtcNow();
 
             Action<bool> tryNext = fromAborted =>
             {
                 // Whichever of the try-next timeout or an abort runs first starts the next
-                // network; the stopped timer makes the other call a no-op.
+                // network; the stopped timer keeps the other call from starting it again.
                 if (tryNextTimer == null || !tryNextTimer.IsActive)
                 {
                     this.Log("TryNextTimer not active anymore.");
+                    if (fromAborted && rejectPending != null)
+                    {
+                        rejectPending();
+                    }
+
                     return;
                 }
 
@@ -94,22 +100,29 @@ namespace FendaDex.Ads.Mediation.Loading
                     {
                         this.Log(e.Message);
 
-                        // Only a chain started by an abort rejects; one started by the try-next
-                        // timeout leaves the rejection to this attempt's own abort, which then
-                        // finds the timer already stopped.
-                        if (fromAborted)
+                        // The chain rejects once the later networks failed and this attempt has
+                        // ended; if it is still loading, its abort rejects.
+                        var error = "Rejected networkId: {0}".FormatInvariant(network.NetworkId);
+
+                        // At the first network the failure of the whole chain is reported as
+                        // all networks rejected.
+                        if (currentNetworkIndex == 0)
                         {
-                            var error = "Rejected networkId: {0}".FormatInvariant(network.NetworkId);
+                            this.Log(error);
+                            error = "Rejected all {0} networks".FormatInvariant(networkCount);
+                        }
 
-                            // At the first network the failure of the whole chain is reported as
-                            // all networks rejected.
-                            if (currentNetworkIndex == 0)
+                        rejectPending = () =>
+                        {
+                            if (chainPromise.CurState == PromiseState.Pending)
                             {
-                                this.Log(error);
-                                error = "Rejected all {0} networks".FormatInvariant(networkCount);
+                                chainPromise.Reject(error);
                             }
+                        };
 
-                            chainPromise.Reject(error);
+                        if (fromAborted || !abortTimer.IsActive)
+                        {
+                            rejectPending();
                         }
                     });
             };
