@@ -14,7 +14,7 @@ namespace FendaDex.Ads.Mediation.Ordering
     internal class NetworkQueueGenerator : INetworkQueueGenerator
     {
         private const string ERROR_INVALID_NETWORK_PATTERN = "Invalid network config. The network {0} must have either positive weight (is was {1}) or " +
-                                                             "positive backfill (it was {2}).";
+                                                             "non-negative backfill (it was {2}).";
 
         private List<AdNetworkId> backfill;
         private WeightedRandom<AdNetworkId> networkWeightedRandom;
@@ -49,8 +49,8 @@ namespace FendaDex.Ads.Mediation.Ordering
                 var mediationConfig = pair.Value;
 
                 // A network must be reachable one way or the other: either drawable by weight or
-                // listed in backfill. Both zero or below is rejected.
-                if (mediationConfig.Weight <= 0 && mediationConfig.Backfill <= 0)
+                // listed in backfill. Weight zero or below with a negative backfill is rejected.
+                if (mediationConfig.Weight <= 0 && mediationConfig.Backfill < 0)
                 {
                     string error = ERROR_INVALID_NETWORK_PATTERN.FormatInvariant(adNetwork, mediationConfig.Weight, mediationConfig.Backfill);
                     
