@@ -80,6 +80,9 @@ namespace FendaDex.Ads.Mediation
             foreach (var network in networksById.Values)
             {
                 var location = GetActualLocation(gameLocation);
+                if (networksConfigsByLocation.TryGetValue(location, out Dictionary<AdNetworkId, AdNetworkMediationConfig> locationFilter)
+                    && !locationFilter.ContainsKey(network.NetworkId))
+                    continue;
                 // Every network tried gets PrepareAd for the same location right after, whether or
                 // not it returned an ad, so the next request has something loading.
                 var nativeAdObject = network.ShowAd(location, adObject);
@@ -130,10 +133,9 @@ namespace FendaDex.Ads.Mediation
                         continue;
                     }
                     networkFilter[networkFilterKVP.Key] = networkFilterKVP.Value;
-                    var actualLocation = GetActualLocation(location);
                     // Each network in a location's filter starts loading an ad for that location
                     // straight away at registration.
-                    network.PrepareAd(actualLocation);
+                    network.PrepareAd(location);
 
                 }
                 // Add throws on a duplicate key, so calling RegisterNetworks twice with an
@@ -152,8 +154,9 @@ namespace FendaDex.Ads.Mediation
         {
             // A location that never showed an ad leaves showingNetwork null, and the call below
             // does nothing.
-            showingNetworkByLocation.TryGetValue(location, out INativeNetwork showingNetwork);
-            showingNetwork?.ClearAd(location);
+            var actualLocation = GetActualLocation(location);
+            showingNetworkByLocation.TryGetValue(actualLocation, out INativeNetwork showingNetwork);
+            showingNetwork?.ClearAd(actualLocation);
         }
 
         public void ShutDown()
