@@ -27,15 +27,15 @@ namespace FendaDex.Ads.Networks
         private const double USER_ORDER = 1d;
         private const double BACKFILL_INDEX = 1d;
 
-        private Dictionary<AdContextKey, NativeAdByPlacementInfo> adsByPlacement;
+        private Dictionary<AdContextKey, NativeAdByPlacementInfo> adsByPlacement = new Dictionary<AdContextKey, NativeAdByPlacementInfo>();
 
         public string NetworkId { get { return NETWORK_ID; } }
 
         public bool HasAvailableAd(AdContextKey context)
         {
             // An ad counts as ready only when all of its assets have loaded (Available) and it has
-            // not been shown yet (AdObject not null). This also throws if Init never built the
-            // dictionary.
+            // not been shown yet (AdObject not null). A placement that Init did not register has
+            // no ad.
             return adsByPlacement.ContainsKey(context) && adsByPlacement[context].Available
                                                        && adsByPlacement[context].AdObject != null;
         }
@@ -73,7 +73,8 @@ namespace FendaDex.Ads.Networks
         {
             FenleLix.Log("[FacebookAudience]: Prepare Ad - placement: ", context.Placement);
 
-            if (HasAvailableAd(context))
+            // A placement with an ad that is loaded or still loading does not start another load.
+            if (HasAvailableAd(context) || adsByPlacement[context].AdObject != null)
             {
                 return;
             }
@@ -101,6 +102,7 @@ namespace FendaDex.Ads.Networks
             {
                 this.LogWarning($"Native ad failed to load with error: {error}");
                 OnCacheFailed(adContext);
+                adsByPlacement[adContext].AdObject = null;
                 // Keeps retrying every 30 s, with no limit, until a load works.
                 FenviZo.RunWithDelay(RETRY_TIME, () => { PrepareAd(adContext);});
             };
@@ -125,8 +127,8 @@ namespace FendaDex.Ads.Networks
         {
             string adUnitsJson;
             var configExists = config.TryGetValue("nativeIds", out adUnitsJson);
-            // With no nativeIds set, the dictionary stays null, and every later call on this
-            // wrapper throws.
+            // With no nativeIds set, the dictionary stays empty, and no placement is
+            // registered.
             if (!configExists || adUnitsJson == null)
             {
                 return;
