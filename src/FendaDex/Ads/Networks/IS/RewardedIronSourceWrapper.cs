@@ -194,13 +194,13 @@ namespace FendaDex.Ads.Networks.IS
 				{
 					return;
 				}
+				if (showingAdPromise != null)
+				{
+					showingAdPromise.Resolve ();
+					showingAdPromise = null;
+				}
 				if (this.AdClosed != null)
 				{
-					if (showingAdPromise != null)
-					{
-						showingAdPromise.Resolve ();
-						showingAdPromise = null;
-					}
 					this.AdClosed (this, new AdEventArgs (currentLocation));
 				}
 				preparedLocations.Clear ();
