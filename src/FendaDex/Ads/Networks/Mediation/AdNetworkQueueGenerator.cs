@@ -9,7 +9,7 @@ namespace FendaDex.Ads.Networks.Mediation
 {
 	internal class AdNetworkQueueGenerator : IQueueGenerator
 	{
-		const string ERROR_INVALID_NETWORK_PATTERN = "Invalid network config. The network {0} must have either positive weight (is was {1}) or positive backfill (it was {2}).";
+		const string ERROR_INVALID_NETWORK_PATTERN = "Invalid network config. The network {0} must have either positive weight (is was {1}) or non-negative backfill (it was {2}).";
 
 		List<string> backfill;
 
@@ -57,9 +57,9 @@ namespace FendaDex.Ads.Networks.Mediation
 			foreach (var entry in weightsByAdNetwork) {
 				string adNetwork = entry.Key;
 				ProbabilityConfig probabilityConfig = entry.Value;
-				// A network is rejected only when both values are non-positive; one positive value
-				// is enough to keep it reachable.
-				if (probabilityConfig.Weight <= 0 && probabilityConfig.Backfill <= 0) {
+				// A network is rejected only when it can be neither drawn nor backfilled: weight
+				// zero or below and a negative backfill.
+				if (probabilityConfig.Weight <= 0 && probabilityConfig.Backfill < 0) {
 					string message = Extensions.FormatInvariant(ERROR_INVALID_NETWORK_PATTERN, adNetwork, probabilityConfig.Weight, probabilityConfig.Backfill);
 					throw new ArgumentException(message, "weightsByAdNetwork");
 				}
