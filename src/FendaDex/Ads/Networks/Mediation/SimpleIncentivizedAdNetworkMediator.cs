@@ -223,20 +223,32 @@ namespace FendaDex.Ads.Networks.Mediation
         private void OnNetworkAdAvailabilityChanged(string networkId, AdAvailabilityChangedEventArgs args	)
         {
             this.SetNetworkAdAvailability(args.ContextKey, networkId, args.Available);
-            this.OnAdAvailabilityChanged(args.ContextKey, args.Available);
+            this.OnAdAvailabilityChanged(args.ContextKey, this.HasAvailableAdForSpecificContext(args.ContextKey));
         }
 
         private void SetNetworkAdAvailability(AdContextKey contextKey, string networkId, bool available)
         {
             if (available)
             {
-                // The last network to report wins the context. If a different network then reports
-                // unavailable, the context is removed even though this one still holds an ad.
+                // The last network to report wins the context. A network reporting unavailable only
+                // clears the context it holds, and another ready network then takes its place.
                 this.networksWithAvailableAds[contextKey] = this.networksById[networkId];
             }
             else
             {
-                this.networksWithAvailableAds.Remove(contextKey);
+                IIncentivizedAdNetworkWrapper current;
+                if (this.networksWithAvailableAds.TryGetValue(contextKey, out current) && current.NetworkId == networkId)
+                {
+                    var other = this.networksById.Values.FirstOrDefault(n => n.NetworkId != networkId && n.HasAvailableAd(contextKey));
+                    if (other != null)
+                    {
+                        this.networksWithAvailableAds[contextKey] = other;
+                    }
+                    else
+                    {
+                        this.networksWithAvailableAds.Remove(contextKey);
+                    }
+                }
             }
         }
 
