@@ -53,9 +53,9 @@ namespace Tests
         /// <summary>
         /// Builds the ads module as TalriDor does, with the game's ad criteria, while the game server
         /// serves the given body (null: it has no config and answers 404), and starts it as the
-        /// lifecycle does: Initialize, then wait for Initialized.
+        /// lifecycle does: Initialize, then wait for Initialized (unless told not to wait).
         /// </summary>
-        TPAds StartAds(string configBody, ISession session = null)
+        TPAds StartAds(string configBody, ISession session = null, bool wait = true)
         {
             string path = Path.Combine(Application.persistentDataPath, "ads-tests-config.json");
             File.Delete(path);
@@ -82,7 +82,10 @@ namespace Tests
                 started.Add(ads);
                 ITPAppComponent module = ads;
                 module.Initialize();
-                GameWorld.RunUntil(module.Initialized, 300);
+                if (wait)
+                {
+                    GameWorld.RunUntil(module.Initialized, 300);
+                }
                 return ads;
             }
             finally
@@ -235,6 +238,9 @@ namespace Tests
                 Assert.Equal(new[] { "ads-tests-defaults", "cached", "invalid_json_error" },
                     new[] { config["json_identifier"], config["json_source"], config["error_msg"] });
                 Assert.Equal(ConfigWithDefaults, File.ReadAllText(CacheFile));
+
+                // A quit before the config has come: there is nothing to shut down yet.
+                ((ITPAppComponent)StartAds(ConfigWithDefaults, wait: false)).Shutdown();
             }
             finally
             {

@@ -79,9 +79,12 @@ namespace FendaDex.Ads
 
         void ITPAppComponent.Shutdown()
         {
-            // Throws if Shutdown runs before the config callback has created the mediators.
-            rewardedMediator.Shutdown();
-            interstitialMediator.Shutdown();
+            // The mediators do not exist until the config callback has run.
+            if (rewardedMediator != null)
+            {
+                rewardedMediator.Shutdown();
+                interstitialMediator.Shutdown();
+            }
             // A relaunch then waits for the new mediators before the game asks for them.
             initialized = false;
         }
