@@ -99,8 +99,11 @@ namespace FendaDex.Shop
 
         public void LoadDefaultCreditValue(string creditName)
         {
+            var kept = new Dictionary<string, double>(playerCredits);
+            kept.Remove(creditName);
             playerCredits.Remove(creditName);
             LoadCreditConfiguration();
+            AppendCredits(kept);
             MakeDirty();
         }
 
