@@ -46,6 +46,7 @@ namespace FendaDex
             if (!po.activeInstance)
             {
                 po.activeInstance = true;
+                _activePool.Add(po);
                 if (parent != null)
                 {
                     po.Recycle(parent, worldPositionStays);
