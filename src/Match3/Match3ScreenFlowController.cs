@@ -598,17 +598,23 @@ namespace Match3
         /// <summary>
         /// With no callback, the concierge and balloon are destroyed once hidden. With a callback,
         /// only the callback runs and the object stays for reuse. Each call adds another
-        /// OnFinishedHide handler.
+        /// OnFinishedHide handler, which runs once.
         /// </summary>
         public void HideConciergeWithCallback(System.Action onFinishHideAction = null)
         {
             if (_conciergeAnimation != null)
             {
                 _conciergeAnimation.Hide(0f, false);
+                bool handled = false;
                 // The handler is attached after Hide is called; this relies on Hide finishing on a
                 // later frame.
                 _conciergeAnimation.OnFinishedHide += () =>
                 {
+                    if (handled)
+                    {
+                        return;
+                    }
+                    handled = true;
                     if (onFinishHideAction == null)
                     {
                         TalriDor.InstanceManager.Destroy(_conciergeAnimation.gameObject);
