@@ -58,7 +58,11 @@ namespace FendaDex.Ads.Mediation
 				// mediator.
 				network.NativeAdAvailabilityChanged += (sender, e) =>
 				{
-					availabilityMonitor.SetAdAvailability(localNetworkId, e.Location, e.Available);
+					// A network left out of a location's filter does not serve there.
+					if (!networksConfigsByLocation.TryGetValue(e.Location, out var locationNetworks) || locationNetworks.ContainsKey(localNetworkId))
+					{
+						availabilityMonitor.SetAdAvailability(localNetworkId, e.Location, e.Available);
+					}
 				};
 			}
 
