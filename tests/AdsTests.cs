@@ -53,9 +53,9 @@ namespace Tests
         /// <summary>
         /// Builds the ads module as TalriDor does, with the game's ad criteria, while the game server
         /// serves the given body (null: it has no config and answers 404), and starts it as the
-        /// lifecycle does: Initialize, then wait for Initialized.
+        /// lifecycle does: Initialize, then wait for Initialized (unless told not to wait).
         /// </summary>
-        TPAds StartAds(string configBody, ISession session = null)
+        TPAds StartAds(string configBody, ISession session = null, bool wait = true)
         {
             string path = Path.Combine(Application.persistentDataPath, "ads-tests-config.json");
             File.Delete(path);
@@ -82,7 +82,10 @@ namespace Tests
                 started.Add(ads);
                 ITPAppComponent module = ads;
                 module.Initialize();
-                GameWorld.RunUntil(module.Initialized, 300);
+                if (wait)
+                {
+                    GameWorld.RunUntil(module.Initialized, 300);
+                }
                 return ads;
             }
             finally
@@ -235,6 +238,9 @@ namespace Tests
                 Assert.Equal(new[] { "ads-tests-defaults", "cached", "invalid_json_error" },
                     new[] { config["json_identifier"], config["json_source"], config["error_msg"] });
                 Assert.Equal(ConfigWithDefaults, File.ReadAllText(CacheFile));
+
+                // A quit before the config has come: there is nothing to shut down yet.
+                ((ITPAppComponent)StartAds(ConfigWithDefaults, wait: false)).Shutdown();
             }
             finally
             {
@@ -464,6 +470,12 @@ namespace Tests
                         ""Waterfall"": ""ADS_TESTS_FAN"", ""defaultScreen"": ""ADS_TESTS_FAN_DEFAULT""}}}],
             ""types"": {""rewarded"": {""Waterfall"": {""initialLoadPriority"": 1}}}}}";
 
+        // Rewarded at "WaterfallSilent": Audience Network alone, reached only as backfill rank 0, the first rank.
+        const string SilentWaterfallConfig = @"{""ads_json"": {""configs"": {""jsonIdentifier"": ""ads-tests-waterfall-silent"", ""rewarded"": {""loadCutOffTimer"": 10}},
+            ""networks"": [{""name"": ""facebookaudience"", ""type"": [""rewarded""], ""rewardedWeight"": 0, ""rewardedBackfillPriority"": 0, ""rewardedTryNext"": 1,
+                ""networkParams"": {""incentivizedInterstitialIds"": {""WaterfallSilent"": ""ADS_TESTS_FAN_SILENT"", ""defaultScreen"": ""ADS_TESTS_FAN_SILENT_DEFAULT""}}}],
+            ""types"": {""rewarded"": {""WaterfallSilent"": {""initialLoadPriority"": 1}}}}}";
+
         [Fact]
         public void WaterfallTriesTheDrawnNetworkThenTheBackfillOrderMovingOnWhenANetworkIsSlowOrFails()
         {
@@ -504,6 +516,13 @@ namespace Tests
                     Engine.FrameDeltaTime = 1;
                     Engine.RunFrames(240);
                     Assert.Equal(new[] { "dummy:true:false", "facebookaudience:false:true" }, waterfall("tp_ads_cache_completed"));
+
+                    // A silent network with no network after it: past its try-next time the load
+                    // still ends at its abort time, and the location loads again after the cut-off.
+                    mark = GameWorld.EventCount;
+                    StartAds(SilentWaterfallConfig);
+                    Engine.RunFrames(260);
+                    Assert.Equal(2, Events(mark, "tp_ads_request").Count(e => e["tadlocation"] == "WaterfallSilent"));
                 }
                 finally
                 {
