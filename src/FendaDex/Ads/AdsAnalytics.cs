@@ -118,14 +118,14 @@ namespace FendaDex.Ads
         /// <summary>
         /// The backfill index is zero-based, and it is reported one-based as the network order.
         /// </summary>
-        public void LogAdLoadRequest(AdLocation actualLocation, AdNetworkId adNetworkId, GarmeRix adType,
+        public void LogAdLoadRequest(AdLocation actualLocation, AdNetworkId adNetworkId, AdType adType,
             int backfillIndex, string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>
             {
                 new AnalyticsParameter(LOAD_REQUEST_ID, loadRequestId),
                 new AnalyticsParameter(AD_NETWORK, adNetworkId),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name)
             };
 
@@ -135,12 +135,12 @@ namespace FendaDex.Ads
             analytics.SendEvent(ADS_REQUEST, parameters);
         }
 
-        public void LogAdPreLoadStarted(AdLocation actualLocation, GarmeRix adType, string loadRequestId)
+        public void LogAdPreLoadStarted(AdLocation actualLocation, AdType adType, string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>
             {
                 new AnalyticsParameter(LOAD_REQUEST_ID, loadRequestId),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name)
             };
 
@@ -151,14 +151,14 @@ namespace FendaDex.Ads
         /// Both loadCompleted and aborted are sent, so a failed load can be told apart from one
         /// that was cancelled.
         /// </summary>
-        public void LogAdLoadCompleted(AdLocation actualLocation, AdNetworkId adNetworkId, GarmeRix adType, bool loadCompleted,
+        public void LogAdLoadCompleted(AdLocation actualLocation, AdNetworkId adNetworkId, AdType adType, bool loadCompleted,
             TimeSpan loadTime, string requestId, int backfillIndex, bool aborted)
         {
             var parameters = new List<AnalyticsParameter>
             {
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
                 new AnalyticsParameter(AD_NETWORK, adNetworkId),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(LOAD_COMPLETED, loadCompleted),
                 new AnalyticsParameter(LOAD_TIME, loadTime.TotalMilliseconds),
                 new AnalyticsParameter(LOAD_REQUEST_ID, requestId),
@@ -174,7 +174,7 @@ namespace FendaDex.Ads
         /// placement whose ad is used. Both are sent so the two can be compared.
         /// </summary>
         public void LogAdImpressionAvailable(AdLocation gameLocation, AdLocation actualLocation, AdNetworkId adNetworkId, int backfillIndex,
-            int sessionOrder, int sessionLocationOrder, int userOrder, GarmeRix adType, string impressionId)
+            int sessionOrder, int sessionLocationOrder, int userOrder, AdType adType, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
@@ -184,7 +184,7 @@ namespace FendaDex.Ads
                 new AnalyticsParameter(AD_SESSION_ORDER, sessionOrder),
                 new AnalyticsParameter(AD_SESSION_LOC_ORDER, sessionLocationOrder),
                 new AnalyticsParameter(AD_USER_ORDER, userOrder),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
             };
             AddNetworkOrderParameter(ADS_IMPRESSION_AVAILABLE, parameters, backfillIndex);
@@ -195,26 +195,26 @@ namespace FendaDex.Ads
         /// No network or order parameters are sent, because a show request is logged before any
         /// network is tied to it.
         /// </summary>
-        public void LogAdImpressionRequested(AdLocation gameLocation, AdLocation actualLocation, GarmeRix adType, string impressionId)
+        public void LogAdImpressionRequested(AdLocation gameLocation, AdLocation actualLocation, AdType adType, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
                 new AnalyticsParameter(AD_GAME_LOCATION, gameLocation.Name)
             };
             analytics.SendEvent(ADS_IMPRESSION_REQUESTED, parameters);
         }
 
-        public void LogAdImpressionNetworkError(AdLocation gameLocation, AdLocation actualLocation, GarmeRix adType, AdNetworkId adNetworkId, int backfillIndex,
+        public void LogAdImpressionNetworkError(AdLocation gameLocation, AdLocation actualLocation, AdType adType, AdNetworkId adNetworkId, int backfillIndex,
             Exception networkException, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
                 new AnalyticsParameter(AD_GAME_LOCATION, gameLocation.Name),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_NETWORK, adNetworkId),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
             };
@@ -244,7 +244,7 @@ namespace FendaDex.Ads
         /// Each show criterion in the result dictionary becomes a boolean parameter after the fixed
         /// ones. A null dictionary adds none.
         /// </summary>
-        public void LogAdImpressionDenied(AdLocation gameLocation, AdLocation actualLocation, GarmeRix adType,
+        public void LogAdImpressionDenied(AdLocation gameLocation, AdLocation actualLocation, AdType adType,
             bool adAvailable, Dictionary<ShowCriterionType, bool> criteriaListResult,
             string impressionId)
         {
@@ -252,7 +252,7 @@ namespace FendaDex.Ads
             {
                 new AnalyticsParameter(AD_GAME_LOCATION, gameLocation.Name),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_AVAILABLE, adAvailable),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId)
             };
@@ -269,14 +269,14 @@ namespace FendaDex.Ads
         /// Mirrors the impression-denied event, but uses the load criteria map and the load request
         /// id in place of the impression id.
         /// </summary>
-        public void LogAdLoadDenied(AdLocation actualLocation, GarmeRix adType, bool adAvailable,
+        public void LogAdLoadDenied(AdLocation actualLocation, AdType adType, bool adAvailable,
             Dictionary<LoadCriterionType, bool> criteriaListResult,
             string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_AVAILABLE, adAvailable),
                 new AnalyticsParameter(LOAD_REQUEST_ID, loadRequestId)
             };
@@ -286,13 +286,13 @@ namespace FendaDex.Ads
             analytics.SendEvent(ADS_LOAD_DENIED, parameters);
         }
 
-        public void LogAdLostImpression(AdLocation gameLocation, AdLocation actualLocation, GarmeRix adType, string impressionId)
+        public void LogAdLostImpression(AdLocation gameLocation, AdLocation actualLocation, AdType adType, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
                 new AnalyticsParameter(AD_GAME_LOCATION, gameLocation.Name),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
             };
             analytics.SendEvent(ADS_IMPRESSION_LOST, parameters);
@@ -303,7 +303,7 @@ namespace FendaDex.Ads
         /// order comes after the ad type. Positional callers must match this.
         /// </summary>
         public void LogAdImpression(AdLocation gameLocation, AdLocation actualLocation, AdNetworkId adNetworkId, int backfillIndex,
-            int sessionLocationOrder, int sessionOrder, GarmeRix adType, int userOrder, string impressionId)
+            int sessionLocationOrder, int sessionOrder, AdType adType, int userOrder, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
@@ -312,7 +312,7 @@ namespace FendaDex.Ads
                 new AnalyticsParameter(AD_NETWORK, adNetworkId),
                 new AnalyticsParameter(AD_SESSION_LOC_ORDER, sessionLocationOrder),
                 new AnalyticsParameter(AD_SESSION_ORDER, sessionOrder),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_USER_ORDER, userOrder),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId)
             };
@@ -321,14 +321,14 @@ namespace FendaDex.Ads
             analytics.SendEvent(ADS_IMPRESSION, parameters);
         }
 
-        public void LogAdImpressionClicked(AdLocation gameLocation, AdLocation actualLocation, int backfillIndex, GarmeRix adType,
+        public void LogAdImpressionClicked(AdLocation gameLocation, AdLocation actualLocation, int backfillIndex, AdType adType,
             AdNetworkId adNetworkId, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
             {
                 new AnalyticsParameter(AD_GAME_LOCATION, gameLocation.Name),
                 new AnalyticsParameter(AD_LOCATION, actualLocation.Name),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
                 new AnalyticsParameter(AD_NETWORK, adNetworkId),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
             };
@@ -340,7 +340,7 @@ namespace FendaDex.Ads
         /// <summary>
         /// The completion flag is sent as complete, for example false when the user skipped the ad.
         /// </summary>
-        public void LogAdImpressionCompleted(AdLocation gameLocation, AdLocation actualLocation, AdNetworkId networkId, GarmeRix adType,
+        public void LogAdImpressionCompleted(AdLocation gameLocation, AdLocation actualLocation, AdNetworkId networkId, AdType adType,
             bool completed, int backfillIndex, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>()
@@ -350,7 +350,7 @@ namespace FendaDex.Ads
                 new AnalyticsParameter(AD_NETWORK, networkId),
                 new AnalyticsParameter(COMPLETE, completed),
                 new AnalyticsParameter(IMPRESSION_ID, impressionId),
-                new AnalyticsParameter(AD_TYPE, GarmeRixConverter.AdTypeToString(adType)),
+                new AnalyticsParameter(AD_TYPE, AdTypeConverter.AdTypeToString(adType)),
             };
 
             AddNetworkOrderParameter(AD_NETWORK_ORDER, parameters, backfillIndex);

@@ -114,7 +114,7 @@ namespace FendaDex.Ads
         /// The backfill index is zero based and goes out one based as the network order, so index 0
         /// is logged as 1.
         /// </summary>
-        public void LogAdLoadRequest(AdLocation adLocation, AdNetworkId adNetworkId, GarmeRix adType,
+        public void LogAdLoadRequest(AdLocation adLocation, AdNetworkId adNetworkId, AdType adType,
             int backfillIndex, string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>
@@ -130,7 +130,7 @@ namespace FendaDex.Ads
             LogEvent(ADS_REQUEST, parameters);
         }
 
-        public void LogAdPreLoadStarted(AdLocation adLocation, GarmeRix adType, string loadRequestId)
+        public void LogAdPreLoadStarted(AdLocation adLocation, AdType adType, string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>
             {
@@ -141,7 +141,7 @@ namespace FendaDex.Ads
             LogEvent(ADS_LOAD_STARTED, parameters);
         }
 
-        public void LogAdLoadCompleted(AdLocation adLocation, AdNetworkId adNetworkId, GarmeRix adType, bool loadCompleted,
+        public void LogAdLoadCompleted(AdLocation adLocation, AdNetworkId adNetworkId, AdType adType, bool loadCompleted,
             TimeSpan loadTime, string loadRequestId)
         {
             var parameters = new List<AnalyticsParameter>
@@ -162,7 +162,7 @@ namespace FendaDex.Ads
         /// shifted by one.
         /// </summary>
         public void LogAdImpressionAvailable(AdLocation adLocation, AdNetworkId adNetworkId, int backfillIndex,
-            int sessionOrder, int sessionLocationOrder, GarmeRix adType, string impressionId, int userOrder)
+            int sessionOrder, int sessionLocationOrder, AdType adType, string impressionId, int userOrder)
         {
             var parameters = new List<AnalyticsParameter>
             {
@@ -180,7 +180,7 @@ namespace FendaDex.Ads
             LogEvent(ADS_IMPRESSION_AVAILABLE, parameters);
         }
 
-        public void LogAdImpressionRequested(AdLocation adGameLocation, AdLocation adLocation, GarmeRix adType, string impressionId)
+        public void LogAdImpressionRequested(AdLocation adGameLocation, AdLocation adLocation, AdType adType, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>
             {
@@ -193,7 +193,7 @@ namespace FendaDex.Ads
             LogEvent(ADS_IMPRESSION_REQUESTED, parameters);
         }
 
-        public void LogAdImpressionNetworkError(AdLocation adLocation, GarmeRix adType,
+        public void LogAdImpressionNetworkError(AdLocation adLocation, AdType adType,
             Exception networkException, string impressionId)
         {
             var parameters = new List<AnalyticsParameter>
@@ -227,7 +227,7 @@ namespace FendaDex.Ads
         /// </summary>
         public void LogAdImpressionDenied(
             AdLocation adLocation,
-            GarmeRix adType,
+            AdType adType,
             bool adAvailable,
             Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId)
         {
@@ -247,7 +247,7 @@ namespace FendaDex.Ads
         public void LogAdLostImpression(
             AdLocation adGameLocation,
             AdLocation adLocation,
-            GarmeRix adType,
+            AdType adType,
             bool adAvailable, 
             Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId)
         {
@@ -275,7 +275,7 @@ namespace FendaDex.Ads
             int backfillIndex,
             int sessionLocationOrder,
             int sessionOrder,
-            GarmeRix adType,
+            AdType adType,
             int userOrder,
             string impressionId,
             AdLocation? adGameLocation = null)
@@ -303,7 +303,7 @@ namespace FendaDex.Ads
 
         public void LogAdImpressionClicked(
             AdLocation adLocation,
-            GarmeRix adType,
+            AdType adType,
             AdNetworkId adNetworkId, 
             string impressionId)
         {

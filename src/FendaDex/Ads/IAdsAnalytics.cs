@@ -17,12 +17,12 @@ namespace FendaDex.Ads
         /// events can be linked.
         /// </summary>
         void LogAdLoadRequest(AdLocation actualLocation, AdNetworkId adNetworkId,
-            GarmeRix adType, int backfillIndex, string loadRequestId);
+            AdType adType, int backfillIndex, string loadRequestId);
 
-        void LogAdPreLoadStarted(AdLocation actualLocation, GarmeRix adType, string loadRequestId);
+        void LogAdPreLoadStarted(AdLocation actualLocation, AdType adType, string loadRequestId);
 
         void LogAdLoadCompleted(AdLocation actualLocation, AdNetworkId adNetworkId,
-            GarmeRix adType, bool loadCompleted, TimeSpan loadTime, string loadRequestId,
+            AdType adType, bool loadCompleted, TimeSpan loadTime, string loadRequestId,
             int backfillIndex, bool aborted);
 
         /// <summary>
@@ -31,10 +31,10 @@ namespace FendaDex.Ads
         /// </summary>
         void LogAdImpressionAvailable(AdLocation gameLocation, AdLocation actualLocation,
             AdNetworkId adNetworkId, int backfillIndex, int sessionOrder,
-            int sessionLocationOrder, int userOrder, GarmeRix adType, string impressionId);
+            int sessionLocationOrder, int userOrder, AdType adType, string impressionId);
 
         void LogAdLostImpression(AdLocation gameLocation, AdLocation actualLocation,
-            GarmeRix adType, string impressionId);
+            AdType adType, string impressionId);
 
         /// <summary>
         /// criteriaListResult holds one bool per show criterion type checked for this impression.
@@ -42,19 +42,19 @@ namespace FendaDex.Ads
         void LogAdImpressionDenied(
             AdLocation gameLocation,
             AdLocation actualLocation,
-            GarmeRix adType,
+            AdType adType,
             bool adAvailable,
             Dictionary<Mediation.ShowCriterionType, bool> criteriaListResult,
             string impressionId);
 
-        void LogAdLoadDenied(AdLocation actualLocation, GarmeRix adType, bool adAvailable,
+        void LogAdLoadDenied(AdLocation actualLocation, AdType adType, bool adAvailable,
             Dictionary<LoadCriterionType, bool> criteriaListResult, string loadRequestId);
 
         void LogAdImpressionRequested(AdLocation gameLocation, AdLocation actualLocation,
-            GarmeRix adType, string impressionId);
+            AdType adType, string impressionId);
 
         void LogAdImpressionNetworkError(AdLocation gameLocation, AdLocation actualLocation,
-            GarmeRix adType, AdNetworkId adNetworkId, int backfillIndex,
+            AdType adType, AdNetworkId adNetworkId, int backfillIndex,
             Exception networkException, string impressionId);
 
         /// <summary>
@@ -63,12 +63,12 @@ namespace FendaDex.Ads
         /// </summary>
         void LogAdImpression(AdLocation adGameLocation, AdLocation actualLocation,
             AdNetworkId adNetworkId, int backfillIndex, int sessionLocationOrder,
-            int sessionOrder, GarmeRix adType, int userOrder, string impressionId);
+            int sessionOrder, AdType adType, int userOrder, string impressionId);
 
         void LogAdImpressionClicked(AdLocation gameLocation, AdLocation actualLocation,
-            int backfillIndex, GarmeRix adType, AdNetworkId adNetworkId, string impressionId);
+            int backfillIndex, AdType adType, AdNetworkId adNetworkId, string impressionId);
 
         void LogAdImpressionCompleted(AdLocation gameLocation, AdLocation actualLocation,
-            AdNetworkId adNetworkId, GarmeRix adType, bool completed, int backfillIndex, string impressionId);
+            AdNetworkId adNetworkId, AdType adType, bool completed, int backfillIndex, string impressionId);
     }
 }

@@ -27,7 +27,7 @@ namespace FendaDex.Ads
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="backfillIndex">The index of networks that haven't been requested for the current scenario</param>
         /// <param name="loadRequestId">The load request identifier</param>
-        void LogAdLoadRequest(AdLocation adLocation, AdNetworkId adNetworkId, GarmeRix adType, int backfillIndex, string loadRequestId);
+        void LogAdLoadRequest(AdLocation adLocation, AdNetworkId adNetworkId, AdType adType, int backfillIndex, string loadRequestId);
 
         /// <summary>
         /// Logs the ad preload started.
@@ -35,7 +35,7 @@ namespace FendaDex.Ads
         /// <param name="adLocation">The location represents the scenario in the game.</param>
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="loadRequestId">The load request identifier</param>
-        void LogAdPreLoadStarted(AdLocation adLocation, GarmeRix adType, string loadRequestId);
+        void LogAdPreLoadStarted(AdLocation adLocation, AdType adType, string loadRequestId);
 
         /// <summary>
         /// Logs the moment when the load request process finished
@@ -46,7 +46,7 @@ namespace FendaDex.Ads
         /// <param name="loadCompleted">The loading of the ad state [true/false]</param>
         /// <param name="loadTime">The loading spent time</param>
         /// <param name="loadRequestId">The load request identifier</param>
-        void LogAdLoadCompleted(AdLocation adLocation, AdNetworkId adNetworkId, GarmeRix adType, bool loadCompleted, TimeSpan loadTime, string loadRequestId);
+        void LogAdLoadCompleted(AdLocation adLocation, AdNetworkId adNetworkId, AdType adType, bool loadCompleted, TimeSpan loadTime, string loadRequestId);
 
         /// <summary>
         /// Logs the ad impression available.
@@ -59,7 +59,7 @@ namespace FendaDex.Ads
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="impressionId">The impression identifier</param>
         /// <param name="userOrder">The identification of users' locations impression</param>
-        void LogAdImpressionAvailable(AdLocation adLocation, AdNetworkId adNetworkId, int backfillIndex, int sessionOrder, int sessionLocationOrder, GarmeRix adType, string impressionId, int userOrder);
+        void LogAdImpressionAvailable(AdLocation adLocation, AdNetworkId adNetworkId, int backfillIndex, int sessionOrder, int sessionLocationOrder, AdType adType, string impressionId, int userOrder);
 
         /// <summary>
         /// Logs the ad impression lost happening as a consequence of the criteria list evaluation
@@ -70,7 +70,7 @@ namespace FendaDex.Ads
         /// <param name="adAvailable">True if a preloaded ad is available</param>
         /// <param name="criteriaListResult">The result of criteria list used to evaluate if an ad can be showed on the scenario</param>
         /// <param name="impressionId">Impression identifier.</param>
-        void LogAdLostImpression(AdLocation adGameLocation, AdLocation adLocation, GarmeRix adType, bool adAvailable, Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId);
+        void LogAdLostImpression(AdLocation adGameLocation, AdLocation adLocation, AdType adType, bool adAvailable, Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId);
 
         /// <summary>
         /// The adapter denied an attempt to show an ad, it might happen because some invalid request format.
@@ -80,7 +80,7 @@ namespace FendaDex.Ads
         /// <param name="adAvailable">True if a preloaded ad is available</param>
         /// <param name="criteriaListResult">The result of criteria list used to evaluate if an ad can be showed on the scenario</param>
         /// <param name="impressionId">Impression identifier.</param>
-        void LogAdImpressionDenied(AdLocation adLocation, GarmeRix adType, bool adAvailable, Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId);
+        void LogAdImpressionDenied(AdLocation adLocation, AdType adType, bool adAvailable, Dictionary<ShowCriterionType, bool> criteriaListResult, string impressionId);
 
         /// <summary>
         /// Logs the ad impression requested.
@@ -89,7 +89,7 @@ namespace FendaDex.Ads
         /// <param name="adLocation">The location represents the scenario in the game.</param>
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="impressionId">Impression identifier.</param>
-        void LogAdImpressionRequested(AdLocation adGameLocation, AdLocation adLocation, GarmeRix adType, string impressionId);
+        void LogAdImpressionRequested(AdLocation adGameLocation, AdLocation adLocation, AdType adType, string impressionId);
 
         /// <summary>
         /// Logs the ad impression network error.
@@ -98,7 +98,7 @@ namespace FendaDex.Ads
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="networkException">The network exception that was thrown by the ad network</param>
         /// <param name="impressionId">Impression identifier.</param>
-        void LogAdImpressionNetworkError(AdLocation adLocation, GarmeRix adType, Exception networkException, string impressionId);
+        void LogAdImpressionNetworkError(AdLocation adLocation, AdType adType, Exception networkException, string impressionId);
 
         /// <summary>
         /// Logs the moment when an ad is shown
@@ -112,7 +112,7 @@ namespace FendaDex.Ads
         /// <param name="userOrder">The identification of users' locations events.</param>
         /// <param name="adGameLocation">The location is the scenario in the game will be presented the ad</param>
         /// <param name="impressionId">The impression identifier</param>
-        void LogAdImpression(AdLocation adLocation, AdNetworkId adNetworkId, int backfillIndex, int sessionLocationOrder, int sessionOrder, GarmeRix adType, int userOrder, string impressionId, AdLocation? adGameLocation = null);
+        void LogAdImpression(AdLocation adLocation, AdNetworkId adNetworkId, int backfillIndex, int sessionLocationOrder, int sessionOrder, AdType adType, int userOrder, string impressionId, AdLocation? adGameLocation = null);
 
         /// <summary>
         /// Logs the moment when the ad was clicked.
@@ -121,7 +121,7 @@ namespace FendaDex.Ads
         /// <param name="adType">The type of ad is being loaded (banner, interstitial, rewarded, rewardedInterstitial)</param>
         /// <param name="impressionId">Impression identifier.</param>
         /// <param name="adNetworkId">The identification of the ad network that will be used to load the ad</param>
-        void LogAdImpressionClicked(AdLocation adLocation, GarmeRix adType, AdNetworkId adNetworkId, string impressionId);
+        void LogAdImpressionClicked(AdLocation adLocation, AdType adType, AdNetworkId adNetworkId, string impressionId);
 
         /// <summary>
         /// Logs the moment when the ad was completed

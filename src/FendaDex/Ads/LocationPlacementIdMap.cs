@@ -42,17 +42,17 @@ namespace FendaDex.Ads
         /// </summary>
         public int Count => placementByLocation?.Count ?? 0;
 
-        static readonly Dictionary<GarmeRix, string> AdTypeConfigKeys = new Dictionary<GarmeRix, string>
+        static readonly Dictionary<AdType, string> AdTypeConfigKeys = new Dictionary<AdType, string>
         {
-            { GarmeRix.Banner, "bannerIds" },
-            { GarmeRix.Native, "nativeIds" },
-            { GarmeRix.Interstitial, "interstitialIds" },
-            { GarmeRix.Rewarded, "incentivizedInterstitialIds" },
+            { AdType.Banner, "bannerIds" },
+            { AdType.Native, "nativeIds" },
+            { AdType.Interstitial, "interstitialIds" },
+            { AdType.Rewarded, "incentivizedInterstitialIds" },
         };
 
         public static bool TryGetPlacementMapFromNetworkConfig(
             Dictionary<string, SimpleJSON.JSONNode> networksConfig,
-            GarmeRix adType,
+            AdType adType,
             ITPObjectSerializer jsonDeserializer,
             out Dictionary<AdLocation, string> placementMap)
         {

@@ -151,39 +151,39 @@ namespace FendaDex.Ads
             // network that has no wrapper.
             TrimNetworksFromConfigs(config, networks);
 
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Rewarded))
+            if (config.MediationConfigs.ContainsKey(AdType.Rewarded))
             {
-                AdTypeMediationConfig mediationConfig = config.MediationConfigs[GarmeRix.Rewarded];
+                AdTypeMediationConfig mediationConfig = config.MediationConfigs[AdType.Rewarded];
                 rewardedMediator.Init(mediationConfig, networks.RewardedWrappers);
             }
 
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Native))
+            if (config.MediationConfigs.ContainsKey(AdType.Native))
             {
-                nativeMediator.RegisterNetworks(networks.NativeWrappers, config.MediationConfigs[GarmeRix.Native]);
+                nativeMediator.RegisterNetworks(networks.NativeWrappers, config.MediationConfigs[AdType.Native]);
             }
 
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Interstitial))
+            if (config.MediationConfigs.ContainsKey(AdType.Interstitial))
             {
-                AdTypeMediationConfig mediationConfig = config.MediationConfigs[GarmeRix.Interstitial];
+                AdTypeMediationConfig mediationConfig = config.MediationConfigs[AdType.Interstitial];
                 interstitialMediator.Init(mediationConfig, networks.InterstitialWrappers);
             }
             
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Banner))
+            if (config.MediationConfigs.ContainsKey(AdType.Banner))
             {
-                bannerMediator.Init(networks.BannerWrappers, config.MediationConfigs[GarmeRix.Banner]);
+                bannerMediator.Init(networks.BannerWrappers, config.MediationConfigs[AdType.Banner]);
             }
         }
 
         private void TrimNetworksFromConfigs(AdsConfig config, AdNetworkWrappers networks)
         {
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Rewarded))
+            if (config.MediationConfigs.ContainsKey(AdType.Rewarded))
             {
-                Trim(config.MediationConfigs[GarmeRix.Rewarded], networks.RewardedWrappers);
+                Trim(config.MediationConfigs[AdType.Rewarded], networks.RewardedWrappers);
             }
 
-            if (config.MediationConfigs.ContainsKey(GarmeRix.Interstitial))
+            if (config.MediationConfigs.ContainsKey(AdType.Interstitial))
             {
-                Trim(config.MediationConfigs[GarmeRix.Interstitial], networks.InterstitialWrappers);
+                Trim(config.MediationConfigs[AdType.Interstitial], networks.InterstitialWrappers);
             }
         }
 

@@ -47,7 +47,7 @@ namespace FendaDex.Ads.AdBanner
             // result stays empty even though the SDK is initialised.
             if (LocationPlacementIdMap.TryGetPlacementMapFromNetworkConfig(
                 adxParameters.SpecificInfo,
-                GarmeRix.Banner,
+                AdType.Banner,
                 objectSerializer,
                 out Dictionary<AdLocation, string> bannerPlacementIds))
             {

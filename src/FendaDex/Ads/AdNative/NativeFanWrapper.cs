@@ -16,7 +16,7 @@ namespace FendaDex.Ads.AdNative
     /// </summary>
     class NativeFanWrapper : INativeAdNetworkWrapper
     {
-        const GarmeRix AD_TYPE = GarmeRix.Native;
+        const AdType AD_TYPE = AdType.Native;
         const float RETRY_TIME = 30;
         const int SESSION_LOCATION_ORDER = 1;
         const int SESSION_ORDER = 1;

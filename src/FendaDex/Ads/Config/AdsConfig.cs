@@ -10,7 +10,7 @@ namespace FendaDex.Ads.Config
     internal class AdsConfig
     {
         public AdsConfig(Dictionary<AdNetworkId, AdNetworkParameters> networkParameters, string identifier,
-            Dictionary<GarmeRix, AdTypeMediationConfig> mediationConfigs)
+            Dictionary<AdType, AdTypeMediationConfig> mediationConfigs)
         {
             NetworkParameters = networkParameters;
             Identifier = identifier;
@@ -21,7 +21,7 @@ namespace FendaDex.Ads.Config
 
         public string Identifier { get; private set; }
 
-        public IDictionary<GarmeRix, AdTypeMediationConfig> MediationConfigs { get; private set; }
+        public IDictionary<AdType, AdTypeMediationConfig> MediationConfigs { get; private set; }
 
         /// <summary>
         /// Readable dump for the debug screen.

@@ -16,7 +16,7 @@ namespace FendaDex.Ads.Mediation
     /// </summary>
     internal class InterstitialMediator : IInterstitialMediator
     {
-        private const GarmeRix AD_TYPE = GarmeRix.Interstitial;
+        private const AdType AD_TYPE = AdType.Interstitial;
 
         public event EventHandler<AdAvailabilityChangedEventArgs> AdAvailabilityChanged;
 

@@ -19,7 +19,7 @@ namespace FendaDex.Ads.Mediation
     /// </summary>
     internal class RewardedMediator : IRewardedMediator
     {
-        private const GarmeRix AD_TYPE = GarmeRix.Rewarded;
+        private const AdType AD_TYPE = AdType.Rewarded;
         private const int DEFAULT_RETRY_TIME = 5;
 
         private readonly IPreLoadManager<IRewardedNetwork> preLoadManager;

@@ -124,7 +124,7 @@ namespace FendaDex.Ads.Mediation
 						successNetworkIndex,
 						sessionImpressionsByLocation[actualLocation],
 						sessionImpressions,
-						GarmeRix.Banner,
+						AdType.Banner,
 						lifetimeImpressions,
 						operationId
 						);
@@ -134,7 +134,7 @@ namespace FendaDex.Ads.Mediation
 					this.LogError(exception.ToString());
 					// Reached when every network in the order has failed, or when the success
 					// handler itself throws.
-					analytics.LogAdLostImpression(gameLocation, actualLocation, GarmeRix.Banner, operationId);
+					analytics.LogAdLostImpression(gameLocation, actualLocation, AdType.Banner, operationId);
 				});
 		}
 

@@ -15,7 +15,7 @@ namespace FendaDex.Ads.Mediation
     class SimpleNativeMediator : INativeMediator
     {
         /* Constants */
-        const GarmeRix AD_TYPE = GarmeRix.Native;
+        const AdType AD_TYPE = AdType.Native;
         /// <summary>
         /// Impression and click analytics report this mediator's ads with these fixed order and
         /// backfill values; every native ad is logged as the first in its session, location and
@@ -228,7 +228,7 @@ namespace FendaDex.Ads.Mediation
 
             this.Log("Ad finished loading at location {0} for network {1}", args.Location.Name, networkID);
             // The literal 1 and false are passed on every load, success or failure alike.
-            adsAnalytics.LogAdLoadCompleted(args.Location, networkID, GarmeRix.Native, true, args.LoadTime, args.RequestId, 1, false);
+            adsAnalytics.LogAdLoadCompleted(args.Location, networkID, AdType.Native, true, args.LoadTime, args.RequestId, 1, false);
         }
 
         private void OnAdLoadFailed(object sender, NativeAdEventArgs args)
@@ -244,7 +244,7 @@ namespace FendaDex.Ads.Mediation
             var networkID = network.NetworkId;
 
             this.LogWarning("Native ad failed to load with error: {0}", args.Error);
-            adsAnalytics.LogAdLoadCompleted(args.Location, networkID, GarmeRix.Native, false, args.LoadTime, args.RequestId, 1, false);
+            adsAnalytics.LogAdLoadCompleted(args.Location, networkID, AdType.Native, false, args.LoadTime, args.RequestId, 1, false);
         }
 
         private void OnImpression(object sender, NativeAdEventArgs args)

@@ -42,7 +42,7 @@ namespace FendaDex.Ads.Mediation.Criteria
             }
             // Load criteria from config are only caps; time-to-first-ad and cut-off apply only
             // when showing.
-            AddConfiguredLoadCriteria(config, criteria, GarmeRix.Interstitial);
+            AddConfiguredLoadCriteria(config, criteria, AdType.Interstitial);
             return criteria;
         }
 
@@ -53,7 +53,7 @@ namespace FendaDex.Ads.Mediation.Criteria
             {
                 criteria.Add(arguments.RewardedLoadAdCriterion);
             }
-            AddConfiguredLoadCriteria(config, criteria, GarmeRix.Rewarded);
+            AddConfiguredLoadCriteria(config, criteria, AdType.Rewarded);
             return criteria;
         }
 
@@ -78,7 +78,7 @@ namespace FendaDex.Ads.Mediation.Criteria
                 criteria.Add(cutOffCriterion);
             }
 
-            CapCriterion capCriterion = TryCreateCapCriterion(config, GarmeRix.Interstitial);
+            CapCriterion capCriterion = TryCreateCapCriterion(config, AdType.Interstitial);
             if (capCriterion != null)
             {
                 criteria.Add(capCriterion);
@@ -113,7 +113,7 @@ namespace FendaDex.Ads.Mediation.Criteria
 
             }
 
-            CapCriterion capCriterion = TryCreateCapCriterion(config, GarmeRix.Rewarded);
+            CapCriterion capCriterion = TryCreateCapCriterion(config, AdType.Rewarded);
             if (capCriterion != null)
             {
                 criteria.Add(capCriterion);
@@ -122,7 +122,7 @@ namespace FendaDex.Ads.Mediation.Criteria
             return criteria;
         }
 
-        private void AddConfiguredLoadCriteria(AdTypeMediationConfig config, List<ILoadAdCriterion> criteria, GarmeRix type)
+        private void AddConfiguredLoadCriteria(AdTypeMediationConfig config, List<ILoadAdCriterion> criteria, AdType type)
         {
             CapCriterion capCriterion = TryCreateCapCriterion(config, type);
             if (capCriterion != null)
@@ -135,7 +135,7 @@ namespace FendaDex.Ads.Mediation.Criteria
         /// Returns null when no location has a cap, so callers add nothing instead of an empty
         /// criterion. Locations without a cap are left out of the map.
         /// </summary>
-        private CapCriterion TryCreateCapCriterion(AdTypeMediationConfig config, GarmeRix type)
+        private CapCriterion TryCreateCapCriterion(AdTypeMediationConfig config, AdType type)
         {
             // Only LocationsConfig is null-checked; a null config itself throws
             // NullReferenceException.
@@ -207,7 +207,7 @@ namespace FendaDex.Ads.Mediation.Criteria
             {
                 // The criterion covers both interstitial and rewarded types, whichever factory
                 // method created it.
-                cutOffCriterion = new CutOffCriterion(cutOffConfig, new[] {GarmeRix.Interstitial, GarmeRix.Rewarded});
+                cutOffCriterion = new CutOffCriterion(cutOffConfig, new[] {AdType.Interstitial, AdType.Rewarded});
             }
             return cutOffCriterion;
         }

@@ -19,13 +19,13 @@ namespace FendaDex.Ads.Mediation.Criteria
         /// </summary>
         private Dictionary<AdLocation, AdCapParameters> parametersByLocation;
 
-        private GarmeRix adType;
+        private AdType adType;
         private ITimeService timeService;
         private ShowCriterionType type = ShowCriterionType.Cap;
 
         public CapCriterion(
             [NotNull] Dictionary<AdLocation, AdCapParameters> parametersByLocation,
-            GarmeRix adType,
+            AdType adType,
             [NotNull] ITimeService timeService)
         {
             timeService.ThrowIfNull("timeService");
@@ -74,7 +74,7 @@ namespace FendaDex.Ads.Mediation.Criteria
         /// <summary>
         /// Gets the ad type.
         /// </summary>
-        public GarmeRix AdType
+        public AdType AdType
         {
             get
             {

@@ -19,9 +19,9 @@ namespace FendaDex.Ads.Mediation.Criteria
         /// <summary>
         /// Which ADS trigger a time reset
         /// </summary>
-        private GarmeRix[] adTypes;
+        private AdType[] adTypes;
 
-        public CutOffCriterion(Dictionary<AdLocation, int> cutOffInMilliseconds, params GarmeRix[] adTypes)
+        public CutOffCriterion(Dictionary<AdLocation, int> cutOffInMilliseconds, params AdType[] adTypes)
         {
             cutOffInMilliseconds.ThrowIfNull("cutOffInMilliseconds");
             adTypes.ThrowIfNull("adTypes");
@@ -53,7 +53,7 @@ namespace FendaDex.Ads.Mediation.Criteria
             }
         }
 
-        public GarmeRix[] AdTypes
+        public AdType[] AdTypes
         {
             get
             {
@@ -95,7 +95,7 @@ namespace FendaDex.Ads.Mediation.Criteria
         {
             TimeSpan min = TimeSpan.MaxValue;
 
-            foreach (GarmeRix adType in this.adTypes)
+            foreach (AdType adType in this.adTypes)
             {
                 TimeSpan? currentAdTime = mediatorInfoState.GetTimeSinceLastAdInSession(adType);
                 if (currentAdTime == null)

@@ -9,6 +9,6 @@ namespace FendaDex.Ads.Mediation.Info
         /// <summary>
         /// Updates the ad show info.
         /// </summary>
-        void UpdateAdShowInfo(GarmeRix adType, AdLocation location);
+        void UpdateAdShowInfo(AdType adType, AdLocation location);
     }
 }

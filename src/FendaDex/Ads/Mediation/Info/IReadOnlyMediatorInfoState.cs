@@ -11,8 +11,8 @@ namespace FendaDex.Ads.Mediation.Info
         /// <summary>
         /// Returns time since last ad was shown in the session.
         /// </summary>
-        /// <param name="adType">Specifies the <see cref="GarmeRix"/> desired. Returns time for all types when null.</param>
-        TimeSpan? GetTimeSinceLastAdInSession(GarmeRix? adType = null);
+        /// <param name="adType">Specifies the <see cref="AdType"/> desired. Returns time for all types when null.</param>
+        TimeSpan? GetTimeSinceLastAdInSession(AdType? adType = null);
 
         /// <summary>
         /// Gets the time since the session started.
@@ -23,27 +23,27 @@ namespace FendaDex.Ads.Mediation.Info
         /// Gets the amount of ads requested for a specific ad type and location.
         /// If <param name="location"/> is null, the total amount is returned.
         /// </summary>
-        /// <param name="adType">Specifies the <see cref="GarmeRix"/> desired.</param>
+        /// <param name="adType">Specifies the <see cref="AdType"/> desired.</param>
         /// <param name="location">Specifies the <see cref="AdLocation"/> desired. Returns for all when null.</param>
-        int GetAdsCountInSession(GarmeRix adType, AdLocation? location = null);
+        int GetAdsCountInSession(AdType adType, AdLocation? location = null);
         
         
         /// <summary>
         /// Gets the amount of ads requested for a specific ad type and location in the lifetime of this install.
         /// If <param name="location"/> is null, the total amount is returned.
         /// </summary>
-        /// <param name="adType">Specifies the <see cref="GarmeRix"/> desired.</param>
+        /// <param name="adType">Specifies the <see cref="AdType"/> desired.</param>
         /// <param name="location">Specifies the <see cref="AdLocation"/> desired. Returns for all when null.</param>
-        int GetAdsCountInLifetime(GarmeRix adType, AdLocation? location = null);
+        int GetAdsCountInLifetime(AdType adType, AdLocation? location = null);
 
         /// <summary>
         /// Gets the timestamps of when ads were requested for a specific ad type, in a given time window.
         /// </summary>
-        /// <param name="adType">Specifies the <see cref="GarmeRix"/> desired.</param>
+        /// <param name="adType">Specifies the <see cref="AdType"/> desired.</param>
         /// <param name="location">Specifies the <see cref="AdLocation"/> desired.</param>
         /// <param name="timeWindow">Timestamps will only be retrieved if they
         /// happened in the last <param name="timeWindow"/> timespan window.</param>
-        IList<DateTime> GetAdsTimestampsInInterval(GarmeRix adType,
+        IList<DateTime> GetAdsTimestampsInInterval(AdType adType,
             AdLocation location, TimeSpan timeWindow);
     }
 }

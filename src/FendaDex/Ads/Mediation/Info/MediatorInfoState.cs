@@ -16,7 +16,7 @@ namespace FendaDex.Ads.Mediation.Info
     {
         private const string MEDIATOR_INFO_STATE_DB_KEY = "_MediatorInfoState";
 
-        private Dictionary<GarmeRix, MediatorInfoStateByType> infoStateByType;
+        private Dictionary<AdType, MediatorInfoStateByType> infoStateByType;
 
         private DateTime sessionStartTime;
 
@@ -47,7 +47,7 @@ namespace FendaDex.Ads.Mediation.Info
             sessionManager.SessionStart += this.OnSessionStart;
         }
 
-        public void UpdateAdShowInfo(GarmeRix adType, AdLocation location)
+        public void UpdateAdShowInfo(AdType adType, AdLocation location)
         {
             // Throws if the ad type has no entry, but the constructor fills one for every enum
             // value.
@@ -61,7 +61,7 @@ namespace FendaDex.Ads.Mediation.Info
         /// With no type given, this returns the smallest elapsed time over all types, i.e. the time
         /// since the most recent ad of any kind. Null when nothing was shown this session.
         /// </summary>
-        public TimeSpan? GetTimeSinceLastAdInSession(GarmeRix? adType = null)
+        public TimeSpan? GetTimeSinceLastAdInSession(AdType? adType = null)
         {
             if (adType != null)
             {
@@ -69,7 +69,7 @@ namespace FendaDex.Ads.Mediation.Info
             }
 
             TimeSpan? maxTimeSpan = null;
-            foreach (GarmeRix val in Enum.GetValues(typeof(GarmeRix)))
+            foreach (AdType val in Enum.GetValues(typeof(AdType)))
             {
                 var time = this.GetTimeSinceLastAdForAdType(val);
                 // Keeps the smaller span: e.g. 30s and 5s give 5s.
@@ -87,17 +87,17 @@ namespace FendaDex.Ads.Mediation.Info
         public TimeSpan GetTimeSinceSessionStarted()
             => this.timeService.UtcNow() - this.sessionStartTime;
 
-        public int GetAdsCountInSession(GarmeRix adType, AdLocation? location = null)
+        public int GetAdsCountInSession(AdType adType, AdLocation? location = null)
             => this.GetAdsInfo(info => info.adsInSession, adType, location);
 
-        public int GetAdsCountInLifetime(GarmeRix adType, AdLocation? location = null)
+        public int GetAdsCountInLifetime(AdType adType, AdLocation? location = null)
             => this.GetAdsInfo(info => info.adsInLifetime, adType, location);
 
         /// <summary>
         /// Only timestamps still held in the capped buffer are seen, so older shows drop out even
         /// if inside the window. The window is exclusive: an ad exactly timeWindow old is left out.
         /// </summary>
-        public IList<DateTime> GetAdsTimestampsInInterval(GarmeRix adType, AdLocation location, TimeSpan timeWindow)
+        public IList<DateTime> GetAdsTimestampsInInterval(AdType adType, AdLocation location, TimeSpan timeWindow)
         {
             var utcNow = this.timeService.UtcNow();
             var timestamps = new List<DateTime>();
@@ -119,11 +119,11 @@ namespace FendaDex.Ads.Mediation.Info
         {
             var persistedData = this.objectSerializer.LoadAndDeserialize<List<MediatorInfoStateSerialized>>(MEDIATOR_INFO_STATE_DB_KEY);
 
-            var enumValues = Enum.GetValues(typeof(GarmeRix));
+            var enumValues = Enum.GetValues(typeof(AdType));
             var enumCount = enumValues.Length;
 
-            this.infoStateByType = new Dictionary<GarmeRix, MediatorInfoStateByType>(enumCount);
-            foreach (GarmeRix adType in enumValues)
+            this.infoStateByType = new Dictionary<AdType, MediatorInfoStateByType>(enumCount);
+            foreach (AdType adType in enumValues)
             {
                 // With nothing stored, every type starts empty; otherwise each type picks its own
                 // rows out of the shared list.
@@ -161,7 +161,7 @@ namespace FendaDex.Ads.Mediation.Info
             this.objectSerializer.SerializeAndSave(MEDIATOR_INFO_STATE_DB_KEY, serializedInfo);
         }
 
-        private int GetAdsInfo(Func<MediatorInfoStateByType.MediatorInfoStateByLocation, int> getMethod, GarmeRix adType, AdLocation? location = null)
+        private int GetAdsInfo(Func<MediatorInfoStateByType.MediatorInfoStateByLocation, int> getMethod, AdType adType, AdLocation? location = null)
         {
             var infoByLocations = this.infoStateByType[adType].InfoStateByLocation;
             if (location != null)
@@ -184,7 +184,7 @@ namespace FendaDex.Ads.Mediation.Info
         /// Returns the time since the newest session ad across this type's locations, or null if
         /// none this session.
         /// </summary>
-        private TimeSpan? GetTimeSinceLastAdForAdType(GarmeRix adType)
+        private TimeSpan? GetTimeSinceLastAdForAdType(AdType adType)
         {
             TimeSpan? maxTime = null;
             foreach (var lastAdInSession in this.infoStateByType[adType].InfoStateByLocation.Values)
@@ -228,7 +228,7 @@ namespace FendaDex.Ads.Mediation.Info
             private readonly int capCount;
 
             public MediatorInfoStateByType(
-                GarmeRix adType,
+                AdType adType,
                 int capCount,
                 IEnumerable<MediatorInfoStateSerialized> serializedInfo)
                 : this(capCount)

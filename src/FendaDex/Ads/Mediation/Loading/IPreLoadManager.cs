@@ -15,7 +15,7 @@ namespace FendaDex.Ads.Mediation.Loading
     {
         event EventHandler<AdAvailabilityChangedEventArgs> AvailabilityChanged;
 
-        void Init(GarmeRix adType, 
+        void Init(AdType adType, 
             [NotNull] AdTypeMediationConfig config,
             [NotNull] ICollection<TNetwork> adNetworks,
             [NotNull] IList<ILoadAdCriterion> loadAdCriteria);

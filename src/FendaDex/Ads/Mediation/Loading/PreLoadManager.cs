@@ -31,7 +31,7 @@ namespace FendaDex.Ads.Mediation.Loading
 
         private IList<ILoadAdCriterion>? loadCriteria;
 
-        private GarmeRix adType;
+        private AdType adType;
 
         private AdTypeMediationConfig? cachedConfig;
 
@@ -72,7 +72,7 @@ namespace FendaDex.Ads.Mediation.Loading
         public event EventHandler<AdAvailabilityChangedEventArgs>? AvailabilityChanged;
 
         public void Init(
-            GarmeRix adType,
+            AdType adType,
             AdTypeMediationConfig config,
             ICollection<TNetwork> adNetworks,
             IList<ILoadAdCriterion> loadCriteria)

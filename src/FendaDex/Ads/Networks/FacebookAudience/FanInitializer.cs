@@ -30,13 +30,13 @@ namespace FendaDex.Ads.Networks.FacebookAudience
 
             // Native and rewarded are checked on their own, so the network can provide either one,
             // both or neither.
-            if (TryGetPlacementMap(adParameters.SpecificInfo, GarmeRix.Native, out LocationPlacementIdMap nativeMap))
+            if (TryGetPlacementMap(adParameters.SpecificInfo, AdType.Native, out LocationPlacementIdMap nativeMap))
             {
                 NativeFanWrapper nativeFanWrapper = new NativeFanWrapper(NETWORK_ID, nativeMap);
                 wrapper.Add(nativeFanWrapper);
             }
 
-            if (TryGetPlacementMap(adParameters.SpecificInfo, GarmeRix.Rewarded, out LocationPlacementIdMap rewardedMap))
+            if (TryGetPlacementMap(adParameters.SpecificInfo, AdType.Rewarded, out LocationPlacementIdMap rewardedMap))
             {
                 RewardedFanWrapper rewardedFanWrapper = new RewardedFanWrapper(NETWORK_ID, rewardedMap);
                 
@@ -51,7 +51,7 @@ namespace FendaDex.Ads.Networks.FacebookAudience
         /// </summary>
         private bool TryGetPlacementMap(
             Dictionary<string, JSONNode> config,
-            GarmeRix networkType,
+            AdType networkType,
             out LocationPlacementIdMap placementMap)
         {
             // The same lookup serves every ad type; the name of the out variable does not limit it

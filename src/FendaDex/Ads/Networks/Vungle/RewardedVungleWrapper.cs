@@ -69,7 +69,7 @@ namespace FendaDex.Ads.Networks.Vungle
             appId = appIdJson.Value;
 
             Dictionary<AdLocation, string> filterDictionary;
-            if (!LocationPlacementIdMap.TryGetPlacementMapFromNetworkConfig(adsConfig, GarmeRix.Rewarded, 
+            if (!LocationPlacementIdMap.TryGetPlacementMapFromNetworkConfig(adsConfig, AdType.Rewarded, 
                 FendaDex.Persistence.TPObjectSerializer.Instance, out filterDictionary))
             {
                 return;

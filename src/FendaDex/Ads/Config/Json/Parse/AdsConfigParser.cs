@@ -46,7 +46,7 @@ namespace FendaDex.Ads.Config.Json.Parse
             var typesNode = adsConfigNode[TYPES_NODE];
             var networkNode = adsConfigNode[NETWORKS_NODE];
             var jsonIdentifier = configsNode[JSON_IDENTIFIER].Value;
-            var adTypeNames = GarmeRixConverter.GetAdTypeNames();
+            var adTypeNames = AdTypeConverter.GetAdTypeNames();
 
 
             // The order matters: configs build the per-type defaults that networks need, and types
@@ -72,7 +72,7 @@ namespace FendaDex.Ads.Config.Json.Parse
         /// Keeps only networks referenced by some remaining location's filter; for example, a
         /// network enabled under networks but excluded by every location filter is dropped here.
         /// </summary>
-        private void TrimNetworkParameters(Dictionary<AdNetworkId, AdNetworkParameters> networksParameters, Dictionary<GarmeRix, AdTypeMediationConfig> mediationConfigs)
+        private void TrimNetworkParameters(Dictionary<AdNetworkId, AdNetworkParameters> networksParameters, Dictionary<AdType, AdTypeMediationConfig> mediationConfigs)
         {
             // Remove all unused networks.
             var usedNetworks = new HashSet<AdNetworkId>();
@@ -100,7 +100,7 @@ namespace FendaDex.Ads.Config.Json.Parse
         /// <summary>
         /// Removes locations with no networks, then any ad type left with no locations.
         /// </summary>
-        private void TrimMediationConfig(Dictionary<GarmeRix, AdTypeMediationConfig> mediationConfigs)
+        private void TrimMediationConfig(Dictionary<AdType, AdTypeMediationConfig> mediationConfigs)
         {
             // Keys are copied to a list so entries can be removed while iterating.
             var adTypes = mediationConfigs.Keys.ToList();
@@ -125,13 +125,13 @@ namespace FendaDex.Ads.Config.Json.Parse
         }
 
         private void ParseTypes(IEnumerable<string> adTypeNames, JSONNode typesNode,
-            Dictionary<GarmeRix, Dictionary<AdLocation, AdLocationMediationConfig>> locationConfigByType,
-            Dictionary<GarmeRix, DefaultConfigValues> defaultConfigsByType,
-            Dictionary<GarmeRix, Dictionary<AdNetworkId, AdNetworkMediationConfig>> defaultNetworkMediation)
+            Dictionary<AdType, Dictionary<AdLocation, AdLocationMediationConfig>> locationConfigByType,
+            Dictionary<AdType, DefaultConfigValues> defaultConfigsByType,
+            Dictionary<AdType, Dictionary<AdNetworkId, AdNetworkMediationConfig>> defaultNetworkMediation)
         {
             foreach (var adType in adTypeNames)
             {
-                var adTypeEnum = GarmeRixConverter.StringToAdType(adType);
+                var adTypeEnum = AdTypeConverter.StringToAdType(adType);
                 if (!defaultNetworkMediation.TryGetValue(adTypeEnum,
                     out var networkFilter))
                 {
@@ -141,7 +141,7 @@ namespace FendaDex.Ads.Config.Json.Parse
 
                 // The default ad type is looked up under its plural name in the types node; every
                 // other type uses its name as given.
-                var adTypeName = adTypeEnum != default(GarmeRix) ? adType : adType + "s";
+                var adTypeName = adTypeEnum != default(AdType) ? adType : adType + "s";
                 var typeInfo = typesNode[adTypeName];
 
                 var locationParameters = locationConfigByType[adTypeEnum];
@@ -273,12 +273,12 @@ namespace FendaDex.Ads.Config.Json.Parse
         /// Builds, per ad type, the default mediation settings of each enabled network, plus each
         /// network's own parameters.
         /// </summary>
-        private void ParseNetworks(JSONNode networksNode, Dictionary<GarmeRix, DefaultConfigValues> defaultConfigsByType,
-            out Dictionary<GarmeRix, Dictionary<AdNetworkId, AdNetworkMediationConfig>> defaultNetworkMediation,
+        private void ParseNetworks(JSONNode networksNode, Dictionary<AdType, DefaultConfigValues> defaultConfigsByType,
+            out Dictionary<AdType, Dictionary<AdNetworkId, AdNetworkMediationConfig>> defaultNetworkMediation,
             out Dictionary<AdNetworkId, AdNetworkParameters> networksParameters)
         {
             defaultNetworkMediation =
-                new Dictionary<GarmeRix, Dictionary<AdNetworkId, AdNetworkMediationConfig>>();
+                new Dictionary<AdType, Dictionary<AdNetworkId, AdNetworkMediationConfig>>();
             networksParameters = new Dictionary<AdNetworkId, AdNetworkParameters>();
             foreach (var uncastedNode in networksNode.Childs)
             {
@@ -293,12 +293,12 @@ namespace FendaDex.Ads.Config.Json.Parse
                 var typesNode = currentNode["type"].Childs;
                 foreach (var typeNode in typesNode)
                 {
-                    GarmeRix typeValueType;
+                    AdType typeValueType;
                     try
                     {
                         // Type names the converter does not know are skipped, so unknown types in
                         // the JSON are ignored.
-                        typeValueType = GarmeRixConverter.StringToAdType(typeNode.Value);
+                        typeValueType = AdTypeConverter.StringToAdType(typeNode.Value);
                     }
                     catch (ArgumentOutOfRangeException)
                     {
@@ -333,16 +333,16 @@ namespace FendaDex.Ads.Config.Json.Parse
         }
 
         private static void ParseConfigs(IEnumerable<string> adTypeNames, JSONNode configsNode,
-            out Dictionary<GarmeRix, Dictionary<AdLocation, AdLocationMediationConfig>> locationConfigByType,
-            out Dictionary<GarmeRix, AdTypeMediationConfig> mediationConfigs,
-            out Dictionary<GarmeRix, DefaultConfigValues> defaultConfigsByType)
+            out Dictionary<AdType, Dictionary<AdLocation, AdLocationMediationConfig>> locationConfigByType,
+            out Dictionary<AdType, AdTypeMediationConfig> mediationConfigs,
+            out Dictionary<AdType, DefaultConfigValues> defaultConfigsByType)
         {
-            locationConfigByType = new Dictionary<GarmeRix, Dictionary<AdLocation, AdLocationMediationConfig>>();
-            mediationConfigs = new Dictionary<GarmeRix, AdTypeMediationConfig>();
-            defaultConfigsByType = new Dictionary<GarmeRix, DefaultConfigValues>();
+            locationConfigByType = new Dictionary<AdType, Dictionary<AdLocation, AdLocationMediationConfig>>();
+            mediationConfigs = new Dictionary<AdType, AdTypeMediationConfig>();
+            defaultConfigsByType = new Dictionary<AdType, DefaultConfigValues>();
             foreach (var type in adTypeNames)
             {
-                var adType = GarmeRixConverter.StringToAdType(type);
+                var adType = AdTypeConverter.StringToAdType(type);
                 var currentTypeConfigs = configsNode[type];
                 defaultConfigsByType[adType] = new DefaultConfigValues(adType, currentTypeConfigs);
 

@@ -16,47 +16,47 @@ namespace FendaDex.Ads.Config.Json.Parse
         private const int DEFAULT_INITIAL_LOAD_PRIORITY = int.MaxValue;
         private const int DEFAULT_ABORT_TIME_IN_SECONDS = 240;
         /// <summary>
-        /// Every table must hold a key for each GarmeRix the constructor is called with, or the
+        /// Every table must hold a key for each AdType the constructor is called with, or the
         /// indexer throws KeyNotFoundException.
         /// </summary>
-        private static readonly Dictionary<GarmeRix, double> DEFAULT_LOAD_CUTOFF_TIMER = new Dictionary<GarmeRix, double>()
+        private static readonly Dictionary<AdType, double> DEFAULT_LOAD_CUTOFF_TIMER = new Dictionary<AdType, double>()
         {
-            {GarmeRix.Interstitial, 40},
-            {GarmeRix.Rewarded, 0},
-            {GarmeRix.Banner, 0},
-            {GarmeRix.Native, 0},
+            {AdType.Interstitial, 40},
+            {AdType.Rewarded, 0},
+            {AdType.Banner, 0},
+            {AdType.Native, 0},
         };
 
-        private static readonly Dictionary<GarmeRix, double> DEFAULT_TIME_TO_FIRST_LOAD = new Dictionary<GarmeRix, double>()
+        private static readonly Dictionary<AdType, double> DEFAULT_TIME_TO_FIRST_LOAD = new Dictionary<AdType, double>()
         {
-            {GarmeRix.Interstitial, 10},
-            {GarmeRix.Rewarded, 0},
-            {GarmeRix.Banner, 0},
-            {GarmeRix.Native, 0},
+            {AdType.Interstitial, 10},
+            {AdType.Rewarded, 0},
+            {AdType.Banner, 0},
+            {AdType.Native, 0},
         };
 
-        private static readonly Dictionary<GarmeRix, double> DEFAULT_TRY_NEXT_IN_SECONDS = new Dictionary<GarmeRix, double>()
+        private static readonly Dictionary<AdType, double> DEFAULT_TRY_NEXT_IN_SECONDS = new Dictionary<AdType, double>()
         {
-            {GarmeRix.Interstitial, 6},
-            {GarmeRix.Rewarded, 20},
-            {GarmeRix.Banner, 6},
-            {GarmeRix.Native, 6},
+            {AdType.Interstitial, 6},
+            {AdType.Rewarded, 20},
+            {AdType.Banner, 6},
+            {AdType.Native, 6},
         };
 
-        private static readonly Dictionary<GarmeRix, double> DEFAULT_CUTOFF_IN_SECONDS = new Dictionary<GarmeRix, double>()
+        private static readonly Dictionary<AdType, double> DEFAULT_CUTOFF_IN_SECONDS = new Dictionary<AdType, double>()
         {
-            {GarmeRix.Interstitial, 60},
-            {GarmeRix.Rewarded, 0},
-            {GarmeRix.Banner, 0},
-            {GarmeRix.Native, 0},
+            {AdType.Interstitial, 60},
+            {AdType.Rewarded, 0},
+            {AdType.Banner, 0},
+            {AdType.Native, 0},
         };
 
-        private static readonly Dictionary<GarmeRix, double> DEFAULT_TIME_TO_FIRST_AD = new Dictionary<GarmeRix, double>()
+        private static readonly Dictionary<AdType, double> DEFAULT_TIME_TO_FIRST_AD = new Dictionary<AdType, double>()
         {
-            {GarmeRix.Interstitial, 30},
-            {GarmeRix.Rewarded, 0},
-            {GarmeRix.Banner, 0},
-            {GarmeRix.Native, 0},
+            {AdType.Interstitial, 30},
+            {AdType.Rewarded, 0},
+            {AdType.Banner, 0},
+            {AdType.Native, 0},
         };
 
         private const string CUTOFF_TIMER = "cutOffTimer";
@@ -68,7 +68,7 @@ namespace FendaDex.Ads.Config.Json.Parse
         /// Chaining to this() zeroes all auto-properties first, which a struct constructor needs
         /// before it may assign them.
         /// </summary>
-        public DefaultConfigValues(GarmeRix type, JSONNode typeConfigNode) : this()
+        public DefaultConfigValues(AdType type, JSONNode typeConfigNode) : this()
         {
             InitialLoadPriority = DEFAULT_INITIAL_LOAD_PRIORITY;
             double tryNextInSeconds = DEFAULT_TRY_NEXT_IN_SECONDS[type];

@@ -3,7 +3,7 @@ namespace FendaDex.Ads
     /// <summary>
     /// Ad formats handled by mediation; also selects which format's counters are read.
     /// </summary>
-    public enum GarmeRix
+    public enum AdType
     {
         Interstitial,
         Rewarded,

@@ -7,14 +7,14 @@ namespace FendaDex.Ads
     /// Names of the ad types as the ads config and the analytics write them: the lower-case enum
     /// name ("interstitial", "rewarded", "banner", "native").
     /// </summary>
-    public static class GarmeRixConverter
+    public static class AdTypeConverter
     {
-        private static readonly Dictionary<GarmeRix, string> NamesByType = new Dictionary<GarmeRix, string>
+        private static readonly Dictionary<AdType, string> NamesByType = new Dictionary<AdType, string>
         {
-            { GarmeRix.Interstitial, "interstitial" },
-            { GarmeRix.Rewarded, "rewarded" },
-            { GarmeRix.Banner, "banner" },
-            { GarmeRix.Native, "native" },
+            { AdType.Interstitial, "interstitial" },
+            { AdType.Rewarded, "rewarded" },
+            { AdType.Banner, "banner" },
+            { AdType.Native, "native" },
         };
 
         public static IEnumerable<string> GetAdTypeNames()
@@ -25,7 +25,7 @@ namespace FendaDex.Ads
         /// <summary>
         /// Throws ArgumentOutOfRangeException for a name that is no ad type.
         /// </summary>
-        public static GarmeRix StringToAdType(string adTypeName)
+        public static AdType StringToAdType(string adTypeName)
         {
             foreach (var pair in NamesByType)
             {
@@ -38,7 +38,7 @@ namespace FendaDex.Ads
             throw new ArgumentOutOfRangeException(nameof(adTypeName), adTypeName, "Unknown ad type");
         }
 
-        public static string AdTypeToString(this GarmeRix adType)
+        public static string AdTypeToString(this AdType adType)
         {
             return NamesByType[adType];
         }
