@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The match-3 level flow (issue 10): scene "Match3" entered from the map, the level's outcomes
+    // The match-3 level flow: scene "Match3" entered from the map, the level's outcomes
     // raised through Match3Controller, and the popups' buttons.
     public class Match3FlowTests
     {
