@@ -33,76 +33,76 @@ namespace Match3
 		/// </summary>
 		public override void InitTutorial()
 		{
-			int num = 19;
-			int num2 = 0;
+			int tutorialTypeCount = 19;
+			int stage = 0;
 			Match3TutorialRemoteConfig config = Match3TutorialRemoteConfig.GetConfig();
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < tutorialTypeCount; i++)
 			{
 				switch ((Match3TutorialPopup.TutorialType)i)
 				{
 				case Match3TutorialPopup.TutorialType.match3Basic:
-					num2 = config.match3Basic;
+					stage = config.match3Basic;
 					break;
 				case Match3TutorialPopup.TutorialType.specialPiecesLine:
-					num2 = config.specialPiecesLine;
+					stage = config.specialPiecesLine;
 					break;
 				case Match3TutorialPopup.TutorialType.specialPiecesCross:
-					num2 = config.specialPiecesCross;
+					stage = config.specialPiecesCross;
 					break;
 				case Match3TutorialPopup.TutorialType.drink:
-					num2 = config.drink;
+					stage = config.drink;
 					break;
 				case Match3TutorialPopup.TutorialType.popsicle:
-					num2 = config.popsicle;
+					stage = config.popsicle;
 					break;
 				case Match3TutorialPopup.TutorialType.seaHorse:
-					num2 = config.seaHorse;
+					stage = config.seaHorse;
 					break;
 				case Match3TutorialPopup.TutorialType.coconut:
-					num2 = config.coconut;
+					stage = config.coconut;
 					break;
 				case Match3TutorialPopup.TutorialType.bubble:
-					num2 = config.bubble;
+					stage = config.bubble;
 					break;
 				// bubble2 has no config field and keeps the previous value, so it shares bubble's
 				// stage.
 				case Match3TutorialPopup.TutorialType.bubble2:
 					break;
 				case Match3TutorialPopup.TutorialType.twig:
-					num2 = config.twig;
+					stage = config.twig;
 					break;
 				case Match3TutorialPopup.TutorialType.pearl:
-					num2 = config.pearl;
+					stage = config.pearl;
 					break;
 				case Match3TutorialPopup.TutorialType.teleport:
-					num2 = config.teleport;
+					stage = config.teleport;
 					break;
 				case Match3TutorialPopup.TutorialType.popsicleLine:
-					num2 = config.popsicleLine;
+					stage = config.popsicleLine;
 					break;
 				case Match3TutorialPopup.TutorialType.rainbow:
-					num2 = config.rainbow;
+					stage = config.rainbow;
 					break;
 				case Match3TutorialPopup.TutorialType.jam:
-					num2 = config.jam;
+					stage = config.jam;
 					break;
 				// jam2 likewise reuses jam's stage.
 				case Match3TutorialPopup.TutorialType.jam2:
 					break;
 				case Match3TutorialPopup.TutorialType.jamline:
-					num2 = config.jamline;
+					stage = config.jamline;
 					break;
 				case Match3TutorialPopup.TutorialType.box:
-					num2 = config.box;
+					stage = config.box;
 					break;
 				case Match3TutorialPopup.TutorialType.rope:
-					num2 = config.rope;
+					stage = config.rope;
 					break;
 				default:
 					FenleLix.LogError("Match3ScreenFlow: Invalid tutorial index", 0);
 					break;
 				}
-				this._tutorialStages.Add((Match3TutorialPopup.TutorialType)i, num2);
+				this._tutorialStages.Add((Match3TutorialPopup.TutorialType)i, stage);
 			}
 		}
 		/// <summary>
@@ -112,9 +112,9 @@ namespace Match3
 		public override void CheckForTutorial()
 		{
 			int currentStageIndex = PlayerStatus.GetCurrentStageIndex();
-			foreach (Match3TutorialPopup.TutorialType current in this._tutorialStages.Keys)
+			foreach (Match3TutorialPopup.TutorialType type in this._tutorialStages.Keys)
 			{
-				int tutType = (int)current;
+				int tutType = (int)type;
 				if (this._tutorialStages[(Match3TutorialPopup.TutorialType)tutType] == currentStageIndex)
 				{
 					this._match3ScreenFlow.ShowTutorialPopup((Match3TutorialPopup.TutorialType)tutType);

@@ -74,9 +74,9 @@ namespace Match3 {
             if (_livesClock != null)
             {
                 var elapseSec = _livesClock.ElapsedTime.TotalSeconds;
-                var lived = _lifeRefillTime - elapseSec;
+                var secondsLeft = _lifeRefillTime - elapseSec;
 
-                return lived;
+                return secondsLeft;
             }
             return -1d;
         }

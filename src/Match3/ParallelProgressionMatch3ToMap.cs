@@ -16,8 +16,8 @@ namespace Match3
 		/// </summary>
 		public override void GoToMap()
 		{
-			bool flag = ParallelProgressionPersistence.IsCurrentEventActive();
-			if (flag || (!flag && ParallelProgressionPersistence.GetPlayerWon()))
+			bool eventActive = ParallelProgressionPersistence.IsCurrentEventActive();
+			if (eventActive || (!eventActive && ParallelProgressionPersistence.GetPlayerWon()))
 			{
 				GameContextController.instance.SetProgressionContext(GameContext.EVENT_PARALLEL_PROGRESSION);
 				this._match3ScreenFlow.LoadScreen("EventMapScene");

@@ -39,28 +39,28 @@ namespace Match3
 		/// in from the one-second mark. The button becomes interactable only when the whole
 		/// sequence completes.
 		/// </summary>
-		public void ShowDoubleReward(bool flag)
+		public void ShowDoubleReward(bool show)
 		{
-			this.DoubleRewardButton.SetActive(flag);
-			if (!flag)
+			this.DoubleRewardButton.SetActive(show);
+			if (!show)
 			{
 				return;
 			}
 			Sequence sequence = DOTween.Sequence();
-			Tweener t = this.iconParent.transform.DOMove(new Vector3(this.iconParent.transform.position.x, this.iconParent.transform.position.y + this.YAnimationOffset, this.iconParent.transform.position.z), this.TweenAnimationTime, false);
-			Tweener t2 = this.CoinHolder.transform.DOMove(new Vector3(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y + this.YAnimationOffset, this.CoinHolder.transform.position.z), this.TweenAnimationTime, false);
-			Tweener t3 = this.MeshText.transform.DOMove(new Vector3(this.MeshText.transform.position.x, this.MeshText.transform.position.y + this.YAnimationOffset, this.MeshText.transform.position.z), this.TweenAnimationTime, false);
+			Tweener iconMove = this.iconParent.transform.DOMove(new Vector3(this.iconParent.transform.position.x, this.iconParent.transform.position.y + this.YAnimationOffset, this.iconParent.transform.position.z), this.TweenAnimationTime, false);
+			Tweener coinsMove = this.CoinHolder.transform.DOMove(new Vector3(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y + this.YAnimationOffset, this.CoinHolder.transform.position.z), this.TweenAnimationTime, false);
+			Tweener textMove = this.MeshText.transform.DOMove(new Vector3(this.MeshText.transform.position.x, this.MeshText.transform.position.y + this.YAnimationOffset, this.MeshText.transform.position.z), this.TweenAnimationTime, false);
 			CanvasGroup doubleCanvasGroup = this.DoubleRewardButton.GetComponent<CanvasGroup>();
 			// Fade lasts 2 seconds starting at 1, so the sequence ends at about
 			// max(TweenAnimationTime, 3) seconds.
-			Tweener t4 = DOVirtual.Float(0f, 1f, 2f, delegate(float alpha)
+			Tweener buttonFade = DOVirtual.Float(0f, 1f, 2f, delegate(float alpha)
 			{
 				doubleCanvasGroup.alpha = alpha;
 			});
-			sequence.Insert(0f, t);
-			sequence.Insert(0f, t2);
-			sequence.Insert(0f, t3);
-			sequence.Insert(1f, t4);
+			sequence.Insert(0f, iconMove);
+			sequence.Insert(0f, coinsMove);
+			sequence.Insert(0f, textMove);
+			sequence.Insert(1f, buttonFade);
 			sequence.SetEase(Ease.OutExpo);
 			sequence.OnComplete(delegate
 			{
@@ -95,16 +95,16 @@ namespace Match3
 				this.CoinHolder.transform.position = new Vector2(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y - this.YAnimationOffset);
 				this.MeshText.transform.position = new Vector2(this.MeshText.transform.position.x, this.MeshText.transform.position.y - this.YAnimationOffset);
 				this.DoubleRewardButton.SetActive(false);
-				int num = this.CountIncreasedBonusCoins(Match3Controller.instance.CoinsCounter, stageConfig);
-				if (num > 0)
+				int extraCoins = this.CountIncreasedBonusCoins(Match3Controller.instance.CoinsCounter, stageConfig);
+				if (extraCoins > 0)
 				{
-					PlayerStatus.IncrementSC(num, "bonus_double");
-					DoubleCoinAdsWatchedEvent doubleCoinAdsWatchedEvent = new DoubleCoinAdsWatchedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), num);
+					PlayerStatus.IncrementSC(extraCoins, "bonus_double");
+					DoubleCoinAdsWatchedEvent doubleCoinAdsWatchedEvent = new DoubleCoinAdsWatchedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), extraCoins);
 					doubleCoinAdsWatchedEvent.Submit();
 					// Spreads the coin counter animation over VelocityCoinCounter seconds; for
 					// example 1 second and 20 coins gives a 0.05 s step.
-					float delay = this.VelocityCoinCounter / (float)num;
-					FenviZo.RunWithDelay(delay, new Action(this.CoinText.AnimationUpdateCoins), num - 1);
+					float delay = this.VelocityCoinCounter / (float)extraCoins;
+					FenviZo.RunWithDelay(delay, new Action(this.CoinText.AnimationUpdateCoins), extraCoins - 1);
 				}
 			}
 			else
@@ -150,7 +150,7 @@ namespace Match3
 		/// </summary>
 		private int CountIncreasedBonusCoins(int initialBonus, StageConfig stageConfig)
 		{
-			float num = 0f;
+			float bonusPercentage = 0f;
 			int result = 0;
 			AdsRemoteConfig config = AdsRemoteConfig.GetConfig();
 			if (config == null)
@@ -159,13 +159,13 @@ namespace Match3
 			}
 			if (stageConfig.IsHardLevel() && StringUtils.ToBool(config.EnableHardLevelIncreaseReward) && config.HardLevelRewardBonusPercentage != null)
 			{
-				num = float.Parse(config.HardLevelRewardBonusPercentage);
+				bonusPercentage = float.Parse(config.HardLevelRewardBonusPercentage);
 			}
 			else if (config.RewardBonusPercentage != null)
 			{
-				num = float.Parse(config.RewardBonusPercentage);
+				bonusPercentage = float.Parse(config.RewardBonusPercentage);
 			}
-			result = Mathf.RoundToInt((float)initialBonus * num);
+			result = Mathf.RoundToInt((float)initialBonus * bonusPercentage);
 			return result;
 		}
 		private void Start()

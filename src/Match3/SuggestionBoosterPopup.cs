@@ -28,45 +28,45 @@ namespace Match3
 		/// </summary>
 		private void SetupGoals()
 		{
-			string text = string.Empty;
+			string boosterName = string.Empty;
 			BoosterRemoteConfig boosterRemoteConfig = ValrorenEconomyRemoteConfig.GetBoosterRemoteConfig();
 			if (StringUtils.ToBool(boosterRemoteConfig.enableNewBoosters))
 			{
 				if (this.OfferBooster == BoosterHint.BoosterPossible.DOUBLEAREABOOSTER)
 				{
 					this.DoubleAreaImage.SetActive(true);
-					text = "DoubleAreaBooster";
+					boosterName = "DoubleAreaBooster";
 				}
 				else if (this.OfferBooster == BoosterHint.BoosterPossible.DOUBLELINEBOOSTER)
 				{
 					this.DoubleLineImage.SetActive(true);
-					text = "DoubleLineBooster";
+					boosterName = "DoubleLineBooster";
 				}
 				else if (this.OfferBooster == BoosterHint.BoosterPossible.RAINBOWAREABOOSTER)
 				{
 					this.RainbowAreaImage.SetActive(true);
-					text = "RainbowAreaBooster";
+					boosterName = "RainbowAreaBooster";
 				}
 			}
 			else if (this.OfferBooster == BoosterHint.BoosterPossible.MOREMOVES)
 			{
 				this.MoreMovesImage.SetActive(true);
-				text = "MoreMoves";
+				boosterName = "MoreMoves";
 			}
 			else if (this.OfferBooster == BoosterHint.BoosterPossible.LINEAREABOOSTER)
 			{
 				this.LineAreaBoosterImage.SetActive(true);
-				text = "LineAreaBooster";
+				boosterName = "LineAreaBooster";
 			}
 			else if (this.OfferBooster == BoosterHint.BoosterPossible.RAINBOW)
 			{
 				this.RainbowImage.SetActive(true);
-				text = "Rainbow";
+				boosterName = "Rainbow";
 			}
 			// The analytics event is submitted even when no booster matched, with an empty booster
 			// name.
 			StageConfig stageConfig = Match3Controller.instance.stageConfig;
-			SuggestionBoosterPopupEvent suggestionBoosterPopupEvent = new SuggestionBoosterPopupEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), text);
+			SuggestionBoosterPopupEvent suggestionBoosterPopupEvent = new SuggestionBoosterPopupEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), boosterName);
 			suggestionBoosterPopupEvent.Submit();
 		}
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Match3
 		/// </summary>
 		public void UseButtonAction()
 		{
-			string text = string.Empty;
+			string boosterName = string.Empty;
 			GameOverPopup gameOverPopup = Match3ScreenFlowController.instance.ShowGameOverPopup();
 			BoosterRemoteConfig boosterRemoteConfig = ValrorenEconomyRemoteConfig.GetBoosterRemoteConfig();
 			// The same remote-config flag as SetupGoals decides which booster family applies, so
@@ -84,40 +84,40 @@ namespace Match3
 			{
 				if (this.OfferBooster == BoosterHint.BoosterPossible.DOUBLEAREABOOSTER)
 				{
-					text = "DoubleAreaBooster";
+					boosterName = "DoubleAreaBooster";
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.DOUBLE_AREA);
 				}
 				if (this.OfferBooster == BoosterHint.BoosterPossible.DOUBLELINEBOOSTER)
 				{
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.DOUBLE_LINE);
-					text = "DoubleLineBooster";
+					boosterName = "DoubleLineBooster";
 				}
 				if (this.OfferBooster == BoosterHint.BoosterPossible.RAINBOWAREABOOSTER)
 				{
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.RAINBOW_AREA);
-					text = "RainbowAreaBooster";
+					boosterName = "RainbowAreaBooster";
 				}
 			}
 			else
 			{
 				if (this.OfferBooster == BoosterHint.BoosterPossible.MOREMOVES)
 				{
-					text = "MoreMoves";
+					boosterName = "MoreMoves";
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.MORE_MOVES);
 				}
 				if (this.OfferBooster == BoosterHint.BoosterPossible.LINEAREABOOSTER)
 				{
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.LINE_AREA);
-					text = "LineAreaBooster";
+					boosterName = "LineAreaBooster";
 				}
 				if (this.OfferBooster == BoosterHint.BoosterPossible.RAINBOW)
 				{
 					gameOverPopup.SelectBooster(BoosterInfo.PreGameBoosters.RAINBOW);
-					text = "Rainbow";
+					boosterName = "Rainbow";
 				}
 			}
 			StageConfig stageConfig = Match3Controller.instance.stageConfig;
-			SuggestionBoosterPopupAcceptedEvent suggestionBoosterPopupAcceptedEvent = new SuggestionBoosterPopupAcceptedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), text);
+			SuggestionBoosterPopupAcceptedEvent suggestionBoosterPopupAcceptedEvent = new SuggestionBoosterPopupAcceptedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), boosterName);
 			suggestionBoosterPopupAcceptedEvent.Submit();
 			base.HidePopUp();
 		}

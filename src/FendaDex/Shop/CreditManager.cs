@@ -387,8 +387,8 @@ namespace FendaDex.Shop
 
         private void LoadAndWriteDatabaseValues()
         {
-            var obj = serializer.LoadAndDeserialize<Dictionary<string, double>>(PERSISTENT_CREDITS_KEY);
-            AppendCredits(obj);
+            var storedCredits = serializer.LoadAndDeserialize<Dictionary<string, double>>(PERSISTENT_CREDITS_KEY);
+            AppendCredits(storedCredits);
         }
 
         private void AppendCredits(Dictionary<string, double> creditsToAppend)
