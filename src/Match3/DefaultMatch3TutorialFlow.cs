@@ -114,10 +114,9 @@ namespace Match3
 			int currentStageIndex = PlayerStatus.GetCurrentStageIndex();
 			foreach (Match3TutorialPopup.TutorialType type in this._tutorialStages.Keys)
 			{
-				int tutType = (int)type;
-				if (this._tutorialStages[(Match3TutorialPopup.TutorialType)tutType] == currentStageIndex)
+				if (this._tutorialStages[type] == currentStageIndex)
 				{
-					this._match3ScreenFlow.ShowTutorialPopup((Match3TutorialPopup.TutorialType)tutType);
+					this._match3ScreenFlow.ShowTutorialPopup(type);
 					return;
 				}
 			}

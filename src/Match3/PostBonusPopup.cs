@@ -6,7 +6,6 @@ using Valroren.Skins;
 using System;
 using FendaDex;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 namespace Match3
 {
@@ -103,8 +102,8 @@ namespace Match3
 					doubleCoinAdsWatchedEvent.Submit();
 					// Spreads the coin counter animation over VelocityCoinCounter seconds; for
 					// example 1 second and 20 coins gives a 0.05 s step.
-					float delay = this.VelocityCoinCounter / (float)extraCoins;
-					FenviZo.RunWithDelay(delay, new Action(this.CoinText.AnimationUpdateCoins), extraCoins - 1);
+					float delay = this.VelocityCoinCounter / extraCoins;
+					FenviZo.RunWithDelay(delay, this.CoinText.AnimationUpdateCoins, extraCoins - 1);
 				}
 			}
 			else
@@ -165,7 +164,7 @@ namespace Match3
 			{
 				bonusPercentage = float.Parse(config.RewardBonusPercentage);
 			}
-			result = Mathf.RoundToInt((float)initialBonus * bonusPercentage);
+			result = Mathf.RoundToInt(initialBonus * bonusPercentage);
 			return result;
 		}
 		private void Start()
@@ -189,7 +188,7 @@ namespace Match3
 		{
 			base.Awake();
 			this.tapButton.onClick.RemoveAllListeners();
-			this.tapButton.onClick.AddListener(new UnityAction(this.LoadMapScene));
+			this.tapButton.onClick.AddListener(this.LoadMapScene);
 		}
 	}
 }
