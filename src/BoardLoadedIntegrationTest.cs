@@ -65,9 +65,9 @@ public class BoardLoadedIntegrationTest : MonoBehaviour
         // Walks 11 columns by 9 rows at layer 1. Any piece whose transform differs from its
         // computed slot fails the test. Unity's Vector3 inequality tolerates tiny float
         // differences.
-        for (int y = 0; y < 9; y++)
+        for (int y = 0; y < VisualBoard.ROWS; y++)
         {
-            for (int x = 0; x < 11; x++)
+            for (int x = 0; x < VisualBoard.COLUMNS; x++)
             {
                 go = VisualBoard.Instance.GetVisualPiece(x, y, 1).gameObject;
                 goPos = go.transform.position;

@@ -33,7 +33,7 @@ public class GrassAnalyticsHelper
         gridPosition.y = piece.y;
         // Both this id check and the caller's switch must list the same ids, or grass is never
         // counted.
-        if (TreasureGrass.Keys.Contains(gridPosition) && (piece.id == 36 || piece.id == 11))
+        if (TreasureGrass.Keys.Contains(gridPosition) && (piece.id == Match3Constants.GRASS_LVL_2_ID || piece.id == Match3Constants.GRASS_LVL_1_ID))
         {
 
             TreasureGrass[gridPosition]--;

@@ -52,7 +52,7 @@ namespace CityBuilding
             while (true)
             {
                 // 5 is the same lives cap that LivesManager enforces.
-                if (LivesManager.instance.CurrentLives < 5)
+                if (LivesManager.instance.CurrentLives < PlayerStatus.MAX_LIVES)
                 {
                     int minutes = 0, seconds = 0;
 

@@ -57,7 +57,7 @@ namespace CityBuilding
         /// </summary>
         public void LoadLayout()
         {
-            if (_currentLives == 5)
+            if (_currentLives == PlayerStatus.MAX_LIVES)
             {
                 titleText.text = I2.Loc.LocalizationManager.GetTermTranslation(LIVES_REFILLED_LOCALE_KEY);
                 descriptionText.text= I2.Loc.LocalizationManager.GetTermTranslation(LIVES_FULL_DESC_LOCALE_KEY);
@@ -218,7 +218,7 @@ namespace CityBuilding
         /// </summary>
         private void UpdateTimer()
         {
-            if (_currentLives < 5)
+            if (_currentLives < PlayerStatus.MAX_LIVES)
             {
                 _timeString = I2.Loc.LocalizationManager.GetTermTranslation(NEXT_LIFE_DESCRIPTION_LOCALE_KEY);
                 _timeString = _timeString.Replace("{[time]}", _timeBuilder.ToString());
@@ -258,7 +258,7 @@ namespace CityBuilding
             
             while(true)
             {
-                if(LivesManager.instance.CurrentLives < 5)
+                if(LivesManager.instance.CurrentLives < PlayerStatus.MAX_LIVES)
                 {
                     int minutes = 0;
                     int seconds = 0;
@@ -288,7 +288,7 @@ namespace CityBuilding
         {
             // Logic to try asking for notification.
             var notificationCounterKeyStr = "IOS_NOTIFICATION_COUNTER";
-            if (PlayerStatus.GetCurrentLives() < 5 && !PlayerPrefs.HasKey("LOCAL_NOTIFICATIONS_LOCK"))
+            if (PlayerStatus.GetCurrentLives() < PlayerStatus.MAX_LIVES && !PlayerPrefs.HasKey("LOCAL_NOTIFICATIONS_LOCK"))
             {
                 if (!PlayerPrefs.HasKey(notificationCounterKeyStr) || PlayerPrefs.GetInt(notificationCounterKeyStr) == 1)
                 {

@@ -35,7 +35,7 @@ namespace Match3
 			{
 				// Suggests a booster every fourth try and only when all three classic boosters are
 				// unlocked; otherwise the game-over popup opens.
-				if (ModularBundleManager.instance.GetTriggerNumberOfTries() % 4 == 0 && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.MORE_MOVES) && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.LINE_AREA) && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.RAINBOW))
+				if (ModularBundleManager.instance.GetTriggerNumberOfTries() % NUMBER_FAIL_TRIES == 0 && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.MORE_MOVES) && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.LINE_AREA) && !PlayerStatus.IsBoosterLocked(BoosterInfo.PreGameBoosters.RAINBOW))
 				{
 					BoosterHint boosterHint = new BoosterHint();
 					this._match3ScreenFlow.ShowSuggestionBoosterPopup(boosterHint.ChooseHint());

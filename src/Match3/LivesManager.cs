@@ -89,8 +89,8 @@ namespace Match3 {
         {
             _currentLives += amount;
 
-            if (_currentLives >= 5) {
-                _currentLives = 5;
+            if (_currentLives >= PlayerStatus.MAX_LIVES) {
+                _currentLives = PlayerStatus.MAX_LIVES;
                 StopTimer();
             } else { 
                 if (_currentLives < 0)
@@ -187,7 +187,7 @@ namespace Match3 {
 
                 if (_livesClock == null)
                 {
-                    if (_currentLives < 5)
+                    if (_currentLives < PlayerStatus.MAX_LIVES)
                     {
                         StartTimer();
                     }

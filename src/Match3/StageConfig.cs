@@ -107,7 +107,7 @@ namespace Match3
         /// </summary>
         public int GetGridTileIndex(int x, int y)
         {
-            return x * 9 + y;
+            return x * Match3Constants.BOARD_HEIGHT + y;
         }
 
         /// <summary>
@@ -166,9 +166,9 @@ namespace Match3
             }
 
             // iterate all possible positions
-            for (var x = 0; x < 11; x++)
+            for (var x = 0; x < Match3Constants.BOARD_WIDTH; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Match3Constants.BOARD_HEIGHT; y++)
                 {
                     int hash = HashUtils.HashPosition(x, y);
                     TileEntry tileEntry  = null;

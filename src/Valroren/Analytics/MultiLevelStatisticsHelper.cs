@@ -26,7 +26,7 @@ namespace Valroren.Analytics
 
         public static bool IsMultilevelPieceCollectableGoal(int pieceId)
         {
-            return pieceId == 46 || pieceId == 48;
+            return pieceId == Match3Constants.TWIG_LVL_1_ID || pieceId == Match3Constants.PEARL_LVL_1_ID;
         }
 
         public void Enable()
@@ -60,17 +60,17 @@ namespace Valroren.Analytics
             switch (piece.id)
             {
                 // If the piece is a treasure, then we check if it has grass over it
-                case 36:
-                case 11:
+                case Match3Constants.GRASS_LVL_2_ID:
+                case Match3Constants.GRASS_LVL_1_ID:
                     GrassAnalyticsHelper.DestroyGrassOverTreasure(piece);
                     break;
-                case 47:
-                case 46:
+                case Match3Constants.TWIG_LVL_2_ID:
+                case Match3Constants.TWIG_LVL_1_ID:
                     TwigCollected++;
                     break;
-                case 50:
-                case 49:
-                case 48:
+                case Match3Constants.PEARL_LVL_3_ID:
+                case Match3Constants.PEARL_LVL_2_ID:
+                case Match3Constants.PEARL_LVL_1_ID:
                     PearlCollected++;
                     break;
             }
