@@ -29,7 +29,7 @@ namespace Match3
 		public override void GoToMap()
 		{
 			GameContextController.instance.SetProgressionContext(GameContext.DEFAULT);
-			this._match3ScreenFlow.LoadScreen("MapScene");
+			this._match3ScreenFlow.LoadScreen(MAP_SCENE_NAME);
 		}
 	}
 }

@@ -20,13 +20,13 @@ namespace Match3
 			if (eventActive || (!eventActive && ParallelProgressionPersistence.GetPlayerWon()))
 			{
 				GameContextController.instance.SetProgressionContext(GameContext.EVENT_PARALLEL_PROGRESSION);
-				this._match3ScreenFlow.LoadScreen("EventMapScene");
+				this._match3ScreenFlow.LoadScreen(MAP_EVENT_SCENE_NAME);
 			}
 			else
 			{
 				TPSingleton<SpecialEventsManager>.Instance.CurrentParallelEventManager.ExitEvent();
 				GameContextController.instance.SetProgressionContext(GameContext.DEFAULT);
-				this._match3ScreenFlow.LoadScreen("MapScene");
+				this._match3ScreenFlow.LoadScreen(MAP_SCENE_NAME);
 			}
 		}
 	}

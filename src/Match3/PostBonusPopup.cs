@@ -126,7 +126,7 @@ namespace Match3
 		/// </summary>
 		private void SetPopupIcon()
 		{
-			PrefabSkin prefabSkin = SkinManager.GetPrefabSkin("PostBonusPopupIcon");
+			PrefabSkin prefabSkin = SkinManager.GetPrefabSkin(ICON_SKINNABLE_ID);
 			if (prefabSkin == null)
 			{
 				FenleLix.LogError("PostBonusPopup: prefabSkin is null", 0);
@@ -138,7 +138,7 @@ namespace Match3
 			this.postBonusIcon = TalriDor.InstanceManager.InstantiateAs<PostBonusIconBase>(prefabSkin.prefab, this.iconParent, false);
 			if (this.postBonusIcon == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null post bonus component!", 0);
+				FenleLix.LogError(ERR_NULL_POST_BONUS_ICON, 0);
 			}
 			this.postBonusIcon.TransitionToIdle(0, false, true, 0f);
 		}
@@ -172,11 +172,11 @@ namespace Match3
 			base.Start();
 			if (this.tapButton == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null button component!", 0);
+				FenleLix.LogError(ERR_NULL_TAP_BUTTON, 0);
 			}
 			if (this.iconParent == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null post bonus parent transform component!", 0);
+				FenleLix.LogError(ERR_NULL_POST_BONUS_PARENT, 0);
 			}
 			this.SetPopupIcon();
 		}
