@@ -15,7 +15,7 @@ namespace FendaDex
         public static ProgressionCalculator Exponential(float x)
         {
             // Computed in float precision before widening; Exponential(2) at level 3 gives 8.
-            return level => (double)Mathf.Pow(x, level);
+            return level => Mathf.Pow(x, level);
         }
 
         /// <summary>

@@ -70,10 +70,10 @@ namespace FendaDex.DLC
 			var analyticsParams = new List<AnalyticsParameter>()
 			{
 				new AnalyticsParameter(DLC_NAME, dlcName),
-				new AnalyticsParameter(DLC_SIZE, (double)dlcSize),
+				new AnalyticsParameter(DLC_SIZE, dlcSize),
 				new AnalyticsParameter(DOWNLOAD_TIME, downloadTime.TotalSeconds),
 				new AnalyticsParameter(HTTP_STATUS, httpStatus),
-				new AnalyticsParameter(LAST_PROGRESS, (double)lastProgress),
+				new AnalyticsParameter(LAST_PROGRESS, lastProgress),
 			};
 
 			analytics.SendEvent(DLC_CONTENT_DOWNLOAD, analyticsParams);

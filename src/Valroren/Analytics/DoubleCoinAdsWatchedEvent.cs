@@ -9,9 +9,9 @@ namespace Valroren.Analytics
     {
         public DoubleCoinAdsWatchedEvent(int gameLevelId, string gameLevelConfigId, int coins) : base(3)
         {
-            AddParameter("game_level_id", (double)gameLevelId);
+            AddParameter("game_level_id", gameLevelId);
             AddParameter("game_level_config_id", gameLevelConfigId ?? string.Empty);
-            AddParameter("coins", (double)coins);
+            AddParameter("coins", coins);
         }
 
         protected override string EventName

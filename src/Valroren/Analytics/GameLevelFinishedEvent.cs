@@ -33,14 +33,14 @@ namespace Valroren.Analytics
 
         public void Send()
         {
-            AddParameter("game_level_id", (double)gameLevelId);
+            AddParameter("game_level_id", gameLevelId);
             AddParameter("game_level_config_id", gameLevelConfigId ?? string.Empty);
             AddParameter("did_win", didWin);
             AddParameter("did_quit", didQuit);
             AddParameter("auto_reshuffle_end_game", autoReshuffleEndGame);
-            AddParameter("moves_left", (double)movesLeft);
-            AddParameter("tries", (double)tries);
-            AddParameter("coins", (double)coins);
+            AddParameter("moves_left", movesLeft);
+            AddParameter("tries", tries);
+            AddParameter("coins", coins);
             AddParameter("duration_seconds", durationSeconds);
             Submit();
         }

@@ -10,11 +10,11 @@ namespace Valroren.Analytics
     {
         public GoalProgressEvent(int gameLevelId, string gameLevelConfigId, int pieceId, int amount, int collected) : base(5)
         {
-            AddParameter("game_level_id", (double)gameLevelId);
+            AddParameter("game_level_id", gameLevelId);
             AddParameter("game_level_config_id", gameLevelConfigId ?? string.Empty);
-            AddParameter("piece_id", (double)pieceId);
-            AddParameter("amount", (double)amount);
-            AddParameter("collected", (double)collected);
+            AddParameter("piece_id", pieceId);
+            AddParameter("amount", amount);
+            AddParameter("collected", collected);
         }
 
         protected override string EventName

@@ -10,7 +10,7 @@ namespace Valroren.Analytics
 	{
 		public SuggestionBoosterPopupEvent(int gameLvlID, string gameLvlConfigId, string boosterOffer) : base(10)
 		{
-			this.AddParameter("game_level_id", (double)gameLvlID);
+			this.AddParameter("game_level_id", gameLvlID);
 			this.AddParameter("game_level_config_id", gameLvlConfigId);
 			this.AddParameter("booster_offered", boosterOffer);
 		}
@@ -29,7 +29,7 @@ namespace Valroren.Analytics
 	{
 		public SuggestionBoosterPopupAcceptedEvent(int gameLvlID, string gameLvlConfigId, string boosterOffer) : base(10)
 		{
-			this.AddParameter("game_level_id", (double)gameLvlID);
+			this.AddParameter("game_level_id", gameLvlID);
 			this.AddParameter("game_level_config_id", gameLvlConfigId);
 			this.AddParameter("booster_offered", boosterOffer);
 		}
