@@ -16,17 +16,17 @@ namespace Match3
 		/// </summary>
 		public override void GoToMap()
 		{
-			bool flag = ParallelProgressionPersistence.IsCurrentEventActive();
-			if (flag || (!flag && ParallelProgressionPersistence.GetPlayerWon()))
+			bool eventActive = ParallelProgressionPersistence.IsCurrentEventActive();
+			if (eventActive || (!eventActive && ParallelProgressionPersistence.GetPlayerWon()))
 			{
 				GameContextController.instance.SetProgressionContext(GameContext.EVENT_PARALLEL_PROGRESSION);
-				this._match3ScreenFlow.LoadScreen("EventMapScene");
+				this._match3ScreenFlow.LoadScreen(MAP_EVENT_SCENE_NAME);
 			}
 			else
 			{
 				TPSingleton<SpecialEventsManager>.Instance.CurrentParallelEventManager.ExitEvent();
 				GameContextController.instance.SetProgressionContext(GameContext.DEFAULT);
-				this._match3ScreenFlow.LoadScreen("MapScene");
+				this._match3ScreenFlow.LoadScreen(MAP_SCENE_NAME);
 			}
 		}
 	}

@@ -6,7 +6,6 @@ using Valroren.Skins;
 using System;
 using FendaDex;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 namespace Match3
 {
@@ -39,28 +38,28 @@ namespace Match3
 		/// in from the one-second mark. The button becomes interactable only when the whole
 		/// sequence completes.
 		/// </summary>
-		public void ShowDoubleReward(bool flag)
+		public void ShowDoubleReward(bool show)
 		{
-			this.DoubleRewardButton.SetActive(flag);
-			if (!flag)
+			this.DoubleRewardButton.SetActive(show);
+			if (!show)
 			{
 				return;
 			}
 			Sequence sequence = DOTween.Sequence();
-			Tweener t = this.iconParent.transform.DOMove(new Vector3(this.iconParent.transform.position.x, this.iconParent.transform.position.y + this.YAnimationOffset, this.iconParent.transform.position.z), this.TweenAnimationTime, false);
-			Tweener t2 = this.CoinHolder.transform.DOMove(new Vector3(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y + this.YAnimationOffset, this.CoinHolder.transform.position.z), this.TweenAnimationTime, false);
-			Tweener t3 = this.MeshText.transform.DOMove(new Vector3(this.MeshText.transform.position.x, this.MeshText.transform.position.y + this.YAnimationOffset, this.MeshText.transform.position.z), this.TweenAnimationTime, false);
+			Tweener iconMove = this.iconParent.transform.DOMove(new Vector3(this.iconParent.transform.position.x, this.iconParent.transform.position.y + this.YAnimationOffset, this.iconParent.transform.position.z), this.TweenAnimationTime, false);
+			Tweener coinsMove = this.CoinHolder.transform.DOMove(new Vector3(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y + this.YAnimationOffset, this.CoinHolder.transform.position.z), this.TweenAnimationTime, false);
+			Tweener textMove = this.MeshText.transform.DOMove(new Vector3(this.MeshText.transform.position.x, this.MeshText.transform.position.y + this.YAnimationOffset, this.MeshText.transform.position.z), this.TweenAnimationTime, false);
 			CanvasGroup doubleCanvasGroup = this.DoubleRewardButton.GetComponent<CanvasGroup>();
 			// Fade lasts 2 seconds starting at 1, so the sequence ends at about
 			// max(TweenAnimationTime, 3) seconds.
-			Tweener t4 = DOVirtual.Float(0f, 1f, 2f, delegate(float alpha)
+			Tweener buttonFade = DOVirtual.Float(0f, 1f, 2f, delegate(float alpha)
 			{
 				doubleCanvasGroup.alpha = alpha;
 			});
-			sequence.Insert(0f, t);
-			sequence.Insert(0f, t2);
-			sequence.Insert(0f, t3);
-			sequence.Insert(1f, t4);
+			sequence.Insert(0f, iconMove);
+			sequence.Insert(0f, coinsMove);
+			sequence.Insert(0f, textMove);
+			sequence.Insert(1f, buttonFade);
 			sequence.SetEase(Ease.OutExpo);
 			sequence.OnComplete(delegate
 			{
@@ -95,16 +94,16 @@ namespace Match3
 				this.CoinHolder.transform.position = new Vector2(this.CoinHolder.transform.position.x, this.CoinHolder.transform.position.y - this.YAnimationOffset);
 				this.MeshText.transform.position = new Vector2(this.MeshText.transform.position.x, this.MeshText.transform.position.y - this.YAnimationOffset);
 				this.DoubleRewardButton.SetActive(false);
-				int num = this.CountIncreasedBonusCoins(Match3Controller.instance.CoinsCounter, stageConfig);
-				if (num > 0)
+				int extraCoins = this.CountIncreasedBonusCoins(Match3Controller.instance.CoinsCounter, stageConfig);
+				if (extraCoins > 0)
 				{
-					PlayerStatus.IncrementSC(num, "bonus_double");
-					DoubleCoinAdsWatchedEvent doubleCoinAdsWatchedEvent = new DoubleCoinAdsWatchedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), num);
+					PlayerStatus.IncrementSC(extraCoins, "bonus_double");
+					DoubleCoinAdsWatchedEvent doubleCoinAdsWatchedEvent = new DoubleCoinAdsWatchedEvent(PlayerStatus.GetCurrentStageIndex(), stageConfig.GetGameLevelConfigId(false), extraCoins);
 					doubleCoinAdsWatchedEvent.Submit();
 					// Spreads the coin counter animation over VelocityCoinCounter seconds; for
 					// example 1 second and 20 coins gives a 0.05 s step.
-					float delay = this.VelocityCoinCounter / (float)num;
-					FenviZo.RunWithDelay(delay, new Action(this.CoinText.AnimationUpdateCoins), num - 1);
+					float delay = this.VelocityCoinCounter / extraCoins;
+					FenviZo.RunWithDelay(delay, this.CoinText.AnimationUpdateCoins, extraCoins - 1);
 				}
 			}
 			else
@@ -127,7 +126,7 @@ namespace Match3
 		/// </summary>
 		private void SetPopupIcon()
 		{
-			PrefabSkin prefabSkin = SkinManager.GetPrefabSkin("PostBonusPopupIcon");
+			PrefabSkin prefabSkin = SkinManager.GetPrefabSkin(ICON_SKINNABLE_ID);
 			if (prefabSkin == null)
 			{
 				FenleLix.LogError("PostBonusPopup: prefabSkin is null", 0);
@@ -139,7 +138,7 @@ namespace Match3
 			this.postBonusIcon = TalriDor.InstanceManager.InstantiateAs<PostBonusIconBase>(prefabSkin.prefab, this.iconParent, false);
 			if (this.postBonusIcon == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null post bonus component!", 0);
+				FenleLix.LogError(ERR_NULL_POST_BONUS_ICON, 0);
 			}
 			this.postBonusIcon.TransitionToIdle(0, false, true, 0f);
 		}
@@ -150,7 +149,7 @@ namespace Match3
 		/// </summary>
 		private int CountIncreasedBonusCoins(int initialBonus, StageConfig stageConfig)
 		{
-			float num = 0f;
+			float bonusPercentage = 0f;
 			int result = 0;
 			AdsRemoteConfig config = AdsRemoteConfig.GetConfig();
 			if (config == null)
@@ -159,13 +158,13 @@ namespace Match3
 			}
 			if (stageConfig.IsHardLevel() && StringUtils.ToBool(config.EnableHardLevelIncreaseReward) && config.HardLevelRewardBonusPercentage != null)
 			{
-				num = float.Parse(config.HardLevelRewardBonusPercentage);
+				bonusPercentage = float.Parse(config.HardLevelRewardBonusPercentage);
 			}
 			else if (config.RewardBonusPercentage != null)
 			{
-				num = float.Parse(config.RewardBonusPercentage);
+				bonusPercentage = float.Parse(config.RewardBonusPercentage);
 			}
-			result = Mathf.RoundToInt((float)initialBonus * num);
+			result = Mathf.RoundToInt(initialBonus * bonusPercentage);
 			return result;
 		}
 		private void Start()
@@ -173,11 +172,11 @@ namespace Match3
 			base.Start();
 			if (this.tapButton == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null button component!", 0);
+				FenleLix.LogError(ERR_NULL_TAP_BUTTON, 0);
 			}
 			if (this.iconParent == null)
 			{
-				FenleLix.LogError("PostBonusPopup: null post bonus parent transform component!", 0);
+				FenleLix.LogError(ERR_NULL_POST_BONUS_PARENT, 0);
 			}
 			this.SetPopupIcon();
 		}
@@ -189,7 +188,7 @@ namespace Match3
 		{
 			base.Awake();
 			this.tapButton.onClick.RemoveAllListeners();
-			this.tapButton.onClick.AddListener(new UnityAction(this.LoadMapScene));
+			this.tapButton.onClick.AddListener(this.LoadMapScene);
 		}
 	}
 }
