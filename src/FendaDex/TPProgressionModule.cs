@@ -27,7 +27,7 @@ namespace FendaDex
         public static ProgressionCalculator Linear(double a = 1, double b = 0)
         {
             // Linear(2, 1) at level 3 gives 7.
-            return level => ( double )(level * a + b);
+            return level => level * a + b;
         }
 
         /// <summary>
