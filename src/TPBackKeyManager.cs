@@ -29,11 +29,6 @@ public class TPBackKeyManager : TPSingleton<TPBackKeyManager>
         instance.PopAction(true);
     }
 
-    public static bool IsRegistered(Action backAction)
-    {
-        return instance.contextStack.Contains(backAction);
-    }
-
     public static void SetDefaultAction(Action newDefaultAction, bool useDefaultAction = true)
     {
         instance.defaultBackKeyAction = newDefaultAction;

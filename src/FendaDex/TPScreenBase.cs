@@ -69,16 +69,6 @@ namespace FendaDex
 
         private IEnumerator ShowRoutine(Action callback)
         {
-            // A caller that drops the back-key entry it pushed before showing this screen
-            // (Match3ScreenFlowController under the bundle offer) pops this screen's entry instead:
-            // it is pushed again at the end of the frame.
-            yield return new WaitForEndOfFrame();
-            if (_backKeyRegistered && !TPBackKeyManager.IsRegistered(HandleBackKey))
-            {
-                _backKeyRegistered = false;
-                RegisterBackKey();
-            }
-
             if (showTime > 0f)
             {
                 yield return new WaitForSeconds(showTime);

@@ -221,11 +221,11 @@ namespace Match3
                     {
                         HideConciergeWithCallback(() =>
                         {
+                            // The bundle popup takes over the screen, so the back-key handler
+                            // pushed for this flow is removed here, before the popup pushes its own.
+                            TPBackKeyManager.DeRegisterBackKeyEvent();
                             ModularBundleManager.instance.ShowAndStartActiveOffer(bundlePopup =>
                             {
-                                // The bundle popup takes over the screen, so the back-key handler
-                                // pushed for this flow is removed here.
-                                TPBackKeyManager.DeRegisterBackKeyEvent();
                                 ModularBundlePopupBase modularBundlePopup = bundlePopup.GetComponent<ModularBundlePopupBase>();
                                 System.Action onDone = () =>
                                 {
