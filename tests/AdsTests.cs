@@ -239,8 +239,11 @@ namespace Tests
                     new[] { config["json_identifier"], config["json_source"], config["error_msg"] });
                 Assert.Equal(ConfigWithDefaults, File.ReadAllText(CacheFile));
 
-                // A quit before the config has come: there is nothing to shut down yet.
-                ((ITPAppComponent)StartAds(ConfigWithDefaults, wait: false)).Shutdown();
+                // A quit before the config has come: there is nothing to shut down yet. The config
+                // still comes (and is cached) after it; the mediators it makes are shut down after the test.
+                ITPAppComponent quit = StartAds(ConfigWithDefaults, wait: false);
+                quit.Shutdown();
+                GameWorld.RunUntil(quit.Initialized);
             }
             finally
             {
