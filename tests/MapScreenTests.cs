@@ -193,14 +193,14 @@ namespace Tests
                 ReloadMap();
                 GameWorld.RunUntil(buttonShown, 2000);
                 // Whichever network serves the ad, it is closed early.
-                IronSource.SimulateNoReward = Vungle.SimulateNoReward = AudienceNetwork.RewardedVideoAd.SimulateNoReward = true;
+                GameWorld.SetRewardedVideosClosedEarly(true);
                 Press(MapAdsManager.VIDEO_AD_ELEMENT_ID);
                 GameWorld.WaitForPopup<RewardedVideoPopup>(MapScreenFlowController.REWARDED_VIDEO_POPUP_ID).Accept();
                 GameWorld.WaitForPopup<WatchWholeVideoPopup>(MapScreenFlowController.WATCH_WHOLE_VIDEO_POPUP_ID);
             }
             finally
             {
-                IronSource.SimulateNoReward = Vungle.SimulateNoReward = AudienceNetwork.RewardedVideoAd.SimulateNoReward = false;
+                GameWorld.SetRewardedVideosClosedEarly(false);
                 CloseAll();
                 TalriDor.Clocks.RemoveClock("MapVideoAdTimer");
                 PlayerStatus.SetCurrentChapter(chapter);
