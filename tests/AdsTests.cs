@@ -129,7 +129,7 @@ namespace Tests
         /// <summary>Presses the close button of the dummy ad on screen.</summary>
         static void CloseDummyAd()
         {
-            ShownDummyAd().transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            GameWorld.Press(ShownDummyAd(), "CloseButton");
         }
 
         /// <summary>Shows a dummy interstitial, closes its popup as the player does and waits for whenClosed.</summary>

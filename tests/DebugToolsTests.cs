@@ -29,11 +29,6 @@ namespace Tests
             return Object.FindObjectOfType<FenleLixUI>();
         }
 
-        static void Press(Component owner, string button)
-        {
-            owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        }
-
         static string Slot(FenleLixUI ui, int index)
         {
             return ui.TextContainer.transform.Find("Log" + index).GetComponent<Text>().text;
@@ -53,18 +48,18 @@ namespace Tests
             var ui = DebugCanvas();
             Assert.NotNull(ui);
 
-            Press(ui, "DebugCanvas/Menu/ShowLogs");
+            GameWorld.Press(ui, "DebugCanvas/Menu/ShowLogs");
             FenleLix.Log("dbgt first line");
             FenleLix.Log("dbgt second line");
             Engine.Frame();
             Assert.True(SlotOf(ui, "dbgt second line") > SlotOf(ui, "dbgt first line"));
             Assert.True(SlotOf(ui, "dbgt first line") > 150);
 
-            Press(ui, "DebugCanvas/Menu/ShowBuildInfo");
+            GameWorld.Press(ui, "DebugCanvas/Menu/ShowBuildInfo");
             Assert.True(ui.BuildInfoScroll.gameObject.activeSelf);
             Assert.False(ui.LogsScroll.gameObject.activeSelf);
             Assert.Equal(TPBuildInfo.GetBuildInfo().ToString(), ui.BuildInfoText.text);
-            Press(ui, "DebugCanvas/Menu/ShowLogs");
+            GameWorld.Press(ui, "DebugCanvas/Menu/ShowLogs");
 
             float frameTime = Engine.FrameDeltaTime;
             Engine.FrameDeltaTime = 0.01f;
@@ -92,7 +87,7 @@ namespace Tests
         {
             bool debugBuild = Debug.isDebugBuild;
             var ui = DebugCanvas();
-            Press(ui, "DebugCanvas/Menu/ShowLogs");
+            GameWorld.Press(ui, "DebugCanvas/Menu/ShowLogs");
 
             Debug.isDebugBuild = false;
             FenleLix.Log("dbgt release log");
@@ -108,7 +103,7 @@ namespace Tests
             Engine.Frame();
             Assert.NotEqual(-1, SlotOf(ui, "dbgt dev warning"));
 
-            Press(ui, "DebugCanvas/Menu/ClearLogs");
+            GameWorld.Press(ui, "DebugCanvas/Menu/ClearLogs");
             Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(string.Empty, Slot(ui, i)));
             FenleLix.Log("dbgt after clear");
             Engine.Frame();
@@ -123,27 +118,27 @@ namespace Tests
             var qa = DebugCanvas().DebugCanvas.transform.Find("QA").GetComponent<CustomTests>();
             var output = qa.outputText;
 
-            Press(qa, "FacebookTest");
+            GameWorld.Press(qa, "FacebookTest");
             Assert.Equal("FB: " + Facebook.Unity.FB.AppId, output.text);
 
-            Press(qa, "FirebaseRemoteConfig");
+            GameWorld.Press(qa, "FirebaseRemoteConfig");
             Assert.Contains("EnableMapAds", output.text);
 
             int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
-            Press(qa, "AnalyticsTest");
+            GameWorld.Press(qa, "AnalyticsTest");
             Assert.Equal("Analytics: sent analyticsTest", output.text);
             GameWorld.RunUntil(() => Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).Any(e => e.Key == "analyticsTest"));
             var sent = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).First(e => e.Key == "analyticsTest");
             Assert.Equal("analyticsTestParamValue", sent.Value["analyticsTestParam"]);
 
             int reports = Fabric.Crashlytics.Crashlytics.RecordedExceptions.Count;
-            Press(qa, "CrashlyticsTest");
+            GameWorld.Press(qa, "CrashlyticsTest");
             Assert.Equal(new[] { "WARNING: TEST_FABRIC", "ERROR: TEST_FABRIC" },
                 Fabric.Crashlytics.Crashlytics.RecordedExceptions.Skip(reports).Select(r => r.Name));
             Assert.StartsWith("Crashlytics:", output.text);
 
             var triggers = qa.transform.parent.Find("BundleTriggers").GetComponent<ModularBundleTriggersTest>();
-            Press(triggers, "TestSC");
+            GameWorld.Press(triggers, "TestSC");
             Assert.Equal("sclessthan trigger\n" + (Match3.PlayerStatus.GetCurrentSC() < 1000 ? "valid" : "invalid"), triggers.triggerText.text);
         }
 

@@ -5,6 +5,7 @@ using Firebase.Analytics;
 using Match3;
 using Player;
 using UnityEngine;
+using UnityEngine.UI;
 using Valroren.ScreenFlow;
 using Xunit;
 
@@ -29,6 +30,12 @@ namespace Tests
         public static void RunUntil(System.Func<bool> condition, int maxFrames = 600)
         {
             Assert.True(Engine.RunUntil(condition, maxFrames), "the condition did not hold within " + maxFrames + " frames");
+        }
+
+        /// <summary>Presses the button at that path under the owner, as the player does.</summary>
+        public static void Press(Component owner, string button)
+        {
+            owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
         }
 
         /// <summary>How many analytics events were logged so far: the mark that Events counts from.</summary>

@@ -133,14 +133,13 @@ namespace Tests
                 Engine.RunFrames(40);
                 Assert.Equal("Out of lives", refill.titleText.text);
                 Assert.Matches(@"^Next life in \d\d:\d\d$", refill.descriptionText.text);
-                Action<string> press = button => refill.transform.Find("RefillLayout/" + button).GetComponent<Button>().onClick.Invoke();
-                press("RefillButton");
+                GameWorld.Press(refill, "RefillLayout/RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Equal(5, PlayerStatus.GetCurrentLives());
 
                 GameWorld.SetLives(0);
                 int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
-                press("RefillButton");
+                GameWorld.Press(refill, "RefillLayout/RefillButton");
                 Assert.Equal(7, PlayerStatus.GetCurrentSC());
                 Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events), e => e.Key == "tp_no_currency");
                 GameWorld.WaitForPopup<ShopPopup>("shop");
@@ -148,7 +147,7 @@ namespace Tests
                 refill = GameWorld.WaitForPopup<RefillLivesPopUp>(LivesScreenFlow.REFILL_LIVES_POPUP_ID);
 
                 // No Facebook account answers the login: the popup closes and the not-connected popup follows.
-                press("AskLivesButton");
+                GameWorld.Press(refill, "RefillLayout/AskLivesButton");
                 GameWorld.RunUntil(() => Shown(LivesScreenFlow.REFILL_LIVES_POPUP_ID) == null);
                 GameWorld.WaitForPopup<TPScreenBase>("fbNotConnectedPopup");
                 Assert.True(refill == null || refill.triedAskLives);

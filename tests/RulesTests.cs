@@ -158,7 +158,7 @@ namespace Tests
         {
             var popup = MapScreenFlowController.instance.ShowEnterYourNamePopUp();
             popup.nameInputField.text = name;
-            popup.transform.Find(pronounButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            GameWorld.Press(popup, pronounButton);
             popup.confirmButton.onClick.Invoke();
             GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(MapScreenFlowController.ENTER_YOUR_NAME_POPUP_ID) == null);
         }

@@ -69,8 +69,7 @@ namespace Tests
             {
                 // The map HUD's Facebook button, then the reward popup's connect button: the game logs in with Facebook
                 // (game auth, tp_facebook_login, the logged user) and grants the reward.
-                HUDController.instance.GetInstantiatedElement("MapBottomHUD").transform.Find("FacebookConnectButton")
-                    .GetComponent<Button>().onClick.Invoke();
+                GameWorld.Press(HUDController.instance.GetInstantiatedElement("MapBottomHUD"), "FacebookConnectButton");
                 GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
                 ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
                     .connectButton.onClick.Invoke();

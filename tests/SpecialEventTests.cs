@@ -209,7 +209,7 @@ namespace Tests
 
             Func<string, string> run = button =>
             {
-                screen.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+                GameWorld.Press(screen, button);
                 return screen.triggerText.text;
             };
 
