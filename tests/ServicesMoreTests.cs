@@ -55,7 +55,7 @@ namespace Tests
         [Fact]
         public void FacebookConnectFromTheHudLogsInAndSocialFetchesFriendsAsksSendsAndClaimsLives()
         {
-            int events = FirebaseAnalytics.LoggedEvents.Count;
+            int events = GameWorld.EventCount;
             int sent = FB.SentAppRequests.Count;
             int lives = PlayerStatus.GetCurrentLives();
             int sc = PlayerStatus.GetCurrentSC();
@@ -70,9 +70,7 @@ namespace Tests
                 // The map HUD's Facebook button, then the reward popup's connect button: the game logs in with Facebook
                 // (game auth, tp_facebook_login, the logged user) and grants the reward.
                 GameWorld.Press(HUDController.instance.GetInstantiatedElement("MapBottomHUD"), "FacebookConnectButton");
-                GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID) != null);
-                ((FacebookConnectRewardPopup)ScreenManager.instance.GetShownPopup(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID))
-                    .connectButton.onClick.Invoke();
+                GameWorld.WaitForPopup<FacebookConnectRewardPopup>(FacebookScreenFlow.FB_CONNECT_REWARD_POPUP_ID).connectButton.onClick.Invoke();
                 GameWorld.RunUntil(() => ScreenManager.instance.GetShownPopup(feedback)?.IsShown == true && GameWorld.Events("tp_facebook_login", events).Any());
                 Assert.Equal("fb-me", TalriDor.Login.LoggedUser.UserId);
                 Assert.False(TalriDor.Auth.IsAnonymous());
