@@ -124,12 +124,12 @@ namespace Tests
             GameWorld.Press(qa, "FirebaseRemoteConfig");
             Assert.Contains("EnableMapAds", output.text);
 
-            int events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Count;
+            int events = GameWorld.EventCount;
             GameWorld.Press(qa, "AnalyticsTest");
             Assert.Equal("Analytics: sent analyticsTest", output.text);
-            GameWorld.RunUntil(() => Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).Any(e => e.Key == "analyticsTest"));
-            var sent = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Skip(events).First(e => e.Key == "analyticsTest");
-            Assert.Equal("analyticsTestParamValue", sent.Value["analyticsTestParam"]);
+            GameWorld.RunUntil(() => GameWorld.Events("analyticsTest", events).Any());
+            var sent = GameWorld.Events("analyticsTest", events).First();
+            Assert.Equal("analyticsTestParamValue", sent["analyticsTestParam"]);
 
             int reports = Fabric.Crashlytics.Crashlytics.RecordedExceptions.Count;
             GameWorld.Press(qa, "CrashlyticsTest");
