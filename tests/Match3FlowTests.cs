@@ -180,7 +180,7 @@ namespace Tests
                 popup.declineButton.onClick.Invoke();
                 if (offerDue)
                 {
-                    var bundle = GameWorld.WaitForPopup<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
+                    GameWorld.WaitForPopup<ModularBundle.ModularBundlePopupBase>("modularBundlePopup");
                     Engine.RunFrames(5);
                     Assert.False(Shown("gameOver"));
                     Input.SimulateKeyDown(KeyCode.Escape);
