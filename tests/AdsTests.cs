@@ -521,11 +521,18 @@ namespace Tests
                     Assert.Equal(new[] { "dummy:true:false", "facebookaudience:false:true" }, waterfall("tp_ads_cache_completed"));
 
                     // A silent network with no network after it: past its try-next time the load
-                    // still ends at its abort time, and the location loads again after the cut-off.
+                    // still ends at its abort time, and the location loads again after the cut-off,
+                    // where the ad still loading is not taken as loaded.
                     mark = GameWorld.EventCount;
-                    StartAds(SilentWaterfallConfig);
+                    var silent = new IncentivizedAdMediatorWrapper(StartAds(SilentWaterfallConfig).Rewarded);
                     Engine.RunFrames(260);
                     Assert.Equal(2, Events(mark, "tp_ads_request").Count(e => e["tadlocation"] == "WaterfallSilent"));
+                    silent.CreateRequest(new AdLocation("WaterfallSilent"));
+                    Assert.False(silent.HasAvailableAd());
+                    // Once the network answers, the load after that one's abort serves the
+                    // location, and no load is left pending.
+                    RewardedVideoAd.SimulateNoAnswer = false;
+                    GameWorld.RunUntil(silent.HasAvailableAd);
                 }
                 finally
                 {

@@ -53,15 +53,21 @@ namespace FendaDex.Ads.Networks.FacebookAudience {
         }
 
         /// <summary>
-        /// Only a location's presence in adObjects is checked here, so a location whose ad is still
-        /// loading is also reported available and resolves at once.
+        /// A location whose ad is loaded is reported available and resolves at once; an ad still
+        /// loading is dropped and a new one is loaded in its place.
         /// </summary>
         public IPromise PrepareAd(AdLocation location) {
             this.Log("Preparing ad for location: {0}", location);
-            if(adObjects.ContainsKey(location)) {
+            if(adLoaded.Contains(location)) {
                 SetAvailability(location, true);
                 this.Log("Rewarded video with location {0} already prepared.", location);
                 return Promise.Resolved();
+            }
+
+            // The pending ad is disposed so its late callbacks cannot act on the new ad's location.
+            RewardedVideoAd pendingAd;
+            if(adObjects.TryGetValue(location, out pendingAd)) {
+                pendingAd.Dispose();
             }
 
             // Get the Rewarded ad object for the application.
