@@ -10,7 +10,9 @@ using FendaDex.Ads;
 using FendaDex.Ads.AdBanner;
 using FendaDex.Ads.AdInterstitial;
 using FendaDex.Ads.AdNative;
+using FendaDex.Ads.AdRewarded;
 using FendaDex.Ads.Common;
+using FendaDex.Ads.Mediation;
 using FendaDex.App;
 using Firebase.Analytics;
 using Game.Scripts.General;
@@ -456,6 +458,21 @@ namespace Tests
                 GameWorld.RunUntil(() => results.Count == 2);
                 Engine.RunFrames(10);
                 Assert.Equal(new[] { false, true }, results);
+
+                // A request made while the one it replaces finishes, then cancelled, leaves the
+                // request made after it in place: that one still shows and pays.
+                IRewardedAds ads = StartAds(FanOnlyConfig).Rewarded;
+                IRewardedAdRequest nested = null;
+                IRewardedObject ready = null;
+                ads.GetRewardedAdRequest(fanScreen, ad => ready = ad, () => { },
+                    () => nested = ads.GetRewardedAdRequest(fanScreen, ad => { }, () => { }, () => { }));
+                GameWorld.RunUntil(() => ready != null);
+                ready = null;
+                ads.GetRewardedAdRequest(fanScreen, ad => ready = ad, () => { }, () => { });
+                nested.Cancel();
+                ready.ShowAd(results.Add);
+                GameWorld.RunUntil(() => results.Count == 3);
+                Assert.True(results[2]);
             }
             finally
             {

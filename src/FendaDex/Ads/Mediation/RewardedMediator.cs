@@ -156,7 +156,9 @@ namespace FendaDex.Ads.Mediation
                 oldRequest.Shutdown();
             }
 
-            var request = new RewardedAdRequest
+            // Declaring the variable before assigning it lets the callback remove this very request.
+            RewardedAdRequest request = null;
+            request = new RewardedAdRequest
             (
                 gameLocation,
                 actualLocation,
@@ -164,9 +166,7 @@ namespace FendaDex.Ads.Mediation
                 whenInvalidated,
                 () =>
                 {
-                    // The request is looked up by location when it finishes, so this removes
-                    // whatever request currently holds the slot, not necessarily this one.
-                    RemoveRequest(requestsByLocation[actualLocation]);
+                    RemoveRequest(request);
                     whenFinished?.Invoke();
                 }
             );
@@ -394,7 +394,12 @@ namespace FendaDex.Ads.Mediation
 
         private void RemoveRequest(RewardedAdRequest request)
         {
-            requestsByLocation.Remove(request.ActualLocation);
+            // The slot is freed only while it still holds this request, not a newer one.
+            if (requestsByLocation.TryGetValue(request.ActualLocation, out RewardedAdRequest current) && current == request)
+            {
+                requestsByLocation.Remove(request.ActualLocation);
+            }
+
             UnregisterCallbacks(request);
         }
 
