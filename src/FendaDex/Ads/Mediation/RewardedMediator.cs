@@ -518,11 +518,11 @@ namespace FendaDex.Ads.Mediation
             }
 
             criterionExpirationTime = null;
-            if (hasExpireTime)
+            if (hasExpireTime && (satisfied || maxExpireTime != TimeSpan.MinValue))
             {
                 // When satisfied, the earliest expiry is used, since any criterion change may
                 // revoke readiness. When unsatisfied, the latest expiry among failing criteria is
-                // used, and it stays TimeSpan.MinValue if only passing criteria had expiries.
+                // used, and none is reported if only passing criteria had expiries.
                 // Example: failing at 10s and 30s with passing at 5s gives 30s; all passing at 5s
                 // and 20s gives 5s.
                 criterionExpirationTime = satisfied ? minExpireTime : maxExpireTime;
