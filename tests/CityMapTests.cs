@@ -173,6 +173,18 @@ namespace Tests
             controller.IncrementCameraSize(1f);
             camera.transform.position = start;
             Engine.Frame();
+
+            // A camera with no bounds generator keeps its size and zooms within its size limits.
+            var unbounded = new GameObject("UnboundedCamera");
+            unbounded.SetActive(false);
+            var unboundedCamera = unbounded.AddComponent<Camera>();
+            unboundedCamera.orthographicSize = 5f;
+            unbounded.AddComponent<CameraController>().targetCamera = unboundedCamera;
+            unbounded.SetActive(true);
+            Engine.Frame();
+            unbounded.GetComponent<CameraController>().IncrementCameraSize(1f);
+            Assert.Equal(6f, unboundedCamera.orthographicSize);
+            Object.Destroy(unbounded);
         }
 
         [Fact]

@@ -176,13 +176,17 @@ namespace FendaDex
 
         private void InitializeMovementBounds()
         {
-            // Without a bounds generator the box stays at its default, and ClampCameraMovement
-            // returns at once.
+            // Without a bounds generator the box is unbounded, so only the size limits apply, and
+            // ClampCameraMovement returns at once.
             this._boundsGenerator = this.GetComponent<IBoundsGenerator>();
             if (this._boundsGenerator != null)
             {
                 this._movementBoundBox = this._boundsGenerator.GetBoundBox();
                 this.SetCameraBoundBox();
+            }
+            else
+            {
+                this._movementBoundBox = new Bounds(Vector3.zero, Vector3.one * float.PositiveInfinity);
             }
         }
 
