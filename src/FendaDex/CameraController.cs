@@ -145,11 +145,33 @@ namespace FendaDex
 
         private void InitializeDependencies()
         {
-            // Reuses components already on the object and adds only the missing ones.
-            this._fullscreenButUILayer = this.gameObject.GetComponent<FullscreenButUILayer>() ?? this.gameObject.AddComponent<FullscreenButUILayer>();
-            this._transformGesture = this.gameObject.GetComponent<ScreenTransformGesture>() ?? this.gameObject.AddComponent<ScreenTransformGesture>();
-            this._longPressGesture = this.gameObject.GetComponent<LongPressGesture>() ?? this.gameObject.AddComponent<LongPressGesture>();
-            this._pressGesture = this.gameObject.GetComponent<PressGesture>() ?? this.gameObject.AddComponent<PressGesture>();
+            // Reuses components already on the object and adds only the missing ones. The checks
+            // use the engine's == null, which also catches the editor's stand-in for a missing
+            // component, where ?? would not.
+            this._fullscreenButUILayer = this.gameObject.GetComponent<FullscreenButUILayer>();
+            if (this._fullscreenButUILayer == null)
+            {
+                this._fullscreenButUILayer = this.gameObject.AddComponent<FullscreenButUILayer>();
+            }
+
+            this._transformGesture = this.gameObject.GetComponent<ScreenTransformGesture>();
+            if (this._transformGesture == null)
+            {
+                this._transformGesture = this.gameObject.AddComponent<ScreenTransformGesture>();
+            }
+
+            this._longPressGesture = this.gameObject.GetComponent<LongPressGesture>();
+            if (this._longPressGesture == null)
+            {
+                this._longPressGesture = this.gameObject.AddComponent<LongPressGesture>();
+            }
+
+            this._pressGesture = this.gameObject.GetComponent<PressGesture>();
+            if (this._pressGesture == null)
+            {
+                this._pressGesture = this.gameObject.AddComponent<PressGesture>();
+            }
+
             if (!this._transformGesture.IsFriendly(this._longPressGesture))
             {
                 this._transformGesture.AddFriendlyGesture(this._longPressGesture);

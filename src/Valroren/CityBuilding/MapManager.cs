@@ -27,7 +27,11 @@ namespace Valroren.CityBuilding
                 if (instance == null)
                 {
                     var obj = FindObjectOfType<MapManager>()?.gameObject ?? new GameObject();
-                    instance = obj.GetComponent<MapManager>() ?? obj.AddComponent<MapManager>();
+                    instance = obj.GetComponent<MapManager>();
+                    if (instance == null)
+                    {
+                        instance = obj.AddComponent<MapManager>();
+                    }
                     obj.name = "MapManager";
                 }
                 return instance;

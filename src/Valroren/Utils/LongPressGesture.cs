@@ -28,8 +28,17 @@ namespace Valroren.Utils
 
         protected virtual void Awake()
         {
-            pressGesture = GetComponent<PressGesture>() ?? gameObject.AddComponent<PressGesture>();
-            longPressGesture = GetComponent<TouchScript.Gestures.LongPressGesture>() ?? gameObject.AddComponent<TouchScript.Gestures.LongPressGesture>();
+            pressGesture = GetComponent<PressGesture>();
+            if (pressGesture == null)
+            {
+                pressGesture = gameObject.AddComponent<PressGesture>();
+            }
+
+            longPressGesture = GetComponent<TouchScript.Gestures.LongPressGesture>();
+            if (longPressGesture == null)
+            {
+                longPressGesture = gameObject.AddComponent<TouchScript.Gestures.LongPressGesture>();
+            }
         }
 
         protected virtual void OnEnable()
