@@ -36,7 +36,7 @@ namespace FendaDex.PrivacyPolicy
         }
 
         /// <summary>
-        /// Only Accepted counts, so NotAnswered and Denied both read as not consented.
+        /// Only Accepted counts, so NotAnswered and Declined both read as not consented.
         /// </summary>
         bool IPrivacyPolicy.HasConsented
         {
@@ -54,7 +54,7 @@ namespace FendaDex.PrivacyPolicy
             this.Log("Consent changed. Previous: {0} New: {1}", previousConsent, consentState);
 
             // The new state is never NotAnswered here, because agree maps only to Accepted or
-            // Denied, which the analytics call requires.
+            // Declined, which the analytics call requires.
             analytics.LogPrivacyConsentChanged(previousConsent, consentState);
         }
 
