@@ -264,7 +264,7 @@ namespace FendaDex.Shop
             var creditConfigAssets = LoadCreditConfigAssets();
             foreach (var creditConfigAsset in creditConfigAssets)
                 foreach (var credit in creditConfigAsset.credits)
-                    this.AppendCredit(credit.Type, credit.Value);
+                    this.AppendCredit((TPCreditType)credit.Type, credit.Value);
 
             if (this.playerCredits.Keys.Count == 0)
                 FenleLix.LogError("When using the Credit Manager must have at least one credit configuration at Resources/TPShop.");
