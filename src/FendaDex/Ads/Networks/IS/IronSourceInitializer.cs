@@ -58,7 +58,10 @@ namespace FendaDex.Ads.Networks.IS
             IronSource.Agent.init(appKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL);
             this.Log("Initializing IronSource Rewarded Videos with appKey {0}", appKey);
 
+            // Without SUPERVERSION the rewarded wrapper is a placeholder with no IronSource support.
+            #if SUPERVERSION
             networkWrappers.Add(rw);
+            #endif
             networkWrappers.Add(iw);
 
             if (TPBuildInfo.GetBuildInfo().debug)
