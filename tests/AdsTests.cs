@@ -10,7 +10,9 @@ using FendaDex.Ads;
 using FendaDex.Ads.AdBanner;
 using FendaDex.Ads.AdInterstitial;
 using FendaDex.Ads.AdNative;
+using FendaDex.Ads.AdRewarded;
 using FendaDex.Ads.Common;
+using FendaDex.Ads.Mediation;
 using FendaDex.App;
 using Firebase.Analytics;
 using Game.Scripts.General;
@@ -456,6 +458,21 @@ namespace Tests
                 GameWorld.RunUntil(() => results.Count == 2);
                 Engine.RunFrames(10);
                 Assert.Equal(new[] { false, true }, results);
+
+                // A request made while the one it replaces finishes, then cancelled, leaves the
+                // request made after it in place: that one still shows and pays.
+                IRewardedAds ads = StartAds(FanOnlyConfig).Rewarded;
+                IRewardedAdRequest nested = null;
+                IRewardedObject ready = null;
+                ads.GetRewardedAdRequest(fanScreen, ad => ready = ad, () => { },
+                    () => nested = ads.GetRewardedAdRequest(fanScreen, ad => { }, () => { }, () => { }));
+                GameWorld.RunUntil(() => ready != null);
+                ready = null;
+                ads.GetRewardedAdRequest(fanScreen, ad => ready = ad, () => { }, () => { });
+                nested.Cancel();
+                ready.ShowAd(results.Add);
+                GameWorld.RunUntil(() => results.Count == 3);
+                Assert.True(results[2]);
             }
             finally
             {
@@ -521,11 +538,18 @@ namespace Tests
                     Assert.Equal(new[] { "dummy:true:false", "facebookaudience:false:true" }, waterfall("tp_ads_cache_completed"));
 
                     // A silent network with no network after it: past its try-next time the load
-                    // still ends at its abort time, and the location loads again after the cut-off.
+                    // still ends at its abort time, and the location loads again after the cut-off,
+                    // where the ad still loading is not taken as loaded.
                     mark = GameWorld.EventCount;
-                    StartAds(SilentWaterfallConfig);
+                    var silent = new IncentivizedAdMediatorWrapper(StartAds(SilentWaterfallConfig).Rewarded);
                     Engine.RunFrames(260);
                     Assert.Equal(2, Events(mark, "tp_ads_request").Count(e => e["tadlocation"] == "WaterfallSilent"));
+                    silent.CreateRequest(new AdLocation("WaterfallSilent"));
+                    Assert.False(silent.HasAvailableAd());
+                    // Once the network answers, the load after that one's abort serves the
+                    // location, and no load is left pending.
+                    RewardedVideoAd.SimulateNoAnswer = false;
+                    GameWorld.RunUntil(silent.HasAvailableAd);
                 }
                 finally
                 {

@@ -156,7 +156,9 @@ namespace FendaDex.Ads.Mediation
                 oldRequest.Shutdown();
             }
 
-            var request = new RewardedAdRequest
+            // Declaring the variable before assigning it lets the callback remove this very request.
+            RewardedAdRequest request = null;
+            request = new RewardedAdRequest
             (
                 gameLocation,
                 actualLocation,
@@ -164,9 +166,7 @@ namespace FendaDex.Ads.Mediation
                 whenInvalidated,
                 () =>
                 {
-                    // The request is looked up by location when it finishes, so this removes
-                    // whatever request currently holds the slot, not necessarily this one.
-                    RemoveRequest(requestsByLocation[actualLocation]);
+                    RemoveRequest(request);
                     whenFinished?.Invoke();
                 }
             );
@@ -394,7 +394,12 @@ namespace FendaDex.Ads.Mediation
 
         private void RemoveRequest(RewardedAdRequest request)
         {
-            requestsByLocation.Remove(request.ActualLocation);
+            // The slot is freed only while it still holds this request, not a newer one.
+            if (requestsByLocation.TryGetValue(request.ActualLocation, out RewardedAdRequest current) && current == request)
+            {
+                requestsByLocation.Remove(request.ActualLocation);
+            }
+
             UnregisterCallbacks(request);
         }
 
@@ -513,11 +518,11 @@ namespace FendaDex.Ads.Mediation
             }
 
             criterionExpirationTime = null;
-            if (hasExpireTime)
+            if (hasExpireTime && (satisfied || maxExpireTime != TimeSpan.MinValue))
             {
                 // When satisfied, the earliest expiry is used, since any criterion change may
                 // revoke readiness. When unsatisfied, the latest expiry among failing criteria is
-                // used, and it stays TimeSpan.MinValue if only passing criteria had expiries.
+                // used, and none is reported if only passing criteria had expiries.
                 // Example: failing at 10s and 30s with passing at 5s gives 30s; all passing at 5s
                 // and 20s gives 5s.
                 criterionExpirationTime = satisfied ? minExpireTime : maxExpireTime;
