@@ -179,10 +179,11 @@ namespace Tests
             unbounded.SetActive(false);
             var unboundedCamera = unbounded.AddComponent<Camera>();
             unboundedCamera.orthographicSize = 5f;
-            unbounded.AddComponent<CameraController>().targetCamera = unboundedCamera;
+            var unboundedController = unbounded.AddComponent<CameraController>();
+            unboundedController.targetCamera = unboundedCamera;
             unbounded.SetActive(true);
             Engine.Frame();
-            unbounded.GetComponent<CameraController>().IncrementCameraSize(1f);
+            unboundedController.IncrementCameraSize(1f);
             Assert.Equal(6f, unboundedCamera.orthographicSize);
             Object.Destroy(unbounded);
         }
